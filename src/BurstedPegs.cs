@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Pairs a count with an ObjectType; the constructor sets both as given.
+/// </summary>
+public class BurstedPegs
+{
+    public int count;
+    public ObjectType objectType;
+
+    public BurstedPegs(int c, ObjectType t)
+    {
+        this.count = c;
+        this.objectType = t;
+    }
+}

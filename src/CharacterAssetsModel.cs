@@ -1,0 +1,96 @@
+using System;
+
+public class CharacterAssetsModel
+{
+	/// <summary>
+	/// Held as a float because Id is written and read as text through float.Parse and ToString.
+	/// </summary>
+	public float id;
+	public string characterType;
+	public UnityEngine.AssetBundle assetBundle;
+	public string assetUrl;
+	public string fileName;
+	public string assetMeta;
+	public int version;
+	public DateTime modifiedDate;
+	public float gameVersion;
+	
+	public CharacterAssetsModel(){}
+	
+	/// <summary>
+	/// Copies field by field; assetBundle is shared, not duplicated.
+	/// </summary>
+	public CharacterAssetsModel(CharacterAssetsModel c){
+		this.id = c.id;
+		this.characterType = c.characterType;
+		this.assetBundle = c.assetBundle;
+		this.assetUrl = c.assetUrl;
+		this.fileName = c.fileName;
+		this.version = c.version;
+		this.gameVersion = c.gameVersion;
+		this.assetMeta = c.assetMeta;
+		this.modifiedDate = c.modifiedDate;
+	}
+	
+	/// <summary>
+	/// All values are written as strings; a null string field throws on ToString.
+	/// </summary>
+	public JSONObject CreateJsonObject()
+	{
+		JSONObject obj = new JSONObject(JSONObject.Type.OBJECT);
+		obj.AddField("Id", this.id.ToString());
+		obj.AddField("CharacterType", this.characterType.ToString());
+		obj.AddField("AssetUrl", this.assetUrl.ToString());
+		obj.AddField("FileName", this.fileName.ToString());
+		obj.AddField("Version", this.version.ToString());
+		obj.AddField("GameVersion", this.gameVersion.ToString());
+		obj.AddField("AssetMeta", this.assetMeta.ToString());
+		// ModifiedDate is written under that key but read back from updatedAt, so this output does
+		// not restore the date.
+		obj.AddField("ModifiedDate", this.modifiedDate.ToString());
+		
+		return obj;
+	}
+	
+	/// <summary>
+	/// Only fields present in the JSON overwrite this object; the others keep their values.
+	/// </summary>
+	public void PopulateCharacterAssetsModel(JSONObject selectedCharacterAssets){
+		if(selectedCharacterAssets.HasField("Id"))
+		{
+			// Parse throws on text that is not a number; the same holds for Version and
+			// GameVersion.
+			this.id = float.Parse(selectedCharacterAssets["Id"].str);
+		}
+		if(selectedCharacterAssets.HasField("CharacterType"))
+		{
+			this.characterType = selectedCharacterAssets["CharacterType"].str;
+		}
+		if(selectedCharacterAssets.HasField("AssetUrl"))
+		{
+			this.assetUrl = selectedCharacterAssets["AssetUrl"].str;
+		}
+		if(selectedCharacterAssets.HasField("FileName"))
+		{
+			this.fileName = selectedCharacterAssets["FileName"].str;
+		}
+		if(selectedCharacterAssets.HasField("Version"))
+		{
+			this.version = int.Parse(selectedCharacterAssets["Version"].str);
+		}
+		if(selectedCharacterAssets.HasField("GameVersion"))
+		{
+			this.gameVersion = float.Parse(selectedCharacterAssets["GameVersion"].str);
+		}
+		if(selectedCharacterAssets.HasField("AssetMeta"))
+		{
+			this.assetMeta = selectedCharacterAssets["AssetMeta"].str;
+		}
+		if(selectedCharacterAssets.HasField("updatedAt"))
+		{
+			// DateTime.Parse uses the current culture, so the accepted text format depends on the
+			// device.
+			this.modifiedDate = System.DateTime.Parse(selectedCharacterAssets["updatedAt"].str);
+		}
+	}
+}

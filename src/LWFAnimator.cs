@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to LWFObject.
+/// </summary>
+public class LWFAnimator : LWFObject {
+	}
