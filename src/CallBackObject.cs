@@ -7,7 +7,7 @@ public class CallBackObject {
 	public string methodName;
 	public GameObject recieverObject;
 	public object parameter;
-	public CallBackObject(GameObject recieverObject, string methodName, object parameter)
+	public CallBackObject(GameObject recieverObject, string methodName, object parameter = null)
 	{
 		this.methodName = methodName;
 		this.recieverObject = recieverObject;

@@ -1147,7 +1147,7 @@ public class CombatManager : MonoBehaviour
         {
             // A melee enemy left with a pending jump-back callback is sent home now. Otherwise
             // clearing the callback would leave it standing next to the hero.
-            if (enemy.enemyModel.attackType == EnemyAttackType.Melee && enemy.callback != null && enemy.callback.methodName == "JumpBackToOriginalPosition")
+            if (enemy.enemyModel.attackType == AttackType.Melee && enemy.callback != null && enemy.callback.methodName == "JumpBackToOriginalPosition")
             {
                 enemy.callback.recieverObject.SendMessage(enemy.callback.methodName);
             }
@@ -1280,7 +1280,7 @@ public class CombatManager : MonoBehaviour
                 // A delay lets the death and hit animations play before the revive or lose screen.
                 // The attack chain still continues through the hero callback.
                 Invoke("HeroDied", 1.2f);
-                if (LevelWaves[CurrentWaveIndex].Enemies[CurrentAttackingEnemy].enemyModel.attackType == EnemyAttackType.Melee)
+                if (LevelWaves[CurrentWaveIndex].Enemies[CurrentAttackingEnemy].enemyModel.attackType == AttackType.Melee)
                 {
                     LevelWaves[CurrentWaveIndex].Enemies[CurrentAttackingEnemy].SetAnimationCallback(new CallBackObject(LevelWaves[CurrentWaveIndex].Enemies[CurrentAttackingEnemy].gameObject, "JumpBackToOriginalPosition"));
                 }
@@ -1291,7 +1291,7 @@ public class CombatManager : MonoBehaviour
             }
             else
             {
-                if (LevelWaves[CurrentWaveIndex].Enemies[CurrentAttackingEnemy].enemyModel.attackType == EnemyAttackType.Melee)
+                if (LevelWaves[CurrentWaveIndex].Enemies[CurrentAttackingEnemy].enemyModel.attackType == AttackType.Melee)
                 {
                     LevelWaves[CurrentWaveIndex].Enemies[CurrentAttackingEnemy].SetAnimationCallback(new CallBackObject(LevelWaves[CurrentWaveIndex].Enemies[CurrentAttackingEnemy].gameObject, "JumpBackToOriginalPosition"));
                 }
@@ -1336,7 +1336,7 @@ public class CombatManager : MonoBehaviour
     {
         if (LevelWaves.Count != CurrentWaveIndex && LevelWaves[CurrentWaveIndex].Enemies.Count > CurrentAttackingEnemy)
         {
-            if (LevelWaves[CurrentWaveIndex].Enemies[CurrentAttackingEnemy].enemyModel.attackType == EnemyAttackType.Melee)
+            if (LevelWaves[CurrentWaveIndex].Enemies[CurrentAttackingEnemy].enemyModel.attackType == AttackType.Melee)
             {
                 LevelWaves[CurrentWaveIndex].Enemies[CurrentAttackingEnemy].SetAnimationCallback(new CallBackObject(LevelWaves[CurrentWaveIndex].Enemies[CurrentAttackingEnemy].gameObject, "JumpBackToOriginalPosition"));
             }

@@ -106,7 +106,7 @@ public class GameConstants
 	/// <summary>
 	/// Must equal the number of tutorial enum members.
 	/// </summary>
-	public int TUTORIAL_ENUM_COUNT = 27;
+	public int TUTORIAL_ENUM_COUNT = Enum.GetValues(typeof(TutorialsEnum)).Length;
 	
 	/// <summary>
 	/// Levels up to this count ship in Resources; NEXT_N_LEVELS_TO_LOAD sets how many later ones

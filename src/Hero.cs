@@ -362,7 +362,7 @@ public class Hero : MonoBehaviour
 			for(int j = 0; j < itemPoppingSequence[0].Count; j++)  
 			{
 				//Normal peg damage
-				if(itemPoppingSequence[0][j].objectType == ObjectType.Normal)
+				if(itemPoppingSequence[0][j].objectType == ObjectType.None)
 				{
 					totalDamage += itemPoppingSequence[0][j].count* heroModel.baseDamage/(3f);
 				

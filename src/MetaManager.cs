@@ -1415,7 +1415,7 @@ public class MetaManager : MonoBehaviour
 
 	/// <summary>
 	/// Index 0 counts Strength enemies (only after level 10), index 1 counts Mage, and index 2
-	/// counts Speed (only after level 30). The waves come from metaSceneScript after
+	/// counts Agility (only after level 30). The waves come from metaSceneScript after
 	/// FillHeroAndWaveModels.
 	/// </summary>
 	private List<int> GetScoresForEnemies(int currentLevel)
@@ -1430,7 +1430,7 @@ public class MetaManager : MonoBehaviour
 			}
 			foreach(EnemyModel e in EnemyList)
 			{
-				if(e.enemyType == EnemyType.Speed && currentLevel > 30)
+				if(e.enemyType == EnemyType.Agility && currentLevel > 30)
 				{
 					judgementScoresForHeroes[2]++;
 					

@@ -149,7 +149,7 @@ public class PegDestroyer : MonoBehaviour {
 				{
 					DestroyHauntedPeg ();
 				}
-				else if (playingObjects[i].objectType == ObjectType.normal || playingObjects[i].objectType == ObjectType.Disabled)
+				else if (playingObjects[i].objectType == ObjectType.None || playingObjects[i].objectType == ObjectType.Disabled)
 				{
 					ExplodeImmediately (playingObjects[i]);
 				}
@@ -808,7 +808,7 @@ public class PegDestroyer : MonoBehaviour {
 				// baseDamage 30 give 30.
 				for(int i=0; i<GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0].Count; i++)
 				{
-					if(GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].objectType == ObjectType.normal )
+					if(GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].objectType == ObjectType.None )
 					{
 						temp = GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].count 
 								* (GameDirector.instance.GetManager().combatManager.Hero.heroModel.baseDamage / 3.0f);

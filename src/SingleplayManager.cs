@@ -528,7 +528,7 @@ public class SingleplayManager : GameManager {
 	if(GameDirector.instance.userModel.GetLevelsUnlocked()==GameDirector.instance.currentLevel)	{
 		GameDirector.instance.userModel.SetLevelsUnlocked(GameDirector.instance.userModel.GetLevelsUnlocked()+1);
 	}
-		GameDirector.instance.userModel.UpdateLivesRemaining(1);
+		GameDirector.instance.userModel.UpdateLivesRemaining(1, false);
 		// Example reward: level 11 gives a levelFactor of 1 + 0.10 * 2 = 1.2. A difficulty of 0.3
 		// gives 100 + 0.2 * 300 = 160. Three waves give a waveFactor of 1.2. Then 1.2 * 160 * 1.2
 		// * 0.33 = 76.03, which rounds to 76, and 76 rounds to the nearest 10 as 80.

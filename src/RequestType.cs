@@ -1,0 +1,6 @@
+/// <summary>
+/// The HTTP method of a RawJSONRequest.
+/// </summary>
+public enum RequestType {
+	GET
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// The per-level difficulty values that MetaManager.GetThirdWrapperAttribute reads.
+/// </summary>
+public enum ThirdWrapperAttributes {
+	HoursRequiredToTriggerOYeah,
+	AttemptsRequiredBeforeOYeahHours,
+	AttemptsRequiredAfterOYeahHours,
+	RideLinearIncrement
+}
