@@ -6,6 +6,10 @@ using System.Collections;
 /// event means changing all three calls.
 /// </summary>
 public class ApsalarGameEvents: MonoBehaviour{
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
     public  void LevelCleared(int attempts,int totalCoins,int totalCrystals,bool latestPremium,bool latestNormal,int totalPremium,int totalNormal)
     {
         int currentLevel = GameDirector.instance.userModel.GetLevelsUnlocked();

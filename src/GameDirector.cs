@@ -312,6 +312,7 @@ public class GameDirector : MonoBehaviour
 		// The last GameDirector to wake becomes the shared instance; the other methods read state
 		// through instance rather than this.
 		instance = this;
+		DontDestroyOnLoad(gameObject);
 		
 		gameConstants = new GameConstants ();
 		configurations = new Configurations();

@@ -14,6 +14,11 @@ public class LocalNotificationsController : MonoBehaviour
 	/// </summary>
 	private const int AT_SEVEN_HOUR = 19;
 
+	void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
 	/// <summary>
 	/// Schedules the one-day, two-day, week and fortnight reminders (each fires once, its period
 	/// after now), the reminder at seven o'clock every day, and the treasure-box reminder for

@@ -24,10 +24,11 @@ public class NetworkManager : MonoBehaviour {
 	/// </summary>
 	void Start()
 	{
-		//Check to see if there is an internet connection
-		CheckInternetConnectivity(true);
+		DontDestroyOnLoad(gameObject);
 		metaManager = this.gameObject.GetComponent<MetaManager>();
 		contentManager = this.gameObject.GetComponent<ContentManager>();
+		//Check to see if there is an internet connection
+		CheckInternetConnectivity(true);
 	}
 
 	/// <summary>

@@ -117,6 +117,7 @@ public class SoundFxManager : MonoBehaviour {
 		// Each Awake overwrites the static reference, so the most recently awakened manager serves
 		// every caller.
 		SoundFxManager.instance = this;
+		DontDestroyOnLoad(gameObject);
 	}
 	
 	void Start () {

@@ -8,30 +8,27 @@ public class MetaManagerTests
 	[Fact]
 	public void ParseMetaFillsEveryModelAndResolvesWaveEnemiesById()
 	{
-		EngineHost.Reset();
-		EngineHost.ThrowOnError = true;
-		string dir = Path.Combine(Path.GetTempPath(), "meta-test-" + System.Guid.NewGuid().ToString("N"));
-		Application.persistentDataPath = dir;
-		Directory.CreateDirectory(dir);
-		GameDirector director = new GameObject("GameDirector").AddComponent<GameDirector>();
-		GameObject network = new GameObject("NetworkManager");
-		director.networkManager = network.AddComponent<NetworkManager>();
-		MetaManager meta = network.AddComponent<MetaManager>();
-		director.networkManager.metaManager = meta;
-		File.WriteAllText(Path.Combine(dir, "meta"), Resources.Load<TextAsset>("meta").text);
+		Host.Run(() => {
+			GameDirector director = new GameObject("GameDirector").AddComponent<GameDirector>();
+			GameObject network = new GameObject("NetworkManager");
+			director.networkManager = network.AddComponent<NetworkManager>();
+			MetaManager meta = network.AddComponent<MetaManager>();
+			director.networkManager.metaManager = meta;
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, "meta"), Resources.Load<TextAsset>("meta").text);
 
-		meta.ParseMeta();
+			meta.ParseMeta();
 
-		Assert.Equal(new[] { 0, 1, 2 }, meta.Heroes.Select(h => h.heroId).ToArray());
-		Assert.Equal(HeroType.Strength, meta.GetHeroWithHeroId(1).heroType);
-		Assert.Equal(3, meta.Enemies.Count);
-		Assert.Equal(EnemyType.Strength, meta.GetEnemyWithEnemyId(2.1f).enemyType);
-		LevelWaveModel wave = meta.GetLevelWaveWithLevelNumber(2)[0];
-		Assert.Equal(new[] { "Goblin", "Orc" }, wave.EnemyModels.Select(e => e.codeName).ToArray());
-		Assert.NotSame(meta.GetEnemyWithEnemyId(1.1f), wave.EnemyModels[0]);
-		Assert.Contains(meta.Upgrades, u => u.heroId == 0 && u.IsPremium && u.upgradeType == UpgradeType.SwordUpgrade);
-		Assert.Equal(new[] { InAppType.Crystals, InAppType.Coins }, meta.InApps.Select(i => i.inAppType).ToArray());
-		Assert.Equal(10, meta.BalancingKnobs.HeroReviveTime);
-		Assert.Equal(1, meta.stepCompleted);
+			Assert.Equal(new[] { 0, 1, 2 }, meta.Heroes.Select(h => h.heroId).ToArray());
+			Assert.Equal(HeroType.Strength, meta.GetHeroWithHeroId(1).heroType);
+			Assert.Equal(3, meta.Enemies.Count);
+			Assert.Equal(EnemyType.Strength, meta.GetEnemyWithEnemyId(2.1f).enemyType);
+			LevelWaveModel wave = meta.GetLevelWaveWithLevelNumber(2)[0];
+			Assert.Equal(new[] { "Goblin", "Orc" }, wave.EnemyModels.Select(e => e.codeName).ToArray());
+			Assert.NotSame(meta.GetEnemyWithEnemyId(1.1f), wave.EnemyModels[0]);
+			Assert.Contains(meta.Upgrades, u => u.heroId == 0 && u.IsPremium && u.upgradeType == UpgradeType.SwordUpgrade);
+			Assert.Equal(new[] { InAppType.Crystals, InAppType.Coins }, meta.InApps.Select(i => i.inAppType).ToArray());
+			Assert.Equal(10, meta.BalancingKnobs.HeroReviveTime);
+			Assert.Equal(1, meta.stepCompleted);
+		});
 	}
 }

@@ -25,6 +25,7 @@ public class GenericPopupController : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
+		DontDestroyOnLoad(gameObject);
 	}
 
 	/// <summary>

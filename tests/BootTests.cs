@@ -1,0 +1,86 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class BootTests
+{
+	[Fact]
+	public void FirstLaunchRunsEveryStageInOrderWritesTheFilesAndShowsPlay()
+	{
+		Host.Run(() => {
+			BootScene scene = Host.Launch();
+			MetaManager meta = scene.network.metaManager;
+
+			Assert.Equal((int)StepCompletionMeta.ContentComplete, meta.stepCompleted);
+			Assert.True(scene.progressBar.GetComponent<UISlider>().value > 0.97f);
+			foreach(string file in new[] { "user", "config", "meta", "characterAssetsModels" })
+			{
+				Assert.True(new FileInfo(Path.Combine(Application.persistentDataPath, file)).Length > 0, file);
+			}
+			Assert.All(meta.Heroes, h => Assert.NotNull(h.assetBundle));
+			Assert.All(meta.Enemies, e => Assert.NotNull(e.assetBundle));
+			Assert.False(scene.progressBar.activeSelf);
+			Assert.True(scene.connectButton.activeSelf);
+		});
+	}
+
+	[Fact]
+	public void NewerGameVersionShowsTheUpdatePopupAndCancelLetsLoadingFinish()
+	{
+		Host.Run(() => {
+			string config = Resources.Load<TextAsset>("config").text.Replace("\"GameVersion\",\"Value\":\"1.25\"", "\"GameVersion\",\"Value\":\"2.0\"");
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, "config"), config);
+			BootScene scene = BootScene.Build();
+			GameObject popup = null;
+			Assert.True(EngineHost.RunUntil(() => (popup = GameObject.Find("GenericPopUp(Clone)")) != null, 3000));
+			GenericPopupViewController view = popup.GetComponent<GenericPopupViewController>();
+			Assert.Equal("NEW UPDATE", view._popupTitle.text);
+			Assert.Equal("There is a new update available", view._popupMessage.text);
+
+			EngineHost.RunFrames(100);
+			Assert.Equal(4, scene.network.metaManager.stepCompleted);
+			Assert.False(scene.playButton.activeSelf);
+
+			popup.SendMessage("OnCloseButtonClick");
+			Assert.True(EngineHost.RunUntil(() => scene.playButton.activeSelf, 3000));
+			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+			Assert.Empty(Application.OpenedURLs);
+		});
+	}
+
+	[Fact]
+	public void PlayTakesANewPlayerToTheCutScenesInTrainingAndTheBootObjectsStay()
+	{
+		Host.Run(() => {
+			BootScene scene = Host.Launch();
+			scene.splash.LoadLevel();
+			EngineHost.Frame();
+
+			Assert.Equal("Cutscenes", EngineHost.LoadedLevelName);
+			Assert.Equal(PlayingMode.Training, GameDirector.instance.playingMode);
+			Assert.Equal(0, GameDirector.instance.currentLevel);
+			Assert.Equal(1, GameDirector.instance.currentHero);
+			Assert.True(GameDirector.instance == scene.director);
+			Assert.NotNull(GameDirector.instance.networkManager.metaManager);
+			Assert.NotNull(SoundFxManager.instance);
+			Assert.NotNull(GenericPopupController.instance);
+			Assert.NotNull(GameDirector.instance.localNotificationsController);
+			Assert.NotNull(GameDirector.instance.apsalarEvents);
+		});
+	}
+
+	[Fact]
+	public void PlayTakesAPlayerWithUnlockedLevelsToTheMap()
+	{
+		Host.Run(() => {
+			Host.Launch().director.userModel.SetLevelsUnlocked(2);
+			GameDirector.instance.userModel.SaveJson();
+			EngineHost.Reset();
+
+			BootScene scene = Host.Launch();
+			Assert.Equal(2, scene.director.userModel.GetLevelsUnlocked());
+			scene.splash.LoadLevel();
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 300));
+		});
+	}
+}
