@@ -35,12 +35,7 @@ public class UIGrid : UIWidgetContainer
 	/// <summary>Places the children (in sibling order) on the grid, starting at the grid's own origin.</summary>
 	public void Reposition()
 	{
-		List<Transform> children = new List<Transform>();
-		for (int i = 0; i < transform.childCount; i++) {
-			Transform child = transform.GetChild(i);
-			if (hideInactive && !child.gameObject.activeSelf) continue;
-			children.Add(child);
-		}
+		List<Transform> children = Children(hideInactive);
 
 		int x = 0;
 		int y = 0;

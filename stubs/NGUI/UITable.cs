@@ -29,12 +29,7 @@ public class UITable : UIWidgetContainer
 	/// <summary>Places the children (in sibling order) in rows and columns below and right of the table's origin.</summary>
 	public void Reposition()
 	{
-		List<Transform> children = new List<Transform>();
-		for (int i = 0; i < transform.childCount; i++) {
-			Transform child = transform.GetChild(i);
-			if (hideInactive && !child.gameObject.activeSelf) continue;
-			children.Add(child);
-		}
+		List<Transform> children = Children(hideInactive);
 		if (children.Count == 0) return;
 
 		int cols = columns > 0 ? columns : children.Count;
