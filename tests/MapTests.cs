@@ -57,4 +57,100 @@ public class MapTests
 			Assert.True(map.IsMapTouchEnabled);
 		});
 	}
+
+	[Fact]
+	public void AfterAWonLevelTheAvatarWalksItsPathToTheNextLevel()
+	{
+		Host.Run(() => {
+			BootScene boot = Host.Launch();
+			boot.director.currentLevel = 1;
+			boot.director.userModel.SetLevelsUnlocked(2);
+			boot.director.userModel.SetLevelsUnlockedBeforeFight(1);
+			MapController map = MapScene.Play(boot);
+			GameObject avatar = GameObject.Find("Avatar");
+			Vector3 start = avatar.transform.position;
+			Assert.Equal(GameObject.Find("LevelObject1Page1").transform.position.x, start.x, 3);
+
+			Assert.True(EngineHost.RunUntil(() => !map.IsMapTouchEnabled, 30));
+			Assert.True(EngineHost.RunUntil(() => boot.director.userModel.GetLevelsUnlockedBeforeFight() == 2, 600));
+			Vector3 level2 = GameObject.Find("LevelObject2Page1").transform.position;
+			Assert.Equal(level2.x, avatar.transform.position.x, 2);
+			Assert.Equal(level2.y, avatar.transform.position.y, 2);
+			Assert.True(map.IsMapTouchEnabled);
+		});
+	}
+
+	[Fact]
+	public void TappingALevelOpensHeroSelectionWithItsEnemiesAndStartFightLoadsGameThroughIntermediateScene()
+	{
+		Host.Run(() => {
+			MapController map = OpenMap(3, 3);
+			FingerGestures.SimulateTap(MapScene.ScreenPoint(GameObject.Find("LevelObject3Page2")));
+			EngineHost.RunFrames(60);
+			GameObject screen = GameObject.Find("HeroSelectionScreen(Clone)");
+			Assert.NotNull(screen);
+			EnemyCell[] waves = screen.GetComponentsInChildren<EnemyCell>();
+			Assert.Equal(2, waves.Length);
+			TwoEnemies first = waves[0].TwoEnemies.GetComponent<TwoEnemies>();
+			Assert.Equal(new[] { "Orc", "Shaman" }, new[] { first.Enemy1EnemyName.text, first.Enemy2EnemyName.text });
+			ThreeEnemies second = waves[1].ThreeEnemies.GetComponent<ThreeEnemies>();
+			Assert.Equal(new[] { "Goblin", "Orc", "Shaman" }, new[] { second.Enemy1EnemyName.text, second.Enemy2EnemyName.text, second.Enemy3EnemyName.text });
+			KCLevelSelectionController level = screen.GetComponentInChildren<KCLevelSelectionController>();
+			Assert.Equal("Knight", level.WarriorName.text);
+
+			FingerGestures.RaiseFingerSwipe(0, MapScene.ScreenPoint(GameObject.Find("AnimationWarriorCollider")), FingerGestures.SwipeDirection.Right, 500);
+			EngineHost.RunFrames(20);
+			Assert.Equal("Lina", level.WarriorName.text);
+			Assert.Equal(3, screen.GetComponentsInChildren<Hero>().Length);
+
+			GameObject.Find("FightButton").SendMessage("OnPress", true);
+			GameObject popup = GameObject.Find("GenericPopUp(Clone)");
+			Assert.Equal("HERO LOCKED", popup.GetComponent<GenericPopupViewController>()._popupTitle.text);
+			popup.SendMessage("OnOkButtonClick");
+			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+
+			FingerGestures.RaiseFingerSwipe(0, MapScene.ScreenPoint(GameObject.Find("AnimationWarriorCollider")), FingerGestures.SwipeDirection.Left, 500);
+			EngineHost.RunFrames(20);
+			Assert.Equal("Knight", level.WarriorName.text);
+			Assert.Equal("14", level.WarriorDamage.text);
+			System.Collections.Generic.List<string> scenes = new System.Collections.Generic.List<string>();
+			EngineHost.SceneBuilder = name => { scenes.Add(name); MapScene.Build(name); };
+			GameObject.Find("FightButton").SendMessage("OnPress", true);
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Game", 100));
+			Assert.Equal(new[] { "IntermediateScene", "Game" }, scenes);
+			Assert.Equal(3, GameDirector.instance.currentLevel);
+			Assert.Equal(1, GameDirector.instance.currentHero);
+			Assert.Equal(PlayingMode.Single, GameDirector.instance.playingMode);
+		});
+	}
+
+	[Fact]
+	public void ALockedLevelDoesNothingAndWithNoLivesTheFightOffersTheAddLivesScreen()
+	{
+		Host.Run(() => {
+			OpenMap(1, 1);
+			FingerGestures.SimulateTap(MapScene.ScreenPoint(GameObject.Find("LevelObject2Page1")));
+			EngineHost.RunFrames(10);
+			Assert.Null(GameObject.Find("HeroSelectionScreen(Clone)"));
+			Assert.Equal("LevelButtonGrey", Texture("LevelObject2Page1"));
+
+			GameDirector.instance.userModel.UpdateLivesRemaining(-5, false);
+			FingerGestures.SimulateTap(MapScene.ScreenPoint(GameObject.Find("LevelObject1Page1")));
+			EngineHost.RunFrames(10);
+			Assert.Equal("LevelButtonPressed", Texture("LevelObject1Page1"));
+			GameObject.Find("FightButton").SendMessage("OnPress", true);
+			GameObject popup = GameObject.Find("GenericPopUp(Clone)");
+			Assert.Equal("NOT ENOUGH LIVES", popup.GetComponent<GenericPopupViewController>()._popupTitle.text);
+			popup.SendMessage("OnOkButtonClick");
+			EngineHost.RunFrames(60);
+			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+			Assert.Equal(4, GameObject.Find("AddLivesScreen(Clone)").GetComponent<UIPanel>().depth);
+			Assert.Equal("Map", EngineHost.LoadedLevelName);
+
+			GameObject.Find("CloseButton").SendMessage("OnPress", true);
+			EngineHost.RunFrames(15);
+			Assert.Null(GameObject.Find("HeroSelectionScreen(Clone)"));
+			Assert.Equal("LevelButton", Texture("LevelObject1Page1"));
+		});
+	}
 }
