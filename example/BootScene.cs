@@ -51,6 +51,11 @@ public class BootScene
 		scene.director = directorObject.AddComponent<GameDirector>();
 		scene.splash = directorObject.AddComponent<SplashController>();
 		directorObject.AddComponent<FacebookController>();
+		// The wave enemy ids the inspector holds (none); a fight fills them in before a hero ranking reads them.
+		scene.director.metaSceneScript = directorObject.AddComponent<MetaSceneScript>();
+		scene.director.metaSceneScript.wave1EnemyIds = new float[3];
+		scene.director.metaSceneScript.wave2EnemyIds = new float[3];
+		scene.director.metaSceneScript.wave3EnemyIds = new float[3];
 		scene.director.networkManager = scene.network;
 		scene.director.localNotificationsController = new GameObject("LocalNotificationsController").AddComponent<LocalNotificationsController>();
 		scene.director.apsalarEvents = new GameObject("ApsalarGameEvents").AddComponent<ApsalarGameEvents>();

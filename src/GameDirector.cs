@@ -329,10 +329,6 @@ public class GameDirector : MonoBehaviour
 	/// </summary>
 	void InitializeHardCodedLevelsList ()
 	{
-		// Every launch resets the rated flag to 0, so the rate-us popup gets scheduled again each
-		// session even after the player rated or dismissed it.
-		PlayerPrefs.SetInt(instance.gameConstants.RATE_US_POPUP,0);
-		PlayerPrefs.Save();
 		hardCodedLevels = new List<int> ();
 		hardCodedLevels.Add(0);
 		hardCodedLevels.Add(1);

@@ -153,4 +153,128 @@ public class MapTests
 			Assert.Equal("LevelButton", Texture("LevelObject1Page1"));
 		});
 	}
+
+	[Fact]
+	public void TappingOneOfTwoChestsAddsItsCrystalsCountsTheDayAndRemovesThatChest()
+	{
+		Host.Run(() => {
+			BootScene boot = Host.Launch();
+			UserModel user = boot.director.userModel;
+			user.SetLevelsUnlocked(3);
+			user.SetLevelsUnlockedBeforeFight(3);
+			user.SetTreasureBoxPosition(-2f, -3.5f);
+			user.SetTreasureBoxPage(2);
+			user.SetTreasureBoxPosition(2f, 1f);
+			user.SetTreasureBoxPage(2);
+			MapHUDController hud = MapScene.Play(boot).GetComponent<MapHUDController>();
+			GameObject chest = GameObject.Find("TreasureBox21-7");
+			WobbleAfterInterval wobble = chest.GetComponent<WobbleAfterInterval>();
+			Assert.Equal(wobble.position, chest.transform.localPosition);
+
+			FingerGestures.SimulateTap(MapScene.ScreenPoint(chest));
+			Assert.True(EngineHost.RunUntil(() => chest == null, 150));
+			Assert.Equal(wobble.crystalCount, user.GetCrystals());
+			Assert.Equal(user.GetCrystals().ToString(), hud.crystalsLabel.text);
+			Assert.Equal(1, user.GetTreasureBoxesAvailedPerDay());
+			Assert.Equal(System.DateTime.Now.Date, user.GetTreasureBoxLastAvailTime().Date);
+			Assert.Equal(1, user.GetCurrentTreasureBoxCount());
+			Assert.Equal(new Vector2(-2f, -3.5f), user.GetTreasureBoxPosition(0));
+			Assert.NotNull(GameObject.Find("TreasureBox-2-3.5-7"));
+		});
+	}
+
+	[Fact]
+	public void ChestsArePlacedNearTheCurrentLevelOnlyWithinTheDailyLimit()
+	{
+		Host.Run(() => {
+			BootScene boot = Host.Launch();
+			UserModel user = boot.director.userModel;
+			user.SetLevelsUnlocked(3);
+			user.SetLevelsUnlockedBeforeFight(3);
+			user.SetTreasureBoxesAvailedPerDay(2);
+			user.SetTreasureBoxLastAvailTime(System.DateTime.Now);
+			MapScene.Play(boot);
+
+			Assert.Equal(1, user.GetCurrentTreasureBoxCount());
+			Assert.Equal(2, user.GetTreasureBoxPage(0));
+			Vector2 spot = user.GetTreasureBoxPosition(0);
+			Assert.Contains(spot, new[] { new Vector2(-2f, -3.5f), new Vector2(2f, 1f) });
+			GameObject chest = GameObject.Find("TreasureBox" + spot.x + spot.y + "-7");
+			Assert.Equal(new Vector3(spot.x, spot.y, -7f), chest.transform.localPosition);
+			Assert.Equal("2", chest.transform.parent.GetComponent<SpriteRenderer>().sprite.texture.name);
+		});
+	}
+
+	[Fact]
+	public void ArrivingAfterAWinThatUnlocksUpgradesShowsThemAndItsButtonOpensTheInventory()
+	{
+		Host.Run(() => {
+			BootScene boot = Host.Launch();
+			boot.director.currentLevel = 0;
+			boot.director.userModel.SetLevelsUnlocked(1);
+			boot.director.userModel.SetLevelsUnlockedBeforeFight(0);
+			MapController map = MapScene.Play(boot);
+			WinExtController popup = GameObject.Find("WinPopUpExtended(Clone)").GetComponent<WinExtController>();
+			Assert.Equal(new[] { "Steel Bow", "Steel Sword", "Crystal Staff" }, new[] { popup.Item1Name.text, popup.Item2Name.text, popup.Item3Name.text });
+			Assert.Equal(new[] { "2", "102", "202" }, new[] { popup.ItemUnlocked1.spriteName, popup.ItemUnlocked2.spriteName, popup.ItemUnlocked3.spriteName });
+			EngineHost.RunFrames(30);
+			Assert.Equal(0, boot.director.userModel.GetLevelsUnlockedBeforeFight());
+
+			GameObject.Find("InventoryButton").SendMessage("OnPress", true);
+			EngineHost.Frame();
+			Assert.Null(GameObject.Find("WinPopUpExtended(Clone)"));
+			Assert.NotNull(GameObject.Find("InventoryScreen(Clone)"));
+			Assert.True(boot.director.OpenInventoryForNewUpgrades);
+			Assert.Equal(2, boot.director.UpgradeModelToShowInInventory.upgradeId);
+		});
+	}
+
+	static GameObject RateUsPopupAfterItsTime()
+	{
+		GameObject popup = null;
+		EngineHost.RunUntil(() => (popup = GameObject.Find("GenericPopUp(Clone)")) != null, 120);
+		return popup;
+	}
+
+	[Fact]
+	public void OnTheMapTheRateUsPopupShowsAfterItsTimeAndRateOpensTheStorePage()
+	{
+		Host.Run(() => {
+			BootScene boot = Host.Launch();
+			boot.director.configurations.RateusPopupTime = 0.05f;
+			boot.director.userModel.SetLevelsUnlocked(1);
+			MapScene.Play(boot);
+			GameObject popup = RateUsPopupAfterItsTime();
+			Assert.Equal("RATE US", popup.GetComponent<GenericPopupViewController>()._popupTitle.text);
+			Assert.True(Time.timeSinceLevelLoad >= 3f);
+
+			popup.SendMessage("OnOkButtonClick");
+			Assert.Equal(new[] { boot.director.gameConstants.PLAYSTORE_RATE_URL }, Application.OpenedURLs);
+			Assert.Equal(1, PlayerPrefs.GetInt("GameRated"));
+			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+		});
+	}
+
+	[Fact]
+	public void APlayerWhoAnsweredLaterIsNotAskedAgainAfterTheNextLaunch()
+	{
+		Host.Run(() => {
+			BootScene boot = Host.Launch();
+			boot.director.configurations.RateusPopupTime = 0.05f;
+			boot.director.userModel.SetLevelsUnlocked(1);
+			MapScene.Play(boot);
+			RateUsPopupAfterItsTime().SendMessage("OnCancelButtonClick");
+			Assert.Equal(1, PlayerPrefs.GetInt("GameRated"));
+			Assert.Empty(Application.OpenedURLs);
+
+			// The device keeps its preferences between launches.
+			EngineHost.Reset();
+			PlayerPrefs.SetInt("GameRated", 1);
+			boot = Host.Launch();
+			boot.director.configurations.RateusPopupTime = 0.05f;
+			MapScene.Play(boot);
+			Assert.Null(RateUsPopupAfterItsTime());
+			Assert.Equal(1, PlayerPrefs.GetInt("GameRated"));
+		});
+	}
 }
