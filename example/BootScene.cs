@@ -51,7 +51,8 @@ public class BootScene
 		scene.director = directorObject.AddComponent<GameDirector>();
 		scene.splash = directorObject.AddComponent<SplashController>();
 		directorObject.AddComponent<FacebookController>();
-		// The wave enemy ids the inspector holds (none); a fight fills them in before a hero ranking reads them.
+		// The move simulator whose waves rank the heroes (MetaManager.GetScoresForEnemies); its enemy id slots stay
+		// empty (0) until a fight sets them.
 		scene.director.metaSceneScript = directorObject.AddComponent<MetaSceneScript>();
 		scene.director.metaSceneScript.wave1EnemyIds = new float[3];
 		scene.director.metaSceneScript.wave2EnemyIds = new float[3];

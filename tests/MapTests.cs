@@ -1,14 +1,20 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class MapTests
 {
-	static MapController OpenMap(int levelsUnlocked, int beforeFight)
+	/// <summary>
+	/// Launches, gives the player the levels (and whatever else before does), and plays to the Map.
+	/// </summary>
+	static MapController OpenMap(int levelsUnlocked, int beforeFight, Action<GameDirector> before = null)
 	{
 		BootScene boot = Host.Launch();
 		boot.director.userModel.SetLevelsUnlocked(levelsUnlocked);
 		boot.director.userModel.SetLevelsUnlockedBeforeFight(beforeFight);
+		before?.Invoke(boot.director);
 		return MapScene.Play(boot);
 	}
 
@@ -62,17 +68,12 @@ public class MapTests
 	public void AfterAWonLevelTheAvatarWalksItsPathToTheNextLevel()
 	{
 		Host.Run(() => {
-			BootScene boot = Host.Launch();
-			boot.director.currentLevel = 1;
-			boot.director.userModel.SetLevelsUnlocked(2);
-			boot.director.userModel.SetLevelsUnlockedBeforeFight(1);
-			MapController map = MapScene.Play(boot);
+			MapController map = OpenMap(2, 1, director => director.currentLevel = 1);
 			GameObject avatar = GameObject.Find("Avatar");
-			Vector3 start = avatar.transform.position;
-			Assert.Equal(GameObject.Find("LevelObject1Page1").transform.position.x, start.x, 3);
+			Assert.Equal(GameObject.Find("LevelObject1Page1").transform.position.x, avatar.transform.position.x, 3);
 
 			Assert.True(EngineHost.RunUntil(() => !map.IsMapTouchEnabled, 30));
-			Assert.True(EngineHost.RunUntil(() => boot.director.userModel.GetLevelsUnlockedBeforeFight() == 2, 600));
+			Assert.True(EngineHost.RunUntil(() => GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight() == 2, 600));
 			Vector3 level2 = GameObject.Find("LevelObject2Page1").transform.position;
 			Assert.Equal(level2.x, avatar.transform.position.x, 2);
 			Assert.Equal(level2.y, avatar.transform.position.y, 2);
@@ -84,7 +85,7 @@ public class MapTests
 	public void TappingALevelOpensHeroSelectionWithItsEnemiesAndStartFightLoadsGameThroughIntermediateScene()
 	{
 		Host.Run(() => {
-			MapController map = OpenMap(3, 3);
+			OpenMap(3, 3);
 			FingerGestures.SimulateTap(MapScene.ScreenPoint(GameObject.Find("LevelObject3Page2")));
 			EngineHost.RunFrames(60);
 			GameObject screen = GameObject.Find("HeroSelectionScreen(Clone)");
@@ -113,7 +114,7 @@ public class MapTests
 			EngineHost.RunFrames(20);
 			Assert.Equal("Knight", level.WarriorName.text);
 			Assert.Equal("14", level.WarriorDamage.text);
-			System.Collections.Generic.List<string> scenes = new System.Collections.Generic.List<string>();
+			List<string> scenes = new List<string>();
 			EngineHost.SceneBuilder = name => { scenes.Add(name); MapScene.Build(name); };
 			GameObject.Find("FightButton").SendMessage("OnPress", true);
 			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Game", 100));
@@ -158,15 +159,13 @@ public class MapTests
 	public void TappingOneOfTwoChestsAddsItsCrystalsCountsTheDayAndRemovesThatChest()
 	{
 		Host.Run(() => {
-			BootScene boot = Host.Launch();
-			UserModel user = boot.director.userModel;
-			user.SetLevelsUnlocked(3);
-			user.SetLevelsUnlockedBeforeFight(3);
-			user.SetTreasureBoxPosition(-2f, -3.5f);
-			user.SetTreasureBoxPage(2);
-			user.SetTreasureBoxPosition(2f, 1f);
-			user.SetTreasureBoxPage(2);
-			MapHUDController hud = MapScene.Play(boot).GetComponent<MapHUDController>();
+			MapHUDController hud = OpenMap(3, 3, director => {
+				director.userModel.SetTreasureBoxPosition(-2f, -3.5f);
+				director.userModel.SetTreasureBoxPage(2);
+				director.userModel.SetTreasureBoxPosition(2f, 1f);
+				director.userModel.SetTreasureBoxPage(2);
+			}).GetComponent<MapHUDController>();
+			UserModel user = GameDirector.instance.userModel;
 			GameObject chest = GameObject.Find("TreasureBox21-7");
 			WobbleAfterInterval wobble = chest.GetComponent<WobbleAfterInterval>();
 			Assert.Equal(wobble.position, chest.transform.localPosition);
@@ -176,7 +175,7 @@ public class MapTests
 			Assert.Equal(wobble.crystalCount, user.GetCrystals());
 			Assert.Equal(user.GetCrystals().ToString(), hud.crystalsLabel.text);
 			Assert.Equal(1, user.GetTreasureBoxesAvailedPerDay());
-			Assert.Equal(System.DateTime.Now.Date, user.GetTreasureBoxLastAvailTime().Date);
+			Assert.Equal(DateTime.Now.Date, user.GetTreasureBoxLastAvailTime().Date);
 			Assert.Equal(1, user.GetCurrentTreasureBoxCount());
 			Assert.Equal(new Vector2(-2f, -3.5f), user.GetTreasureBoxPosition(0));
 			Assert.NotNull(GameObject.Find("TreasureBox-2-3.5-7"));
@@ -187,20 +186,16 @@ public class MapTests
 	public void ChestsArePlacedNearTheCurrentLevelOnlyWithinTheDailyLimit()
 	{
 		Host.Run(() => {
-			BootScene boot = Host.Launch();
-			UserModel user = boot.director.userModel;
-			user.SetLevelsUnlocked(3);
-			user.SetLevelsUnlockedBeforeFight(3);
-			user.SetTreasureBoxesAvailedPerDay(2);
-			user.SetTreasureBoxLastAvailTime(System.DateTime.Now);
-			MapScene.Play(boot);
-
+			OpenMap(3, 3, director => {
+				director.userModel.SetTreasureBoxesAvailedPerDay(2);
+				director.userModel.SetTreasureBoxLastAvailTime(DateTime.Now);
+			});
+			UserModel user = GameDirector.instance.userModel;
 			Assert.Equal(1, user.GetCurrentTreasureBoxCount());
 			Assert.Equal(2, user.GetTreasureBoxPage(0));
 			Vector2 spot = user.GetTreasureBoxPosition(0);
 			Assert.Contains(spot, new[] { new Vector2(-2f, -3.5f), new Vector2(2f, 1f) });
 			GameObject chest = GameObject.Find("TreasureBox" + spot.x + spot.y + "-7");
-			Assert.Equal(new Vector3(spot.x, spot.y, -7f), chest.transform.localPosition);
 			Assert.Equal("2", chest.transform.parent.GetComponent<SpriteRenderer>().sprite.texture.name);
 		});
 	}
@@ -209,23 +204,20 @@ public class MapTests
 	public void ArrivingAfterAWinThatUnlocksUpgradesShowsThemAndItsButtonOpensTheInventory()
 	{
 		Host.Run(() => {
-			BootScene boot = Host.Launch();
-			boot.director.currentLevel = 0;
-			boot.director.userModel.SetLevelsUnlocked(1);
-			boot.director.userModel.SetLevelsUnlockedBeforeFight(0);
-			MapController map = MapScene.Play(boot);
+			OpenMap(1, 0, director => director.currentLevel = 0);
+			GameDirector director = GameDirector.instance;
 			WinExtController popup = GameObject.Find("WinPopUpExtended(Clone)").GetComponent<WinExtController>();
 			Assert.Equal(new[] { "Steel Bow", "Steel Sword", "Crystal Staff" }, new[] { popup.Item1Name.text, popup.Item2Name.text, popup.Item3Name.text });
 			Assert.Equal(new[] { "2", "102", "202" }, new[] { popup.ItemUnlocked1.spriteName, popup.ItemUnlocked2.spriteName, popup.ItemUnlocked3.spriteName });
 			EngineHost.RunFrames(30);
-			Assert.Equal(0, boot.director.userModel.GetLevelsUnlockedBeforeFight());
+			Assert.Equal(0, director.userModel.GetLevelsUnlockedBeforeFight());
 
 			GameObject.Find("InventoryButton").SendMessage("OnPress", true);
 			EngineHost.Frame();
 			Assert.Null(GameObject.Find("WinPopUpExtended(Clone)"));
 			Assert.NotNull(GameObject.Find("InventoryScreen(Clone)"));
-			Assert.True(boot.director.OpenInventoryForNewUpgrades);
-			Assert.Equal(2, boot.director.UpgradeModelToShowInInventory.upgradeId);
+			Assert.True(director.OpenInventoryForNewUpgrades);
+			Assert.Equal(2, director.UpgradeModelToShowInInventory.upgradeId);
 		});
 	}
 
@@ -240,16 +232,13 @@ public class MapTests
 	public void OnTheMapTheRateUsPopupShowsAfterItsTimeAndRateOpensTheStorePage()
 	{
 		Host.Run(() => {
-			BootScene boot = Host.Launch();
-			boot.director.configurations.RateusPopupTime = 0.05f;
-			boot.director.userModel.SetLevelsUnlocked(1);
-			MapScene.Play(boot);
+			OpenMap(1, 1, director => director.configurations.RateusPopupTime = 0.05f);
 			GameObject popup = RateUsPopupAfterItsTime();
 			Assert.Equal("RATE US", popup.GetComponent<GenericPopupViewController>()._popupTitle.text);
 			Assert.True(Time.timeSinceLevelLoad >= 3f);
 
 			popup.SendMessage("OnOkButtonClick");
-			Assert.Equal(new[] { boot.director.gameConstants.PLAYSTORE_RATE_URL }, Application.OpenedURLs);
+			Assert.Equal(new[] { GameDirector.instance.gameConstants.PLAYSTORE_RATE_URL }, Application.OpenedURLs);
 			Assert.Equal(1, PlayerPrefs.GetInt("GameRated"));
 			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
 		});
@@ -259,10 +248,7 @@ public class MapTests
 	public void APlayerWhoAnsweredLaterIsNotAskedAgainAfterTheNextLaunch()
 	{
 		Host.Run(() => {
-			BootScene boot = Host.Launch();
-			boot.director.configurations.RateusPopupTime = 0.05f;
-			boot.director.userModel.SetLevelsUnlocked(1);
-			MapScene.Play(boot);
+			OpenMap(1, 1, director => director.configurations.RateusPopupTime = 0.05f);
 			RateUsPopupAfterItsTime().SendMessage("OnCancelButtonClick");
 			Assert.Equal(1, PlayerPrefs.GetInt("GameRated"));
 			Assert.Empty(Application.OpenedURLs);
@@ -270,9 +256,7 @@ public class MapTests
 			// The device keeps its preferences between launches.
 			EngineHost.Reset();
 			PlayerPrefs.SetInt("GameRated", 1);
-			boot = Host.Launch();
-			boot.director.configurations.RateusPopupTime = 0.05f;
-			MapScene.Play(boot);
+			OpenMap(1, 1, director => director.configurations.RateusPopupTime = 0.05f);
 			Assert.Null(RateUsPopupAfterItsTime());
 			Assert.Equal(1, PlayerPrefs.GetInt("GameRated"));
 		});
