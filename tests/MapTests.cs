@@ -43,6 +43,7 @@ public class MapTests
 			Assert.Equal("LevelButton", Texture("LevelObject1Page1"));
 			Assert.Equal("LevelButtonGrey", Texture("LevelObject3Page2"));
 			Assert.Equal("Green Forest", hud.themeNameLabel.text);
+			Assert.Equal(new[] { "5", "250", "0" }, new[] { hud.livesLabel.text, hud.coinsLabel.text, hud.crystalsLabel.text });
 			Assert.Equal(0, map.overallDrag);
 
 			FingerGestures.SimulateDrag(new Vector2(320, 900), new Vector2(320, 300));
