@@ -51,6 +51,12 @@ public class BootScene
 		scene.director = directorObject.AddComponent<GameDirector>();
 		scene.splash = directorObject.AddComponent<SplashController>();
 		directorObject.AddComponent<FacebookController>();
+		// The move simulator whose waves rank the heroes (MetaManager.GetScoresForEnemies); its enemy id slots stay
+		// empty (0) until a fight sets them.
+		scene.director.metaSceneScript = directorObject.AddComponent<MetaSceneScript>();
+		scene.director.metaSceneScript.wave1EnemyIds = new float[3];
+		scene.director.metaSceneScript.wave2EnemyIds = new float[3];
+		scene.director.metaSceneScript.wave3EnemyIds = new float[3];
 		scene.director.networkManager = scene.network;
 		scene.director.localNotificationsController = new GameObject("LocalNotificationsController").AddComponent<LocalNotificationsController>();
 		scene.director.apsalarEvents = new GameObject("ApsalarGameEvents").AddComponent<ApsalarGameEvents>();
