@@ -17,6 +17,7 @@ public class BootScene
 	public GameObject playButton;
 	public GameObject progressBar;
 	public GameObject connectButton;
+	public MapScenePrefabs prefabs;
 
 	public static BootScene Build()
 	{
@@ -45,6 +46,8 @@ public class BootScene
 		scene.playButton = new GameObject("Play");
 		scene.playButton.SetActive(false);
 		scene.connectButton = new GameObject("Connect");
+		// The settings button (SplashController.onSettingsClick) opens MapScenePrefabs' SettingsPopup.
+		scene.prefabs = new GameObject("MapScenePrefabs").AddComponent<MapScenePrefabs>();
 
 		GameObject directorObject = new GameObject("GameDirector");
 		directorObject.SetActive(false);

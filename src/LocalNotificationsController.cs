@@ -5,7 +5,9 @@ using System;
 /// Schedules and cancels the device's local notifications through LocalNotification. UserModel
 /// sends and cancels the lives reminders itself; dailyNotifications (re)schedules the return
 /// reminders each time the player leaves or reaches the map, so their delays count from the last
-/// visit. Ids, titles, texts and periods come from GameConstants.
+/// visit. Ids, titles, texts and periods come from GameConstants. The settings' notification
+/// toggle (UserModel's IsPushActive) only saves the choice; it acts here, where nothing is
+/// scheduled while it is off.
 /// </summary>
 public class LocalNotificationsController : MonoBehaviour
 {
@@ -23,11 +25,20 @@ public class LocalNotificationsController : MonoBehaviour
 	/// Schedules the one-day, two-day, week and fortnight reminders (each fires once, its period
 	/// after now), the reminder at seven o'clock every day, and the treasure-box reminder for
 	/// when the map will offer the next chest. Sending an id again replaces its pending
-	/// notification.
+	/// notification. With notifications turned off, every reminder set before (the lives ones
+	/// too) is cancelled instead.
 	/// </summary>
 	public void dailyNotifications()
 	{
 		GameConstants gc = GameDirector.instance.gameConstants;
+		if(!IsPushActive())
+		{
+			foreach(int id in new int[] { gc.ONE_DAY_ID, gc.TWO_DAY_ID, gc.WEEK_ID, gc.FORTNIGHT_ID, gc.AT_SEVEN_ID, gc.TREASURE_BOX_ID, gc.ONE_LIFE_ID, gc.LIVES_FULL_ID })
+			{
+				LocalNotification.Cancel(id);
+			}
+			return;
+		}
 
 		sendNotification(gc.ONE_DAY_PERIOD, gc.ONE_DAY_ID, gc.ONE_DAY_TITLE, gc.ONE_DAY_TEXT);
 		sendNotification(gc.TWO_DAY_PERIOD, gc.TWO_DAY_ID, gc.TWO_DAY_TITLE, gc.TWO_DAY_TEXT);
@@ -47,10 +58,14 @@ public class LocalNotificationsController : MonoBehaviour
 
 	/// <summary>
 	/// Schedules notification id to show title and text delaySeconds from now, replacing a
-	/// pending one with the same id.
+	/// pending one with the same id; nothing is scheduled while notifications are turned off.
 	/// </summary>
 	public void sendNotification(int delaySeconds, int id, string title, string text)
 	{
+		if(!IsPushActive())
+		{
+			return;
+		}
 		if(GameDirector.instance.gameConstants.DEBUG)
 		{
 			Debug.Log("sendNotification " + id + " in " + delaySeconds + " s: " + text);
@@ -69,6 +84,15 @@ public class LocalNotificationsController : MonoBehaviour
 			Debug.Log("cancelNotification " + id + ": " + text);
 		}
 		LocalNotification.Cancel(id);
+	}
+
+	/// <summary>
+	/// Before the user is loaded there is no choice yet, and the default (on) holds.
+	/// </summary>
+	private bool IsPushActive()
+	{
+		UserModel user = GameDirector.instance.userModel;
+		return user == null || user.GetIsPushActive();
 	}
 
 	/// <summary>

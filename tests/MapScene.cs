@@ -94,6 +94,7 @@ public static class MapScene
 		BootScene.Child(prefabs.TreasureBoxText, "Label").AddComponent<UILabel>();
 		prefabs.TreasureBoxOpen = new Sprite { name = "TreasureBoxOpen" };
 		prefabs.TreasureBoxEmpty = new Sprite { name = "TreasureBoxEmpty" };
+		SettingsScreens.Add(prefabs);
 	}
 
 	/// <summary>
