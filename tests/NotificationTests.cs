@@ -23,4 +23,21 @@ public class NotificationTests
 			Assert.DoesNotContain(LocalNotification.Scheduled, n => n.id == constants.TWO_DAY_ID);
 		});
 	}
+
+	[Fact]
+	public void WithNotificationsTurnedOffInTheSettingsNoReminderIsScheduledAndThoseSetBeforeAreCancelled()
+	{
+		Host.Run(() => {
+			UserModel user = Host.Launch().director.userModel;
+			user.UpdateLivesRemaining(-1, true);
+			EngineHost.SendToAll("OnApplicationPause", true);
+			Assert.Equal(new[] { 1, 2, 3, 5, 6, 7 }, LocalNotification.Scheduled.Select(n => n.id).OrderBy(id => id).ToArray());
+
+			user.SetIsPushActive(false);
+			user.UpdateLivesRemaining(-4, true);
+			Assert.Equal(new[] { 1, 2, 3, 6, 7 }, LocalNotification.Scheduled.Select(n => n.id).OrderBy(id => id).ToArray());
+			EngineHost.SendToAll("OnApplicationPause", true);
+			Assert.Empty(LocalNotification.Scheduled);
+		});
+	}
 }
