@@ -28,6 +28,8 @@ public class BootScene
 		scene.network = networkObject.AddComponent<NetworkManager>();
 		networkObject.AddComponent<MetaManager>();
 		networkObject.AddComponent<ContentManager>();
+		// The store link: tells the store the product ids and verifies paid purchases through NetworkManager.
+		networkObject.AddComponent<KCStoreKitHandler>();
 
 		new GameObject("Parse").AddComponent<CustomParseInitializeBehaviour>();
 

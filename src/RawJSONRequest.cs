@@ -1,8 +1,10 @@
 using UnityEngine;
+using System.Collections;
 
 /// <summary>
 /// One HTTP request whose JSON answer goes by SendMessage to a method named with SetCallBack
-/// (NetworkManager's in-app verification).
+/// (NetworkManager's in-app verification). A request that fails answers no one: it is logged and
+/// its object destroyed, so a later request's callback does not find and destroy it instead.
 /// </summary>
 public class RawJSONRequest : MonoBehaviour
 {
@@ -15,7 +17,26 @@ public class RawJSONRequest : MonoBehaviour
 		this.callbackMethodName = callbackMethodName;
 	}
 
+	/// <summary>
+	/// GET is the only RequestType, so postData is not sent.
+	/// </summary>
 	public void ExecuteRequest(string url, RequestType requestType, string postData)
 	{
+		StartCoroutine(Request(url));
+	}
+
+	IEnumerator Request(string url)
+	{
+		WWW www = new WWW(url);
+		yield return www;
+		if(www.error != null)
+		{
+			Debug.Log("RawJSONRequest " + url + " failed: " + www.error);
+			Destroy(gameObject);
+		}
+		else
+		{
+			callbackObject.SendMessage(callbackMethodName, new JSONObject(www.text));
+		}
 	}
 }

@@ -238,6 +238,8 @@ public class Utility
         string json = "[";
         foreach (KCTransactionModel transaction in transArray)
         {
+            if (json != "[")
+                json = json + ",";
             json = json + "{\"productId\": \"" + transaction.GetProductIdentifier() + "\",";
             json = json + "\"transactionId\": \"" + transaction.GetTransactionId() + "\",";
             json = json + "\"receipt\": \"" + transaction.GetBase64EncodedTransactionReceipt() + "\",";
