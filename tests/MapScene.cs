@@ -45,6 +45,7 @@ public static class MapScene
 		hud.footer.AddComponent<Animation>();
 		hud.footer.SetActive(false);
 		Wire(hud, ui);
+		ShopScreens.HudButtons(ui, main);
 		main.AddComponent<MapTouchEventHandler>();
 	}
 
@@ -80,7 +81,8 @@ public static class MapScene
 		prefabs.Hero = BootScene.Prefab("Hero", typeof(Hero));
 		BootScene.Child(prefabs.Hero, "knight1");
 		prefabs.AddLivesScreen = BootScene.Prefab("AddLivesScreen", typeof(UIPanel));
-		prefabs.InventoryScreen = BootScene.Prefab("InventoryScreen");
+		prefabs.InventoryScreen = ShopScreens.InventoryScreen();
+		prefabs.ShopPopup = ShopScreens.ShopPopup();
 
 		prefabs.WinPopUpExtended = BootScene.Prefab("WinPopUpExtended");
 		WinExtController win = prefabs.WinPopUpExtended.AddComponent<WinExtController>();
@@ -157,7 +159,7 @@ public static class MapScene
 		return slot;
 	}
 
-	static GameObject Collider(GameObject parent, string name, float y)
+	public static GameObject Collider(GameObject parent, string name, float y)
 	{
 		GameObject area = BootScene.Child(parent, name);
 		area.transform.localPosition = new Vector3(0f, y, -9f);

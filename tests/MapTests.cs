@@ -9,7 +9,7 @@ public class MapTests
 	/// <summary>
 	/// Launches, gives the player the levels (and whatever else before does), and plays to the Map.
 	/// </summary>
-	static MapController OpenMap(int levelsUnlocked, int beforeFight, Action<GameDirector> before = null)
+	public static MapController OpenMap(int levelsUnlocked, int beforeFight, Action<GameDirector> before = null)
 	{
 		BootScene boot = Host.Launch();
 		boot.director.userModel.SetLevelsUnlocked(levelsUnlocked);

@@ -1,0 +1,353 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+using Xunit;
+
+public class ShopTests
+{
+	static readonly string[] States = { "Equipped", "Owned", "Unlocked", "BuyWithCoinsCrystals", "Locked" };
+
+	static void Press(GameObject button)
+	{
+		button.SendMessage("OnPress", true);
+	}
+
+	/// <summary>
+	/// The open popup: checks its title, presses one of its buttons and returns its message.
+	/// </summary>
+	static string Answer(string title, string button = "OnOkButtonClick")
+	{
+		GenericPopupViewController popup = GameObject.Find("GenericPopUp(Clone)").GetComponent<GenericPopupViewController>();
+		Assert.Equal(title, popup._popupTitle.text);
+		popup.SendMessage(button);
+		return popup._popupMessage.text;
+	}
+
+	/// <summary>
+	/// The upgrade cells of a list, in order, as "name:state".
+	/// </summary>
+	static string[] Cells(string offset)
+	{
+		return GameObject.Find(offset).GetComponentsInChildren<UIDragCamera>().Select(cell => {
+			Component script = cell.GetComponent<CellWeapon>() ?? (Component)cell.GetComponent<CellArmor>();
+			Func<string, object> field = name => script.GetType().GetField(name).GetValue(script);
+			return ((UILabel)field("ItemName")).text + ":" + States.First(state => ((GameObject)field(state)).activeSelf);
+		}).ToArray();
+	}
+
+	static GameObject Cell(string offset, string itemName)
+	{
+		return GameObject.Find(offset).GetComponentsInChildren<UILabel>().Single(label => label.name == "ItemName" && label.text == itemName).transform.parent.gameObject;
+	}
+
+	static void Buy(string offset, string itemName)
+	{
+		Press(Cell(offset, itemName).transform.FindChild("BuyButton").gameObject);
+	}
+
+	/// <summary>
+	/// The user as saved in the local file.
+	/// </summary>
+	static JSONObject Saved()
+	{
+		return new JSONObject(File.ReadAllText(GameDirector.instance.gameConstants.PERSISTENT_DATA_PATH + "/user"));
+	}
+
+	static InventoryController OpenInventory(Action<GameDirector> before = null)
+	{
+		MapTests.OpenMap(1, 1, before);
+		Press(GameObject.Find("InventoryHUDButton"));
+		EngineHost.RunFrames(40);
+		return GameObject.Find("InventoryController").GetComponent<InventoryController>();
+	}
+
+	[Fact]
+	public void TheInventoryOpensOnTheKnightsSwordsEquipsAnOwnedOneAndClosingWhilePreviewingOffersToBuyIt()
+	{
+		Host.Run(() => {
+			InventoryController inventory = OpenInventory(director => director.userModel.AddPurchasedSwordUpgradeID(102, 1));
+			UserModel user = GameDirector.instance.userModel;
+			Assert.Equal(new[] { "Knight", "12", "136" }, new[] { inventory.WarriorName.text, inventory.WarriorDamage.text, inventory.WarriorHealth.text });
+			Assert.Equal(3, inventory.HeroAnimationGameObject.GetComponentsInChildren<Hero>().Length);
+			Assert.Equal(new[] { "Iron Sword:Equipped", "Steel Sword:Owned", "Royal Sword:BuyWithCoinsCrystals", "Knight Sword:Locked" }, Cells("WeaponOffset"));
+
+			Cell("WeaponOffset", "Steel Sword").SendMessage("OnClick");
+			EngineHost.Frame();
+			Assert.Equal(new[] { "Iron Sword:Owned", "Steel Sword:Equipped", "Royal Sword:BuyWithCoinsCrystals", "Knight Sword:Locked" }, Cells("WeaponOffset"));
+			Assert.Equal("14", inventory.WarriorDamage.text);
+			Assert.Equal("102", Saved()["EquippedSwordUpgradeID"].list[1].str);
+
+			Press(GameObject.Find("ArmorTab"));
+			EngineHost.RunFrames(15);
+			Assert.False(inventory.InventoryWeapon.activeSelf);
+			Assert.Equal(new[] { "Iron Armor:Equipped", "Royal Armor:BuyWithCoinsCrystals", "Steel Armor:Locked" }, Cells("ArmorOffset"));
+			Cell("ArmorOffset", "Royal Armor").SendMessage("OnClick");
+			EngineHost.Frame();
+			Assert.Equal(155, user.GetEquippedArmorUpgradeID()[1]);
+			Assert.Equal("156", inventory.WarriorHealth.text);
+
+			Press(GameObject.Find("CloseInventory"));
+			Assert.Equal("Do you want to purchase equipped armor for 20 Crystals", Answer("BUY EQUIPPED ARMOR", "OnCancelButtonClick"));
+			EngineHost.RunFrames(15);
+			Assert.Null(GameObject.Find("InventoryScreen(Clone)"));
+			Assert.Equal(151, user.GetEquippedArmorUpgradeID()[1]);
+			Assert.Equal("151", Saved()["EquippedArmorUpgradeID"].list[1].str);
+		});
+	}
+
+	[Fact]
+	public void AnUpgradeIsBoughtWithCoinsOrAPremiumOneWithCrystalsAndTooFewCrystalsOfferTheShop()
+	{
+		Host.Run(() => {
+			InventoryController inventory = OpenInventory();
+			UserModel user = GameDirector.instance.userModel;
+			MapHUDController hud = GameObject.Find("Main").GetComponent<MapHUDController>();
+			Assert.Equal("+100%  Damage", Cell("WeaponOffset", "Steel Sword").transform.FindChild("Unlocked/Label-Bonus").GetComponent<UILabel>().text);
+			Buy("WeaponOffset", "Steel Sword");
+			Assert.Equal("Do you want to purchase this weapon for 100 coins ?", Answer("BUY WEAPON"));
+			EngineHost.Frame();
+			Assert.Equal(new[] { "150", "150", "150" }, new[] { user.GetCoins().ToString(), hud.coinsLabel.text, inventory.TotalCoins.text });
+			Assert.Equal(new[] { "Iron Sword:Owned", "Steel Sword:Equipped", "Royal Sword:BuyWithCoinsCrystals", "Knight Sword:Locked" }, Cells("WeaponOffset"));
+			Assert.Equal(new[] { "150", "102" }, new[] { Saved()["Coins"].str, Saved()["EquippedSwordUpgradeID"].list[1].str });
+
+			Buy("WeaponOffset", "Royal Sword");
+			Answer("NOT ENOUGH CRYSTALS");
+			EngineHost.RunFrames(2);
+			Assert.NotNull(GameObject.Find("ShopPopup(Clone)"));
+			Assert.Null(GameObject.Find("InventoryScreen(Clone)"));
+			Press(GameObject.Find("CloseShop"));
+			EngineHost.RunFrames(10);
+			Assert.Null(GameObject.Find("ShopPopup(Clone)"));
+			Assert.NotNull(GameObject.Find("InventoryScreen(Clone)"));
+
+			user.SetCrystals(25);
+			Buy("WeaponOffset", "Royal Sword");
+			Answer("BUY WEAPON");
+			EngineHost.Frame();
+			Assert.Equal(new[] { "5", "5" }, new[] { user.GetCrystals().ToString(), inventory.TotalCrystals.text });
+			Assert.Equal(new[] { "Iron Sword:Owned", "Steel Sword:Owned", "Royal Sword:Equipped", "Knight Sword:Locked" }, Cells("WeaponOffset"));
+			Assert.Equal(105, user.GetPurchasedSwordUpgradeID()[1, 2]);
+		});
+	}
+
+	[Fact]
+	public void ACoinPackIsBoughtWithCrystalsAndWithTooFewTheShopTurnsToItsCrystals()
+	{
+		Host.Run(() => {
+			MapHUDController hud = MapTests.OpenMap(1, 1).GetComponent<MapHUDController>();
+			UserModel user = GameDirector.instance.userModel;
+			Press(GameObject.Find("CoinsHUDButton"));
+			EngineHost.RunFrames(10);
+			CellCoins pack = GameObject.Find("CoinOffset").GetComponentInChildren<CellCoins>();
+			Assert.Equal(new[] { "500", "10" }, new[] { pack.CoinsAmount.text, pack.CostInCrystals.text });
+			pack.SendMessage("OnClick");
+			Answer("NOT ENOUGH CRYSTALS");
+			EngineHost.RunFrames(15);
+			ShopController shop = GameObject.Find("ShopController").GetComponent<ShopController>();
+			Assert.Equal(new[] { true, false }, new[] { shop.ShopCrystal.activeSelf, shop.ShopCoin.activeSelf });
+			Assert.Equal("50", GameObject.Find("CrystalOffset").GetComponentInChildren<CellCrystal>().CrystalAmount.text);
+
+			user.SetCrystals(30);
+			Press(GameObject.Find("CoinsTab"));
+			EngineHost.RunFrames(15);
+			GameObject.Find("CoinOffset").GetComponentInChildren<CellCoins>().SendMessage("OnClick");
+			Assert.Equal("Do you want to purchase 500 coins for 10 crystals?", Answer("BUY COINS"));
+			Answer("HURRAY!");
+			Assert.Equal(new[] { "20", "750" }, new[] { hud.crystalsLabel.text, hud.coinsLabel.text });
+			Assert.Equal(new[] { "20", "750" }, new[] { Saved()["Crystals"].str, Saved()["Coins"].str });
+			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+		});
+	}
+
+	static void BuyCrystals()
+	{
+		GameObject.Find("CrystalOffset").GetComponentInChildren<CellCrystal>().SendMessage("OnClick");
+		Assert.Equal("Do you want to purchase 50 crystals for $4.99?", Answer("BUY CRYSTALS"));
+	}
+
+	[Fact]
+	public void ACrystalPackGoesToTheStoreWhichLeavesItUnpaidAndWithBillingOffOnlyTheNoticeShows()
+	{
+		Host.Run(() => {
+			MapTests.OpenMap(1, 1);
+			Assert.Equal(new[] { "crystals_50", "coins_500" }, StoreBilling.ProductIds);
+			Press(GameObject.Find("ShopHUDButton"));
+			EngineHost.RunFrames(5);
+			BuyCrystals();
+			Assert.Equal("Your purchase was not completed (cancelled).", Answer("PURCHASE FAILED"));
+			Assert.Equal("crystals_50", StoreBilling.Attempts.Single().productId);
+			Assert.Equal(0, GameDirector.instance.userModel.GetCrystals());
+			Assert.Empty(Utility.GetLocalTransactions());
+
+			GameDirector.instance.isInAppEnabled = false;
+			GameObject.Find("CrystalOffset").GetComponentInChildren<CellCrystal>().SendMessage("OnClick");
+			Answer("DARN!");
+			Assert.Single(StoreBilling.Attempts);
+			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+		});
+	}
+
+	/// <summary>
+	/// Runs frames, a little real time apart, until done (the in-app server answers on other threads); false after 10 s.
+	/// </summary>
+	static bool Wait(Func<bool> done)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while(!done())
+		{
+			if(clock.ElapsedMilliseconds > 10000)
+			{
+				return false;
+			}
+			EngineHost.Frame();
+			Thread.Sleep(2);
+		}
+		return true;
+	}
+
+	static MapHUDController OpenShopAgainst(InAppServer server)
+	{
+		MapHUDController hud = MapTests.OpenMap(1, 1, director => director.gameConstants.INAPP_DEV_URL = server.Url).GetComponent<MapHUDController>();
+		Press(GameObject.Find("ShopHUDButton"));
+		EngineHost.RunFrames(5);
+		return hud;
+	}
+
+	[Fact]
+	public void APaidCrystalPackIsVerifiedAndConsumedByTheServerAndCreditedOnce()
+	{
+		Host.Run(() => {
+			using InAppServer server = new InAppServer();
+			MapHUDController hud = OpenShopAgainst(server);
+			StoreBilling.MakeNextPurchaseSucceed("receipt1");
+			BuyCrystals();
+			Assert.True(Wait(() => GameDirector.instance.userModel.GetCrystals() > 0));
+			Assert.Equal("50 Crystals have been added to your account.", Answer("HURRAY!"));
+			string user = "userId=" + GameDirector.instance.networkManager.metaManager.deviceId;
+			Assert.Equal(new[] {
+				"/verifyInapp?" + user + "&receiptData=receipt1&inAppType=Crystals&transactionId=TEST-1",
+				"/claimInAppPurchaseReward?" + user + "&inAppType=Crystals&transactionId=TEST-1" }, server.Requests);
+			Assert.Equal(new[] { "50", "50" }, new[] { hud.crystalsLabel.text, Saved()["Crystals"].str });
+			Assert.Empty(Utility.GetLocalTransactions());
+
+			Thread.Sleep(100);
+			EngineHost.RunFrames(30);
+			Assert.Equal(50, GameDirector.instance.userModel.GetCrystals());
+			Assert.Equal(2, server.Requests.Count);
+		});
+	}
+
+	[Fact]
+	public void AnUnverifiedPurchaseStaysSavedAndIsCreditedBeforeTheNextOneWhichTheServerRejects()
+	{
+		Host.Run(() => {
+			using InAppServer server = new InAppServer();
+			server.Statuses["verifyInapp"] = new Queue<int>(new[] { 1, 2000, 0 });
+			OpenShopAgainst(server);
+			UserModel user = GameDirector.instance.userModel;
+			StoreBilling.MakeNextPurchaseSucceed("receipt1");
+			BuyCrystals();
+			Assert.True(Wait(() => server.Requests.Count == 1 && GameObject.Find("GenericPopUp(Clone)") != null));
+			Answer("PURCHASE PENDING");
+			Assert.Equal(0, user.GetCrystals());
+			Assert.Equal("TEST-1", ((KCTransactionModel)Utility.GetLocalTransactions().Cast<object>().Single()).GetTransactionId());
+
+			StoreBilling.MakeNextPurchaseSucceed("receipt2");
+			BuyCrystals();
+			Assert.True(Wait(() => Utility.GetLocalTransactions().Count == 0));
+			Assert.Equal(new[] { "verifyInapp TEST-1", "verifyInapp TEST-1", "claimInAppPurchaseReward TEST-1", "verifyInapp TEST-2" },
+				server.Requests.Select(r => r.Substring(1, r.IndexOf('?') - 1) + " " + r.Substring(r.LastIndexOf('=') + 1)));
+			Assert.Equal(50, user.GetCrystals());
+			Assert.Equal(new[] { "HURRAY!", "PURCHASE REJECTED" }, EngineHost.SceneObjects.Where(g => g.name == "GenericPopUp(Clone)" && g.activeSelf)
+				.Select(g => g.GetComponent<GenericPopupViewController>()._popupTitle.text));
+		});
+	}
+
+	[Fact]
+	public void WithTheServerUnreachableAPaidPurchaseStaysSavedAndNothingIsCredited()
+	{
+		Host.Run(() => {
+			InAppServer server = new InAppServer();
+			server.Dispose();
+			OpenShopAgainst(server);
+			StoreBilling.MakeNextPurchaseSucceed("receipt1");
+			BuyCrystals();
+			Assert.NotNull(GameObject.Find("VerifyInAppRequest"));
+			Assert.True(Wait(() => GameObject.Find("VerifyInAppRequest") == null));
+			Assert.Equal(0, GameDirector.instance.userModel.GetCrystals());
+			Assert.Single(Utility.GetLocalTransactions());
+			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+		});
+	}
+
+	/// <summary>
+	/// The in-app server on a free loopback port: answers each request with {"status":n}, n the next of the statuses
+	/// queued for its path (2000 when none is left), and records the requests' paths and queries.
+	/// </summary>
+	sealed class InAppServer : IDisposable
+	{
+		readonly HttpListener listener = new HttpListener();
+		readonly List<string> requests = new List<string>();
+		public readonly Dictionary<string, Queue<int>> Statuses = new Dictionary<string, Queue<int>>();
+		public readonly string Url;
+
+		public InAppServer()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+			probe.Stop();
+			listener.Prefixes.Add(Url);
+			listener.Start();
+			Task.Run(Serve);
+		}
+
+		public List<string> Requests
+		{
+			get { lock(requests) return requests.ToList(); }
+		}
+
+		async Task Serve()
+		{
+			while(true)
+			{
+				HttpListenerContext context;
+				try
+				{
+					context = await listener.GetContextAsync();
+				}
+				catch(Exception)
+				{
+					return;
+				}
+				int status = 2000;
+				lock(requests)
+				{
+					requests.Add(context.Request.Url.PathAndQuery);
+					Queue<int> queued;
+					if(Statuses.TryGetValue(context.Request.Url.AbsolutePath.Trim('/'), out queued) && queued.Count > 0)
+					{
+						status = queued.Dequeue();
+					}
+				}
+				byte[] body = Encoding.UTF8.GetBytes("{\"status\":" + status + "}");
+				context.Response.ContentType = "application/json";
+				context.Response.OutputStream.Write(body, 0, body.Length);
+				context.Response.Close();
+			}
+		}
+
+		public void Dispose()
+		{
+			listener.Close();
+		}
+	}
+}
