@@ -136,11 +136,14 @@ public class LivesController : MonoBehaviour {
 		GenericPopupController.instance.PopupComplete();
 		
 		
-		OnCLose();
 		if(Application.loadedLevelName == "Game")
 		{
 			// Reloading Game after buying restarts the level with the new lives.
 			GameDirector.instance.LoadLevel("Game");
+		}
+		else
+		{
+			OnCLose();
 		}
 	}
 	

@@ -45,6 +45,7 @@ public static class MapScene
 		hud.footer.AddComponent<Animation>();
 		hud.footer.SetActive(false);
 		Wire(hud, ui);
+		LivesScreens.Hud(ui, main);
 		main.AddComponent<MapTouchEventHandler>();
 	}
 
@@ -79,7 +80,7 @@ public static class MapScene
 		prefabs.HeroSelectionScreen = HeroSelectionScreen(EnemyCell(atlas));
 		prefabs.Hero = BootScene.Prefab("Hero", typeof(Hero));
 		BootScene.Child(prefabs.Hero, "knight1");
-		prefabs.AddLivesScreen = BootScene.Prefab("AddLivesScreen", typeof(UIPanel));
+		LivesScreens.Build(prefabs);
 		prefabs.InventoryScreen = BootScene.Prefab("InventoryScreen");
 
 		prefabs.WinPopUpExtended = BootScene.Prefab("WinPopUpExtended");

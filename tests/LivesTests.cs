@@ -1,0 +1,124 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class LivesTests
+{
+	static MapController OpenMap(Action<UserModel> before)
+	{
+		BootScene boot = Host.Launch();
+		boot.director.userModel.SetLevelsUnlocked(1);
+		boot.director.userModel.SetLevelsUnlockedBeforeFight(1);
+		before(boot.director.userModel);
+		return MapScene.Play(boot);
+	}
+
+	static LocalNotification.Entry Notification(int id)
+	{
+		return LocalNotification.Scheduled.SingleOrDefault(n => n.id == id);
+	}
+
+	public static GenericPopupViewController Popup()
+	{
+		GameObject popup = GameObject.Find("GenericPopUp(Clone)");
+		return popup == null ? null : popup.GetComponent<GenericPopupViewController>();
+	}
+
+	static LivesController OpenLivesScreen()
+	{
+		GameObject.Find("AddLivesButton").SendMessage("OnPress", true);
+		EngineHost.Frame();
+		return GameObject.Find("AddLivesScreen(Clone)").GetComponentInChildren<LivesController>();
+	}
+
+	[Fact]
+	public void LivesComeBackOneARegenTimeUpToTheCapWithTheTimerAndTheNotifications()
+	{
+		Host.Run(() => {
+			GameConstants gc = null;
+			MapHUDController hud = OpenMap(user => {
+				gc = GameDirector.instance.gameConstants;
+				user.UpdateLivesRemaining(-5, false);
+				Assert.InRange(Notification(gc.ONE_LIFE_ID).delaySeconds, gc.LIFE_REGEN_TIME + 15 - 2, gc.LIFE_REGEN_TIME + 15);
+				Assert.InRange(Notification(gc.LIVES_FULL_ID).delaySeconds, 5 * gc.LIFE_REGEN_TIME + 15 - 2, 5 * gc.LIFE_REGEN_TIME + 15);
+				user.SetLastLifeUpdateTime(DateTime.Now.AddSeconds(-2 * gc.LIFE_REGEN_TIME - 100));
+			}).GetComponent<MapHUDController>();
+			UserModel model = GameDirector.instance.userModel;
+			EngineHost.RunFrames(31);
+			Assert.Equal(2, model.GetLivesRemaining());
+			Assert.Equal("2", hud.livesLabel.text);
+			Assert.Matches(@"^28m: (1\d|20)s$", hud.timerLabel.text);
+			Assert.Null(Notification(gc.ONE_LIFE_ID));
+			Assert.InRange(Notification(gc.LIVES_FULL_ID).delaySeconds, 3 * gc.LIFE_REGEN_TIME - 100 + 15 - 2, 3 * gc.LIFE_REGEN_TIME - 100 + 15);
+
+			LivesController lives = OpenLivesScreen();
+			Assert.Equal(hud.timerLabel.text, lives.Time.text);
+			Assert.Equal(new[] { "50", "150" }, new[] { lives.BuyFor.text, lives.RefillFor.text });
+
+			model.SetLastLifeUpdateTime(model.GetLastLifeUpdateTime().AddSeconds(-3 * gc.LIFE_REGEN_TIME));
+			EngineHost.RunFrames(31);
+			Assert.Equal(5, model.GetLivesRemaining());
+			Assert.Equal(new[] { "5", gc.LIFE_REGEN_FULL, gc.LIFE_REGEN_FULL }, new[] { hud.livesLabel.text, hud.timerLabel.text, lives.Time.text });
+			Assert.Null(Notification(gc.LIVES_FULL_ID));
+		});
+	}
+
+	[Fact]
+	public void ALifeOrARefillIsBoughtForCrystalsAndRefusedWhenLivesAreFullOrCrystalsTooFew()
+	{
+		Host.Run(() => {
+			OpenMap(user => user.UpdateLivesRemaining(-2, false));
+			UserModel model = GameDirector.instance.userModel;
+			LivesController lives = OpenLivesScreen();
+			GameObject.Find("BuyALifeButton").SendMessage("OnPress", true);
+			Assert.Equal("NOT ENOUGH CRYSTALS", Popup()._popupTitle.text);
+			Popup().SendMessage("OnCancelButtonClick");
+			Assert.Null(Popup());
+
+			model.AddCrystals(120);
+			GameObject.Find("BuyALifeButton").SendMessage("OnPress", true);
+			Assert.Equal(new[] { 4, 70 }, new[] { model.GetLivesRemaining(), model.GetCrystals() });
+			Assert.Equal(new[] { "LIFE ADDED", "50" }, new[] { Popup()._popupTitle.text, lives.RefillFor.text });
+			Popup().SendMessage("OnOkButtonClick");
+			EngineHost.RunFrames(10);
+			Assert.Null(GameObject.Find("AddLivesScreen(Clone)"));
+
+			OpenLivesScreen();
+			GameObject.Find("RefillButton").SendMessage("OnPress", true);
+			Assert.Equal(new[] { 5, 20 }, new[] { model.GetLivesRemaining(), model.GetCrystals() });
+			Assert.Equal("LIVES REPLENISHED", Popup()._popupTitle.text);
+			Popup().SendMessage("OnOkButtonClick");
+			EngineHost.RunFrames(10);
+
+			OpenLivesScreen();
+			GameObject.Find("RefillButton").SendMessage("OnPress", true);
+			Assert.Equal("LIVES FULL", Popup()._popupTitle.text);
+			Popup().SendMessage("OnOkButtonClick");
+			GameObject.Find("BuyALifeButton").SendMessage("OnPress", true);
+			Assert.Equal("LIVES FULL", Popup()._popupTitle.text);
+			Assert.Equal(new[] { 5, 20 }, new[] { model.GetLivesRemaining(), model.GetCrystals() });
+			Assert.Equal("Map", EngineHost.LoadedLevelName);
+		});
+	}
+
+	[Fact]
+	public void InTheGameSceneABoughtLifeRestartsTheLevelWithoutASecondSceneLoad()
+	{
+		Host.Run(() => {
+			OpenMap(user => user.UpdateLivesRemaining(-1, false));
+			GameDirector.instance.userModel.AddCrystals(50);
+			GameDirector.instance.LoadLevel("Game");
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Game", 200));
+			System.Collections.Generic.List<string> scenes = new System.Collections.Generic.List<string>();
+			EngineHost.SceneBuilder = name => { scenes.Add(name); MapScene.Build(name); };
+			UnityEngine.Object.Instantiate(LivesScreens.AddLivesScreen());
+			EngineHost.Frame();
+			GameObject.Find("BuyALifeButton").SendMessage("OnPress", true);
+			Popup().SendMessage("OnOkButtonClick");
+			EngineHost.RunFrames(200);
+			Assert.Equal(new[] { "IntermediateScene", "Game" }, scenes);
+			Assert.Equal(5, GameDirector.instance.userModel.GetLivesRemaining());
+		});
+	}
+}
