@@ -111,6 +111,7 @@ public class AcceptLivesController : MonoBehaviour
 		
 		// The entry count is what gets passed to UpdateLivesRemaining, so 3 listed entries pass 3.
 		GameDirector.instance.userModel.UpdateLivesRemaining(array.Count, false);
+		DeleteRequests(_requestIds);
 	}
 	
 	public void SendRequest() {

@@ -190,7 +190,7 @@ public class FacebookController : MonoBehaviour {
 					userModelServer = new UserModel();
 					userModelServer.PopulateUserModel(userJsonServer);
 					serverModelLoaded = true;
-				}else if(query != null){
+				}else if(ParseUser.CurrentUser.Keys.Contains("userData")){
 					string userJsonStringFromParse = ParseUser.CurrentUser["userData"].ToString();
 					Debug.Log("Loaded server file"+ ParseUser.CurrentUser["userData"]);
 					JSONObject userJsonServer = new JSONObject(userJsonStringFromParse);
@@ -397,7 +397,10 @@ public class FacebookController : MonoBehaviour {
 	}
 
 	private void FBLoginSyncCallback(FBResult result) {
-
+		if (!FB.IsLoggedIn) {
+			ErrorResponseHandler(GameDirector.instance.gameConstants.FB_LOGIN_CANCEL);
+			return;
+		}
 		StartCoroutine(FBLoginSyncCallbackCoroutine(result));
 	}
 
@@ -635,7 +638,7 @@ public class FacebookController : MonoBehaviour {
 			50,             // Max recipients
 			GameDirector.instance.gameConstants.GAME_NAME,// Game data
 			string.Empty,   // Title
-			this.FriendsIdsRecieved
+			this.AppRequestPosted
 			);
 	}
 

@@ -81,8 +81,8 @@ public class MapHUDController : MonoBehaviour {
         yield return null;
     }
     /// <summary>
-    /// Waits until ClosePopupGetLife sets showSendLives, then fetches the requests in which friends
-    /// ask for lives.
+    /// Waits until FBRecievedLifeRequestsCallback sets showSendLives, then fetches the requests in
+    /// which friends ask for lives.
     /// </summary>
     IEnumerator SendLivesCheck()
     {
@@ -145,9 +145,9 @@ public class MapHUDController : MonoBehaviour {
             GameObject sendLifesFacebookObject = (GameObject)Instantiate(MapScenePrefabs.instance.AcceptLivesFacebook);
             sendLifesFacebookObject.GetComponentInChildren<AcceptLivesController>().loadFacebookFriends(facebookFriendsSendLife, requestIds);
         }
-        // Grants one life per distinct sender, not per request; a response with no matching
-        // requests adds 0.
-        GameDirector.instance.userModel.UpdateLivesRemaining(facebookFriendsSendLife.Count, false);
+        // AcceptLivesController credits one life per distinct sender; the friends' own requests
+        // for lives are fetched after these.
+        showSendLives = true;
     }
     
     void DeleteRequests(List<string> requestIds)

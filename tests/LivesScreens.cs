@@ -40,6 +40,23 @@ public static class LivesScreens
 	}
 
 	/// <summary>
+	/// Presses the button of that name as a tap does.
+	/// </summary>
+	public static void Press(string button)
+	{
+		GameObject.Find(button).SendMessage("OnPress", true);
+	}
+
+	/// <summary>
+	/// The open GenericPopupController popup, or null.
+	/// </summary>
+	public static GenericPopupViewController Popup()
+	{
+		GameObject popup = GameObject.Find("GenericPopUp(Clone)");
+		return popup == null ? null : popup.GetComponent<GenericPopupViewController>();
+	}
+
+	/// <summary>
 	/// The HUD's buttons that open the lives screen and the Facebook features.
 	/// </summary>
 	public static void Hud(GameObject ui, GameObject main)

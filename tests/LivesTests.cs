@@ -5,7 +5,7 @@ using Xunit;
 
 public class LivesTests
 {
-	static MapController OpenMap(Action<UserModel> before)
+	public static MapController OpenMap(Action<UserModel> before)
 	{
 		BootScene boot = Host.Launch();
 		boot.director.userModel.SetLevelsUnlocked(1);
@@ -19,15 +19,9 @@ public class LivesTests
 		return LocalNotification.Scheduled.SingleOrDefault(n => n.id == id);
 	}
 
-	public static GenericPopupViewController Popup()
-	{
-		GameObject popup = GameObject.Find("GenericPopUp(Clone)");
-		return popup == null ? null : popup.GetComponent<GenericPopupViewController>();
-	}
-
 	static LivesController OpenLivesScreen()
 	{
-		GameObject.Find("AddLivesButton").SendMessage("OnPress", true);
+		LivesScreens.Press("AddLivesButton");
 		EngineHost.Frame();
 		return GameObject.Find("AddLivesScreen(Clone)").GetComponentInChildren<LivesController>();
 	}
@@ -71,32 +65,32 @@ public class LivesTests
 			OpenMap(user => user.UpdateLivesRemaining(-2, false));
 			UserModel model = GameDirector.instance.userModel;
 			LivesController lives = OpenLivesScreen();
-			GameObject.Find("BuyALifeButton").SendMessage("OnPress", true);
-			Assert.Equal("NOT ENOUGH CRYSTALS", Popup()._popupTitle.text);
-			Popup().SendMessage("OnCancelButtonClick");
-			Assert.Null(Popup());
+			LivesScreens.Press("BuyALifeButton");
+			Assert.Equal("NOT ENOUGH CRYSTALS", LivesScreens.Popup()._popupTitle.text);
+			LivesScreens.Popup().SendMessage("OnCancelButtonClick");
+			Assert.Null(LivesScreens.Popup());
 
 			model.AddCrystals(120);
-			GameObject.Find("BuyALifeButton").SendMessage("OnPress", true);
+			LivesScreens.Press("BuyALifeButton");
 			Assert.Equal(new[] { 4, 70 }, new[] { model.GetLivesRemaining(), model.GetCrystals() });
-			Assert.Equal(new[] { "LIFE ADDED", "50" }, new[] { Popup()._popupTitle.text, lives.RefillFor.text });
-			Popup().SendMessage("OnOkButtonClick");
+			Assert.Equal(new[] { "LIFE ADDED", "50" }, new[] { LivesScreens.Popup()._popupTitle.text, lives.RefillFor.text });
+			LivesScreens.Popup().SendMessage("OnOkButtonClick");
 			EngineHost.RunFrames(10);
 			Assert.Null(GameObject.Find("AddLivesScreen(Clone)"));
 
 			OpenLivesScreen();
-			GameObject.Find("RefillButton").SendMessage("OnPress", true);
+			LivesScreens.Press("RefillButton");
 			Assert.Equal(new[] { 5, 20 }, new[] { model.GetLivesRemaining(), model.GetCrystals() });
-			Assert.Equal("LIVES REPLENISHED", Popup()._popupTitle.text);
-			Popup().SendMessage("OnOkButtonClick");
+			Assert.Equal("LIVES REPLENISHED", LivesScreens.Popup()._popupTitle.text);
+			LivesScreens.Popup().SendMessage("OnOkButtonClick");
 			EngineHost.RunFrames(10);
 
 			OpenLivesScreen();
-			GameObject.Find("RefillButton").SendMessage("OnPress", true);
-			Assert.Equal("LIVES FULL", Popup()._popupTitle.text);
-			Popup().SendMessage("OnOkButtonClick");
-			GameObject.Find("BuyALifeButton").SendMessage("OnPress", true);
-			Assert.Equal("LIVES FULL", Popup()._popupTitle.text);
+			LivesScreens.Press("RefillButton");
+			Assert.Equal("LIVES FULL", LivesScreens.Popup()._popupTitle.text);
+			LivesScreens.Popup().SendMessage("OnOkButtonClick");
+			LivesScreens.Press("BuyALifeButton");
+			Assert.Equal("LIVES FULL", LivesScreens.Popup()._popupTitle.text);
 			Assert.Equal(new[] { 5, 20 }, new[] { model.GetLivesRemaining(), model.GetCrystals() });
 			Assert.Equal("Map", EngineHost.LoadedLevelName);
 		});
@@ -114,8 +108,8 @@ public class LivesTests
 			EngineHost.SceneBuilder = name => { scenes.Add(name); MapScene.Build(name); };
 			UnityEngine.Object.Instantiate(LivesScreens.AddLivesScreen());
 			EngineHost.Frame();
-			GameObject.Find("BuyALifeButton").SendMessage("OnPress", true);
-			Popup().SendMessage("OnOkButtonClick");
+			LivesScreens.Press("BuyALifeButton");
+			LivesScreens.Popup().SendMessage("OnOkButtonClick");
 			EngineHost.RunFrames(200);
 			Assert.Equal(new[] { "IntermediateScene", "Game" }, scenes);
 			Assert.Equal(5, GameDirector.instance.userModel.GetLivesRemaining());

@@ -5,9 +5,10 @@ using System.Globalization;
 using Facebook;
 
 /// <summary>
-/// Every callback runs inside the call. API answers "/me", "/me/friends", "/me/apprequests" (GET), "/&lt;request id&gt;"
-/// (DELETE) and "/me/feed" (POST), with the Graph API's JSON shapes; "?fields=" picks the fields and other query
-/// parameters (access_token) are ignored. Any other path, or a call while logged out, answers with an error.
+/// Every callback runs inside the call, except the login dialog's (next frame). API answers "/me", "/me/friends",
+/// "/me/apprequests" (GET), "/&lt;request id&gt;" (DELETE) and "/me/feed" (POST), with the Graph API's JSON shapes;
+/// "?fields=" picks the fields and other query parameters (access_token) are ignored. Any other path, or a call while
+/// logged out, answers with an error.
 /// </summary>
 public static class FB
 {
@@ -36,7 +37,8 @@ public static class FB
 			onInitComplete();
 	}
 
-	/// <summary>Signs in FBGraph.Player, unless FBGraph.NextLoginCancelled is set (then stays logged out).</summary>
+	/// <summary>Signs in FBGraph.Player at once, unless FBGraph.NextLoginCancelled is set (then stays logged out); the
+	/// login dialog's answer reaches the callback on the next frame (FBDialog).</summary>
 	public static void Login(string scope, FacebookDelegate callback) {
 		FBGraph.Calls.Add("login " + scope);
 		JSONObject reply = new JSONObject(JSONObject.Type.OBJECT);
@@ -53,7 +55,7 @@ public static class FB
 			reply.AddField("access_token", FBGraph.accessToken);
 		}
 		if (callback != null)
-			callback(new FBResult(reply.ToString()));
+			FBDialog.Answer(() => callback(new FBResult(reply.ToString())));
 	}
 
 	public static void Logout() {
