@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -104,8 +105,9 @@ public class LivesTests
 			GameDirector.instance.userModel.AddCrystals(50);
 			GameDirector.instance.LoadLevel("Game");
 			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Game", 200));
-			System.Collections.Generic.List<string> scenes = new System.Collections.Generic.List<string>();
+			List<string> scenes = new List<string>();
 			EngineHost.SceneBuilder = name => { scenes.Add(name); MapScene.Build(name); };
+			// The lives screen as the Game scene holds it (GameScenePrefabs.AddLivesScreen).
 			UnityEngine.Object.Instantiate(LivesScreens.AddLivesScreen());
 			EngineHost.Frame();
 			LivesScreens.Press("BuyALifeButton");
