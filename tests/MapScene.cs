@@ -46,6 +46,7 @@ public static class MapScene
 		hud.footer.SetActive(false);
 		Wire(hud, ui);
 		ShopScreens.HudButtons(ui, main);
+		LivesScreens.Hud(ui, main);
 		main.AddComponent<MapTouchEventHandler>();
 	}
 
@@ -80,7 +81,7 @@ public static class MapScene
 		prefabs.HeroSelectionScreen = HeroSelectionScreen(EnemyCell(atlas));
 		prefabs.Hero = BootScene.Prefab("Hero", typeof(Hero));
 		BootScene.Child(prefabs.Hero, "knight1");
-		prefabs.AddLivesScreen = BootScene.Prefab("AddLivesScreen", typeof(UIPanel));
+		LivesScreens.Build(prefabs);
 		prefabs.InventoryScreen = ShopScreens.InventoryScreen();
 		prefabs.ShopPopup = ShopScreens.ShopPopup();
 
