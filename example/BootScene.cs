@@ -54,13 +54,18 @@ public class BootScene
 		scene.director.networkManager = scene.network;
 		scene.director.localNotificationsController = new GameObject("LocalNotificationsController").AddComponent<LocalNotificationsController>();
 		scene.director.apsalarEvents = new GameObject("ApsalarGameEvents").AddComponent<ApsalarGameEvents>();
+		scene.director.metaSceneScript = directorObject.AddComponent<MetaSceneScript>();
 		scene.director.LoadingScreen = Prefab("LoadingScreen");
 		Child(scene.director.LoadingScreen, "Logo");
 		scene.director.managerPrefabs = new GameObject[] {
-			Prefab("SingleplayManager", typeof(SingleplayManager)),
-			Prefab("MultiplayManager", typeof(MultiplayManager)),
-			Prefab("TrainingManager", typeof(TrainingManager))
+			Prefab("SingleplayManager", typeof(SingleplayManager), typeof(CombatManager)),
+			Prefab("MultiplayManager", typeof(MultiplayManager), typeof(CombatManager)),
+			Prefab("TrainingManager", typeof(TrainingManager), typeof(CombatManagerTraining))
 		};
+		foreach(GameObject manager in scene.director.managerPrefabs)
+		{
+			manager.GetComponent<GameManager>().combatManager = manager.GetComponent<CombatManager>();
+		}
 		scene.splash.button = scene.playButton;
 		scene.splash.progressBar = progress;
 		scene.splash.connect = scene.connectButton;

@@ -1,0 +1,326 @@
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Unity's part for the Game scene: its objects as the scene holds them, built beside the boot
+/// objects that persist. Set EngineHost.SceneBuilder = GameScene.Build before loading "Game";
+/// it also builds the IntermediateScene that GameDirector.LoadLevel goes through from Game.
+/// </summary>
+public class GameScene
+{
+	public static GameScene Last;
+
+	public GameObject attach;
+	public GameScenePrefabs prefabs;
+	public GameObject enemies;
+	public GameObject top;
+	public GameObject wavesUI;
+	public GameObject uiRoot;
+	public GameObject panelGameUI;
+	public GameObject panelLose;
+	public GameObject panelSkip;
+	public GameObject master;
+	public GameTouchHandler touch;
+	public GameObject board;
+
+	public GameManager Manager { get { return GameDirector.instance.GetManager(); } }
+	public CombatManager Combat { get { return GameDirector.instance.GetManager().combatManager; } }
+
+	public static void Build(string name)
+	{
+		if(name == "Game")
+		{
+			Last = BuildGame();
+		}
+		else if(name == "IntermediateScene")
+		{
+			new GameObject("IntermediateScene").AddComponent<IntermediateSceneScript>();
+		}
+	}
+
+	/// <summary>
+	/// In scene order: what the manager's Awake finds ("Enemies", "HeroPosition", the prefab
+	/// registry), the AttachManager object, then the scenery, the UI and the board, whose scripts
+	/// start after the fight is loaded.
+	/// </summary>
+	public static GameScene BuildGame()
+	{
+		GameScene scene = new GameScene();
+		GameObject mainCamera = new GameObject("Main Camera");
+		mainCamera.tag = "MainCamera";
+		mainCamera.AddComponent<Camera>();
+		new GameObject("LWF Camera").AddComponent<Camera>();
+		scene.prefabs = new GameObject("GameScenePrefabs").AddComponent<GameScenePrefabs>();
+		FillPrefabs(scene.prefabs);
+		scene.enemies = new GameObject("Enemies");
+		new GameObject("HeroPosition").transform.position = new Vector3(-1.458714f, 2.07f, -10f);
+		GameObject frame = new GameObject("Frame");
+		scene.top = BootScene.Child(BootScene.Child(frame, "Background"), "Top");
+
+		scene.attach = new GameObject("AttachManager");
+		scene.attach.AddComponent<GameButtonEvents>();
+		scene.attach.AddComponent<AttachManager>();
+
+		scene.wavesUI = new GameObject("WavesUI");
+		scene.wavesUI.AddComponent<WaveUIAnimations>();
+		foreach(string part in new[] { "WaveHero", "WaveHeroPlatform", "2Waves1", "2Waves2", "3Waves1", "3Waves2", "3Waves3" })
+		{
+			BootScene.Child(scene.wavesUI, part);
+		}
+		BuildUI(scene);
+		GameObject loading = new GameObject("LoadingScreen");
+		BootScene.Child(loading, "Logo");
+		scene.touch = new GameObject("GameTouchHandler").AddComponent<GameTouchHandler>();
+		BuildBoard(scene);
+		return scene;
+	}
+
+	/// <summary>
+	/// "UI Root (2D)/Camera": the game panel with the enemy and hero health bars, the lose and skip
+	/// panels, and the tutorial master (its dialog and the collider that takes taps), hidden.
+	/// </summary>
+	static void BuildUI(GameScene scene)
+	{
+		scene.uiRoot = new GameObject("UI Root (2D)");
+		scene.uiRoot.AddComponent<GameUIAnimations>();
+		GameObject camera = BootScene.Child(scene.uiRoot, "Camera");
+		camera.AddComponent<Camera>();
+		scene.panelGameUI = BootScene.Child(camera, "PanelGameUI");
+		HealthBar(BootScene.Child(scene.panelGameUI, "EnemyHealthbar"), "EnemyProgress", "EnemyHealthLabel");
+		HealthBar(BootScene.Child(scene.panelGameUI, "HeroHealthbar"), "HeroProgress", "HeroHealthLabel");
+		BootScene.Child(scene.panelGameUI, "BossFight").SetActive(false);
+		scene.panelLose = BootScene.Child(camera, "PanelLose");
+		scene.panelLose.SetActive(false);
+		scene.panelSkip = BootScene.Child(camera, "PanelSkip");
+		scene.master = BootScene.Child(camera, "Master");
+		scene.master.SetActive(false);
+		GameObject dialog = BootScene.Child(scene.master, "Dialog");
+		BootScene.Child(dialog, "Label").AddComponent<UILabel>();
+		foreach(string part in new[] { "Callout", "Avatar", "OkTutorial", "OkArmory" })
+		{
+			BootScene.Child(dialog, part);
+		}
+		BootScene.Child(BootScene.Child(dialog, "Scroll"), "Ribbon");
+		dialog.AddComponent<IntroTutorialDialog>();
+		BootScene.Child(scene.master, "TutorialCollider").AddComponent<BoxCollider2D>();
+	}
+
+	/// <summary>
+	/// A bar as KeepHealthBarUpdated reads it: the slider named barName (thumb, foreground with the
+	/// thumb's start and end) and its label beside it.
+	/// </summary>
+	public static GameObject HealthBar(GameObject parent, string barName, string labelName)
+	{
+		GameObject bar = BootScene.Child(parent, barName);
+		bar.AddComponent<UISlider>().value = 1f;
+		BootScene.Child(bar, "Thumb").AddComponent<UISprite>();
+		GameObject foreground = BootScene.Child(bar, "Foreground");
+		foreground.AddComponent<UISprite>();
+		BootScene.Child(foreground, "ThumbStartPos");
+		BootScene.Child(foreground, "ThumbEndPos").transform.localPosition = new Vector3(4f, 0f, 0f);
+		BootScene.Child(parent, labelName).AddComponent<UILabel>();
+		bar.AddComponent<KeepHealthBarUpdated>();
+		return bar;
+	}
+
+	/// <summary>
+	/// Every prefab field gets a plain prefab of its name (arrays three), every sprite a sprite and
+	/// every font a font; the prefabs the fight uses get the parts and components their users
+	/// read.
+	/// </summary>
+	static void FillPrefabs(GameScenePrefabs prefabs)
+	{
+		foreach(FieldInfo field in typeof(GameScenePrefabs).GetFields(BindingFlags.Public | BindingFlags.Instance))
+		{
+			if(field.FieldType == typeof(GameObject))
+			{
+				field.SetValue(prefabs, BootScene.Prefab(field.Name));
+			}
+			else if(field.FieldType == typeof(GameObject[]))
+			{
+				field.SetValue(prefabs, new GameObject[] { BootScene.Prefab(field.Name + 0), BootScene.Prefab(field.Name + 1), BootScene.Prefab(field.Name + 2) });
+			}
+			else if(field.FieldType == typeof(Sprite))
+			{
+				field.SetValue(prefabs, new Sprite { name = field.Name });
+			}
+			else if(field.FieldType == typeof(Sprite[]))
+			{
+				field.SetValue(prefabs, new Sprite[] { new Sprite(), new Sprite(), new Sprite() });
+			}
+			else if(field.FieldType == typeof(UIFont))
+			{
+				field.SetValue(prefabs, BootScene.Prefab(field.Name, typeof(UIFont)).GetComponent<UIFont>());
+			}
+		}
+		prefabs.transparentOverlay = BootScene.Prefab("TransparentOverlay", typeof(OverlayAlphaAnimation));
+		BootScene.Child(prefabs.transparentOverlay, "Sprite").AddComponent<SpriteRenderer>();
+		prefabs.enemyStats = InfoPopup("CharacterInfoPopUp", typeof(PopUpController));
+		prefabs.HeroInfoPopup = InfoPopup("HeroInfoPopUp", typeof(HeroPopUpController));
+
+		prefabs.Hero = BootScene.Prefab("Hero", typeof(Hero));
+		BootScene.Child(prefabs.Hero, "knight1");
+		prefabs.Enemy = EnemyPrefab("Enemy", typeof(Enemy));
+		prefabs.EnemyTraining = EnemyPrefab("EnemyTraining", typeof(EnemyTraining));
+		prefabs.arrow.AddComponent<SpriteRenderer>();
+		prefabs.thunderClouds.AddComponent<SpriteRenderer>();
+		prefabs.MissText.AddComponent<SpriteRenderer>();
+		prefabs.colliderObstructor.AddComponent<MeshRenderer>();
+		prefabs.waveEnemyIcon.AddComponent<UISprite>();
+		prefabs.earthquake.AddComponent<EarthquakeSpell>();
+		prefabs.PowerUpUI.AddComponent<PowerUpController>();
+		BootScene.Child(prefabs.PowerupText, "ScoreBlue").AddComponent<UILabel>();
+		GameObject helpText = BootScene.Child(prefabs.PowerupHelpText, "HelpText");
+		helpText.AddComponent<UILabel>();
+		helpText.AddComponent<PowerupHelpTextController>();
+		SerpentsSpitController serpent = prefabs.serpentsSpit.AddComponent<SerpentsSpitController>();
+		serpent.serpent = BootScene.Child(prefabs.serpentsSpit, "Serpent");
+		serpent.spitStartObject = BootScene.Child(prefabs.serpentsSpit, "SpitStart");
+		serpent.spitPrefab = BootScene.Prefab("Spit");
+		ZzzAnimation zzz = prefabs.zzzAnimation.AddComponent<ZzzAnimation>();
+		zzz.Zzz1 = BootScene.Child(prefabs.zzzAnimation, "Zzz1");
+		zzz.Zzz2 = BootScene.Child(prefabs.zzzAnimation, "Zzz2");
+		zzz.Zzz3 = BootScene.Child(prefabs.zzzAnimation, "Zzz3");
+		// Three tiles, as many as a background bundle holds.
+		for(int i = 0; i < 3; i++)
+		{
+			BootScene.Child(prefabs.darkForestPrefab, "Tile" + i).AddComponent<SpriteRenderer>();
+		}
+		prefabs.WinPopUp = WinPopup();
+		prefabs.RevivePopup = RevivePopup();
+		prefabs.ShopPopup = ShopPopup();
+	}
+
+	static GameObject InfoPopup(string name, System.Type controller)
+	{
+		GameObject popup = BootScene.Prefab(name);
+		GameObject animation = BootScene.Child(popup, "Animation-CharcterInfoPopUp");
+		Component view = animation.AddComponent(controller);
+		foreach(FieldInfo field in controller.GetFields())
+		{
+			if(typeof(Component).IsAssignableFrom(field.FieldType))
+			{
+				field.SetValue(view, BootScene.Child(animation, field.Name).AddComponent(field.FieldType));
+			}
+			else if(field.FieldType == typeof(GameObject))
+			{
+				field.SetValue(view, BootScene.Child(animation, field.Name));
+			}
+		}
+		PopUpController enemyView = view as PopUpController;
+		if(enemyView != null)
+		{
+			enemyView.SpriteEnemy.AddComponent<UITexture>();
+			UIAtlas atlas = BootScene.Prefab("Atlas", typeof(UIAtlas)).GetComponent<UIAtlas>();
+			foreach(string sprite in new[] { "s0", "s1", "s2" })
+			{
+				atlas.spriteList.Add(new UISpriteData { name = sprite });
+			}
+			enemyView.SpriteWeakagainst.AddComponent<UISprite>().atlas = atlas;
+		}
+		return popup;
+	}
+
+	/// <summary>
+	/// An enemy: the LWF holder "knight1" and the health bar ("Slider" with its "HealthText")
+	/// two levels under the Enemy.
+	/// </summary>
+	static GameObject EnemyPrefab(string name, System.Type enemy)
+	{
+		GameObject prefab = BootScene.Prefab(name, enemy);
+		BootScene.Child(prefab, "knight1");
+		HealthBar(BootScene.Child(prefab, "HealthBar"), "Slider", "HealthText");
+		return prefab;
+	}
+
+	static GameObject WinPopup()
+	{
+		GameObject popup = BootScene.Prefab("WinPopUp");
+		GameObject animation = BootScene.Child(popup, "PopupAnimation");
+		WinController win = animation.AddComponent<WinController>();
+		foreach(FieldInfo field in typeof(WinController).GetFields())
+		{
+			if(typeof(Component).IsAssignableFrom(field.FieldType))
+			{
+				GameObject part = BootScene.Child(animation, field.Name);
+				if(field.FieldType == typeof(UIButton))
+				{
+					BootScene.Child(part, "Label").AddComponent<UILabel>();
+				}
+				field.SetValue(win, part.AddComponent(field.FieldType));
+			}
+		}
+		win.PopupAnimation = animation;
+		win.Popup = popup;
+		win.EndingAnimation = BootScene.Child(animation, "EndingAnimation");
+		win.EndingAnimation.SetActive(false);
+		return popup;
+	}
+
+	static GameObject RevivePopup()
+	{
+		GameObject popup = BootScene.Prefab("RevivePopup");
+		GameObject parent = BootScene.Child(popup, "Animation");
+		RevivePopUpController revive = parent.AddComponent<RevivePopUpController>();
+		revive.Crystals = BootScene.Child(parent, "Crystals").AddComponent<UILabel>();
+		revive.ReviveAmount = BootScene.Child(parent, "ReviveAmount").AddComponent<UILabel>();
+		revive.FillValue = BootScene.Child(parent, "FillValue").AddComponent<UISprite>();
+		revive.Dialer = BootScene.Child(parent, "Dialer");
+		revive.ParentObject = parent;
+		revive.RevivePopUp = popup;
+		return popup;
+	}
+
+	/// <summary>
+	/// The shop as the revive flow needs it: ShopController on its child "ShopController", and the
+	/// parts its Start and onClose touch.
+	/// </summary>
+	static GameObject ShopPopup()
+	{
+		GameObject popup = BootScene.Prefab("ShopPopup");
+		GameObject holder = BootScene.Child(popup, "ShopController");
+		ShopController shop = holder.AddComponent<ShopController>();
+		foreach(FieldInfo field in typeof(ShopController).GetFields())
+		{
+			if(field.FieldType == typeof(GameObject))
+			{
+				field.SetValue(shop, BootScene.Child(holder, field.Name));
+			}
+			else if(typeof(Component).IsAssignableFrom(field.FieldType))
+			{
+				field.SetValue(shop, BootScene.Child(holder, field.Name).AddComponent(field.FieldType));
+			}
+		}
+		return popup;
+	}
+
+	/// <summary>
+	/// The board's objects: the hosts of BoardOperations (with its DifficultyManager, PegDestroyer
+	/// and BlockersManager), ColumnsManager with six columns, SwapTwoObject with
+	/// SwapSpecialObjects, and LevelStructure with six ColumnStructures. Filled further as the
+	/// board classes land.
+	/// </summary>
+	static void BuildBoard(GameScene scene)
+	{
+		scene.board = new GameObject("Board");
+		BoardOperations operations = scene.board.AddComponent<BoardOperations>();
+		operations.difficultyManager = scene.board.AddComponent<DifficultyManager>();
+		operations.pegDestroyer = scene.board.AddComponent<PegDestroyer>();
+		operations.blockersManager = scene.board.AddComponent<BlockersManager>();
+		ColumnsManager columns = scene.board.AddComponent<ColumnsManager>();
+		columns.gameColumns = new ColumnScript[6];
+		GameObject structure = new GameObject("LevelStructure");
+		for(int i = 0; i < 6; i++)
+		{
+			columns.gameColumns[i] = BootScene.Child(scene.board, "Column" + i).AddComponent<ColumnScript>();
+			columns.gameColumns[i].columnIndex = i;
+			// Hidden until GameManager.DisplayColumns shows the board after the cut scene.
+			columns.gameColumns[i].gameObject.SetActive(false);
+			BootScene.Child(structure, "ColumnStructure" + i).AddComponent<ColumnStructure>().itemAvailability = new int[5];
+		}
+		structure.AddComponent<LevelStructure>();
+		GameObject swap = new GameObject("SwapTwoObject");
+		swap.AddComponent<SwapTwoObject>();
+		swap.AddComponent<SwapSpecialObjects>();
+	}
+}
