@@ -115,7 +115,7 @@ public class BootScene
 	}
 
 	/// <summary>
-	/// The clips the inspector holds: one per AudioClip field, one per hero in the arrays.
+	/// The clips the inspector holds: one per AudioClip field, one per hero in the arrays (four per hero in heroHurt).
 	/// </summary>
 	static void AssignClips(SoundFxManager sound)
 	{
@@ -127,7 +127,12 @@ public class BootScene
 			}
 			else if(field.FieldType == typeof(AudioClip[]))
 			{
-				field.SetValue(sound, new AudioClip[] { new AudioClip { name = field.Name + 0 }, new AudioClip { name = field.Name + 1 }, new AudioClip { name = field.Name + 2 } });
+				AudioClip[] clips = new AudioClip[field.Name == "heroHurt" ? 12 : 3];
+				for(int i = 0; i < clips.Length; i++)
+				{
+					clips[i] = new AudioClip { name = field.Name + i };
+				}
+				field.SetValue(sound, clips);
 			}
 		}
 	}

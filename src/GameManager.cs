@@ -117,13 +117,15 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the board once the cut scene is over: its columns wake and fill, then the power-up
-	/// panel and CombatManager's hook follow.
+	/// Shows the board once the cut scene is over and the fight begins: its columns wake and fill,
+	/// the difficulty curves of the first wave are made (CombatManager makes those of the later
+	/// waves), then the power-up panel and CombatManager's hook follow.
 	/// </summary>
 	public void DisplayColumns() {
 		foreach(ColumnScript column in ColumnsManager.instance.gameColumns) {
 			column.gameObject.SetActive(true);
 		}
+		BoardOperations.instance.difficultyManager.MakeLinearManagingCurves();
 		PowerupUI();
 		combatManager.ColumnDisplayed();
 	}

@@ -228,7 +228,8 @@ public class GameScene
 	static GameObject EnemyPrefab(string name, System.Type enemy)
 	{
 		GameObject prefab = BootScene.Prefab(name, enemy);
-		BootScene.Child(prefab, "knight1");
+		// The LWF holder takes the taps: GameTouchHandler hands it on and CombatManager reads its parent.
+		BootScene.Child(prefab, "knight1").AddComponent<BoxCollider2D>();
 		HealthBar(BootScene.Child(prefab, "HealthBar"), "Slider", "HealthText");
 		return prefab;
 	}
