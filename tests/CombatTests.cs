@@ -106,4 +106,97 @@ public class CombatTests
 			Assert.Equal("Idle", combat.Hero.lwf.CurrentClip);
 		});
 	}
+
+	/// <summary>
+	/// Gives the first wave's enemies health enough to take every spell.
+	/// </summary>
+	static void Toughen(GameScene scene)
+	{
+		foreach(Enemy enemy in scene.Combat.LevelWaves[0].Enemies)
+		{
+			enemy.enemyModel.totalHealth = enemy.currentHealth = 1000f;
+		}
+	}
+
+	static float SpellHit(GameScene scene, float knob, Enemy enemy)
+	{
+		Hero hero = scene.Combat.Hero;
+		return knob * hero.heroModel.baseDamage * GameDirector.instance.gameConstants.DAMAGE_MULTIPLIERS[(int)hero.heroModel.heroType, (int)enemy.enemyModel.enemyType];
+	}
+
+	static void Cast(GameScene scene, System.Action spell)
+	{
+		spell();
+		Assert.True(scene.Combat.transparentOverlay.activeSelf);
+		Assert.True(EngineHost.RunUntil(() => !scene.Combat.transparentOverlay.activeSelf, 600));
+		EngineHost.RunFrames(30);
+	}
+
+	[Fact]
+	public void DamageSpellsHitTheSelectedEnemyOrTheWholeWave()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(2);
+			Toughen(scene);
+			CombatManager combat = scene.Combat;
+			BalancingKnobs knobs = GameDirector.instance.networkManager.metaManager.BalancingKnobs;
+			Enemy goblin = EnemyOf(scene, 0, 0);
+			Enemy orc = EnemyOf(scene, 0, 1);
+
+			Cast(scene, combat.MegaStrike);
+			Assert.Equal(1000f - SpellHit(scene, knobs.MegaStrikeDamage, goblin), goblin.currentHealth, 2);
+			Assert.Equal(1000f, orc.currentHealth);
+			Cast(scene, combat.LightningBolt);
+			Assert.Equal(1000f - SpellHit(scene, knobs.MegaStrikeDamage + knobs.LightningBoltDamage, goblin), goblin.currentHealth, 2);
+			Assert.Equal(1000f, orc.currentHealth);
+
+			goblin.currentHealth = 1000f;
+			Cast(scene, combat.WildBoars);
+			Assert.Equal(1000f - SpellHit(scene, knobs.BoarsDamage, goblin), goblin.currentHealth, 2);
+			Assert.Equal(1000f - SpellHit(scene, knobs.BoarsDamage, orc), orc.currentHealth, 2);
+
+			// Earthen spirits hit each enemy once per enemy of the wave and stun them all.
+			goblin.currentHealth = orc.currentHealth = 1000f;
+			Cast(scene, combat.EarthenSpirits);
+			Assert.Equal(1000f - 2 * SpellHit(scene, knobs.EarthenSpiritsDamage, goblin), goblin.currentHealth, 2);
+			Assert.Equal(1000f - 2 * SpellHit(scene, knobs.EarthenSpiritsDamage, orc), orc.currentHealth, 2);
+			Assert.True(goblin.isStunned && orc.isStunned);
+			Assert.Equal(2, Object.FindObjectsOfType<ZzzAnimation>().Length);
+		});
+	}
+
+	[Fact]
+	public void StunAndMissKeepTheEnemiesFromHurtingTheHeroWhileTheyLast()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(2);
+			Toughen(scene);
+			CombatManager combat = scene.Combat;
+			BalancingKnobs knobs = GameDirector.instance.networkManager.metaManager.BalancingKnobs;
+			Enemy goblin = EnemyOf(scene, 0, 0);
+			Enemy orc = EnemyOf(scene, 0, 1);
+
+			Cast(scene, combat.Stun);
+			Assert.True(goblin.isStunned && !orc.isStunned);
+			Assert.Equal(knobs.StunMovesDuration, goblin.stunMovesDuration);
+			Assert.Same(goblin, Object.FindObjectOfType<EarthquakeSpell>().enemy);
+			Assert.Null(GameObject.Find("PowerupHelpText(Clone)"));
+
+			knobs.MissChance = 1f;
+			Cast(scene, combat.Miss);
+			Assert.True(goblin.isMissed && orc.isMissed);
+			Assert.Equal(knobs.MissChanceMovesDuration, orc.missMovesDuration);
+			Assert.True(orc.missObject.activeSelf);
+
+			// A turn: the stunned goblin does not attack, the orc misses; each effect has a move less.
+			Match(scene, 3);
+			Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.difficultyManager.moves == 1 && !combat.transparentOverlay.activeSelf, 600));
+			EngineHost.RunFrames(60);
+			Assert.Equal(combat.Hero.heroModel.totalHealth, combat.Hero.currentHealth);
+			Assert.DoesNotContain("Attack", goblin.lwf.playedClips);
+			Assert.Contains("Attack", orc.lwf.playedClips);
+			Assert.Equal(knobs.StunMovesDuration - 1, goblin.stunMovesDuration);
+			Assert.Equal(knobs.MissChanceMovesDuration - 1, orc.missMovesDuration);
+		});
+	}
 }

@@ -52,10 +52,14 @@ public class GameScene
 		new GameObject("LWF Camera").AddComponent<Camera>();
 		scene.prefabs = new GameObject("GameScenePrefabs").AddComponent<GameScenePrefabs>();
 		FillPrefabs(scene.prefabs);
+		// "Enemies" and "Top" stand where the cut scenes' skips put them less the walk-in (2.5 in
+		// Single; 8 in Training, whose enemies start 5 further), so the enemies end on their slots.
 		scene.enemies = new GameObject("Enemies");
+		scene.enemies.transform.position = new Vector3(6.608f, 1.87f, -11.5775f);
 		new GameObject("HeroPosition").transform.position = new Vector3(-1.458714f, 2.07f, -10f);
 		GameObject frame = new GameObject("Frame");
 		scene.top = BootScene.Child(BootScene.Child(frame, "Background"), "Top");
+		scene.top.transform.position = new Vector3(8.71f, 3.77f, -10.5f);
 
 		scene.attach = new GameObject("AttachManager");
 		scene.attach.AddComponent<GameButtonEvents>();
