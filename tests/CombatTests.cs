@@ -13,10 +13,13 @@ public class CombatTests
 	{
 		Host.Launch();
 		GameDirector.instance.userModel.SetLevelsUnlocked(level);
-		// The tutorials point at board pegs; these fights are past them.
+		// The tutorials point at board pegs; these fights are past them (the armoury one aside).
 		foreach(TutorialsEnum tutorial in System.Enum.GetValues(typeof(TutorialsEnum)))
 		{
-			GameDirector.instance.userModel.SetTutorialCompleted(tutorial);
+			if(tutorial != TutorialsEnum.Inventory)
+			{
+				GameDirector.instance.userModel.SetTutorialCompleted(tutorial);
+			}
 		}
 		GameDirector.instance.currentLevel = level;
 		GameDirector.instance.currentHero = hero;
@@ -197,6 +200,132 @@ public class CombatTests
 			Assert.Contains("Attack", orc.lwf.playedClips);
 			Assert.Equal(knobs.StunMovesDuration - 1, goblin.stunMovesDuration);
 			Assert.Equal(knobs.MissChanceMovesDuration - 1, orc.missMovesDuration);
+		});
+	}
+
+	/// <summary>
+	/// A hero at its last health point makes a match; the enemies' blows kill it.
+	/// </summary>
+	static void KillHero(GameScene scene)
+	{
+		Toughen(scene);
+		scene.Combat.Hero.currentHealth = 1f;
+		Match(scene, 3);
+		Assert.True(EngineHost.RunUntil(() => scene.Combat.Hero.isDead, 600));
+	}
+
+	static GameObject WaitFor(string name, int frames = 120)
+	{
+		GameObject found = null;
+		Assert.True(EngineHost.RunUntil(() => (found = GameObject.Find(name)) != null, frames), name);
+		return found;
+	}
+
+	static void PressPopupOk()
+	{
+		WaitFor("GenericPopUp(Clone)").SendMessage("OnOkButtonClick");
+	}
+
+	[Fact]
+	public void LoseShowsTheLoseScreenTryAgainReplaysTheLevelAndContinueLeavesForTheMap()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(2);
+			UserModel user = GameDirector.instance.userModel;
+			KillHero(scene);
+			WaitFor("LosePopUp(Clone)");
+			Assert.True(scene.Manager.gameOver);
+			// A loss is recorded as minus the share of enemy health left.
+			float experience = user.GetCurrentLevelExperience().Single();
+			Assert.True(experience > -1f && experience < -0.5f, experience.ToString());
+			Assert.Equal(4, user.GetLivesRemaining());
+
+			scene.attach.SendMessage("OnTryAgain");
+			Assert.True(EngineHost.RunUntil(() => GameScene.Last != scene && EngineHost.LoadedLevelName == "Game", 600));
+			scene = GameScene.Last;
+			Assert.True(EngineHost.RunUntil(() => scene.Combat != null && scene.Combat.Hero != null, 60));
+			Assert.False(scene.Manager.gameOver);
+			Assert.Equal(scene.Combat.Hero.heroModel.totalHealth, scene.Combat.Hero.currentHealth);
+			Assert.Equal(3, user.GetLivesRemaining());
+
+			scene.attach.SendMessage("OnContinue");
+			PressPopupOk();
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 600));
+			Assert.False(GameDirector.instance.loadInventory);
+		});
+	}
+
+	[Fact]
+	public void LosingLevelSixWithoutTheArmouryTutorialLeadsToTheInventory()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(6);
+			KillHero(scene);
+			Assert.True(EngineHost.RunUntil(() => scene.master.activeSelf, 120));
+			IntroTutorialDialog dialog = scene.master.GetComponentInChildren<IntroTutorialDialog>();
+			Assert.True(EngineHost.RunUntil(() => dialog.GetComponentInChildren<UILabel>().text == dialog.text[0], 60));
+			Assert.StartsWith("Oh, Seems like enemies are getting stronger. Head to the armory", dialog.text[0]);
+			Assert.Null(GameObject.Find("LosePopUp(Clone)"));
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 1200));
+			Assert.True(GameDirector.instance.loadInventory);
+		});
+	}
+
+	[Fact]
+	public void ReviveCostsCrystalsAndGivesHalfHealthAndShortOfCrystalsTheShopOpens()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(7);
+			UserModel user = GameDirector.instance.userModel;
+			BalancingKnobs knobs = GameDirector.instance.networkManager.metaManager.BalancingKnobs;
+			Hero hero = scene.Combat.Hero;
+			user.SetCrystals(knobs.HeroReviveCost);
+			KillHero(scene);
+			RevivePopUpController revive = WaitFor("RevivePopup(Clone)").GetComponentInChildren<RevivePopUpController>();
+			EngineHost.Frame();
+			Assert.Equal(knobs.HeroReviveCost.ToString(), revive.ReviveAmount.text);
+			Assert.Equal(knobs.HeroReviveCost.ToString(), revive.Crystals.text);
+			EngineHost.RunFrames(90);
+			Assert.InRange(revive.FillValue.fillAmount, 0.01f, 0.99f);
+
+			revive.SendMessage("ReviveHeroOkButtonPressed");
+			Assert.True(EngineHost.RunUntil(() => !hero.isDead, 120));
+			Assert.Equal(hero.heroModel.totalHealth / 2f, hero.currentHealth);
+			Assert.Equal(0, user.GetCrystals());
+			Assert.Equal(1, GameDirector.instance.RevivalCount);
+			Assert.Equal(SoundFxManager.instance.musicLevel, scene.Manager.backgroundMusic.volume);
+
+			// Dying again with no crystals: the shop opens, crystals are bought and the cost, now
+			// with the penalty, is paid when it closes.
+			Object.Destroy(revive.RevivePopUp);
+			EngineHost.Frame();
+			KillHero(scene);
+			revive = WaitFor("RevivePopup(Clone)").GetComponentInChildren<RevivePopUpController>();
+			revive.SendMessage("ReviveHeroOkButtonPressed");
+			PressPopupOk();
+			ShopController shop = WaitFor("ShopPopup(Clone)").GetComponentInChildren<ShopController>();
+			EngineHost.RunFrames(30);
+			Assert.True(hero.isDead);
+			user.AddCrystals(500);
+			shop.onClose();
+			Assert.True(EngineHost.RunUntil(() => !hero.isDead, 120));
+			Assert.Equal(500 - knobs.HeroReviveCost - knobs.HeroReccuringRevivalPenalty, user.GetCrystals());
+			Assert.Null(GameObject.Find("LosePopUp(Clone)"));
+		});
+	}
+
+	[Fact]
+	public void ReviveCountdownRunningOutLoses()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(7);
+			KillHero(scene);
+			WaitFor("RevivePopup(Clone)");
+			float reviveTime = GameDirector.instance.networkManager.metaManager.BalancingKnobs.HeroReviveTime;
+			EngineHost.RunFrames((int)(reviveTime * 30) - 30);
+			Assert.Null(GameObject.Find("LosePopUp(Clone)"));
+			WaitFor("LosePopUp(Clone)", 90);
+			Assert.True(scene.Combat.Hero.isDead);
 		});
 	}
 }

@@ -190,6 +190,8 @@ public class GameScene
 		{
 			BootScene.Child(prefabs.darkForestPrefab, "Tile" + i).AddComponent<SpriteRenderer>();
 		}
+		// The lose screen is found by its clone's name, "LosePopUp(Clone)".
+		prefabs.LosePopup = BootScene.Prefab("LosePopUp");
 		prefabs.WinPopUp = WinPopup();
 		prefabs.RevivePopup = RevivePopup();
 		prefabs.ShopPopup = ShopPopup();
@@ -277,25 +279,35 @@ public class GameScene
 	}
 
 	/// <summary>
-	/// The shop as the revive flow needs it: ShopController on its child "ShopController", and the
-	/// parts its Start and onClose touch.
+	/// The shop as the revive flow opens it: ShopController on its child "ShopController", the
+	/// crystal and coin lists under their draggable cameras (crystal cells), the tab buttons and
+	/// the animation.
 	/// </summary>
 	static GameObject ShopPopup()
 	{
 		GameObject popup = BootScene.Prefab("ShopPopup");
 		GameObject holder = BootScene.Child(popup, "ShopController");
 		ShopController shop = holder.AddComponent<ShopController>();
-		foreach(FieldInfo field in typeof(ShopController).GetFields())
-		{
-			if(field.FieldType == typeof(GameObject))
-			{
-				field.SetValue(shop, BootScene.Child(holder, field.Name));
-			}
-			else if(typeof(Component).IsAssignableFrom(field.FieldType))
-			{
-				field.SetValue(shop, BootScene.Child(holder, field.Name).AddComponent(field.FieldType));
-			}
-		}
+		shop.ParentObject = holder;
+		shop.CoinsButton = BootScene.Child(holder, "CoinsButton");
+		shop.CoinsButton.AddComponent<UIButton>();
+		shop.CrystalsButton = BootScene.Child(holder, "CrystalsButton");
+		shop.CrystalsButton.AddComponent<UIButton>();
+		shop.AnimationObj = BootScene.Child(holder, "Animation");
+		shop.AnimationObj.AddComponent<Animation>();
+		shop.ShopAnimation = shop.AnimationObj;
+		shop.CrystalCamera = BootScene.Child(holder, "CrystalCamera");
+		shop.CrystalCamera.AddComponent<Camera>();
+		shop.dragCameraCrystal = shop.CrystalCamera.AddComponent<UIDraggableCamera>();
+		shop.CoinCamera = BootScene.Child(holder, "CoinCamera");
+		shop.CoinCamera.AddComponent<Camera>();
+		shop.dragCameraCoin = shop.CoinCamera.AddComponent<UIDraggableCamera>();
+		shop.ShopCrystal = shop.CrystalOffset = BootScene.Child(shop.CrystalCamera, "CrystalOffset");
+		shop.ShopCoin = shop.CoinOffset = BootScene.Child(shop.CoinCamera, "CoinOffset");
+		shop.CrystalOffset.AddComponent<UITable>();
+		GameObject cell = BootScene.Prefab("CellCrystal", typeof(UIDragCamera));
+		cell.AddComponent<CellCrystal>().CrystalAmount = BootScene.Child(cell, "CrystalAmount").AddComponent<UILabel>();
+		shop.CrystalOffset.AddComponent<ShopListViewController>()._cellPrefab = cell;
 		return popup;
 	}
 
