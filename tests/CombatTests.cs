@@ -200,6 +200,13 @@ public class CombatTests
 			Assert.Contains("Attack", orc.lwf.playedClips);
 			Assert.Equal(knobs.StunMovesDuration - 1, goblin.stunMovesDuration);
 			Assert.Equal(knobs.MissChanceMovesDuration - 1, orc.missMovesDuration);
+
+			// The stun lasts its moves: after the next turn the goblin is free and the quake gone.
+			Match(scene, 3);
+			Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.difficultyManager.moves == 2 && !combat.transparentOverlay.activeSelf, 600));
+			EngineHost.RunFrames(2);
+			Assert.False(goblin.isStunned);
+			Assert.Null(Object.FindObjectOfType<EarthquakeSpell>());
 		});
 	}
 
