@@ -6,12 +6,16 @@ using Xunit;
 public class CombatTests
 {
 	/// <summary>
-	/// After a real launch, loads the Game scene for a Single fight on level with the hero, and
-	/// runs until the cut scene is over and the board shows.
+	/// After a real launch (and setUp of the player's data), loads the Game scene for a Single fight
+	/// on level with the knight (hero 1), and runs until the cut scene is over and the board shows.
 	/// </summary>
-	static GameScene StartLevel(int level, int hero = 1)
+	static GameScene StartLevel(int level, System.Action<UserModel> setUp = null)
 	{
 		Host.Launch();
+		if(setUp != null)
+		{
+			setUp(GameDirector.instance.userModel);
+		}
 		GameDirector.instance.userModel.SetLevelsUnlocked(level);
 		// The tutorials point at board pegs; these fights are past them (the armoury one aside).
 		foreach(TutorialsEnum tutorial in System.Enum.GetValues(typeof(TutorialsEnum)))
@@ -22,7 +26,7 @@ public class CombatTests
 			}
 		}
 		GameDirector.instance.currentLevel = level;
-		GameDirector.instance.currentHero = hero;
+		GameDirector.instance.currentHero = 1;
 		GameDirector.instance.playingMode = PlayingMode.Single;
 		EngineHost.SceneBuilder = GameScene.Build;
 		Application.LoadLevel("Game");
@@ -62,7 +66,7 @@ public class CombatTests
 	public void PlayALevelHeroAndEnemiesTradeBlowsTapSelectsAndClearedWaveLeadsToTheNext()
 	{
 		Host.Run(() => {
-			GameScene scene = StartLevel(2);
+			GameScene scene = StartLevel(2, u => { u.SetEquippedArmorUpgradeID(151, 1); u.SetEquippedSwordUpgradeID(102, 1); });
 			UserModel user = GameDirector.instance.userModel;
 			Assert.Equal(4, user.GetLivesRemaining());
 			Assert.IsType<SingleplayManager>(scene.Manager);
@@ -70,9 +74,11 @@ public class CombatTests
 			CombatManager combat = scene.Combat;
 			Assert.Equal(new[] { "Goblin", "Orc" }, combat.LevelWaves[0].Enemies.Select(e => e.enemyModel.codeName));
 			Assert.Equal("Orc", EnemyOf(scene, 1, 0).enemyModel.codeName);
+			// Base values, the gains of the two unlocked levels and the equipped armour (151: 10) and sword (102: 4).
 			HeroModel knight = GameDirector.instance.networkManager.metaManager.GetHeroWithHeroId(1);
-			float armor = GameDirector.instance.networkManager.metaManager.GetUpgradeValueForUpgradeId(user.GetEquippedArmorUpgradeID()[1]);
-			Assert.Equal(Mathf.RoundToInt(knight.totalHealth + knight.healthGain * 2 + armor), combat.Hero.heroModel.totalHealth);
+			Assert.Equal(Mathf.RoundToInt(knight.totalHealth + knight.healthGain * 2 + 10), combat.Hero.heroModel.totalHealth);
+			Assert.Equal(Mathf.RoundToInt(knight.baseDamage + knight.damageGain * 2 + 4), combat.Hero.heroModel.baseDamage);
+			Assert.Equal(combat.Hero.heroModel.totalHealth, combat.Hero.currentHealth);
 			ColumnsManager.instance.ColumnPopulationDone = true;
 
 			// Tapping the second enemy selects it.
