@@ -152,6 +152,8 @@ public class RevivePopUpController : MonoBehaviour {
 		
 		GameDirector.instance.GetManager().combatManager.transparentOverlay.SetActive(false);
 		
+		DestroyScreen();
+		
 		yield return null;
 		
 	}

@@ -307,11 +307,10 @@ public class CombatTests
 			Assert.Equal(0, user.GetCrystals());
 			Assert.Equal(1, GameDirector.instance.RevivalCount);
 			Assert.Equal(SoundFxManager.instance.musicLevel, scene.Manager.backgroundMusic.volume);
+			Assert.True(EngineHost.RunUntil(() => GameObject.Find("RevivePopup(Clone)") == null, 30), "the revive popup stays");
 
 			// Dying again with no crystals: the shop opens, crystals are bought and the cost, now
 			// with the penalty, is paid when it closes.
-			Object.Destroy(revive.RevivePopUp);
-			EngineHost.Frame();
 			KillHero(scene);
 			revive = WaitFor("RevivePopup(Clone)").GetComponentInChildren<RevivePopUpController>();
 			revive.SendMessage("ReviveHeroOkButtonPressed");
