@@ -12,11 +12,11 @@ public class CombatTests
 	static GameScene StartLevel(int level, System.Action<UserModel> setUp = null)
 	{
 		Host.Launch();
+		GameDirector.instance.userModel.SetLevelsUnlocked(level);
 		if(setUp != null)
 		{
 			setUp(GameDirector.instance.userModel);
 		}
-		GameDirector.instance.userModel.SetLevelsUnlocked(level);
 		// The tutorials point at board pegs; these fights are past them (the armoury one aside).
 		foreach(TutorialsEnum tutorial in System.Enum.GetValues(typeof(TutorialsEnum)))
 		{
@@ -300,6 +300,7 @@ public class CombatTests
 			Assert.Equal(knobs.HeroReviveCost.ToString(), revive.Crystals.text);
 			EngineHost.RunFrames(90);
 			Assert.InRange(revive.FillValue.fillAmount, 0.01f, 0.99f);
+			Assert.Equal(0f, scene.Manager.backgroundMusic.volume);
 
 			revive.SendMessage("ReviveHeroOkButtonPressed");
 			Assert.True(EngineHost.RunUntil(() => !hero.isDead, 120));
