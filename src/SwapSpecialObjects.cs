@@ -1,10 +1,51 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 /// <summary>
-/// Handles a swap of two special pegs; CombatManager and PegDestroyer set callNow when the turn
-/// may go on to it.
+/// The swaps that need no line. Two special pegs traded burst both at once (PegDestroyer's batch
+/// of two); a universal peg traded with a plain one bursts every peg of that peg's colour.
+/// CombatManager and PegDestroyer set callNow when the turn may go on: PegDestroyer when the
+/// hero has nothing to attack with, and BoardOperations then ends the turn itself.
 /// </summary>
 public class SwapSpecialObjects : MonoBehaviour
 {
 	public bool callNow;
+
+	/// <summary>
+	/// False when the pair is no special swap, so that it must make a line.
+	/// </summary>
+	public bool BurstSpecials(PlayingObject first, PlayingObject second)
+	{
+		List<PlayingObject> batch = new List<PlayingObject>();
+		if(IsSpecial(first) && IsSpecial(second)) {
+			batch.Add(first);
+			batch.Add(second);
+		} else if(first.objectType == ObjectType.Universal || second.objectType == ObjectType.Universal) {
+			PlayingObject universal = first.objectType == ObjectType.Universal ? first : second;
+			int colour = (universal == first ? second : first).GetColour();
+			batch.Add(universal);
+			foreach(ColumnScript column in ColumnsManager.instance.gameColumns) {
+				foreach(PlayingObject peg in column.playingObjectsScriptList) {
+					if(peg.GetColour() == colour) {
+						peg.burstBy = "Universal";
+						batch.Add(peg);
+					}
+				}
+			}
+			SoundFxManager.instance.PlaySound(SoundFxManager.instance.universal);
+		} else {
+			return false;
+		}
+		batch[0].burstBy = "normal";
+		if(batch.Count == 2) {
+			batch[1].burstBy = "normal";
+		}
+		BoardOperations.instance.BurstBatch(batch, batch[0], batch.Count > 2);
+		return true;
+	}
+
+	bool IsSpecial(PlayingObject peg)
+	{
+		return peg.objectType == ObjectType.Horizontal || peg.objectType == ObjectType.Vertical || peg.objectType == ObjectType.Blast || peg.objectType == ObjectType.Universal;
+	}
 }

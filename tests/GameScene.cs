@@ -313,13 +313,15 @@ public class GameScene
 
 	/// <summary>
 	/// The board's objects: the hosts of BoardOperations (with its DifficultyManager, PegDestroyer
-	/// and BlockersManager), ColumnsManager with six columns, SwapTwoObject with
-	/// SwapSpecialObjects, and LevelStructure with six ColumnStructures. Filled further as the
-	/// board classes land.
+	/// and BlockersManager) and ColumnsManager, six columns a gap apart under it, LevelStructure with
+	/// six ColumnStructures of seven rows, SwapTwoObject with SwapSpecialObjects, "ScoreTip", and
+	/// the peg prefabs: six colours, each name with its colour digit at character 15 and its
+	/// sprite named by it, as PegDestroyer and BlockersManager read them.
 	/// </summary>
 	static void BuildBoard(GameScene scene)
 	{
 		scene.board = new GameObject("Board");
+		scene.board.transform.position = new Vector3(0f, 1f, 0f);
 		BoardOperations operations = scene.board.AddComponent<BoardOperations>();
 		operations.difficultyManager = scene.board.AddComponent<DifficultyManager>();
 		operations.pegDestroyer = scene.board.AddComponent<PegDestroyer>();
@@ -331,13 +333,76 @@ public class GameScene
 		{
 			columns.gameColumns[i] = BootScene.Child(scene.board, "Column" + i).AddComponent<ColumnScript>();
 			columns.gameColumns[i].columnIndex = i;
+			columns.gameColumns[i].transform.localPosition = new Vector3(i - 2.5f, 0f, 0f);
 			// Hidden until GameManager.DisplayColumns shows the board after the cut scene.
 			columns.gameColumns[i].gameObject.SetActive(false);
-			BootScene.Child(structure, "ColumnStructure" + i).AddComponent<ColumnStructure>().itemAvailability = new int[5];
+			BootScene.Child(structure, "ColumnStructure" + i).AddComponent<ColumnStructure>().itemAvailability = new int[7];
 		}
-		structure.AddComponent<LevelStructure>();
+		structure.AddComponent<LevelStructure>().numberOfRows = 7;
 		GameObject swap = new GameObject("SwapTwoObject");
 		swap.AddComponent<SwapTwoObject>();
 		swap.AddComponent<SwapSpecialObjects>();
+		new GameObject("ScoreTip").transform.position = new Vector3(-2.4f, 4.44f, -11.25f);
+
+		GameScenePrefabs prefabs = scene.prefabs;
+		prefabs.playingObjectPrefabs = Pegs("PlayingObject");
+		prefabs.horizontalPrefabs = Pegs("HorizontalPeg");
+		prefabs.verticalPrefabs = Pegs("VerticalPeg");
+		prefabs.blastPrefabs = Pegs("BlastPeg");
+		prefabs.universalPlayingObjectPrefab = Pegs("UniversalPeg")[0];
+		prefabs.playingObjectSprites = Sprites();
+		prefabs.disabledSprites = Sprites();
+		prefabs.hauntedSprites = Sprites();
+		prefabs.thugSprites = Sprites();
+		prefabs.pegExplosion = Prefabs("PegExplosion");
+		prefabs.blastPegExplosion = Prefabs("BlastPegExplosion");
+		prefabs.linePegExplosion = Prefabs("LinePegExplosion");
+		prefabs.scoreFont = Prefabs("ScoreFont");
+		foreach(GameObject font in prefabs.scoreFont)
+		{
+			BootScene.Child(font, "Label").AddComponent<UILabel>();
+		}
+		// The arrows fly along the world axes (their sprites are turned to face the way).
+		SM_MoveThisCS arrow = prefabs.lineDestroyerArrow.AddComponent<SM_MoveThisCS>();
+		arrow.local = false;
+		arrow.translationSpeedY = 0f;
+		prefabs.pegMovesLeft = BootScene.Prefab("MovesLeftHaunted");
+		BootScene.Child(prefabs.pegMovesLeft, "Label").AddComponent<UILabel>();
+	}
+
+	/// <summary>
+	/// A peg prefab per colour: "kind___n" (n at character 15) with its collider and its sprite
+	/// "n" on the first child.
+	/// </summary>
+	static GameObject[] Pegs(string kind)
+	{
+		GameObject[] pegs = Prefabs(kind.PadRight(15, '_'));
+		for(int i = 0; i < pegs.Length; i++)
+		{
+			pegs[i].AddComponent<PlayingObject>();
+			pegs[i].AddComponent<BoxCollider2D>();
+			BootScene.Child(pegs[i], "Sprite").AddComponent<SpriteRenderer>().sprite = Sprites()[i];
+		}
+		return pegs;
+	}
+
+	static GameObject[] Prefabs(string name)
+	{
+		GameObject[] prefabs = new GameObject[6];
+		for(int i = 0; i < 6; i++)
+		{
+			prefabs[i] = BootScene.Prefab(name + (i + 1));
+		}
+		return prefabs;
+	}
+
+	static Sprite[] Sprites()
+	{
+		Sprite[] sprites = new Sprite[6];
+		for(int i = 0; i < 6; i++)
+		{
+			sprites[i] = new Sprite { name = (i + 1).ToString() };
+		}
+		return sprites;
 	}
 }

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Direction = FingerGestures.SwipeDirection;
+
+/// <summary>
+/// The match-3 board in a real fight. The board's objects are those tests/GameScene.cs builds: its
+/// BuildBoard was filled in for these tests (column places, seven-row level structure, peg
+/// prefabs, "ScoreTip"). A layout given as rows (row 0 on top, one colour digit per column) is
+/// put where LevelStructure puts a level file's, with no colour offset.
+/// </summary>
+public class BoardTests
+{
+	static GameScene StartLevel(int level, string layout = null, TutorialsEnum? tutorialLeft = null)
+	{
+		Host.Launch();
+		UserModel user = GameDirector.instance.userModel;
+		foreach(TutorialsEnum tutorial in Enum.GetValues(typeof(TutorialsEnum)))
+		{
+			if(tutorial != tutorialLeft)
+			{
+				user.SetTutorialCompleted(tutorial);
+			}
+		}
+		user.SetLevelsUnlocked(level);
+		GameDirector.instance.currentLevel = level;
+		GameDirector.instance.currentHero = 1;
+		GameDirector.instance.playingMode = PlayingMode.Single;
+		EngineHost.SceneBuilder = GameScene.Build;
+		Application.LoadLevel("Game");
+		EngineHost.RunFrames(2);
+		if(layout != null)
+		{
+			string[] rows = layout.Split(' ');
+			ColumnStructure[] columns = LevelStructure.instance.GetComponentsInChildren<ColumnStructure>();
+			for(int column = 0; column < 6; column++)
+			{
+				for(int row = 0; row < 7; row++)
+				{
+					columns[column].itemAvailability[row] = rows[row][column] - '0';
+				}
+			}
+			LevelStructure.instance.constantOffset = 0;
+		}
+		Assert.True(EngineHost.RunUntil(() => ColumnsManager.instance.ColumnPopulationDone, 900), "the board did not fill");
+		return GameScene.Last;
+	}
+
+	static PlayingObject Peg(int column, int row)
+	{
+		return ColumnsManager.instance.PegAt(column, row);
+	}
+
+	static IEnumerable<PlayingObject> Pegs()
+	{
+		return ColumnsManager.instance.gameColumns.SelectMany(column => column.playingObjectsScriptList.Cast<PlayingObject>()).ToList();
+	}
+
+	static SwapSpecialObjects SwapSpecial { get { return SwapTwoObject.instance.GetComponent<SwapSpecialObjects>(); } }
+
+	/// <summary>
+	/// Swipes the peg as a player does, then runs until the board takes touches again and the turn
+	/// is over.
+	/// </summary>
+	static void Move(PlayingObject peg, Direction direction)
+	{
+		Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board is busy");
+		FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), direction, 1f);
+		Assert.False(BoardOperations.instance.IsBoardTouchEnabled);
+		Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board did not settle");
+		Assert.True(EngineHost.RunUntil(() => SwapSpecial.callNow, 900), "the turn did not end");
+	}
+
+	/// <summary>
+	/// The board at rest: every column full, every peg in its place, no line left.
+	/// </summary>
+	static void AssertBoardSettled()
+	{
+		foreach(ColumnScript column in ColumnsManager.instance.gameColumns)
+		{
+			Assert.Equal(7, column.playingObjectsScriptList.Count);
+			for(int row = 0; row < 7; row++)
+			{
+				PlayingObject peg = Peg(column.columnIndex, row);
+				Assert.False(peg == null || peg.isDestroyed);
+				Assert.Equal(row, peg.indexInColumn);
+				Assert.Same(column, peg.myColumnScript);
+				Assert.Equal(new Vector3(column.transform.position.x, 1f - row, 0f), peg.transform.position);
+			}
+		}
+		Assert.DoesNotContain(Pegs(), peg => peg.CheckIfCanBrustNewlyAddedExcludeNew(BurstType.Burst3Excluded));
+	}
+
+	[Fact]
+	public void ASwapThatMakesALineBurstsItTheHeroAttacksTheColumnsRefillAndTheTurnEnds()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(1);
+			Enemy goblin = scene.Combat.LevelWaves[0].Enemies[0];
+			Hero hero = scene.Combat.Hero;
+			// Level1's layout: the peg below (4,1) completes row 1 from column 2.
+			PlayingObject[] line = { Peg(2, 1), Peg(3, 1), Peg(4, 2) };
+			Move(Peg(4, 2), Direction.Up);
+
+			Assert.All(line, peg => Assert.True(peg.isDestroyed && peg == null));
+			Assert.Equal(3, hero.itemPoppingSequence[0][0].count);
+			Assert.Equal(ObjectType.None, hero.itemPoppingSequence[0][0].objectType);
+			Assert.Equal(1, BoardOperations.instance.difficultyManager.moves);
+			Assert.True(goblin.currentHealth < goblin.enemyModel.totalHealth);
+			Assert.True(hero.currentHealth < hero.heroModel.totalHealth);
+			AssertBoardSettled();
+			Assert.All(Pegs(), peg => Assert.Equal(ObjectType.None, peg.objectType));
+		});
+	}
+
+	[Fact]
+	public void ASwapThatMakesNoLineIsTradedBackAndCountedAsAnInvalidMove()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(1, null, TutorialsEnum.InvalidMoves);
+			DifficultyManager difficulty = BoardOperations.instance.difficultyManager;
+			float chance = difficulty.currentWinningChance;
+			PlayingObject first = Peg(0, 0), second = Peg(0, 1);
+			Move(first, Direction.Down);
+
+			Assert.Same(first, Peg(0, 0));
+			Assert.Same(second, Peg(0, 1));
+			AssertBoardSettled();
+			Assert.Equal(1, difficulty.invalidMovesCount);
+			Assert.Equal(chance, difficulty.currentWinningChance);
+			Assert.Equal(0, difficulty.moves);
+			Assert.Equal(scene.Combat.Hero.heroModel.totalHealth, scene.Combat.Hero.currentHealth);
+			// The turn ended without a fight: the level's invalid-move tutorial shows.
+			Assert.True(scene.master.activeSelf);
+
+			Move(Peg(0, 6), Direction.Right);
+			Assert.Equal(2, difficulty.invalidMovesCount);
+			BalancingKnobs knobs = GameDirector.instance.networkManager.metaManager.BalancingKnobs;
+			Assert.Equal(chance - knobs.InvalidMovePenaltyFactor * knobs.HardLevelThreshold, difficulty.currentWinningChance, 4);
+		});
+	}
+}
