@@ -7,7 +7,7 @@ public class CombatTests
 {
 	/// <summary>
 	/// After a real launch (and setUp of the player's data), loads the Game scene for a Single fight
-	/// on level with the knight (hero 1), and runs until the cut scene is over and the board shows.
+	/// on level with the knight (hero 1), and runs until the cut scene is over and the board is filled.
 	/// </summary>
 	static GameScene StartLevel(int level, System.Action<UserModel> setUp = null)
 	{
@@ -32,7 +32,7 @@ public class CombatTests
 		Application.LoadLevel("Game");
 		EngineHost.Frame();
 		GameScene scene = GameScene.Last;
-		Assert.True(EngineHost.RunUntil(() => ColumnsManager.instance.gameColumns[0].gameObject.activeSelf, 600), "the board did not show");
+		Assert.True(EngineHost.RunUntil(() => ColumnsManager.instance.ColumnPopulationDone, 900), "the board did not fill");
 		return scene;
 	}
 
@@ -79,7 +79,6 @@ public class CombatTests
 			Assert.Equal(Mathf.RoundToInt(knight.totalHealth + knight.healthGain * 2 + 10), combat.Hero.heroModel.totalHealth);
 			Assert.Equal(Mathf.RoundToInt(knight.baseDamage + knight.damageGain * 2 + 4), combat.Hero.heroModel.baseDamage);
 			Assert.Equal(combat.Hero.heroModel.totalHealth, combat.Hero.currentHealth);
-			ColumnsManager.instance.ColumnPopulationDone = true;
 
 			// Tapping the second enemy selects it.
 			Enemy orc = EnemyOf(scene, 0, 1);
@@ -339,6 +338,51 @@ public class CombatTests
 			Assert.Null(GameObject.Find("LosePopUp(Clone)"));
 			WaitFor("LosePopUp(Clone)", 90);
 			Assert.True(scene.Combat.Hero.isDead);
+		});
+	}
+
+	[Fact]
+	public void WinUnlocksTheNextLevelPaysAndSavesTheCoinsRecordsTheExperienceAndOkReturnsToTheMap()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(1);
+			UserModel user = GameDirector.instance.userModel;
+			int coins = user.GetCoins();
+			Match(scene, PegsToKill(scene, EnemyOf(scene, 0, 0)));
+			WinController win = WaitFor("WinPopUp(Clone)", 300).GetComponentInChildren<WinController>();
+
+			Assert.Equal(2, user.GetLevelsUnlocked());
+			Assert.Equal(5, user.GetLivesRemaining());
+			Assert.True(win.VictoryCoinsCount > 0 && win.OverKillBonusCount > 0);
+			Assert.Equal(win.VictoryCoinsCount + win.OverKillBonusCount + win.PegBonusCount, win.TotalCount);
+			Assert.Equal(coins + win.TotalCount, user.GetCoins());
+			Assert.Contains("\"Coins\":\"" + user.GetCoins() + "\"", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "user")));
+			GameExperienceModel experience = user.GetGameExperience().Single();
+			Assert.Equal(1, experience.level);
+			Assert.Equal(1, experience.totalAttempts);
+			Assert.Equal(scene.Combat.Hero.currentHealth / scene.Combat.Hero.heroModel.totalHealth, experience.meanLevelExperience);
+			Assert.Empty(user.GetCurrentLevelExperience());
+			Assert.Contains(AnalyticsLog.Events, e => e.name == "LevelCleared 1");
+
+			win.onButtonClick();
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 600));
+		});
+	}
+
+	[Fact]
+	public void WinningAnEarlierLevelAgainPaysButUnlocksNothingAndRecordsNoExperience()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(1, u => u.SetLevelsUnlocked(3));
+			UserModel user = GameDirector.instance.userModel;
+			int coins = user.GetCoins();
+			Match(scene, PegsToKill(scene, EnemyOf(scene, 0, 0)));
+			WinController win = WaitFor("WinPopUp(Clone)", 300).GetComponentInChildren<WinController>();
+			Assert.Equal(3, user.GetLevelsUnlocked());
+			Assert.Equal(coins + win.TotalCount, user.GetCoins());
+			Assert.Equal(5, user.GetLivesRemaining());
+			Assert.Empty(user.GetGameExperience());
+			Assert.DoesNotContain(AnalyticsLog.Events, e => e.name.StartsWith("LevelCleared"));
 		});
 	}
 }
