@@ -6,32 +6,24 @@ using Xunit;
 public class CombatTests
 {
 	/// <summary>
-	/// After a real launch (and setUp of the player's data), loads the Game scene for a Single fight
-	/// on level with the knight (hero 1), and runs until the cut scene is over and the board is filled.
+	/// A Single fight on level with every tutorial done but the armoury one (they point at board
+	/// pegs), run until the cut scene is over and the board is filled.
 	/// </summary>
 	static GameScene StartLevel(int level, System.Action<UserModel> setUp = null)
 	{
-		Host.Launch();
-		GameDirector.instance.userModel.SetLevelsUnlocked(level);
-		if(setUp != null)
-		{
-			setUp(GameDirector.instance.userModel);
-		}
-		// The tutorials point at board pegs; these fights are past them (the armoury one aside).
-		foreach(TutorialsEnum tutorial in System.Enum.GetValues(typeof(TutorialsEnum)))
-		{
-			if(tutorial != TutorialsEnum.Inventory)
+		GameScene scene = GameScene.Load(level, user => {
+			foreach(TutorialsEnum tutorial in System.Enum.GetValues(typeof(TutorialsEnum)))
 			{
-				GameDirector.instance.userModel.SetTutorialCompleted(tutorial);
+				if(tutorial != TutorialsEnum.Inventory)
+				{
+					user.SetTutorialCompleted(tutorial);
+				}
 			}
-		}
-		GameDirector.instance.currentLevel = level;
-		GameDirector.instance.currentHero = 1;
-		GameDirector.instance.playingMode = PlayingMode.Single;
-		EngineHost.SceneBuilder = GameScene.Build;
-		Application.LoadLevel("Game");
-		EngineHost.Frame();
-		GameScene scene = GameScene.Last;
+			if(setUp != null)
+			{
+				setUp(user);
+			}
+		});
 		Assert.True(EngineHost.RunUntil(() => ColumnsManager.instance.ColumnPopulationDone, 900), "the board did not fill");
 		return scene;
 	}

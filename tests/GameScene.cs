@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Unity's part for the Game scene: its objects as the scene holds them, built beside the boot
-/// objects that persist. Set EngineHost.SceneBuilder = GameScene.Build before loading "Game";
+/// objects that persist. Load starts a fight; or set EngineHost.SceneBuilder = GameScene.Build before loading "Game";
 /// it also builds the IntermediateScene that GameDirector.LoadLevel goes through from Game.
 /// </summary>
 public class GameScene
@@ -25,6 +25,28 @@ public class GameScene
 
 	public GameManager Manager { get { return GameDirector.instance.GetManager(); } }
 	public CombatManager Combat { get { return GameDirector.instance.GetManager().combatManager; } }
+
+	/// <summary>
+	/// After a real launch and setUp of the player's data (levels unlocked: level), loads the Game
+	/// scene for a Single fight on level with the knight (hero 1); the scene is built, not yet
+	/// started.
+	/// </summary>
+	public static GameScene Load(int level, System.Action<UserModel> setUp = null)
+	{
+		Host.Launch();
+		GameDirector.instance.userModel.SetLevelsUnlocked(level);
+		if(setUp != null)
+		{
+			setUp(GameDirector.instance.userModel);
+		}
+		GameDirector.instance.currentLevel = level;
+		GameDirector.instance.currentHero = 1;
+		GameDirector.instance.playingMode = PlayingMode.Single;
+		EngineHost.SceneBuilder = Build;
+		Application.LoadLevel("Game");
+		EngineHost.Frame();
+		return Last;
+	}
 
 	public static void Build(string name)
 	{
