@@ -3,8 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Unity's part for the Game scene: its objects as the scene holds them, built beside the boot
-/// objects that persist. Load starts a fight; or set EngineHost.SceneBuilder = GameScene.Build before loading "Game";
-/// it also builds the IntermediateScene that GameDirector.LoadLevel goes through from Game.
+/// objects that persist. Load starts a fight (or set EngineHost.SceneBuilder = GameScene.Build
+/// before loading "Game"); it also builds the IntermediateScene that GameDirector.LoadLevel goes
+/// through from Game.
 /// </summary>
 public class GameScene
 {
