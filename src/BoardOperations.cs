@@ -258,6 +258,9 @@ public class BoardOperations : MonoBehaviour
 	IEnumerator RefillColumns()
 	{
 		yield return new WaitForSeconds(delay);
+		if(difficultyManager.currentMoveInfo != null) {
+			difficultyManager.UpdateProbabilityOfMatches();
+		}
 		int rows = LevelStructure.instance.numberOfRows;
 		int[] missing = new int[ColumnsManager.instance.gameColumns.Length];
 		foreach(ColumnScript column in ColumnsManager.instance.gameColumns) {
@@ -285,9 +288,6 @@ public class BoardOperations : MonoBehaviour
 		}
 		specialCentres.Clear();
 		specialTypes.Clear();
-		if(difficultyManager.currentMoveInfo != null) {
-			difficultyManager.UpdateProbabilityOfMatches();
-		}
 		for(int row = rows - 1; row >= 0; row--) {
 			foreach(ColumnScript column in ColumnsManager.instance.gameColumns) {
 				if(row < missing[column.columnIndex]) {

@@ -67,11 +67,21 @@ public class BoardTests
 	/// </summary>
 	static void Move(PlayingObject peg, Direction direction)
 	{
+		Swipe(peg, direction);
+		EndTurn();
+	}
+
+	static void Swipe(PlayingObject peg, Direction direction)
+	{
 		Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board is busy");
 		FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), direction, 1f);
 		Assert.False(BoardOperations.instance.IsBoardTouchEnabled);
+	}
+
+	static void EndTurn(bool fight = true)
+	{
 		Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board did not settle");
-		Assert.True(EngineHost.RunUntil(() => SwapSpecial.callNow, 900), "the turn did not end");
+		Assert.True(!fight || EngineHost.RunUntil(() => SwapSpecial.callNow, 900), "the turn did not end");
 	}
 
 	/// <summary>
@@ -112,7 +122,9 @@ public class BoardTests
 			Assert.True(goblin.currentHealth < goblin.enemyModel.totalHealth);
 			Assert.True(hero.currentHealth < hero.heroModel.totalHealth);
 			AssertBoardSettled();
-			Assert.All(Pegs(), peg => Assert.Equal(ObjectType.None, peg.objectType));
+			// A regular level: no blocker is cast at the turn's end.
+			EngineHost.RunFrames(150);
+			Assert.DoesNotContain(Pegs(), peg => peg.objectType >= ObjectType.Disabled);
 		});
 	}
 
@@ -140,6 +152,52 @@ public class BoardTests
 			Assert.Equal(2, difficulty.invalidMovesCount);
 			BalancingKnobs knobs = GameDirector.instance.networkManager.metaManager.BalancingKnobs;
 			Assert.Equal(chance - knobs.InvalidMovePenaltyFactor * knobs.HardLevelThreshold, difficulty.currentWinningChance, 4);
+		});
+	}
+
+	static PlayingObject Peg(string cell)
+	{
+		return Peg(cell[0] - '0', cell[1] - '0');
+	}
+
+	static Direction DirectionOf(char letter)
+	{
+		return letter == 'U' ? Direction.Up : letter == 'D' ? Direction.Down : letter == 'L' ? Direction.Left : Direction.Right;
+	}
+
+	/// <summary>
+	/// A first swipe ("cell, direction") makes lines that leave the special pegs (type letter and
+	/// cell, once the columns have refilled); a second swipe bursts one and destroys exactly the
+	/// pegs at the cells given, before the swipe ("*": the universal and every peg of the colour it
+	/// was traded with).
+	/// </summary>
+	[Theory]
+	[InlineData("364526 621622 353154 612146 415536 341632 112156", "25D", "H26", "26L", "06 16 26 36 46 56 14 15")]
+	[InlineData("622116 564653 522654 153446 166313 215145 161132", "15L", "V06", "06R", "06 10 11 12 13 14 15 26 36")]
+	[InlineData("346325 614613 615322 435136 356152 611213 464611", "45L", "B35", "35D", "25 26 35 36 45 46 56")]
+	[InlineData("146546 612413 624545 511433 414256 161214 112116", "25D", "U26", "26U", "*")]
+	[InlineData("246152 445232 624314 561212 661231 632166 541256", "25R", "V26 V36", "26R", "26 36")]
+	public void LinesOfFourAndFiveLeaveSpecialPegsAndBurstingOneDestroysWhatItsTypeSays(string layout, string makeSwipe, string specials, string burstSwipe, string destroyed)
+	{
+		Host.Run(() => {
+			StartLevel(3, layout);
+			Move(Peg(makeSwipe), DirectionOf(makeSwipe[2]));
+			foreach(string special in specials.Split(' '))
+			{
+				Assert.Equal(special[0], Peg(special.Substring(1)).objectType.ToString()[0]);
+			}
+
+			List<PlayingObject> before = Pegs().ToList();
+			int colour = Peg(burstSwipe).adjacentItems[2].GetColour();
+			List<PlayingObject> expected = destroyed == "*" ? before.Where(peg => peg.GetColour() == colour || peg.objectType == ObjectType.Universal).ToList()
+				: destroyed.Split(' ').Select(Peg).ToList();
+			Swipe(Peg(burstSwipe), DirectionOf(burstSwipe[2]));
+			// The refill takes the burst pegs off the board at once, before any line the fall makes.
+			Assert.True(EngineHost.RunUntil(() => expected[0].isDestroyed, 300));
+			Assert.Equal(expected.OrderBy(peg => peg.GetInstanceID()), before.Where(peg => peg.isDestroyed).OrderBy(peg => peg.GetInstanceID()));
+			// A big burst may clear the wave, which moves on to the next one instead of ending the turn.
+			EndTurn(false);
+			AssertBoardSettled();
 		});
 	}
 }
