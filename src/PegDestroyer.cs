@@ -149,7 +149,7 @@ public class PegDestroyer : MonoBehaviour {
 				{
 					DestroyHauntedPeg ();
 				}
-				else if (playingObjects[i].objectType == ObjectType.None || playingObjects[i].objectType == ObjectType.Disabled)
+				else if (playingObjects[i].objectType == ObjectType.None || playingObjects[i].objectType == ObjectType.Disabled || playingObjects[i].objectType == ObjectType.Thugged)
 				{
 					ExplodeImmediately (playingObjects[i]);
 				}

@@ -46,6 +46,11 @@ public class BoardTests
 			LevelStructure.instance.constantOffset = 0;
 		}
 		Assert.True(EngineHost.RunUntil(() => ColumnsManager.instance.ColumnPopulationDone, 900), "the board did not fill");
+		// Enemies that a long cascade cannot kill, so that every move ends with their turn.
+		foreach(Enemy enemy in GameScene.Last.Combat.LevelWaves.SelectMany(wave => wave.Enemies))
+		{
+			enemy.currentHealth = enemy.enemyModel.totalHealth *= 100f;
+		}
 		return GameScene.Last;
 	}
 
@@ -78,10 +83,10 @@ public class BoardTests
 		Assert.False(BoardOperations.instance.IsBoardTouchEnabled);
 	}
 
-	static void EndTurn(bool fight = true)
+	static void EndTurn()
 	{
 		Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board did not settle");
-		Assert.True(!fight || EngineHost.RunUntil(() => SwapSpecial.callNow, 900), "the turn did not end");
+		Assert.True(EngineHost.RunUntil(() => SwapSpecial.callNow, 900), "the turn did not end");
 	}
 
 	/// <summary>
@@ -195,8 +200,116 @@ public class BoardTests
 			// The refill takes the burst pegs off the board at once, before any line the fall makes.
 			Assert.True(EngineHost.RunUntil(() => expected[0].isDestroyed, 300));
 			Assert.Equal(expected.OrderBy(peg => peg.GetInstanceID()), before.Where(peg => peg.isDestroyed).OrderBy(peg => peg.GetInstanceID()));
-			// A big burst may clear the wave, which moves on to the next one instead of ending the turn.
-			EndTurn(false);
+			EndTurn();
+			AssertBoardSettled();
+		});
+	}
+
+	/// <summary>
+	/// A board on level 3 whose first possible move (scanning column by column) trades (0,1) with
+	/// (0,2): the blockers aim at those pegs.
+	/// </summary>
+	const string BlockerLayout = "214251 665363 116534 661652 626563 362546 225435";
+
+	[Fact]
+	public void OnABlockingLevelTheEnemyCastsABlockerWhenTheTurnEnds()
+	{
+		Host.Run(() => {
+			string meta = Resources.Load<TextAsset>("meta").text.Replace("\"LevelType\":\"0\"", "\"LevelType\":\"1\"");
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, "meta"), meta);
+			GameScene scene = StartLevel(3, BlockerLayout);
+			Assert.Equal(LevelType.Blocking, scene.Combat.LevelWaves[0].levelType);
+			Swipe(Peg("01"), Direction.Down);
+			Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board did not settle");
+			List<PlayingObject> board = Pegs().ToList();
+			Assert.False(SwapSpecial.callNow);
+
+			Assert.True(EngineHost.RunUntil(() => SwapSpecial.callNow, 900), "the turn did not end");
+			// Disabled, haunted or thugged, or two pegs traded.
+			Assert.True(EngineHost.RunUntil(() => Pegs().Any(peg => peg.objectType >= ObjectType.Disabled) || !Pegs().SequenceEqual(board), 300));
+			Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 300));
+		});
+	}
+
+	/// <summary>
+	/// Casts a blocker, checks that it lands on the peg at target, then bursts that peg with the
+	/// swipe given.
+	/// </summary>
+	static PlayingObject BlockAndBurst(Func<BlockersManager, bool> cast, ObjectType blocked, Sprite[] sprites, string target, string swipe)
+	{
+		PlayingObject peg = Peg(target);
+		int colour = peg.GetColour();
+		Assert.True(cast(BoardOperations.instance.blockersManager));
+		Assert.True(EngineHost.RunUntil(() => peg.objectType == blocked && BoardOperations.instance.IsBoardTouchEnabled, 600));
+		Assert.Same(sprites[colour - 1], peg.transform.GetChild(0).GetComponent<SpriteRenderer>().sprite);
+		Assert.Same(peg, Peg(target));
+		Move(Peg(swipe), DirectionOf(swipe[2]));
+		Assert.True(peg.isDestroyed);
+		AssertBoardSettled();
+		return peg;
+	}
+
+	[Fact]
+	public void ADisabledPegCannotMoveAndBurstsInALineAsADisableBlocker()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(3, BlockerLayout);
+			Enemy orc = scene.Combat.LevelWaves[0].Enemies[0];
+			PlayingObject peg = Peg("02");
+			Assert.True(BoardOperations.instance.blockersManager.randomlyDisablePeg());
+			Assert.True(EngineHost.RunUntil(() => peg.objectType == ObjectType.Disabled && BoardOperations.instance.IsBoardTouchEnabled, 600));
+			FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), Direction.Up, 1f);
+			EngineHost.RunFrames(30);
+			Assert.Same(peg, Peg("02"));
+
+			BlockAndBurst(blockers => true, ObjectType.Disabled, scene.prefabs.disabledSprites, "02", "22D");
+			Assert.Contains(GameEnums.Options.BlockerBurstType.Disable, BoardOperations.instance.pegDestroyer.blockersBurstCount);
+			Assert.True(orc.currentHealth < orc.enemyModel.totalHealth);
+		});
+	}
+
+	[Fact]
+	public void AHauntedPegBurstInALineHurtsTheHero()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(3, BlockerLayout);
+			Hero hero = scene.Combat.Hero;
+			PlayingObject peg = Peg("01");
+			Assert.True(BoardOperations.instance.blockersManager.randomlyHauntPeg());
+			Assert.True(EngineHost.RunUntil(() => peg.transform.FindChild("MovesLeftHaunted(Clone)") != null, 600));
+			Assert.Equal("4", peg.transform.FindChild("MovesLeftHaunted(Clone)").GetChild(0).GetComponent<UILabel>().text);
+
+			Swipe(peg, Direction.Down);
+			float haunt = GameDirector.instance.gameConstants.HAUNT_PEG_DAMAGE * hero.heroModel.baseDamage;
+			Assert.True(EngineHost.RunUntil(() => hero.currentHealth == hero.heroModel.totalHealth - haunt, 600));
+			EndTurn();
+			Assert.True(peg.isDestroyed);
+			Assert.Contains(GameEnums.Options.BlockerBurstType.Haunt, BoardOperations.instance.pegDestroyer.blockersBurstCount);
+		});
+	}
+
+	[Fact]
+	public void AThuggedPegBurstInALineIsDefused()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(3, BlockerLayout);
+			BlockAndBurst(blockers => blockers.randomlyThugPeg(), ObjectType.Thugged, scene.prefabs.thugSprites, "02", "22D");
+		});
+	}
+
+	[Fact]
+	public void TheSwapBlockerTradesAPegOfEachHalfThatHaveMovesWithoutMakingALine()
+	{
+		Host.Run(() => {
+			StartLevel(3, BlockerLayout);
+			List<PlayingObject> board = Pegs().ToList();
+			Assert.True(BoardOperations.instance.blockersManager.randomlySwapPegs(1));
+			Assert.True(EngineHost.RunUntil(() => !Pegs().SequenceEqual(board) && BoardOperations.instance.IsBoardTouchEnabled, 600));
+			EngineHost.RunFrames(30);
+			List<PlayingObject> moved = Pegs().Where((peg, i) => peg != board[i]).ToList();
+			Assert.Equal(2, moved.Count);
+			Assert.True(moved[0].myColumnScript.columnIndex < 3 && moved[1].myColumnScript.columnIndex >= 3);
+			Assert.NotEqual(moved[0].GetColour(), moved[1].GetColour());
 			AssertBoardSettled();
 		});
 	}
