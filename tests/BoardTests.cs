@@ -14,7 +14,7 @@ using Direction = FingerGestures.SwipeDirection;
 /// </summary>
 public class BoardTests
 {
-	static GameScene StartLevel(int level, string layout = null, TutorialsEnum? tutorialLeft = null)
+	static GameScene StartLevel(int level, string layout = null, TutorialsEnum? tutorialLeft = null, Action beforeFill = null)
 	{
 		Host.Launch();
 		UserModel user = GameDirector.instance.userModel;
@@ -44,6 +44,10 @@ public class BoardTests
 				}
 			}
 			LevelStructure.instance.constantOffset = 0;
+		}
+		if(beforeFill != null)
+		{
+			beforeFill();
 		}
 		Assert.True(EngineHost.RunUntil(() => ColumnsManager.instance.ColumnPopulationDone, 900), "the board did not fill");
 		// Enemies that a long cascade cannot kill, so that every move ends with their turn.
@@ -107,6 +111,39 @@ public class BoardTests
 			}
 		}
 		Assert.DoesNotContain(Pegs(), peg => peg.CheckIfCanBrustNewlyAddedExcludeNew(BurstType.Burst3Excluded));
+	}
+
+	[Fact]
+	public void TheBoardFillsFromTheLevelFileElseRandomlyWithoutLinesAndStopsRetryingWhenLinesCannotBeAvoided()
+	{
+		// Level 2's file: colours, its columns reversed, shifted by the level's offset; its tutorial
+		// swap makes an L of five, which leaves a blast peg.
+		Host.Run(() => {
+			StartLevel(2);
+			string[] file = Resources.Load<TextAsset>("Level2").text.Split('\n');
+			for(int column = 0; column < 6; column++)
+			{
+				for(int row = 0; row < 7; row++)
+				{
+					int colour = int.Parse(file[row].Split(',')[5 - column]);
+					Assert.Equal((colour - 1 + LevelStructure.instance.constantOffset) % 6 + 1, Peg(column, row).GetColour());
+				}
+			}
+			Swipe(Peg(4, 1), Direction.Left);
+			Assert.True(EngineHost.RunUntil(() => Pegs().Any(peg => peg.objectType == ObjectType.Blast), 300));
+		});
+		Host.Run(() => {
+			StartLevel(3);
+			AssertBoardSettled();
+		});
+		// With two colours the free cell (2,2), between a pair of each, makes a line whatever it
+		// gets: the fill gives up after its tries and leaves it in one.
+		Host.Run(() => {
+			StartLevel(3, "122122 212211 110121 221212 221221 112112 112121", null,
+				() => GameScenePrefabs.instance.playingObjectPrefabs = GameScenePrefabs.instance.playingObjectPrefabs.Take(2).ToArray());
+			Assert.Equal(42, Pegs().Count());
+			Assert.True(Peg(2, 2).CheckIfCanBrustNewlyAddedExcludeNew(BurstType.Burst3Excluded));
+		});
 	}
 
 	[Fact]
