@@ -65,13 +65,18 @@ public class BootScene
 		scene.director.networkManager = scene.network;
 		scene.director.localNotificationsController = new GameObject("LocalNotificationsController").AddComponent<LocalNotificationsController>();
 		scene.director.apsalarEvents = new GameObject("ApsalarGameEvents").AddComponent<ApsalarGameEvents>();
+		scene.director.metaSceneScript = directorObject.AddComponent<MetaSceneScript>();
 		scene.director.LoadingScreen = Prefab("LoadingScreen");
 		Child(scene.director.LoadingScreen, "Logo");
 		scene.director.managerPrefabs = new GameObject[] {
-			Prefab("SingleplayManager", typeof(SingleplayManager)),
-			Prefab("MultiplayManager", typeof(MultiplayManager)),
-			Prefab("TrainingManager", typeof(TrainingManager))
+			Prefab("SingleplayManager", typeof(SingleplayManager), typeof(CombatManager)),
+			Prefab("MultiplayManager", typeof(MultiplayManager), typeof(CombatManager)),
+			Prefab("TrainingManager", typeof(TrainingManager), typeof(CombatManagerTraining))
 		};
+		foreach(GameObject manager in scene.director.managerPrefabs)
+		{
+			manager.GetComponent<GameManager>().combatManager = manager.GetComponent<CombatManager>();
+		}
 		scene.splash.button = scene.playButton;
 		scene.splash.progressBar = progress;
 		scene.splash.connect = scene.connectButton;
@@ -121,7 +126,7 @@ public class BootScene
 	}
 
 	/// <summary>
-	/// The clips the inspector holds: one per AudioClip field, one per hero in the arrays.
+	/// The clips the inspector holds: one per AudioClip field, one per hero in the arrays (four per hero in heroHurt).
 	/// </summary>
 	static void AssignClips(SoundFxManager sound)
 	{
@@ -133,7 +138,12 @@ public class BootScene
 			}
 			else if(field.FieldType == typeof(AudioClip[]))
 			{
-				field.SetValue(sound, new AudioClip[] { new AudioClip { name = field.Name + 0 }, new AudioClip { name = field.Name + 1 }, new AudioClip { name = field.Name + 2 } });
+				AudioClip[] clips = new AudioClip[field.Name == "heroHurt" ? 12 : 3];
+				for(int i = 0; i < clips.Length; i++)
+				{
+					clips[i] = new AudioClip { name = field.Name + i };
+				}
+				field.SetValue(sound, clips);
 			}
 		}
 	}

@@ -1,0 +1,353 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Direction = FingerGestures.SwipeDirection;
+
+/// <summary>
+/// The match-3 board in a real fight. The board's objects are those tests/GameScene.cs builds: its
+/// BuildBoard was filled in for these tests (column places, seven-row level structure, peg
+/// prefabs, "ScoreTip"). A layout given as rows (row 0 on top, one colour digit per column) is
+/// put where LevelStructure puts a level file's, with no colour offset.
+/// </summary>
+public class BoardTests
+{
+	static GameScene StartLevel(int level, string layout = null, TutorialsEnum? tutorialLeft = null, Action beforeFill = null)
+	{
+		Host.Launch();
+		UserModel user = GameDirector.instance.userModel;
+		foreach(TutorialsEnum tutorial in Enum.GetValues(typeof(TutorialsEnum)))
+		{
+			if(tutorial != tutorialLeft)
+			{
+				user.SetTutorialCompleted(tutorial);
+			}
+		}
+		user.SetLevelsUnlocked(level);
+		GameDirector.instance.currentLevel = level;
+		GameDirector.instance.currentHero = 1;
+		GameDirector.instance.playingMode = PlayingMode.Single;
+		EngineHost.SceneBuilder = GameScene.Build;
+		Application.LoadLevel("Game");
+		EngineHost.RunFrames(2);
+		if(layout != null)
+		{
+			string[] rows = layout.Split(' ');
+			ColumnStructure[] columns = LevelStructure.instance.GetComponentsInChildren<ColumnStructure>();
+			for(int column = 0; column < 6; column++)
+			{
+				for(int row = 0; row < 7; row++)
+				{
+					columns[column].itemAvailability[row] = rows[row][column] - '0';
+				}
+			}
+			LevelStructure.instance.constantOffset = 0;
+		}
+		if(beforeFill != null)
+		{
+			beforeFill();
+		}
+		Assert.True(EngineHost.RunUntil(() => ColumnsManager.instance.ColumnPopulationDone, 900), "the board did not fill");
+		// Enemies that a long cascade cannot kill, so that every move ends with their turn.
+		foreach(Enemy enemy in GameScene.Last.Combat.LevelWaves.SelectMany(wave => wave.Enemies))
+		{
+			enemy.currentHealth = enemy.enemyModel.totalHealth *= 100f;
+		}
+		return GameScene.Last;
+	}
+
+	static PlayingObject Peg(int column, int row)
+	{
+		return ColumnsManager.instance.PegAt(column, row);
+	}
+
+	static IEnumerable<PlayingObject> Pegs()
+	{
+		return ColumnsManager.instance.gameColumns.SelectMany(column => column.playingObjectsScriptList.Cast<PlayingObject>()).ToList();
+	}
+
+	static SwapSpecialObjects SwapSpecial { get { return SwapTwoObject.instance.GetComponent<SwapSpecialObjects>(); } }
+
+	/// <summary>
+	/// Swipes the peg as a player does, then runs until the board takes touches again and the turn
+	/// is over.
+	/// </summary>
+	static void Move(PlayingObject peg, Direction direction)
+	{
+		Swipe(peg, direction);
+		EndTurn();
+	}
+
+	static void Swipe(PlayingObject peg, Direction direction)
+	{
+		Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board is busy");
+		FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), direction, 1f);
+		Assert.False(BoardOperations.instance.IsBoardTouchEnabled);
+	}
+
+	static void EndTurn()
+	{
+		Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board did not settle");
+		Assert.True(EngineHost.RunUntil(() => SwapSpecial.callNow, 900), "the turn did not end");
+	}
+
+	/// <summary>
+	/// The board at rest: every column full, every peg in its place, no line left.
+	/// </summary>
+	static void AssertBoardSettled()
+	{
+		foreach(ColumnScript column in ColumnsManager.instance.gameColumns)
+		{
+			Assert.Equal(7, column.playingObjectsScriptList.Count);
+			for(int row = 0; row < 7; row++)
+			{
+				PlayingObject peg = Peg(column.columnIndex, row);
+				Assert.False(peg == null || peg.isDestroyed);
+				Assert.Equal(row, peg.indexInColumn);
+				Assert.Same(column, peg.myColumnScript);
+				Assert.Equal(new Vector3(column.transform.position.x, 1f - row, 0f), peg.transform.position);
+			}
+		}
+		Assert.DoesNotContain(Pegs(), peg => peg.CheckIfCanBrustNewlyAddedExcludeNew(BurstType.Burst3Excluded));
+	}
+
+	[Fact]
+	public void TheBoardFillsFromTheLevelFileElseRandomlyWithoutLinesAndStopsRetryingWhenLinesCannotBeAvoided()
+	{
+		// Level 2's file: colours, its columns reversed, shifted by the level's offset; its tutorial
+		// swap makes an L of five, which leaves a blast peg.
+		Host.Run(() => {
+			StartLevel(2);
+			string[] file = Resources.Load<TextAsset>("Level2").text.Split('\n');
+			for(int column = 0; column < 6; column++)
+			{
+				for(int row = 0; row < 7; row++)
+				{
+					int colour = int.Parse(file[row].Split(',')[5 - column]);
+					Assert.Equal((colour - 1 + LevelStructure.instance.constantOffset) % 6 + 1, Peg(column, row).GetColour());
+				}
+			}
+			Swipe(Peg(4, 1), Direction.Left);
+			Assert.True(EngineHost.RunUntil(() => Pegs().Any(peg => peg.objectType == ObjectType.Blast), 300));
+		});
+		Host.Run(() => {
+			StartLevel(3);
+			AssertBoardSettled();
+		});
+		// With two colours the free cell (2,2), between a pair of each, makes a line whatever it
+		// gets: the fill gives up after its tries and leaves it in one.
+		Host.Run(() => {
+			StartLevel(3, "122122 212211 110121 221212 221221 112112 112121", null,
+				() => GameScenePrefabs.instance.playingObjectPrefabs = GameScenePrefabs.instance.playingObjectPrefabs.Take(2).ToArray());
+			Assert.Equal(42, Pegs().Count());
+			Assert.True(Peg(2, 2).CheckIfCanBrustNewlyAddedExcludeNew(BurstType.Burst3Excluded));
+		});
+	}
+
+	[Fact]
+	public void ASwapThatMakesALineBurstsItTheHeroAttacksTheColumnsRefillAndTheTurnEnds()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(1);
+			Enemy goblin = scene.Combat.LevelWaves[0].Enemies[0];
+			Hero hero = scene.Combat.Hero;
+			// Level1's layout: the peg below (4,1) completes row 1 from column 2.
+			PlayingObject[] line = { Peg(2, 1), Peg(3, 1), Peg(4, 2) };
+			Move(Peg(4, 2), Direction.Up);
+
+			Assert.All(line, peg => Assert.True(peg.isDestroyed && peg == null));
+			Assert.Equal(3, hero.itemPoppingSequence[0][0].count);
+			Assert.Equal(ObjectType.None, hero.itemPoppingSequence[0][0].objectType);
+			Assert.Equal(1, BoardOperations.instance.difficultyManager.moves);
+			Assert.True(goblin.currentHealth < goblin.enemyModel.totalHealth);
+			Assert.True(hero.currentHealth < hero.heroModel.totalHealth);
+			AssertBoardSettled();
+			// A regular level: no blocker is cast at the turn's end.
+			EngineHost.RunFrames(150);
+			Assert.DoesNotContain(Pegs(), peg => peg.objectType >= ObjectType.Disabled);
+		});
+	}
+
+	[Fact]
+	public void ASwapThatMakesNoLineIsTradedBackAndCountedAsAnInvalidMove()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(1, null, TutorialsEnum.InvalidMoves);
+			DifficultyManager difficulty = BoardOperations.instance.difficultyManager;
+			float chance = difficulty.currentWinningChance;
+			PlayingObject first = Peg(0, 0), second = Peg(0, 1);
+			Move(first, Direction.Down);
+
+			Assert.Same(first, Peg(0, 0));
+			Assert.Same(second, Peg(0, 1));
+			AssertBoardSettled();
+			Assert.Equal(1, difficulty.invalidMovesCount);
+			Assert.Equal(chance, difficulty.currentWinningChance);
+			Assert.Equal(0, difficulty.moves);
+			Assert.Equal(scene.Combat.Hero.heroModel.totalHealth, scene.Combat.Hero.currentHealth);
+			// The turn ended without a fight: the level's invalid-move tutorial shows.
+			Assert.True(scene.master.activeSelf);
+
+			Move(Peg(0, 6), Direction.Right);
+			Assert.Equal(2, difficulty.invalidMovesCount);
+			BalancingKnobs knobs = GameDirector.instance.networkManager.metaManager.BalancingKnobs;
+			Assert.Equal(chance - knobs.InvalidMovePenaltyFactor * knobs.HardLevelThreshold, difficulty.currentWinningChance, 4);
+		});
+	}
+
+	static PlayingObject Peg(string cell)
+	{
+		return Peg(cell[0] - '0', cell[1] - '0');
+	}
+
+	static Direction DirectionOf(char letter)
+	{
+		return letter == 'U' ? Direction.Up : letter == 'D' ? Direction.Down : letter == 'L' ? Direction.Left : Direction.Right;
+	}
+
+	/// <summary>
+	/// A first swipe ("cell, direction") makes lines that leave the special pegs (type letter and
+	/// cell, once the columns have refilled); a second swipe bursts one and destroys exactly the
+	/// pegs at the cells given, before the swipe ("*": the universal and every peg of the colour it
+	/// was traded with).
+	/// </summary>
+	[Theory]
+	[InlineData("364526 621622 353154 612146 415536 341632 112156", "25D", "H26", "26L", "06 16 26 36 46 56 14 15")]
+	[InlineData("622116 564653 522654 153446 166313 215145 161132", "15L", "V06", "06R", "06 10 11 12 13 14 15 26 36")]
+	[InlineData("346325 614613 615322 435136 356152 611213 464611", "45L", "B35", "35D", "25 26 35 36 45 46 56")]
+	[InlineData("146546 612413 624545 511433 414256 161214 112116", "25D", "U26", "26U", "*")]
+	[InlineData("246152 445232 624314 561212 661231 632166 541256", "25R", "V26 V36", "26R", "26 36")]
+	public void LinesOfFourAndFiveLeaveSpecialPegsAndBurstingOneDestroysWhatItsTypeSays(string layout, string makeSwipe, string specials, string burstSwipe, string destroyed)
+	{
+		Host.Run(() => {
+			StartLevel(3, layout);
+			Move(Peg(makeSwipe), DirectionOf(makeSwipe[2]));
+			foreach(string special in specials.Split(' '))
+			{
+				Assert.Equal(special[0], Peg(special.Substring(1)).objectType.ToString()[0]);
+			}
+
+			List<PlayingObject> before = Pegs().ToList();
+			int colour = Peg(burstSwipe).adjacentItems[2].GetColour();
+			List<PlayingObject> expected = destroyed == "*" ? before.Where(peg => peg.GetColour() == colour || peg.objectType == ObjectType.Universal).ToList()
+				: destroyed.Split(' ').Select(Peg).ToList();
+			Swipe(Peg(burstSwipe), DirectionOf(burstSwipe[2]));
+			// The refill takes the burst pegs off the board at once, before any line the fall makes.
+			Assert.True(EngineHost.RunUntil(() => expected[0].isDestroyed, 300));
+			Assert.Equal(expected.OrderBy(peg => peg.GetInstanceID()), before.Where(peg => peg.isDestroyed).OrderBy(peg => peg.GetInstanceID()));
+			EndTurn();
+			AssertBoardSettled();
+		});
+	}
+
+	/// <summary>
+	/// A board on level 3 whose first possible move (scanning column by column) trades (0,1) with
+	/// (0,2): the blockers aim at those pegs.
+	/// </summary>
+	const string BlockerLayout = "214251 665363 116534 661652 626563 362546 225435";
+
+	[Fact]
+	public void OnABlockingLevelTheEnemyCastsABlockerWhenTheTurnEnds()
+	{
+		Host.Run(() => {
+			string meta = Resources.Load<TextAsset>("meta").text.Replace("\"LevelType\":\"0\"", "\"LevelType\":\"1\"");
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, "meta"), meta);
+			GameScene scene = StartLevel(3, BlockerLayout);
+			Assert.Equal(LevelType.Blocking, scene.Combat.LevelWaves[0].levelType);
+			Swipe(Peg("01"), Direction.Down);
+			Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board did not settle");
+			List<PlayingObject> board = Pegs().ToList();
+			Assert.False(SwapSpecial.callNow);
+
+			Assert.True(EngineHost.RunUntil(() => SwapSpecial.callNow, 900), "the turn did not end");
+			// Disabled, haunted or thugged, or two pegs traded.
+			Assert.True(EngineHost.RunUntil(() => Pegs().Any(peg => peg.objectType >= ObjectType.Disabled) || !Pegs().SequenceEqual(board), 300));
+			Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 300));
+		});
+	}
+
+	/// <summary>
+	/// Casts a blocker, checks that it lands on the peg at target, then bursts that peg with the
+	/// swipe given.
+	/// </summary>
+	static PlayingObject BlockAndBurst(Func<BlockersManager, bool> cast, ObjectType blocked, Sprite[] sprites, string target, string swipe)
+	{
+		PlayingObject peg = Peg(target);
+		int colour = peg.GetColour();
+		Assert.True(cast(BoardOperations.instance.blockersManager));
+		Assert.True(EngineHost.RunUntil(() => peg.objectType == blocked && BoardOperations.instance.IsBoardTouchEnabled, 600));
+		Assert.Same(sprites[colour - 1], peg.transform.GetChild(0).GetComponent<SpriteRenderer>().sprite);
+		Assert.Same(peg, Peg(target));
+		Move(Peg(swipe), DirectionOf(swipe[2]));
+		Assert.True(peg.isDestroyed);
+		AssertBoardSettled();
+		return peg;
+	}
+
+	[Fact]
+	public void ADisabledPegCannotMoveAndBurstsInALineAsADisableBlocker()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(3, BlockerLayout);
+			Enemy orc = scene.Combat.LevelWaves[0].Enemies[0];
+			PlayingObject peg = Peg("02");
+			Assert.True(BoardOperations.instance.blockersManager.randomlyDisablePeg());
+			Assert.True(EngineHost.RunUntil(() => peg.objectType == ObjectType.Disabled && BoardOperations.instance.IsBoardTouchEnabled, 600));
+			FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), Direction.Up, 1f);
+			EngineHost.RunFrames(30);
+			Assert.Same(peg, Peg("02"));
+
+			BlockAndBurst(blockers => true, ObjectType.Disabled, scene.prefabs.disabledSprites, "02", "22D");
+			Assert.Contains(GameEnums.Options.BlockerBurstType.Disable, BoardOperations.instance.pegDestroyer.blockersBurstCount);
+			Assert.True(orc.currentHealth < orc.enemyModel.totalHealth);
+		});
+	}
+
+	[Fact]
+	public void AHauntedPegBurstInALineHurtsTheHero()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(3, BlockerLayout);
+			Hero hero = scene.Combat.Hero;
+			PlayingObject peg = Peg("01");
+			Assert.True(BoardOperations.instance.blockersManager.randomlyHauntPeg());
+			Assert.True(EngineHost.RunUntil(() => peg.transform.FindChild("MovesLeftHaunted(Clone)") != null, 600));
+			Assert.Equal("4", peg.transform.FindChild("MovesLeftHaunted(Clone)").GetChild(0).GetComponent<UILabel>().text);
+
+			Swipe(peg, Direction.Down);
+			float haunt = GameDirector.instance.gameConstants.HAUNT_PEG_DAMAGE * hero.heroModel.baseDamage;
+			Assert.True(EngineHost.RunUntil(() => hero.currentHealth == hero.heroModel.totalHealth - haunt, 600));
+			EndTurn();
+			Assert.True(peg.isDestroyed);
+			Assert.Contains(GameEnums.Options.BlockerBurstType.Haunt, BoardOperations.instance.pegDestroyer.blockersBurstCount);
+		});
+	}
+
+	[Fact]
+	public void AThuggedPegBurstInALineIsDefused()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(3, BlockerLayout);
+			BlockAndBurst(blockers => blockers.randomlyThugPeg(), ObjectType.Thugged, scene.prefabs.thugSprites, "02", "22D");
+		});
+	}
+
+	[Fact]
+	public void TheSwapBlockerTradesAPegOfEachHalfThatHaveMovesWithoutMakingALine()
+	{
+		Host.Run(() => {
+			StartLevel(3, BlockerLayout);
+			List<PlayingObject> board = Pegs().ToList();
+			Assert.True(BoardOperations.instance.blockersManager.randomlySwapPegs(1));
+			Assert.True(EngineHost.RunUntil(() => !Pegs().SequenceEqual(board) && BoardOperations.instance.IsBoardTouchEnabled, 600));
+			EngineHost.RunFrames(30);
+			List<PlayingObject> moved = Pegs().Where((peg, i) => peg != board[i]).ToList();
+			Assert.Equal(2, moved.Count);
+			Assert.True(moved[0].myColumnScript.columnIndex < 3 && moved[1].myColumnScript.columnIndex >= 3);
+			Assert.NotEqual(moved[0].GetColour(), moved[1].GetColour());
+			AssertBoardSettled();
+		});
+	}
+}
