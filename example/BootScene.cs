@@ -65,7 +65,6 @@ public class BootScene
 		scene.director.networkManager = scene.network;
 		scene.director.localNotificationsController = new GameObject("LocalNotificationsController").AddComponent<LocalNotificationsController>();
 		scene.director.apsalarEvents = new GameObject("ApsalarGameEvents").AddComponent<ApsalarGameEvents>();
-		scene.director.metaSceneScript = directorObject.AddComponent<MetaSceneScript>();
 		scene.director.LoadingScreen = Prefab("LoadingScreen");
 		Child(scene.director.LoadingScreen, "Logo");
 		scene.director.managerPrefabs = new GameObject[] {
