@@ -615,8 +615,8 @@ public class SingleplayManager : GameManager {
 						}
 					}
 					GameDirector.instance.apsalarEvents.LevelCleared(attemptsCount, GameDirector.instance.userModel.GetCoins(), GameDirector.instance.userModel.GetCrystals(), swordArmorUpgrade, swordPremiumArmorUpgrade, 
-					                                                 GameDirector.instance.networkManager.metaManager.GetPercentageOfPurchasedBelowLevelInclusive(GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight()), 
-					                                                 GameDirector.instance.networkManager.metaManager.GetPercentageOfPurchasedPremiumBelowLevelInclusive(GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight()));
+					                                                 GameDirector.instance.networkManager.metaManager.GetPercentageOfPurchasedPremiumBelowLevelInclusive(GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight()), 
+					                                                 GameDirector.instance.networkManager.metaManager.GetPercentageOfPurchasedBelowLevelInclusive(GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight()));
 				}
 			}
 	}

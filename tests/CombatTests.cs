@@ -354,7 +354,9 @@ public class CombatTests
 			Assert.Equal(1, experience.totalAttempts);
 			Assert.Equal(scene.Combat.Hero.currentHealth / scene.Combat.Hero.heroModel.totalHealth, experience.meanLevelExperience);
 			Assert.Empty(user.GetCurrentLevelExperience());
-			Assert.Contains(AnalyticsLog.Events, e => e.name == "LevelCleared 1");
+			AnalyticsEvent cleared = AnalyticsLog.Of("Apsalar").Single(e => e.name == "LevelCleared 1");
+			Assert.Contains(cleared.parameters, p => p.Key == "PremiumItemsPercentage" && (string)p.Value == "PremiumItemsPercentage 0-9");
+			Assert.Contains(cleared.parameters, p => p.Key == "NormalItemsPercentage" && (string)p.Value == "NormalItemsPercentage 60-69");
 
 			win.onButtonClick();
 			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 600));
