@@ -9,7 +9,7 @@ public class CombatTests
 	/// A Single fight on level with every tutorial done but the armoury one (they point at board
 	/// pegs), run until the cut scene is over and the board is filled.
 	/// </summary>
-	static GameScene StartLevel(int level, System.Action<UserModel> setUp = null)
+	internal static GameScene StartLevel(int level, System.Action<UserModel> setUp = null)
 	{
 		GameScene scene = GameScene.Load(level, user => {
 			foreach(TutorialsEnum tutorial in System.Enum.GetValues(typeof(TutorialsEnum)))
@@ -31,7 +31,7 @@ public class CombatTests
 	/// <summary>
 	/// A match of count pegs as the board reports it, then PegDestroyer's attack entry.
 	/// </summary>
-	static void Match(GameScene scene, int count)
+	internal static void Match(GameScene scene, int count)
 	{
 		scene.Combat.Hero.itemPoppingSequence = new List<List<BurstedPegs>> { new List<BurstedPegs> { new BurstedPegs(count, ObjectType.None) } };
 		scene.Manager.totalDamage = count;

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.GUI (Unity engine immediate-mode GUI): draws nothing. Button answers false unless the host
-// pressed a button with that caption; Label is recorded; TextField echoes its text unless the host typed some.
+// pressed a button with that caption; Label and Button captions are recorded; TextField echoes its text unless the
+// host typed some.
 using System;
 using System.Collections.Generic;
 
@@ -12,10 +13,16 @@ namespace UnityEngine
 		/// <summary>The captions of every Label drawn since the last ClearRecorded/ResetState (host reads it).</summary>
 		public static readonly List<string> Labels = new List<string>();
 
+		/// <summary>The captions of every Button drawn since the last ResetState (host reads it).</summary>
+		public static readonly List<string> Buttons = new List<string>();
+
 		/// <summary>Text the next TextField call returns instead of its own (null: echo).</summary>
 		public static string typedText;
 
 		public static bool Button(Rect position, string text) {
+			Buttons.Add(text);
+			if (Buttons.Count > 1000)
+				Buttons.RemoveAt(0);
 			for (int i = 0; i < pendingPresses.Count; i++) {
 				if (text != null && text.StartsWith(pendingPresses[i], StringComparison.Ordinal)) {
 					pendingPresses.RemoveAt(i);
@@ -55,6 +62,7 @@ namespace UnityEngine
 		public static void ResetState() {
 			pendingPresses.Clear();
 			Labels.Clear();
+			Buttons.Clear();
 			typedText = null;
 		}
 	}
