@@ -98,13 +98,16 @@ public class DevToolsTests
 	/// a burst of (14 - 10) / 14 = 28.6 %.
 	/// </summary>
 	[Fact]
-	public void MetaSceneShowsTheMovesBurstAndDifficultyOfTheTypedLevelAndHomeGoesBack()
+	public void MainMenuOpensMetaSceneWhichShowsTheMovesBurstAndDifficultyOfTheTypedLevelAndHomeGoesBack()
 	{
 		Host.Run(() => {
-			GameObject meta = DevScenes.Open("MetaScene");
+			DevScenes.Open("MainMenu").SendMessage("StartMetaTest");
+			EngineHost.RunFrames(2);
+			GameObject meta = GameObject.Find("MetaScene");
 			TypeWave(1, "3.1 3.1 3.1");
 			Field("LevelNumber").value = "1";
 			Field("Difficulty").value = "0.9";
+			EngineHost.CallOnGUI();
 			Assert.Empty(GUI.Labels);
 			meta.SendMessage("GoPressed");
 
@@ -115,6 +118,134 @@ public class DevToolsTests
 			meta.SendMessage("HomePressed");
 			EngineHost.Frame();
 			Assert.Equal("MainMenu", EngineHost.LoadedLevelName);
+		});
+	}
+
+	[Fact]
+	public void MetaSceneDropsAnEmptyWaveAndShowsAgilityFromLevel11AndMageFromLevel31()
+	{
+		Host.Run(() => {
+			DevScenes.Open("MainMenu");
+			foreach(string level in new[] { "11", "31" })
+			{
+				Application.LoadLevel("MetaScene");
+				EngineHost.RunFrames(2);
+				GameObject meta = GameObject.Find("MetaScene");
+				TypeWave(2, "2.1 0 0");
+				Field("Difficulty").value = "0.5";
+				Field("LevelNumber").value = level;
+				meta.SendMessage("GoPressed");
+				string[] heroes = Shown().Split(new[] { "Agility\n\n", "Mage\n\n" }, System.StringSplitOptions.None);
+				Assert.All(heroes.Take(level == "11" ? 2 : 3), hero => Assert.Contains("Wave 1 ::: ", hero));
+				Assert.All(heroes, hero => Assert.DoesNotContain("Wave 2", hero));
+				Assert.Equal(level == "11", heroes[2] == string.Empty);
+			}
+		});
+	}
+
+	[Fact]
+	public void DifficultyManagerShowsMovesDifficultyAndLevelWhenItsTestDataIsOn()
+	{
+		Host.Run(() => {
+			GameScene scene = CombatTests.StartLevel(1);
+			DifficultyManager difficulty = BoardOperations.instance.difficultyManager;
+			EngineHost.CallOnGUI();
+			Assert.DoesNotContain(GUI.Buttons, caption => caption.StartsWith("BurstRatio"));
+
+			difficulty.showTestData = true;
+			CombatTests.Match(scene, 3);
+			Assert.True(EngineHost.RunUntil(() => difficulty.moves == 1, 600));
+			EngineHost.CallOnGUI();
+			TotalMovesInfo info = difficulty.currentMoveInfo;
+			Assert.StartsWith("BurstRatio : ", GUI.Buttons.Last());
+			Assert.EndsWith("% Moves : 1 Total Moves : " + (info.isOutbound ? "<" : "") + info.displayMoves + " \nDifficulty : " + difficulty.winningChance + " Level : 1", GUI.Buttons.Last());
+		});
+	}
+
+	[Fact]
+	public void LevelButtonShowsItsNameAndLoadsThatSceneAndBackButtonLoadsTheFirst()
+	{
+		Host.Run(() => {
+			DevScenes.Open("MainMenu");
+			GameObject button = new GameObject("6");
+			TextMesh text = BootScene.Child(button, "Text").AddComponent<TextMesh>();
+			button.AddComponent<LevelButton>();
+			EngineHost.Frame();
+			Assert.Equal("6", text.text);
+			button.SendMessage("OnMouseDown");
+			EngineHost.Frame();
+			Assert.Equal("MetaScene", EngineHost.LoadedLevelName);
+
+			new GameObject("Back").AddComponent<BackButton>().SendMessage("OnMouseDown");
+			EngineHost.Frame();
+			Assert.Equal(BootScene.Name, EngineHost.LoadedLevelName);
+		});
+	}
+
+	/// <summary>
+	/// Online, the Parse stand-in holds what KCMetaPost reads: every row of the built-in meta and
+	/// config as their classes (Parse keeps updatedAt itself), MetaData rows of versions 1.25 and
+	/// 1.04 and one Configurations row; then the tool is started.
+	/// </summary>
+	static KCMetaPost StartMetaPost(JSONObject meta)
+	{
+		Host.Launch();
+		ParseStore.Offline = false;
+		foreach(JSONObject json in new[] { meta, new JSONObject(Resources.Load<TextAsset>("config").text) })
+		{
+			for(int i = 0; i < json.Count; i++)
+			{
+				foreach(JSONObject row in json[i].list)
+				{
+					ParseStore.Seed(json.keys[i], row.keys.Where(key => key != "updatedAt").ToDictionary(key => key, key => (object)row[key].str));
+				}
+			}
+		}
+		ParseStore.Seed("MetaData", new Dictionary<string, object> { { "version", "1.25" } });
+		ParseStore.Seed("MetaData", new Dictionary<string, object> { { "version", "1.04" } });
+		ParseStore.Seed("Configurations", new Dictionary<string, object> { { "Platform", "Google" } });
+		return new GameObject("KCMetaPost").AddComponent<KCMetaPost>();
+	}
+
+	static ParseObject MetaRow(string version)
+	{
+		return ParseStore.Rows("MetaData").Single(row => (string)row["version"] == version);
+	}
+
+	[Fact]
+	public void MetaPostPublishesTheBalancingClassesToItsMetaDataVersionAndTheConfigurationClass()
+	{
+		Host.Run(() => {
+			JSONObject meta = new JSONObject(Resources.Load<TextAsset>("meta").text);
+			StartMetaPost(meta);
+			Assert.True(EngineHost.RunUntil(() => MetaRow("1.04").ContainsKey("data"), 600));
+
+			JSONObject published = new JSONObject((string)MetaRow("1.04")["data"]);
+			Assert.Equal(new[] { "Levels", "Heroes", "Enemies", "Upgrades", "InApps", "BalancingKnobs" }, published.keys);
+			Assert.All(meta.keys, name => Assert.Equal(meta[name].ToString(), published[name].ToString()));
+			Assert.False(MetaRow("1.25").ContainsKey("data"));
+
+			JSONObject config = new JSONObject((string)ParseStore.Rows("Configurations").Single()["data"]);
+			Assert.All(config["Configuration"].list, row => Assert.True(row.HasField("updatedAt")));
+			Configurations configurations = new Configurations();
+			configurations.ParseConfigurations(config);
+			Assert.Equal(3, configurations.TotalLevels);
+		});
+	}
+
+	[Fact]
+	public void MetaPostStartsOverAfterAFailedReadAndDoesNotRetryTheConfiguration()
+	{
+		Host.Run(() => {
+			StartMetaPost(new JSONObject(Resources.Load<TextAsset>("meta").text));
+			ParseStore.Offline = true;
+			// The first class is read after 5 + 1 s.
+			EngineHost.RunFrames(200);
+			ParseStore.Offline = false;
+			Assert.True(EngineHost.RunUntil(() => MetaRow("1.04").ContainsKey("data"), 900));
+			EngineHost.RunFrames(600);
+			Assert.Single(ParseStore.Calls, call => call.StartsWith("save MetaData"));
+			Assert.False(ParseStore.Rows("Configurations").Single().ContainsKey("data"));
 		});
 	}
 }
