@@ -16,22 +16,17 @@ public class BoardTests
 {
 	static GameScene StartLevel(int level, string layout = null, TutorialsEnum? tutorialLeft = null, Action beforeFill = null)
 	{
-		Host.Launch();
-		UserModel user = GameDirector.instance.userModel;
-		foreach(TutorialsEnum tutorial in Enum.GetValues(typeof(TutorialsEnum)))
-		{
-			if(tutorial != tutorialLeft)
+		GameScene.Load(level, user => {
+			foreach(TutorialsEnum tutorial in Enum.GetValues(typeof(TutorialsEnum)))
 			{
-				user.SetTutorialCompleted(tutorial);
+				if(tutorial != tutorialLeft)
+				{
+					user.SetTutorialCompleted(tutorial);
+				}
 			}
-		}
-		user.SetLevelsUnlocked(level);
-		GameDirector.instance.currentLevel = level;
-		GameDirector.instance.currentHero = 1;
-		GameDirector.instance.playingMode = PlayingMode.Single;
-		EngineHost.SceneBuilder = GameScene.Build;
-		Application.LoadLevel("Game");
-		EngineHost.RunFrames(2);
+		});
+		// A frame for LevelStructure.Start, which reads the level's file.
+		EngineHost.Frame();
 		if(layout != null)
 		{
 			string[] rows = layout.Split(' ');
