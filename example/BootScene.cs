@@ -84,7 +84,7 @@ public class BootScene
 	}
 
 	/// <summary>
-	/// The "GenericPopUp" prefab: the view with its labels, buttons and icons.
+	/// The "GenericPopUp" prefab: the view with its labels, buttons and icons, and its dark overlay.
 	/// </summary>
 	static GameObject PopupPrefab()
 	{
@@ -100,6 +100,8 @@ public class BootScene
 		view._errorIcon = Child(popup, "ErrorIcon");
 		view._messageIcon = Child(popup, "MessageIcon");
 		view._tutorialIcon = Child(popup, "TutorialIcon");
+		// The Map pulls the overlay in front of its clouds and chests when it asks to replay the training.
+		Child(Child(popup, "TransparentOverlay"), "transparentBlackOverlay");
 		view._cancelBtn.SetActive(false);
 		view._errorIcon.SetActive(false);
 		view._messageIcon.SetActive(false);

@@ -109,6 +109,8 @@ public class CutScenesController : MonoBehaviour {
 		    cutScenes[currentSceneId].GetComponent<Animator>().SetBool("FadeIn", true);
 			// Resets the new callout's inactivity count to zero.
 			callouts[currentSceneId].GetComponent<Animator>().SetInteger("TimeOut", 0);
+			StopCoroutine("UpdateTimeOutCounter");
+			StartCoroutine("UpdateTimeOutCounter");
 		}
 		else{
 			//Load game scene after displaying all the cutscenes

@@ -67,7 +67,7 @@ public class Enemy : MonoBehaviour
 	/// A melee enemy jumps to the hero and strikes, a ranged one strikes from its place. The
 	/// callback CombatManager set (HeroHurt or HeroEvaded) is sent at the hit.
 	/// </summary>
-	public void Attack()
+	public virtual void Attack()
 	{
 		if(isDead) {
 			return;
@@ -137,7 +137,7 @@ public class Enemy : MonoBehaviour
 		callbackCalled = false;
 	}
 
-	private void CallCallbackMethod()
+	protected void CallCallbackMethod()
 	{
 		if(callback != null) {
 			CallBackObject sent = callback;

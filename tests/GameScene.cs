@@ -29,10 +29,10 @@ public class GameScene
 
 	/// <summary>
 	/// After a real launch and setUp of the player's data (levels unlocked: level), loads the Game
-	/// scene for a Single fight on level with the knight (hero 1); the scene is built, not yet
-	/// started.
+	/// scene for a fight on level with the knight (hero 1), Single unless mode says otherwise; the
+	/// scene is built, not yet started.
 	/// </summary>
-	public static GameScene Load(int level, System.Action<UserModel> setUp = null)
+	public static GameScene Load(int level, System.Action<UserModel> setUp = null, PlayingMode mode = PlayingMode.Single)
 	{
 		Host.Launch();
 		GameDirector.instance.userModel.SetLevelsUnlocked(level);
@@ -42,7 +42,7 @@ public class GameScene
 		}
 		GameDirector.instance.currentLevel = level;
 		GameDirector.instance.currentHero = 1;
-		GameDirector.instance.playingMode = PlayingMode.Single;
+		GameDirector.instance.playingMode = mode;
 		EngineHost.SceneBuilder = Build;
 		Application.LoadLevel("Game");
 		EngineHost.Frame();
@@ -218,6 +218,7 @@ public class GameScene
 		prefabs.WinPopUp = WinPopup();
 		prefabs.RevivePopup = RevivePopup();
 		prefabs.ShopPopup = ShopPopup();
+		prefabs.TrainingWinPopup.AddComponent<TrainingWinController>().MainObject = prefabs.TrainingWinPopup;
 	}
 
 	static GameObject InfoPopup(string name, System.Type controller)

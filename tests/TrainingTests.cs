@@ -1,0 +1,226 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Direction = FingerGestures.SwipeDirection;
+
+/// <summary>
+/// The story cut scenes and the training level (level 0) that follows them.
+/// </summary>
+public class TrainingTests
+{
+	[Fact]
+	public void ANewPlayerSeesTheCutScenesAfterPlayAndNextStepsThroughThemToTheTraining()
+	{
+		Host.Run(() => {
+			CutScenes cut = CutScenes.Play(Host.Launch());
+			Assert.Equal("Cutscenes", EngineHost.LoadedLevelName);
+			Assert.Equal(new[] { true, false, false, false }, cut.scenes.Select(s => s.activeSelf));
+			Assert.Equal(0f, CutScenes.Alpha(cut.skip));
+
+			// The first scene's fade-in ends: its callout shows and the buttons fade in.
+			cut.scenes[0].SendMessage("CurrentSceneFadeInCompleted");
+			EngineHost.RunFrames(60);
+			Assert.True(CutScenes.Animator(cut.callouts[0]).GetBool("CalloutFadeIn"));
+			Assert.True(CutScenes.Alpha(cut.skip) >= 1f && CutScenes.Alpha(cut.next) >= 1f);
+
+			for(int i = 1; i < 4; i++)
+			{
+				cut.next.SendMessage("OnPress", true);
+				Assert.True(cut.scenes[i].activeSelf);
+				Assert.True(CutScenes.Animator(cut.scenes[i]).GetBool("FadeIn"));
+				EngineHost.RunFrames(10);
+				Assert.True(cut.scenes[i - 1] == null && cut.callouts[i - 1] == null);
+			}
+			// Next on the last scene leads a player with no level unlocked to the training.
+			cut.next.SendMessage("OnPress", true);
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Game", 300));
+			Assert.Equal(PlayingMode.Training, GameDirector.instance.playingMode);
+			Assert.IsType<TrainingManager>(GameDirector.instance.GetManager());
+		});
+	}
+
+	[Fact]
+	public void AnIdlePlayerIsMovedOnSceneBySceneAndSkipLeadsAPlayerWithLevelsToTheMapOnce()
+	{
+		Host.Run(() => {
+			CutScenes cut = CutScenes.Play(Host.Launch());
+			for(int i = 0; i < 2; i++)
+			{
+				// Each idle second counts on the callout; past 25 its Animator fades it out, then the
+				// scene, whose fade-out ends by showing the next scene.
+				EngineHost.RunFrames(30 * 27);
+				Assert.Equal(26, CutScenes.Animator(cut.callouts[i]).GetInteger("TimeOut"));
+				cut.callouts[i].SendMessage("CalloutFadeOutCompleted");
+				Assert.True(CutScenes.Animator(cut.scenes[i]).GetBool("FadeOut"));
+				cut.scenes[i].SendMessage("NextCutSceneFadeIn");
+				Assert.True(cut.scenes[i + 1].activeSelf);
+			}
+
+			GameDirector.instance.userModel.SetLevelsUnlocked(1);
+			List<string> loaded = new List<string>();
+			EngineHost.SceneBuilder = name => { loaded.Add(name); CutScenes.Build(name); };
+			cut.skip.SendMessage("OnPress", true);
+			cut.next.SendMessage("OnPress", true);
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 300));
+			Assert.Equal(new[] { "Map" }, loaded);
+		});
+	}
+
+	static PlayingObject Peg(int column, int row)
+	{
+		return ColumnsManager.instance.PegAt(column, row);
+	}
+
+	static bool Done(TutorialsEnum tutorial)
+	{
+		return GameDirector.instance.userModel.GetTutorialCompleted(tutorial);
+	}
+
+	/// <summary>
+	/// Swipes the peg as a player does, then runs until the turn is over (the board no longer greyed)
+	/// and the tip it brought, if any, has been shown and gone, or until the level is won.
+	/// </summary>
+	static void Move(PlayingObject peg, Direction direction)
+	{
+		CombatManager combat = GameDirector.instance.GetManager().combatManager;
+		Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board is busy");
+		FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), direction, 1f);
+		Assert.True(EngineHost.RunUntil(() => combat.transparentOverlay.activeSelf, 300), "the hero did not attack");
+		Assert.True(EngineHost.RunUntil(() => combat.CurrentWaveIndex == combat.LevelWaves.Count
+			|| !combat.transparentOverlay.activeSelf && !GameScene.Last.master.activeSelf, 900), "the turn did not end");
+	}
+
+	/// <summary>
+	/// Looks over the board as a player does for a swap that makes one line of count plain pegs
+	/// (with count 0, any line) and makes it.
+	/// </summary>
+	static bool MoveMaking(int count)
+	{
+		int[,] colours = new int[6, 7];
+		for(int c = 0; c < 6; c++)
+		{
+			for(int r = 0; r < 7; r++)
+			{
+				colours[c, r] = count == 0 || Peg(c, r).objectType == ObjectType.None ? Peg(c, r).GetColour() : -1 - c * 7 - r;
+			}
+		}
+		for(int c = 0; c < 6; c++)
+		{
+			for(int r = 0; r < 7; r++)
+			{
+				foreach(Direction direction in new[] { Direction.Right, Direction.Down })
+				{
+					int c2 = direction == Direction.Right ? c + 1 : c, r2 = direction == Direction.Down ? r + 1 : r;
+					if(c2 > 5 || r2 > 6)
+					{
+						continue;
+					}
+					int swapped = colours[c, r];
+					colours[c, r] = colours[c2, r2];
+					colours[c2, r2] = swapped;
+					int a = Line(colours, c, r), b = Line(colours, c2, r2);
+					colours[c2, r2] = colours[c, r];
+					colours[c, r] = swapped;
+					if(count == 0 ? System.Math.Max(a, b) >= 3 : (a == count && b < 3) || (b == count && a < 3))
+					{
+						Move(Peg(c, r), direction);
+						return true;
+					}
+				}
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// The pegs a line through (c, r) bursts: the runs of three or more along its row and column
+	/// (1 when there is none).
+	/// </summary>
+	static int Line(int[,] colours, int c, int r)
+	{
+		int across = Run(colours, c, r, 1, 0), down = Run(colours, c, r, 0, 1);
+		return (across >= 3 ? across : 1) + (down >= 3 ? down : 1) - 1;
+	}
+
+	static int Run(int[,] colours, int c, int r, int dc, int dr)
+	{
+		int run = 1;
+		for(int step = -1; step <= 1; step += 2)
+		{
+			for(int x = c + step * dc, y = r + step * dr; x >= 0 && x < 6 && y >= 0 && y < 7 && colours[x, y] == colours[c, r]; x += step * dc, y += step * dr)
+			{
+				run++;
+			}
+		}
+		return run;
+	}
+
+	[Fact]
+	public void TheTrainingPlaysItsStepsAsThePlayerMakesTheMovesItAsksForAndItsWinUnlocksLevelOneAndLeadsToTheMap()
+	{
+		Host.Run(() => {
+			// The refills are random and a board can be left with no line to make (nothing shuffles
+			// it): a seed whose boards always have one.
+			Random.seed = 1;
+			GameScene scene = GameScene.Load(0, null, PlayingMode.Training);
+			UserModel user = GameDirector.instance.userModel;
+			CombatManager combat = scene.Combat;
+			Assert.IsType<CombatManagerTraining>(combat);
+			EngineHost.Frame();
+			Enemy dummy = combat.LevelWaves[0].Enemies[0], last = combat.LevelWaves[1].Enemies[0];
+			Assert.IsType<EnemyTraining>(dummy);
+			Assert.False(scene.wavesUI.activeSelf);
+
+			// The mentor greets: a tap on the tip moves it on, Skip ends the walk and shows the board
+			// with a hand on the first swap.
+			UILabel label = scene.master.transform.FindChild("Dialog").FindChild("Label").GetComponent<UILabel>();
+			Assert.True(EngineHost.RunUntil(() => label.text.StartsWith("Greetings Knight"), 600));
+			FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(scene.master.transform.FindChild("TutorialCollider").position));
+			Assert.True(EngineHost.RunUntil(() => label.text.StartsWith("I'm your mentor"), 30));
+			scene.attach.SendMessage("OnSkip");
+			Assert.False(scene.master.activeSelf || scene.panelSkip.activeSelf);
+			Assert.True(EngineHost.RunUntil(() => GameObject.Find("hand(Clone)") != null, 600));
+
+			// Three swaps the hand shows: a line of three, one of four that leaves a line peg, and that
+			// peg burst. Each brings the mentor's tip, whose end marks its step done.
+			Move(Peg(3, 2), Direction.Up);
+			Assert.True(Done(TutorialsEnum.Match3) && !Done(TutorialsEnum.Match4));
+			Assert.True(dummy.currentHealth < dummy.enemyModel.totalHealth);
+			Move(Peg(3, 4), Direction.Down);
+			Assert.True(Done(TutorialsEnum.Match4));
+			Assert.Contains(Peg(3, 5).objectType, new[] { ObjectType.Horizontal, ObjectType.Vertical });
+			Move(Peg(3, 5), Direction.Down);
+			Assert.True(Done(TutorialsEnum.Match4Burst));
+
+			// Unaided, a line of three leaves the dummy a fifth of its health and one of four fells it:
+			// the scene moves on to the second dummy and the mentor shows its health bar.
+			Assert.True(MoveMaking(3));
+			Assert.True(Done(TutorialsEnum.Match3Reiterate));
+			Assert.Equal(dummy.enemyModel.totalHealth * 0.2f, dummy.currentHealth);
+			for(int moves = 0; !Done(TutorialsEnum.Match4Reiterate) && moves < 20; moves++)
+			{
+				Assert.True(MoveMaking(4) || MoveMaking(3));
+			}
+			Assert.True(dummy.isDead);
+			Assert.Equal(1, combat.CurrentWaveIndex);
+			Assert.True(EngineHost.RunUntil(() => Done(TutorialsEnum.Healthbar), 900));
+
+			for(int moves = 0; !last.isDead && moves < 60; moves++)
+			{
+				Assert.True(MoveMaking(0));
+			}
+			GameObject popup = null;
+			Assert.True(EngineHost.RunUntil(() => (popup = GameObject.Find("TrainingWinPopup(Clone)")) != null, 300));
+			Assert.Equal(1, user.GetLevelsUnlocked());
+			List<JSONObject> saved = new JSONObject(System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "user")))["TutorialCompleted"].list;
+			Assert.All(new[] { TutorialsEnum.Match3, TutorialsEnum.Match3Reiterate, TutorialsEnum.Match4, TutorialsEnum.Match4Reiterate, TutorialsEnum.Match4Burst, TutorialsEnum.Healthbar },
+				tutorial => Assert.Equal("True", saved[(int)tutorial].str));
+
+			EngineHost.SceneBuilder = MapScene.Build;
+			popup.SendMessage("onOKClick");
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 300));
+			Assert.Equal(PlayingMode.Single, GameDirector.instance.playingMode);
+		});
+	}
+}
