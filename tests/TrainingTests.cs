@@ -223,4 +223,65 @@ public class TrainingTests
 			Assert.Equal(PlayingMode.Single, GameDirector.instance.playingMode);
 		});
 	}
+
+	static readonly TutorialsEnum[] TrainingFlags = { TutorialsEnum.Match3, TutorialsEnum.Match3Reiterate, TutorialsEnum.Match4, TutorialsEnum.Match4Reiterate, TutorialsEnum.Match4Burst, TutorialsEnum.Healthbar };
+
+	[Fact]
+	public void LosingTheTrainingContinuesToTheMapWithLevelOneWhichSendsThePlayerBackToATrainingStartedAnew()
+	{
+		Host.Run(() => {
+			GameScene scene = GameScene.Load(0, null, PlayingMode.Training);
+			EngineHost.Frame();
+			GameDirector.instance.userModel.SetTutorialCompleted(TutorialsEnum.Match4Reiterate);
+			GameDirector.instance.userModel.SetTutorialCompleted(TutorialsEnum.RealEnemyIntro);
+			// As CombatManager does once the hero falls (the dummies do him no harm).
+			scene.Combat.HeroDied();
+			Assert.True(scene.panelLose.activeSelf);
+
+			EngineHost.SceneBuilder = CutScenes.Build;
+			scene.attach.SendMessage("OnContinue");
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 300));
+			Assert.Equal(1, GameDirector.instance.currentLevel);
+			Assert.Equal(PlayingMode.Single, GameDirector.instance.playingMode);
+			// With no level unlocked the Map takes the player back to the training, whose steps start
+			// over: its flags are reset, the others kept.
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Game", 300));
+			EngineHost.RunFrames(2);
+			Assert.IsType<TrainingManager>(GameDirector.instance.GetManager());
+			Assert.False(Done(TutorialsEnum.Match4Reiterate));
+			Assert.True(Done(TutorialsEnum.RealEnemyIntro));
+		});
+	}
+
+	[Fact]
+	public void ReplayingTheTrainingFromLevelZeroOrTheCastleAsksFirstAndYesResetsItsFlagsBeforeItLoads()
+	{
+		Host.Run(() => {
+			MapTests.OpenMap(1, 1, director => {
+				foreach(TutorialsEnum tutorial in System.Enum.GetValues(typeof(TutorialsEnum)))
+				{
+					director.userModel.SetTutorialCompleted(tutorial);
+				}
+			});
+			FingerGestures.SimulateTap(MapScene.ScreenPoint(GameObject.Find("LevelObject0Page1")));
+			EngineHost.RunFrames(10);
+			GenericPopupViewController popup = LivesScreens.Popup();
+			Assert.Equal("PLAY TUTORIAL", popup._popupTitle.text);
+			Assert.Equal(-8f, popup.transform.FindChild("TransparentOverlay").FindChild("transparentBlackOverlay").position.z);
+			popup.SendMessage("OnCancelButtonClick");
+			Assert.Null(LivesScreens.Popup());
+			Assert.All(TrainingFlags, tutorial => Assert.True(Done(tutorial)));
+
+			EngineHost.SceneBuilder = CutScenes.Build;
+			FingerGestures.SimulateTap(MapScene.ScreenPoint(GameObject.Find("castle")));
+			EngineHost.RunFrames(10);
+			LivesScreens.Popup().SendMessage("OnOkButtonClick");
+			Assert.All(TrainingFlags, tutorial => Assert.False(Done(tutorial)));
+			Assert.True(Done(TutorialsEnum.RealEnemyIntro));
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Game", 300));
+			EngineHost.RunFrames(2);
+			Assert.IsType<TrainingManager>(GameDirector.instance.GetManager());
+			Assert.Equal(1, GameDirector.instance.currentHero);
+		});
+	}
 }
