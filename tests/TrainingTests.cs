@@ -72,6 +72,8 @@ public class TrainingTests
 		return ColumnsManager.instance.PegAt(column, row);
 	}
 
+	static readonly TutorialsEnum[] TrainingFlags = { TutorialsEnum.Match3, TutorialsEnum.Match3Reiterate, TutorialsEnum.Match4, TutorialsEnum.Match4Reiterate, TutorialsEnum.Match4Burst, TutorialsEnum.Healthbar };
+
 	static bool Done(TutorialsEnum tutorial)
 	{
 		return GameDirector.instance.userModel.GetTutorialCompleted(tutorial);
@@ -214,8 +216,7 @@ public class TrainingTests
 			Assert.True(EngineHost.RunUntil(() => (popup = GameObject.Find("TrainingWinPopup(Clone)")) != null, 300));
 			Assert.Equal(1, user.GetLevelsUnlocked());
 			List<JSONObject> saved = new JSONObject(System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "user")))["TutorialCompleted"].list;
-			Assert.All(new[] { TutorialsEnum.Match3, TutorialsEnum.Match3Reiterate, TutorialsEnum.Match4, TutorialsEnum.Match4Reiterate, TutorialsEnum.Match4Burst, TutorialsEnum.Healthbar },
-				tutorial => Assert.Equal("True", saved[(int)tutorial].str));
+			Assert.All(TrainingFlags, tutorial => Assert.Equal("True", saved[(int)tutorial].str));
 
 			EngineHost.SceneBuilder = MapScene.Build;
 			popup.SendMessage("onOKClick");
@@ -223,8 +224,6 @@ public class TrainingTests
 			Assert.Equal(PlayingMode.Single, GameDirector.instance.playingMode);
 		});
 	}
-
-	static readonly TutorialsEnum[] TrainingFlags = { TutorialsEnum.Match3, TutorialsEnum.Match3Reiterate, TutorialsEnum.Match4, TutorialsEnum.Match4Reiterate, TutorialsEnum.Match4Burst, TutorialsEnum.Healthbar };
 
 	[Fact]
 	public void LosingTheTrainingContinuesToTheMapWithLevelOneWhichSendsThePlayerBackToATrainingStartedAnew()
