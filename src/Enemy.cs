@@ -41,13 +41,14 @@ public class Enemy : MonoBehaviour
 	/// <summary>
 	/// Must run after lwf is assigned. "impactPoint" (the hit of an attack) and "finished" both
 	/// send the callback; it is cleared as it is sent, so a callback set by its receiver waits for
-	/// the next event.
+	/// the next event. A finished clip goes back to idle first, so a clip the callback starts
+	/// (a ranged enemy's attack after its hurt clip) plays on.
 	/// </summary>
 	public void SetEventHandlers()
 	{
 		lwf.AddEventHandler("finished", delegate(Movie movie, Button button) {
-			CallCallbackMethod();
 			SetIdle();
+			CallCallbackMethod();
 		}, null);
 
 		lwf.AddEventHandler("impactPoint", delegate(Movie movie, Button button) {

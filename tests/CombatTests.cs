@@ -107,6 +107,27 @@ public class CombatTests
 		});
 	}
 
+	[Fact]
+	public void ARangedEnemyThatSurvivesAHitStrikesBackAndTheTurnEnds()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(3);
+			CombatManager combat = scene.Combat;
+			Enemy shaman = EnemyOf(scene, 0, 1);
+			Assert.Equal(AttackType.Ranged, shaman.enemyModel.attackType);
+			FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(shaman.transform.FindChild("Shaman").position));
+			Assert.True(EngineHost.RunUntil(() => combat.SelectedEnemyIndex == 1, 60));
+			EngineHost.RunFrames(30);
+
+			Match(scene, 3);
+			Assert.True(EngineHost.RunUntil(() => shaman.currentHealth < shaman.enemyModel.totalHealth, 300));
+			Assert.False(shaman.isDead);
+			float bothHit = EnemyOf(scene, 0, 0).enemyModel.damage + shaman.enemyModel.damage;
+			Assert.True(EngineHost.RunUntil(() => combat.Hero.currentHealth == combat.Hero.heroModel.totalHealth - bothHit, 600));
+			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 600));
+		});
+	}
+
 	/// <summary>
 	/// Gives the first wave's enemies health enough to take every spell.
 	/// </summary>
