@@ -13,7 +13,8 @@ public class GameButtonEvents : MonoBehaviour {
 	}
 
 	public void OnPause(){
-		BroadcastMessage("OnPause");
+		foreach(Transform child in transform)
+			child.BroadcastMessage("OnPause");
 	}
 
 	public void OnSkip(){

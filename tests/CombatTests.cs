@@ -281,6 +281,16 @@ public class CombatTests
 	}
 
 	[Fact]
+	public void PauseLeavesTheFightForTheMap()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(1);
+			scene.attach.SendMessage("OnPause");
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 600));
+		});
+	}
+
+	[Fact]
 	public void LosingLevelSixWithoutTheArmouryTutorialLeadsToTheInventory()
 	{
 		Host.Run(() => {
