@@ -94,28 +94,12 @@ namespace UnityEngine
 			owner.SendMessage(methodName, value);
 		}
 
-		public void SendMessage(string methodName, object value, SendMessageOptions options) {
-			owner.SendMessage(methodName, value, options);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options) {
-			owner.SendMessage(methodName, options);
-		}
-
 		public void BroadcastMessage(string methodName) {
 			owner.BroadcastMessage(methodName);
 		}
 
 		public void BroadcastMessage(string methodName, object parameter) {
 			owner.BroadcastMessage(methodName, parameter);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) {
-			owner.BroadcastMessage(methodName, parameter, options);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options) {
-			owner.BroadcastMessage(methodName, options);
 		}
 	}
 }
