@@ -57,7 +57,14 @@ public class GameManager : MonoBehaviour
 		uiAnimations = GameObject.Find("UI Root (2D)").GetComponent<GameUIAnimations>();
 		GameDirector.instance.userModel.SetLevelsUnlockedBeforeFight(GameDirector.instance.userModel.GetLevelsUnlocked());
 		// Playing a level costs a life; SingleplayManager.ShowWinScreen gives it back on a win.
+		// With none left (Try Again after a loss) the lives screen opens instead of the fight: a
+		// bought life reloads Game, closing it goes to the Map.
 		if(GameDirector.instance.playingMode == PlayingMode.Single) {
+			if(GameDirector.instance.userModel.GetLivesRemaining() <= 0) {
+				GameDirector.instance.RemoveLoadingScreen();
+				Instantiate(GameScenePrefabs.instance.AddLivesScreen, Vector3.zero, Quaternion.identity);
+				return;
+			}
 			GameDirector.instance.userModel.UpdateLivesRemaining(-1, false);
 		}
 		GameDirector.instance.RemoveLoadingScreen();

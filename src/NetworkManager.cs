@@ -59,13 +59,13 @@ public class NetworkManager : MonoBehaviour {
 		string url=string.Empty;
 		if(!GameDirector.instance.isProduction)
 		{
-			// Values are joined into the query unescaped, so a receipt holding characters such as
-			// '&', '+' or '=' reaches the server altered.
-			url = GameDirector.instance.gameConstants.INAPP_DEV_URL+"verifyInapp?userId="+userId+"&receiptData="+receipt+"&inAppType="+inAppType+"&transactionId="+transactionId;
+			// Values are escaped, so a receipt holding characters such as '&', '+' or '=' reaches the
+			// server as it is.
+			url = GameDirector.instance.gameConstants.INAPP_DEV_URL+"verifyInapp?userId="+WWW.EscapeURL(userId)+"&receiptData="+WWW.EscapeURL(receipt)+"&inAppType="+WWW.EscapeURL(inAppType)+"&transactionId="+WWW.EscapeURL(transactionId);
 		}
 		else
 		{
-			url = GameDirector.instance.gameConstants.INAPP_PROD_URL+"verifyInapp?userId="+userId+"&receiptData="+receipt+"&inAppType="+inAppType+"&transactionId="+transactionId;
+			url = GameDirector.instance.gameConstants.INAPP_PROD_URL+"verifyInapp?userId="+WWW.EscapeURL(userId)+"&receiptData="+WWW.EscapeURL(receipt)+"&inAppType="+WWW.EscapeURL(inAppType)+"&transactionId="+WWW.EscapeURL(transactionId);
 
 		}
 		request.ExecuteRequest(url,RequestType.GET, null);
@@ -122,11 +122,11 @@ public class NetworkManager : MonoBehaviour {
 		string url=string.Empty;
 		if(!GameDirector.instance.isProduction)
 		{
-			url = GameDirector.instance.gameConstants.INAPP_DEV_URL+"claimInAppPurchaseReward?userId="+userId+"&inAppType="+inAppType+"&transactionId="+transactionId;
+			url = GameDirector.instance.gameConstants.INAPP_DEV_URL+"claimInAppPurchaseReward?userId="+WWW.EscapeURL(userId)+"&inAppType="+WWW.EscapeURL(inAppType)+"&transactionId="+WWW.EscapeURL(transactionId);
 		}
 		else
 		{
-			url = GameDirector.instance.gameConstants.INAPP_PROD_URL+"claimInAppPurchaseReward?userId="+userId+"&inAppType="+inAppType+"&transactionId="+transactionId;
+			url = GameDirector.instance.gameConstants.INAPP_PROD_URL+"claimInAppPurchaseReward?userId="+WWW.EscapeURL(userId)+"&inAppType="+WWW.EscapeURL(inAppType)+"&transactionId="+WWW.EscapeURL(transactionId);
 
 		}
 		request.ExecuteRequest(url,RequestType.GET, null);

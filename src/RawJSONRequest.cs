@@ -3,8 +3,8 @@ using System.Collections;
 
 /// <summary>
 /// One HTTP request whose JSON answer goes by SendMessage to a method named with SetCallBack
-/// (NetworkManager's in-app verification). A request that fails answers no one: it is logged and
-/// its object destroyed, so a later request's callback does not find and destroy it instead.
+/// (NetworkManager's in-app verification). A request that fails is logged and answered with a status
+/// no callback accepts (-1), so the caller gets its failure answer; the callback destroys this object.
 /// </summary>
 public class RawJSONRequest : MonoBehaviour
 {
@@ -32,7 +32,9 @@ public class RawJSONRequest : MonoBehaviour
 		if(www.error != null)
 		{
 			Debug.Log("RawJSONRequest " + url + " failed: " + www.error);
-			Destroy(gameObject);
+			JSONObject failure = new JSONObject();
+			failure.AddField("status", -1);
+			callbackObject.SendMessage(callbackMethodName, failure);
 		}
 		else
 		{

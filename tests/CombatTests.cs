@@ -231,7 +231,7 @@ public class CombatTests
 	/// <summary>
 	/// A hero at its last health point makes a match; the enemies' blows kill it.
 	/// </summary>
-	static void KillHero(GameScene scene)
+	internal static void KillHero(GameScene scene)
 	{
 		Toughen(scene);
 		scene.Combat.Hero.currentHealth = 1f;

@@ -218,6 +218,7 @@ public class GameScene
 		prefabs.WinPopUp = WinPopup();
 		prefabs.RevivePopup = RevivePopup();
 		prefabs.ShopPopup = ShopPopup();
+		prefabs.AddLivesScreen = LivesScreens.AddLivesScreen();
 		prefabs.TrainingWinPopup.AddComponent<TrainingWinController>().MainObject = prefabs.TrainingWinPopup;
 	}
 

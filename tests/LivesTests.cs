@@ -97,24 +97,39 @@ public class LivesTests
 		});
 	}
 
+	/// <summary>
+	/// Loses the fight with no life left and presses Try Again: Game reloads with the lives screen and no fight.
+	/// </summary>
+	static void LoseAndTryAgain(GameScene fight)
+	{
+		CombatTests.KillHero(fight);
+		Assert.True(EngineHost.RunUntil(() => GameObject.Find("LosePopUp(Clone)") != null, 120));
+		fight.attach.SendMessage("OnTryAgain");
+		Assert.True(EngineHost.RunUntil(() => GameObject.Find("AddLivesScreen(Clone)") != null, 600));
+		Assert.Equal(0, GameDirector.instance.userModel.GetLivesRemaining());
+		Assert.Equal(0, GameScene.Last.top.transform.childCount);
+	}
+
 	[Fact]
-	public void InTheGameSceneABoughtLifeRestartsTheLevelWithoutASecondSceneLoad()
+	public void TryAgainWithNoLifeLeftOpensTheLivesScreenWhereABoughtLifePlaysTheLevelAndCloseGoesToTheMap()
 	{
 		Host.Run(() => {
-			OpenMap(user => user.UpdateLivesRemaining(-1, false));
-			GameDirector.instance.userModel.AddCrystals(50);
-			GameDirector.instance.LoadLevel("Game");
-			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Game", 200));
+			GameScene scene = CombatTests.StartLevel(2, user => { user.UpdateLivesRemaining(-4, false); user.AddCrystals(50); });
+			UserModel model = GameDirector.instance.userModel;
 			List<string> scenes = new List<string>();
-			EngineHost.SceneBuilder = name => { scenes.Add(name); MapScene.Build(name); };
-			// The lives screen as the Game scene holds it (GameScenePrefabs.AddLivesScreen).
-			UnityEngine.Object.Instantiate(LivesScreens.AddLivesScreen());
-			EngineHost.Frame();
+			EngineHost.SceneBuilder = name => { scenes.Add(name); GameScene.Build(name); };
+			LoseAndTryAgain(scene);
+			scene = GameScene.Last;
 			LivesScreens.Press("BuyALifeButton");
 			LivesScreens.Popup().SendMessage("OnOkButtonClick");
-			EngineHost.RunFrames(200);
-			Assert.Equal(new[] { "IntermediateScene", "Game" }, scenes);
-			Assert.Equal(5, GameDirector.instance.userModel.GetLivesRemaining());
+			Assert.True(EngineHost.RunUntil(() => GameScene.Last != scene && ColumnsManager.instance != null && ColumnsManager.instance.ColumnPopulationDone, 900));
+			scene = GameScene.Last;
+			Assert.Equal(new[] { 0, 0, 1 }, new[] { model.GetLivesRemaining(), model.GetCrystals(), scene.top.transform.childCount });
+			Assert.Equal(new[] { "IntermediateScene", "Game", "IntermediateScene", "Game" }, scenes);
+
+			LoseAndTryAgain(scene);
+			LivesScreens.Press("LivesCloseButton");
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 600));
 		});
 	}
 }

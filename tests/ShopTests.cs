@@ -221,20 +221,29 @@ public class ShopTests
 		return hud;
 	}
 
+	/// <summary>
+	/// The server's requests as "path transactionId".
+	/// </summary>
+	static IEnumerable<string> Calls(InAppServer server)
+	{
+		return server.Requests.Select(r => r.Substring(1, r.IndexOf('?') - 1) + " " + r.Substring(r.LastIndexOf('=') + 1));
+	}
+
 	[Fact]
 	public void APaidCrystalPackIsVerifiedAndConsumedByTheServerAndCreditedOnce()
 	{
 		Host.Run(() => {
 			using InAppServer server = new InAppServer();
 			MapHUDController hud = OpenShopAgainst(server);
-			StoreBilling.MakeNextPurchaseSucceed("receipt1");
+			StoreBilling.MakeNextPurchaseSucceed("QmFzZTY0+/w==");
 			BuyCrystals();
 			Assert.True(Wait(() => GameDirector.instance.userModel.GetCrystals() > 0));
 			Assert.Equal("50 Crystals have been added to your account.", Answer("HURRAY!"));
 			string user = "userId=" + GameDirector.instance.networkManager.metaManager.deviceId;
+			// As the server reads the query: the receipt arrives unchanged.
 			Assert.Equal(new[] {
-				"/verifyInapp?" + user + "&receiptData=receipt1&inAppType=Crystals&transactionId=TEST-1",
-				"/claimInAppPurchaseReward?" + user + "&inAppType=Crystals&transactionId=TEST-1" }, server.Requests);
+				"/verifyInapp?" + user + "&receiptData=QmFzZTY0+/w==&inAppType=Crystals&transactionId=TEST-1",
+				"/claimInAppPurchaseReward?" + user + "&inAppType=Crystals&transactionId=TEST-1" }, server.Requests.Select(WebUtility.UrlDecode));
 			Assert.Equal(new[] { "50", "50" }, new[] { hud.crystalsLabel.text, Saved()["Crystals"].str });
 			Assert.Empty(Utility.GetLocalTransactions());
 
@@ -263,8 +272,7 @@ public class ShopTests
 			StoreBilling.MakeNextPurchaseSucceed("receipt2");
 			BuyCrystals();
 			Assert.True(Wait(() => Utility.GetLocalTransactions().Count == 0));
-			Assert.Equal(new[] { "verifyInapp TEST-1", "verifyInapp TEST-1", "claimInAppPurchaseReward TEST-1", "verifyInapp TEST-2" },
-				server.Requests.Select(r => r.Substring(1, r.IndexOf('?') - 1) + " " + r.Substring(r.LastIndexOf('=') + 1)));
+			Assert.Equal(new[] { "verifyInapp TEST-1", "verifyInapp TEST-1", "claimInAppPurchaseReward TEST-1", "verifyInapp TEST-2" }, Calls(server));
 			Assert.Equal(50, user.GetCrystals());
 			Assert.Equal(new[] { "HURRAY!", "PURCHASE REJECTED" }, EngineHost.SceneObjects.Where(g => g.name == "GenericPopUp(Clone)" && g.activeSelf)
 				.Select(g => g.GetComponent<GenericPopupViewController>()._popupTitle.text));
@@ -272,19 +280,31 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void WithTheServerUnreachableAPaidPurchaseStaysSavedAndNothingIsCredited()
+	public void APurchaseTheServerCannotBeReachedForIsPendingAndCreditedBeforeTheNextOneOnceItIsBack()
 	{
 		Host.Run(() => {
-			InAppServer server = new InAppServer();
-			server.Dispose();
-			OpenShopAgainst(server);
+			InAppServer closed = new InAppServer();
+			closed.Dispose();
+			OpenShopAgainst(closed);
+			UserModel user = GameDirector.instance.userModel;
 			StoreBilling.MakeNextPurchaseSucceed("receipt1");
 			BuyCrystals();
-			Assert.NotNull(GameObject.Find("VerifyInAppRequest"));
-			Assert.True(Wait(() => GameObject.Find("VerifyInAppRequest") == null));
-			Assert.Equal(0, GameDirector.instance.userModel.GetCrystals());
+			Assert.True(Wait(() => GameObject.Find("GenericPopUp(Clone)") != null));
+			Answer("PURCHASE PENDING");
+			EngineHost.Frame();
+			Assert.Null(GameObject.Find("VerifyInAppRequest"));
+			Assert.Equal(0, user.GetCrystals());
 			Assert.Single(Utility.GetLocalTransactions());
-			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+
+			using InAppServer server = new InAppServer();
+			GameDirector.instance.gameConstants.INAPP_DEV_URL = server.Url;
+			StoreBilling.MakeNextPurchaseSucceed("receipt2");
+			BuyCrystals();
+			Assert.True(Wait(() => Utility.GetLocalTransactions().Count == 0));
+			Assert.Equal(new[] { "verifyInapp TEST-1", "claimInAppPurchaseReward TEST-1", "verifyInapp TEST-2", "claimInAppPurchaseReward TEST-2" }, Calls(server));
+			Assert.Equal(100, user.GetCrystals());
+			Assert.Equal(new[] { "HURRAY!", "HURRAY!" }, EngineHost.SceneObjects.Where(g => g.name == "GenericPopUp(Clone)" && g.activeSelf)
+				.Select(g => g.GetComponent<GenericPopupViewController>()._popupTitle.text));
 		});
 	}
 
