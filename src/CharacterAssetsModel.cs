@@ -45,9 +45,8 @@ public class CharacterAssetsModel
 		obj.AddField("Version", this.version.ToString());
 		obj.AddField("GameVersion", this.gameVersion.ToString());
 		obj.AddField("AssetMeta", this.assetMeta.ToString());
-		// ModifiedDate is written under that key but read back from updatedAt, so this output does
-		// not restore the date.
-		obj.AddField("ModifiedDate", this.modifiedDate.ToString());
+		// Written under updatedAt, the key PopulateCharacterAssetsModel reads it back from.
+		obj.AddField("updatedAt", this.modifiedDate.ToString());
 		
 		return obj;
 	}

@@ -272,7 +272,11 @@ public class FacebookController : MonoBehaviour {
 			GameDirector.instance.userModel.SaveJson();
 		}
 
-		if(connectFacebook){
+		if(connectFacebook && ParseUser.CurrentUser == null){
+			// Still no Parse user (offline): answered a frame later, as the callers expect.
+			yield return null;
+			ErrorResponseHandler("Unable to connect. Check your internet connection.");
+		}else if(connectFacebook){
 			SynchronizeFB(target,callbackMethod);
 		}else{
 			Debug.Log("Moving on from User State");
@@ -392,6 +396,8 @@ public class FacebookController : MonoBehaviour {
 		}else{
 			// login with parse
 			
+			_target = target;
+			_callbackMethod = callbackMethod;
 			LoadUserState(true,target,callbackMethod);
 		}
 	}

@@ -354,9 +354,9 @@ public class GameDirector : MonoBehaviour
 	public void SchedualeRateUsPopup()
 	{
 		int Rated = PlayerPrefs.GetInt(instance.gameConstants.RATE_US_POPUP,0);
-		if (Rated == 0) {
+		if (Rated == 0 && !IsInvoking("ShowRateUsPopup")) {
 			// RateusPopupTime is in minutes; Invoke takes seconds, so a value of 3 fires after 180
-			// seconds. Nothing is scheduled once the flag is nonzero.
+			// seconds. Nothing is scheduled once the flag is nonzero or while one is pending.
 			Invoke("ShowRateUsPopup",instance.configurations.RateusPopupTime*60);
 		}
 	}

@@ -411,7 +411,7 @@ public class MapController : MonoBehaviour
 
 	public void TreasureBoxTapped( GameObject TreasureBoxObject)
 	{
-		Vector2 treasureboxPosition = new Vector2 (TreasureBoxObject.transform.localPosition.x, TreasureBoxObject.transform.localPosition.y);
+		Vector2 treasureboxPosition = TreasureBoxObject.GetComponent<WobbleAfterInterval> ().position;
 		Debug.Log ("Treasure tapped");
 		int randomCrystalCount = 1;
 		if(Utility.GetTrueWithProbability(10)){

@@ -1,4 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Parse;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +29,86 @@ public class BootTests
 			Assert.False(scene.progressBar.activeSelf);
 			Assert.True(scene.connectButton.activeSelf);
 		});
+	}
+
+	[Fact]
+	public void AnOnlineLaunchTakesTheHeroesAndEnemiesUpdatedAfterTheGameVersionFromTheServer()
+	{
+		Host.Run(() => {
+			using ContentServer server = new ContentServer();
+			string[] files = { "AgilityHero", "StrengthHero", "MageHero", "Goblin", "Orc", "Shaman" };
+			float[] ids = { 0f, 1f, 2f, 1.1f, 2.1f, 3.1f };
+			for(int i = 0; i < files.Length; i++)
+			{
+				server.Files["/" + files[i]] = Resources.Load<TextAsset>(files[i] + "Android.unity3d").bytes;
+				ParseStore.Seed("CharacterAssets", new Dictionary<string, object> {
+					{ "Id", ids[i] }, { "CharacterType", i < 3 ? "Hero" : "Enemy" }, { "FileName", files[i] }, { "AssetMeta", "{}" },
+					{ "GameVersion", "1.25" }, { "Version", "2" }, { "AssetBundleAndroid", new ParseFile(files[i], new Uri(server.Url + files[i])) } });
+			}
+			// The rows are saved now, after the game version's update time (2015-06-01).
+			ParseStore.Offline = false;
+			BootScene scene = BootScene.Build();
+			Assert.True(ShopTests.Wait(() => scene.playButton.activeSelf));
+			Assert.Equal(files.Select(f => "/" + f).OrderBy(f => f), server.Requests.OrderBy(f => f));
+			Assert.All(scene.network.metaManager.Heroes, h => Assert.NotNull(h.assetBundle));
+			Assert.All(scene.network.metaManager.Enemies, e => Assert.NotNull(e.assetBundle));
+		});
+	}
+
+	/// <summary>
+	/// The content server on a free loopback port: answers each path with its file's bytes and records the paths asked for.
+	/// </summary>
+	sealed class ContentServer : IDisposable
+	{
+		readonly HttpListener listener = new HttpListener();
+		readonly List<string> requests = new List<string>();
+		public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+		public readonly string Url;
+
+		public ContentServer()
+		{
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+			probe.Stop();
+			listener.Prefixes.Add(Url);
+			listener.Start();
+			Task.Run(Serve);
+		}
+
+		public List<string> Requests
+		{
+			get { lock(requests) return requests.ToList(); }
+		}
+
+		async Task Serve()
+		{
+			while(true)
+			{
+				HttpListenerContext context;
+				try
+				{
+					context = await listener.GetContextAsync();
+				}
+				catch(Exception)
+				{
+					return;
+				}
+				string path = context.Request.Url.AbsolutePath;
+				lock(requests)
+				{
+					requests.Add(path);
+				}
+				byte[] body = Files[path];
+				context.Response.OutputStream.Write(body, 0, body.Length);
+				context.Response.Close();
+			}
+		}
+
+		public void Dispose()
+		{
+			listener.Close();
+		}
 	}
 
 	[Fact]

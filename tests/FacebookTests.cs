@@ -191,6 +191,26 @@ public class FacebookTests
 	}
 
 	[Fact]
+	public void ConnectingFromTheMapWithTheServerOutOfReachSaysSoAndTheMapGoesOn()
+	{
+		Host.Run(() => {
+			MapController map = MapTests.OpenMap(1, 1);
+			LivesScreens.Press("FacebookButton");
+			LivesScreens.Popup().SendMessage("OnOkButtonClick");
+			EngineHost.Frame();
+			Assert.Equal("CANNOT CONNECT", Title());
+			Assert.Equal("Unable to connect. Check your internet connection.", LivesScreens.Popup()._popupMessage.text);
+			Assert.Null(ParseUser.CurrentUser);
+
+			LivesScreens.Popup().SendMessage("OnOkButtonClick");
+			Assert.Null(LivesScreens.Popup());
+			EngineHost.RunFrames(30);
+			Assert.Equal("Map", EngineHost.LoadedLevelName);
+			Assert.True(map.IsMapTouchEnabled);
+		});
+	}
+
+	[Fact]
 	public void ConnectingFromTheWinScreenShowsACancelledLoginAndThenConnects()
 	{
 		Host.Run(() => {

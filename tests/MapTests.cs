@@ -184,6 +184,30 @@ public class MapTests
 	}
 
 	[Fact]
+	public void AChestTappedWhileItHopsRemovesItsOwnEntryAndTheOtherChestIsThereOnTheNextVisit()
+	{
+		Host.Run(() => {
+			OpenMap(3, 3, director => {
+				director.userModel.SetTreasureBoxPosition(-2f, -3.5f);
+				director.userModel.SetTreasureBoxPage(2);
+				director.userModel.SetTreasureBoxPosition(2f, 1f);
+				director.userModel.SetTreasureBoxPage(2);
+			});
+			GameObject chest = GameObject.Find("TreasureBox21-7");
+			// Tapped while its hop lifts it above its rest y of 1.
+			Assert.True(EngineHost.RunUntil(() => chest.transform.localPosition.y > 1.05f, 200));
+
+			FingerGestures.SimulateTap(MapScene.ScreenPoint(chest));
+			Assert.True(EngineHost.RunUntil(() => chest == null, 150));
+			Assert.Equal(new Vector2(-2f, -3.5f), GameDirector.instance.userModel.GetTreasureBoxPosition(0));
+			GameDirector.instance.LoadLevel("Map");
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map" && !GameDirector.instance.LoadingScreenInFront, 300));
+			Assert.NotNull(GameObject.Find("TreasureBox-2-3.5-7"));
+			Assert.Null(GameObject.Find("TreasureBox21-7"));
+		});
+	}
+
+	[Fact]
 	public void ChestsArePlacedNearTheCurrentLevelOnlyWithinTheDailyLimit()
 	{
 		Host.Run(() => {
@@ -242,6 +266,22 @@ public class MapTests
 			Assert.Equal(new[] { GameDirector.instance.gameConstants.PLAYSTORE_RATE_URL }, Application.OpenedURLs);
 			Assert.Equal(1, PlayerPrefs.GetInt("GameRated"));
 			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+		});
+	}
+
+	[Fact]
+	public void APlayerWhoRatedIsNotAskedAgainAfterAFightAndBackOnTheMap()
+	{
+		Host.Run(() => {
+			OpenMap(1, 1, director => director.configurations.RateusPopupTime = 0.05f);
+			// The popup's time comes during the fight, and the Map schedules it again on the way back.
+			GameDirector.instance.LoadLevel("Game");
+			EngineHost.RunFrames(100);
+			GameDirector.instance.LoadLevel("Map");
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map" && !GameDirector.instance.LoadingScreenInFront, 300));
+			RateUsPopupAfterItsTime().SendMessage("OnOkButtonClick");
+			Assert.Equal(1, PlayerPrefs.GetInt("GameRated"));
+			Assert.Null(RateUsPopupAfterItsTime());
 		});
 	}
 

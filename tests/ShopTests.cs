@@ -198,7 +198,7 @@ public class ShopTests
 	/// <summary>
 	/// Runs frames, a little real time apart, until done (the in-app server answers on other threads); false after 10 s.
 	/// </summary>
-	static bool Wait(Func<bool> done)
+	public static bool Wait(Func<bool> done)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
 		while(!done())
