@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -58,56 +55,13 @@ public class BootTests
 	/// <summary>
 	/// The content server on a free loopback port: answers each path with its file's bytes and records the paths asked for.
 	/// </summary>
-	sealed class ContentServer : IDisposable
+	sealed class ContentServer : LoopbackServer
 	{
-		readonly HttpListener listener = new HttpListener();
-		readonly List<string> requests = new List<string>();
 		public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
-		public readonly string Url;
 
-		public ContentServer()
+		protected override byte[] Answer(Uri url)
 		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-			probe.Stop();
-			listener.Prefixes.Add(Url);
-			listener.Start();
-			Task.Run(Serve);
-		}
-
-		public List<string> Requests
-		{
-			get { lock(requests) return requests.ToList(); }
-		}
-
-		async Task Serve()
-		{
-			while(true)
-			{
-				HttpListenerContext context;
-				try
-				{
-					context = await listener.GetContextAsync();
-				}
-				catch(Exception)
-				{
-					return;
-				}
-				string path = context.Request.Url.AbsolutePath;
-				lock(requests)
-				{
-					requests.Add(path);
-				}
-				byte[] body = Files[path];
-				context.Response.OutputStream.Write(body, 0, body.Length);
-				context.Response.Close();
-			}
-		}
-
-		public void Dispose()
-		{
-			listener.Close();
+			return Files[url.AbsolutePath];
 		}
 	}
 

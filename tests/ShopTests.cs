@@ -4,10 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -312,62 +310,15 @@ public class ShopTests
 	/// The in-app server on a free loopback port: answers each request with {"status":n}, n the next of the statuses
 	/// queued for its path (2000 when none is left), and records the requests' paths and queries.
 	/// </summary>
-	sealed class InAppServer : IDisposable
+	sealed class InAppServer : LoopbackServer
 	{
-		readonly HttpListener listener = new HttpListener();
-		readonly List<string> requests = new List<string>();
 		public readonly Dictionary<string, Queue<int>> Statuses = new Dictionary<string, Queue<int>>();
-		public readonly string Url;
 
-		public InAppServer()
+		protected override byte[] Answer(Uri url)
 		{
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-			probe.Stop();
-			listener.Prefixes.Add(Url);
-			listener.Start();
-			Task.Run(Serve);
-		}
-
-		public List<string> Requests
-		{
-			get { lock(requests) return requests.ToList(); }
-		}
-
-		async Task Serve()
-		{
-			while(true)
-			{
-				HttpListenerContext context;
-				try
-				{
-					context = await listener.GetContextAsync();
-				}
-				catch(Exception)
-				{
-					return;
-				}
-				int status = 2000;
-				lock(requests)
-				{
-					requests.Add(context.Request.Url.PathAndQuery);
-					Queue<int> queued;
-					if(Statuses.TryGetValue(context.Request.Url.AbsolutePath.Trim('/'), out queued) && queued.Count > 0)
-					{
-						status = queued.Dequeue();
-					}
-				}
-				byte[] body = Encoding.UTF8.GetBytes("{\"status\":" + status + "}");
-				context.Response.ContentType = "application/json";
-				context.Response.OutputStream.Write(body, 0, body.Length);
-				context.Response.Close();
-			}
-		}
-
-		public void Dispose()
-		{
-			listener.Close();
+			Queue<int> queued;
+			int status = Statuses.TryGetValue(url.AbsolutePath.Trim('/'), out queued) && queued.Count > 0 ? queued.Dequeue() : 2000;
+			return Encoding.UTF8.GetBytes("{\"status\":" + status + "}");
 		}
 	}
 }
