@@ -41,12 +41,12 @@ public class DevToolsTests
 	{
 		Host.Run(() => {
 			GameObject menu = DevScenes.Open("MainMenu");
-			foreach(string typed in new[] { "", "0", "9" })
+			foreach(string typed in new[] { "", "0", "32" })
 			{
 				Field("LevelInput").value = typed;
 				menu.SendMessage("StartSelectedLevel");
-				Assert.Equal(typed == "9" ? PlayingMode.Single : PlayingMode.Training, GameDirector.instance.playingMode);
-				Assert.Equal(typed == "9" ? GameDirector.instance.configurations.TotalLevels : 0, GameDirector.instance.currentLevel);
+				Assert.Equal(typed == "32" ? PlayingMode.Single : PlayingMode.Training, GameDirector.instance.playingMode);
+				Assert.Equal(typed == "32" ? GameDirector.instance.configurations.TotalLevels : 0, GameDirector.instance.currentLevel);
 			}
 		});
 	}
@@ -229,7 +229,7 @@ public class DevToolsTests
 			Assert.All(config["Configuration"].list, row => Assert.True(row.HasField("updatedAt")));
 			Configurations configurations = new Configurations();
 			configurations.ParseConfigurations(config);
-			Assert.Equal(3, configurations.TotalLevels);
+			Assert.Equal(31, configurations.TotalLevels);
 		});
 	}
 

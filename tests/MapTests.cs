@@ -222,6 +222,31 @@ public class MapTests
 		});
 	}
 
+	[Fact]
+	public void APlayerWhoWonLevelThirtyIsToldTheMageJoinedAndFightsLevelThirtyOneWithHer()
+	{
+		Host.Run(() => {
+			OpenMap(31, 30, director => director.currentLevel = 30);
+			WinExtController popup = GameObject.Find("WinPopUpExtended(Clone)").GetComponent<WinExtController>();
+			Assert.Equal(new[] { "HERO UNLOCKED", "Mage", "-30" }, new[] { popup.Title.text, popup.Item2Name.text, popup.ItemUnlocked2.spriteName });
+			GameObject.Find("InventoryButton").SendMessage("OnPress", true);
+			Assert.True(EngineHost.RunUntil(() => GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight() == 31, 600));
+
+			FingerGestures.SimulateTap(MapScene.ScreenPoint(GameObject.Find("LevelObject31Page4")));
+			EngineHost.RunFrames(60);
+			KCLevelSelectionController level = GameObject.Find("HeroSelectionScreen(Clone)").GetComponentInChildren<KCLevelSelectionController>();
+			FingerGestures.RaiseFingerSwipe(0, MapScene.ScreenPoint(GameObject.Find("AnimationWarriorCollider")), FingerGestures.SwipeDirection.Left, 500);
+			EngineHost.RunFrames(20);
+			Assert.Equal("Mage", level.WarriorName.text);
+			EngineHost.SceneBuilder = name => { if(name == "Game") GameScene.Build(name); else MapScene.Build(name); };
+			GameObject.Find("FightButton").SendMessage("OnPress", true);
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Game", 100));
+			Assert.Equal(31, GameDirector.instance.currentLevel);
+			Assert.True(EngineHost.RunUntil(() => ColumnsManager.instance.ColumnPopulationDone, 900), "the board did not fill");
+			Assert.Equal("Mage", GameScene.Last.Combat.Hero.heroModel.heroName);
+		});
+	}
+
 	static GameObject RateUsPopupAfterItsTime()
 	{
 		GameObject popup = null;
