@@ -253,7 +253,8 @@ public class BoardOperations : MonoBehaviour
 
 	/// <summary>
 	/// The burst pegs go and those above fall; a special peg takes the place of each match centre;
-	/// new pegs fall in from above. Then the lines the fall made burst, or the move ends.
+	/// new pegs fall in from above. Then the lines the fall made burst, or the move ends, the board
+	/// recoloured first if no swap on it makes a line.
 	/// </summary>
 	IEnumerator RefillColumns()
 	{
@@ -299,8 +300,48 @@ public class BoardOperations : MonoBehaviour
 		SoundFxManager.instance.PlaySound(SoundFxManager.instance.pegFalls);
 		yield return new WaitForSeconds(GameDirector.instance.gameConstants.OBJECT_FALLING_DURATION);
 		if(!BurstMatches(null, null)) {
+			RecolourUntilMove();
 			StartCoroutine(EndMove());
 		}
+	}
+
+	/// <summary>
+	/// While no swap makes a line, every plain peg is replaced by one of a new colour, picked as the
+	/// first fill picks it (ColumnsManager.FreeColour), tried at most TRIES_TO_REMOVE_MATCHES times.
+	/// </summary>
+	public void RecolourUntilMove()
+	{
+		for(int tries = 0; tries < GameDirector.instance.gameConstants.TRIES_TO_REMOVE_MATCHES && !HasMove(); tries++) {
+			foreach(ColumnScript column in ColumnsManager.instance.gameColumns) {
+				for(int row = 0; row < column.playingObjectsScriptList.Count; row++) {
+					PlayingObject peg = (PlayingObject)column.playingObjectsScriptList[row];
+					if(peg.objectType == ObjectType.None) {
+						Destroy(peg.gameObject);
+						ColumnsManager.instance.AddPeg(ObjectType.None, ColumnsManager.instance.FreeColour(column.columnIndex, row), column, row, row);
+					}
+				}
+			}
+			AssignNeighboursForSwap();
+		}
+	}
+
+	/// <summary>
+	/// True when some peg, traded with a neighbour, stands in a line of three (as
+	/// PlayingObject.CheckIfInSomeMatch finds it, without setting the blockers' targets).
+	/// </summary>
+	bool HasMove()
+	{
+		foreach(ColumnScript column in ColumnsManager.instance.gameColumns) {
+			foreach(PlayingObject peg in column.playingObjectsScriptList) {
+				foreach(PlayingObject other in peg.adjacentItems) {
+					if(other != null && peg.objectType != ObjectType.Disabled && other.objectType != ObjectType.Disabled
+						&& PlayingObject.MakesLine(peg.GetColour(), other.myColumnScript.columnIndex, other.indexInColumn, peg, other)) {
+						return true;
+					}
+				}
+			}
+		}
+		return false;
 	}
 
 	/// <summary>

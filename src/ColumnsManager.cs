@@ -34,9 +34,8 @@ public class ColumnsManager : MonoBehaviour
 
 	/// <summary>
 	/// Fills every row of every column. A level that LevelStructure read from a file fixes the
-	/// colour of each cell it gives (shifted by its constantOffset); other cells get a colour that
-	/// makes no line of three with the pegs already placed, tried at most TRIES_TO_REMOVE_MATCHES
-	/// times.
+	/// colour of each cell it gives (shifted by its constantOffset); other cells get FreeColour's.
+	/// Once the pegs have fallen, a board with no move left is recoloured before touch is given.
 	/// </summary>
 	IEnumerator PopulateColumns()
 	{
@@ -47,18 +46,30 @@ public class ColumnsManager : MonoBehaviour
 				if(colour > 0) {
 					colour = (colour - 1 + LevelStructure.instance.constantOffset) % colours + 1;
 				} else {
-					colour = Random.Range(1, colours + 1);
-					for(int tries = 0; tries < GameDirector.instance.gameConstants.TRIES_TO_REMOVE_MATCHES && PlayingObject.MakesLine(colour, column.columnIndex, row, null, null); tries++) {
-						colour = Random.Range(1, colours + 1);
-					}
+					colour = FreeColour(column.columnIndex, row);
 				}
 				DropPeg(AddPeg(ObjectType.None, colour, column, row, row - LevelStructure.instance.numberOfRows), row);
 			}
 		}
 		BoardOperations.instance.AssignNeighboursForSwap();
 		yield return new WaitForSeconds(GameDirector.instance.gameConstants.OBJECT_FALLING_DURATION);
+		BoardOperations.instance.RecolourUntilMove();
 		ColumnPopulationDone = true;
 		BoardOperations.instance.IsBoardTouchEnabled = true;
+	}
+
+	/// <summary>
+	/// A random colour that makes no line of three with the pegs around the cell, tried at most
+	/// TRIES_TO_REMOVE_MATCHES times.
+	/// </summary>
+	public int FreeColour(int column, int row)
+	{
+		int colours = GameScenePrefabs.instance.playingObjectPrefabs.Length;
+		int colour = Random.Range(1, colours + 1);
+		for(int tries = 0; tries < GameDirector.instance.gameConstants.TRIES_TO_REMOVE_MATCHES && PlayingObject.MakesLine(colour, column, row, null, null); tries++) {
+			colour = Random.Range(1, colours + 1);
+		}
+		return colour;
 	}
 
 	/// <summary>

@@ -142,6 +142,32 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void ABoardWithNoMoveLeftByTheFirstFillOrARefillIsRecolouredUntilItHasOneAndTheFightCanBeWon()
+	{
+		// A layout in which no swap makes a line: its pegs take new colours before the board is given.
+		Host.Run(() => {
+			string layout = "123456 456123 123456 456123 123456 456123 123456";
+			StartLevel(3, layout);
+			Assert.Contains(Pegs(), peg => peg.GetColour() != layout.Split(' ')[peg.indexInColumn][peg.myColumnScript.columnIndex] - '0');
+			Assert.True(TrainingTests.MoveMaking(0));
+		});
+		// With this seed a refill on level 3's second wave leaves no line to make: pegs leave the
+		// board without bursting.
+		Host.Run(() => {
+			UnityEngine.Random.seed = 13;
+			CombatManager combat = CombatTests.StartLevel(3).Combat;
+			bool recoloured = false;
+			while(combat.CurrentWaveIndex < combat.LevelWaves.Count)
+			{
+				List<PlayingObject> before = Pegs().ToList();
+				Assert.True(TrainingTests.MoveMaking(0), "no line to make");
+				recoloured |= before.Any(peg => peg == null && !peg.isBurstEffectPlayed);
+			}
+			Assert.True(recoloured);
+		});
+	}
+
+	[Fact]
 	public void ASwapThatMakesALineBurstsItTheHeroAttacksTheColumnsRefillAndTheTurnEnds()
 	{
 		Host.Run(() => {

@@ -97,7 +97,7 @@ public class TrainingTests
 	/// Looks over the board as a player does for a swap that makes one line of count plain pegs
 	/// (with count 0, any line) and makes it.
 	/// </summary>
-	static bool MoveMaking(int count)
+	internal static bool MoveMaking(int count)
 	{
 		int[,] colours = new int[6, 7];
 		for(int c = 0; c < 6; c++)
@@ -162,8 +162,8 @@ public class TrainingTests
 	public void TheTrainingPlaysItsStepsAsThePlayerMakesTheMovesItAsksForAndItsWinUnlocksLevelOneAndLeadsToTheMap()
 	{
 		Host.Run(() => {
-			// The refills are random and a board can be left with no line to make (nothing shuffles
-			// it): a seed whose boards always have one.
+			// The refills are random: a seed whose boards offer the plain lines of three and four that
+			// the steps below look for.
 			Random.seed = 1;
 			GameScene scene = GameScene.Load(0, null, PlayingMode.Training);
 			UserModel user = GameDirector.instance.userModel;
