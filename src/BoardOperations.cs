@@ -376,7 +376,8 @@ public class BoardOperations : MonoBehaviour
 	/// <summary>
 	/// Ends the board's part of a move: PegDestroyer makes the hero attack with what burst. With
 	/// nothing to attack with it lets the turn go on at once (SwapSpecialObjects.callNow), and the
-	/// turn ends here; otherwise it ends after the enemies hit back (CombatManager).
+	/// turn ends here; otherwise it ends after the enemies hit back (CombatManager), or once the
+	/// next wave is in place. Touch stays off until then.
 	/// </summary>
 	IEnumerator EndMove()
 	{
@@ -384,7 +385,6 @@ public class BoardOperations : MonoBehaviour
 		SwapSpecialObjects swapSpecial = SwapTwoObject.instance.GetComponent<SwapSpecialObjects>();
 		swapSpecial.callNow = false;
 		yield return StartCoroutine(pegDestroyer.HeroAttack());
-		IsBoardTouchEnabled = true;
 		if(swapSpecial.callNow) {
 			GameDirector.instance.GetManager().TurnComplete();
 			TurnComplete();
@@ -392,12 +392,14 @@ public class BoardOperations : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The end of a turn. On a blocking or boss wave the enemy casts one blocker of a kind picked at
-	/// random, unless the wave has just changed (BlockersAddingPermission, cleared by
-	/// CombatManager.MoveToNextWave, holds it back once).
+	/// The end of a turn: the board takes touches again. On a blocking or boss wave the enemy casts
+	/// one blocker of a kind picked at random (which holds touch back until it is cast), unless the
+	/// wave has just changed (BlockersAddingPermission, cleared by CombatManager.MoveToNextWave,
+	/// holds it back once).
 	/// </summary>
 	public void TurnComplete()
 	{
+		IsBoardTouchEnabled = true;
 		CombatManager combat = GameDirector.instance.GetManager().combatManager;
 		if(blockersManager.BlockersAddingPermission && combat.CurrentWaveIndex < combat.LevelWaves.Count && combat.LevelWaves[combat.CurrentWaveIndex].levelType != LevelType.Regular) {
 			switch(Random.Range(0, 4)) {

@@ -520,6 +520,7 @@ public class CombatManager : MonoBehaviour
         }
         BoardOperations.instance.difficultyManager.MakeLinearManagingCurves();
         HideGreyoutBoard();
+        BoardOperations.instance.IsBoardTouchEnabled = true;
         int i1;
         // Selects the first living enemy of the new wave. If all are dead, the index equals the
         // enemy count.

@@ -25,6 +25,7 @@ public class CombatManagerTraining : CombatManager
 			CalculateTestData ();
 			CalculateStunsAndMisses ();
 			BoardOperations.instance.blockersManager.updateBlockers ();
+			BoardOperations.instance.IsBoardTouchEnabled = true;
 			GameDirector.instance.GetManager ().TurnComplete ();
 		}		
 	}

@@ -151,6 +151,7 @@ public class RevivePopUpController : MonoBehaviour {
 		GameDirector.instance.GetManager().combatManager.Hero.SetIdle();
 		
 		GameDirector.instance.GetManager().combatManager.transparentOverlay.SetActive(false);
+		BoardOperations.instance.IsBoardTouchEnabled = true;
 		
 		DestroyScreen();
 		

@@ -192,6 +192,27 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void ASwipeWhileTheEnemiesHitBackIsIgnored()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(1);
+			Enemy goblin = scene.Combat.LevelWaves[0].Enemies[0];
+			DifficultyManager difficulty = BoardOperations.instance.difficultyManager;
+			// Level1's line; then, while the goblin strikes back, a swipe that, taken, would count as a
+			// move or an invalid move.
+			Swipe(Peg(4, 2), Direction.Up);
+			Assert.True(EngineHost.RunUntil(() => goblin.lwf.CurrentClip == "Attack", 600));
+			PlayingObject peg = Peg(0, 0);
+			FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), Direction.Down, 1f);
+			EndTurn();
+			EngineHost.RunFrames(60);
+			Assert.Same(peg, Peg(0, 0));
+			Assert.Equal(1, difficulty.moves);
+			Assert.Equal(0, difficulty.invalidMovesCount);
+		});
+	}
+
+	[Fact]
 	public void ASwapThatMakesNoLineIsTradedBackAndCountedAsAnInvalidMove()
 	{
 		Host.Run(() => {
@@ -278,7 +299,7 @@ public class BoardTests
 			GameScene scene = StartLevel(3, BlockerLayout);
 			Assert.Equal(LevelType.Blocking, scene.Combat.LevelWaves[0].levelType);
 			Swipe(Peg("01"), Direction.Down);
-			Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board did not settle");
+			Assert.True(EngineHost.RunUntil(() => scene.Combat.transparentOverlay.activeSelf, 900), "the hero did not attack");
 			List<PlayingObject> board = Pegs().ToList();
 			Assert.False(SwapSpecial.callNow);
 

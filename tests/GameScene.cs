@@ -182,6 +182,10 @@ public class GameScene
 		}
 		prefabs.transparentOverlay = BootScene.Prefab("TransparentOverlay", typeof(OverlayAlphaAnimation));
 		BootScene.Child(prefabs.transparentOverlay, "Sprite").AddComponent<SpriteRenderer>();
+		// The greyout's collider lies over the board (the overlay stands at GREYOUT_COLLIDER_POS).
+		BoxCollider2D greyout = prefabs.transparentOverlay.AddComponent<BoxCollider2D>();
+		greyout.center = new Vector2(-0.22f, -5.8f);
+		greyout.size = new Vector2(6f, 7f);
 		prefabs.enemyStats = InfoPopup("CharacterInfoPopUp", typeof(PopUpController));
 		prefabs.HeroInfoPopup = InfoPopup("HeroInfoPopUp", typeof(HeroPopUpController));
 

@@ -226,6 +226,35 @@ public class TrainingTests
 	}
 
 	[Fact]
+	public void ASwipeWhileTheSceneMovesOnToTheSecondDummyIsIgnored()
+	{
+		Host.Run(() => {
+			GameScene scene = GameScene.Load(0, null, PlayingMode.Training);
+			CombatManager combat = scene.Combat;
+			DifficultyManager difficulty = BoardOperations.instance.difficultyManager;
+			EngineHost.Frame();
+			scene.attach.SendMessage("OnSkip");
+			Assert.True(EngineHost.RunUntil(() => GameObject.Find("hand(Clone)") != null, 600));
+			// A dummy at its last health point falls to the first swap the hand shows.
+			combat.LevelWaves[0].Enemies[0].currentHealth = 1f;
+			FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(Peg(3, 2).transform.position), Direction.Up, 1f);
+			Assert.True(EngineHost.RunUntil(() => combat.CurrentWaveIndex == 1, 300));
+
+			// Late in the scroll, the swipe that the hand shows next.
+			EngineHost.RunFrames(90);
+			Assert.True(combat.transparentOverlay.activeSelf);
+			PlayingObject peg = Peg(3, 4);
+			FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), Direction.Down, 1f);
+			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 300));
+			EngineHost.RunFrames(150);
+			Assert.Same(peg, Peg(3, 4));
+			Assert.Equal(1, difficulty.moves);
+			Assert.Equal(0, difficulty.invalidMovesCount);
+			Assert.True(BoardOperations.instance.IsBoardTouchEnabled);
+		});
+	}
+
+	[Fact]
 	public void LosingTheTrainingContinuesToTheMapWithLevelOneWhichSendsThePlayerBackToATrainingStartedAnew()
 	{
 		Host.Run(() => {
