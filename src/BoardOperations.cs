@@ -253,7 +253,8 @@ public class BoardOperations : MonoBehaviour
 
 	/// <summary>
 	/// The burst pegs go and those above fall; a special peg takes the place of each match centre;
-	/// new pegs fall in from above. Then the lines the fall made burst, or the move ends.
+	/// new pegs fall in from above. Then the lines the fall made burst, or the move ends, the board
+	/// recoloured first if no swap on it makes a line.
 	/// </summary>
 	IEnumerator RefillColumns()
 	{
@@ -299,8 +300,48 @@ public class BoardOperations : MonoBehaviour
 		SoundFxManager.instance.PlaySound(SoundFxManager.instance.pegFalls);
 		yield return new WaitForSeconds(GameDirector.instance.gameConstants.OBJECT_FALLING_DURATION);
 		if(!BurstMatches(null, null)) {
+			RecolourUntilMove();
 			StartCoroutine(EndMove());
 		}
+	}
+
+	/// <summary>
+	/// While no swap makes a line, every plain peg is replaced by one of a new colour, picked as the
+	/// first fill picks it (ColumnsManager.FreeColour), tried at most TRIES_TO_REMOVE_MATCHES times.
+	/// </summary>
+	public void RecolourUntilMove()
+	{
+		for(int tries = 0; tries < GameDirector.instance.gameConstants.TRIES_TO_REMOVE_MATCHES && !HasMove(); tries++) {
+			foreach(ColumnScript column in ColumnsManager.instance.gameColumns) {
+				for(int row = 0; row < column.playingObjectsScriptList.Count; row++) {
+					PlayingObject peg = (PlayingObject)column.playingObjectsScriptList[row];
+					if(peg.objectType == ObjectType.None) {
+						Destroy(peg.gameObject);
+						ColumnsManager.instance.AddPeg(ObjectType.None, ColumnsManager.instance.FreeColour(column.columnIndex, row), column, row, row);
+					}
+				}
+			}
+			AssignNeighboursForSwap();
+		}
+	}
+
+	/// <summary>
+	/// True when some peg, traded with a neighbour, stands in a line of three (as
+	/// PlayingObject.CheckIfInSomeMatch finds it, without setting the blockers' targets).
+	/// </summary>
+	bool HasMove()
+	{
+		foreach(ColumnScript column in ColumnsManager.instance.gameColumns) {
+			foreach(PlayingObject peg in column.playingObjectsScriptList) {
+				foreach(PlayingObject other in peg.adjacentItems) {
+					if(other != null && peg.objectType != ObjectType.Disabled && other.objectType != ObjectType.Disabled
+						&& PlayingObject.MakesLine(peg.GetColour(), other.myColumnScript.columnIndex, other.indexInColumn, peg, other)) {
+						return true;
+					}
+				}
+			}
+		}
+		return false;
 	}
 
 	/// <summary>
@@ -335,7 +376,8 @@ public class BoardOperations : MonoBehaviour
 	/// <summary>
 	/// Ends the board's part of a move: PegDestroyer makes the hero attack with what burst. With
 	/// nothing to attack with it lets the turn go on at once (SwapSpecialObjects.callNow), and the
-	/// turn ends here; otherwise it ends after the enemies hit back (CombatManager).
+	/// turn ends here; otherwise it ends after the enemies hit back (CombatManager), or once the
+	/// next wave is in place. Touch stays off until then.
 	/// </summary>
 	IEnumerator EndMove()
 	{
@@ -343,7 +385,6 @@ public class BoardOperations : MonoBehaviour
 		SwapSpecialObjects swapSpecial = SwapTwoObject.instance.GetComponent<SwapSpecialObjects>();
 		swapSpecial.callNow = false;
 		yield return StartCoroutine(pegDestroyer.HeroAttack());
-		IsBoardTouchEnabled = true;
 		if(swapSpecial.callNow) {
 			GameDirector.instance.GetManager().TurnComplete();
 			TurnComplete();
@@ -351,12 +392,14 @@ public class BoardOperations : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The end of a turn. On a blocking or boss wave the enemy casts one blocker of a kind picked at
-	/// random, unless the wave has just changed (BlockersAddingPermission, cleared by
-	/// CombatManager.MoveToNextWave, holds it back once).
+	/// The end of a turn: the board takes touches again. On a blocking or boss wave the enemy casts
+	/// one blocker of a kind picked at random (which holds touch back until it is cast), unless the
+	/// wave has just changed (BlockersAddingPermission, cleared by CombatManager.MoveToNextWave,
+	/// holds it back once).
 	/// </summary>
 	public void TurnComplete()
 	{
+		IsBoardTouchEnabled = true;
 		CombatManager combat = GameDirector.instance.GetManager().combatManager;
 		if(blockersManager.BlockersAddingPermission && combat.CurrentWaveIndex < combat.LevelWaves.Count && combat.LevelWaves[combat.CurrentWaveIndex].levelType != LevelType.Regular) {
 			switch(Random.Range(0, 4)) {

@@ -142,6 +142,32 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void ABoardWithNoMoveLeftByTheFirstFillOrARefillIsRecolouredUntilItHasOneAndTheFightCanBeWon()
+	{
+		// A layout in which no swap makes a line: its pegs take new colours before the board is given.
+		Host.Run(() => {
+			string layout = "123456 456123 123456 456123 123456 456123 123456";
+			StartLevel(3, layout);
+			Assert.Contains(Pegs(), peg => peg.GetColour() != layout.Split(' ')[peg.indexInColumn][peg.myColumnScript.columnIndex] - '0');
+			Assert.True(TrainingTests.MoveMaking(0));
+		});
+		// With this seed a refill on level 3's second wave leaves no line to make: pegs leave the
+		// board without bursting.
+		Host.Run(() => {
+			UnityEngine.Random.seed = 13;
+			CombatManager combat = CombatTests.StartLevel(3).Combat;
+			bool recoloured = false;
+			while(combat.CurrentWaveIndex < combat.LevelWaves.Count)
+			{
+				List<PlayingObject> before = Pegs().ToList();
+				Assert.True(TrainingTests.MoveMaking(0), "no line to make");
+				recoloured |= before.Any(peg => peg == null && !peg.isBurstEffectPlayed);
+			}
+			Assert.True(recoloured);
+		});
+	}
+
+	[Fact]
 	public void ASwapThatMakesALineBurstsItTheHeroAttacksTheColumnsRefillAndTheTurnEnds()
 	{
 		Host.Run(() => {
@@ -162,6 +188,27 @@ public class BoardTests
 			// A regular level: no blocker is cast at the turn's end.
 			EngineHost.RunFrames(150);
 			Assert.DoesNotContain(Pegs(), peg => peg.objectType >= ObjectType.Disabled);
+		});
+	}
+
+	[Fact]
+	public void ASwipeWhileTheEnemiesHitBackIsIgnored()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(1);
+			Enemy goblin = scene.Combat.LevelWaves[0].Enemies[0];
+			DifficultyManager difficulty = BoardOperations.instance.difficultyManager;
+			// Level1's line; then, while the goblin strikes back, a swipe that, taken, would count as a
+			// move or an invalid move.
+			Swipe(Peg(4, 2), Direction.Up);
+			Assert.True(EngineHost.RunUntil(() => goblin.lwf.CurrentClip == "Attack", 600));
+			PlayingObject peg = Peg(0, 0);
+			FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), Direction.Down, 1f);
+			EndTurn();
+			EngineHost.RunFrames(60);
+			Assert.Same(peg, Peg(0, 0));
+			Assert.Equal(1, difficulty.moves);
+			Assert.Equal(0, difficulty.invalidMovesCount);
 		});
 	}
 
@@ -252,7 +299,7 @@ public class BoardTests
 			GameScene scene = StartLevel(3, BlockerLayout);
 			Assert.Equal(LevelType.Blocking, scene.Combat.LevelWaves[0].levelType);
 			Swipe(Peg("01"), Direction.Down);
-			Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board did not settle");
+			Assert.True(EngineHost.RunUntil(() => scene.Combat.transparentOverlay.activeSelf, 900), "the hero did not attack");
 			List<PlayingObject> board = Pegs().ToList();
 			Assert.False(SwapSpecial.callNow);
 

@@ -97,7 +97,7 @@ public class TrainingTests
 	/// Looks over the board as a player does for a swap that makes one line of count plain pegs
 	/// (with count 0, any line) and makes it.
 	/// </summary>
-	static bool MoveMaking(int count)
+	internal static bool MoveMaking(int count)
 	{
 		int[,] colours = new int[6, 7];
 		for(int c = 0; c < 6; c++)
@@ -162,8 +162,8 @@ public class TrainingTests
 	public void TheTrainingPlaysItsStepsAsThePlayerMakesTheMovesItAsksForAndItsWinUnlocksLevelOneAndLeadsToTheMap()
 	{
 		Host.Run(() => {
-			// The refills are random and a board can be left with no line to make (nothing shuffles
-			// it): a seed whose boards always have one.
+			// The refills are random: a seed whose boards offer the plain lines of three and four that
+			// the steps below look for.
 			Random.seed = 1;
 			GameScene scene = GameScene.Load(0, null, PlayingMode.Training);
 			UserModel user = GameDirector.instance.userModel;
@@ -222,6 +222,35 @@ public class TrainingTests
 			popup.SendMessage("onOKClick");
 			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 300));
 			Assert.Equal(PlayingMode.Single, GameDirector.instance.playingMode);
+		});
+	}
+
+	[Fact]
+	public void ASwipeWhileTheSceneMovesOnToTheSecondDummyIsIgnored()
+	{
+		Host.Run(() => {
+			GameScene scene = GameScene.Load(0, null, PlayingMode.Training);
+			CombatManager combat = scene.Combat;
+			DifficultyManager difficulty = BoardOperations.instance.difficultyManager;
+			EngineHost.Frame();
+			scene.attach.SendMessage("OnSkip");
+			Assert.True(EngineHost.RunUntil(() => GameObject.Find("hand(Clone)") != null, 600));
+			// A dummy at its last health point falls to the first swap the hand shows.
+			combat.LevelWaves[0].Enemies[0].currentHealth = 1f;
+			FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(Peg(3, 2).transform.position), Direction.Up, 1f);
+			Assert.True(EngineHost.RunUntil(() => combat.CurrentWaveIndex == 1, 300));
+
+			// Late in the scroll, the swipe that the hand shows next.
+			EngineHost.RunFrames(90);
+			Assert.True(combat.transparentOverlay.activeSelf);
+			PlayingObject peg = Peg(3, 4);
+			FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), Direction.Down, 1f);
+			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 300));
+			EngineHost.RunFrames(150);
+			Assert.Same(peg, Peg(3, 4));
+			Assert.Equal(1, difficulty.moves);
+			Assert.Equal(0, difficulty.invalidMovesCount);
+			Assert.True(BoardOperations.instance.IsBoardTouchEnabled);
 		});
 	}
 
