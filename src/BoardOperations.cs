@@ -194,7 +194,8 @@ public class BoardOperations : MonoBehaviour
 	/// Hands a batch, its pegs' burstBy set, to PegDestroyer. With spread, the pegs that its special
 	/// pegs burst join it (their row, their column, the eight around a blast), so that
 	/// PegDestroyer's sweeps find them. The hero's popping sequence takes the batch in, counted by
-	/// what burst each peg.
+	/// what burst each peg. Without spread (two special pegs traded) the batch is no blow: it shows
+	/// no score and stays out of the sequence, as the power the pair summons hurts the enemies.
 	/// </summary>
 	public void BurstBatch(List<PlayingObject> batch, PlayingObject centre, bool spread)
 	{
@@ -215,12 +216,14 @@ public class BoardOperations : MonoBehaviour
 			}
 		}
 		Hero hero = GameDirector.instance.GetManager().combatManager.Hero;
-		hero.itemPoppingSequence.Add(bursted);
+		if(spread) {
+			hero.itemPoppingSequence.Add(bursted);
+		}
 		hero.numberOfItemsPoppedInCascade = batch.Count;
 		hero.lastNoOfItemsPopped += batch.Count;
 		pegDestroyer.playingObjectsToDestroy = batch;
 		pegDestroyer.centerOfBurst = centre;
-		pegDestroyer.destroyThisBatch(true);
+		pegDestroyer.destroyThisBatch(spread);
 	}
 
 	List<PlayingObject> Covered(PlayingObject peg)

@@ -36,14 +36,16 @@ public class ColumnsManager : MonoBehaviour
 	/// Fills every row of every column. A level that LevelStructure read from a file fixes the
 	/// colour of each cell it gives (shifted by its constantOffset); other cells get a colour that
 	/// makes no line of three with the pegs already placed, tried at most TRIES_TO_REMOVE_MATCHES
-	/// times.
+	/// times. A cell's tens digit, when given, is the ObjectType of a special peg there and its ones
+	/// digit the colour: 13 is a horizontal peg of colour 3, 20 a vertical one of any colour.
 	/// </summary>
 	IEnumerator PopulateColumns()
 	{
 		int colours = GameScenePrefabs.instance.playingObjectPrefabs.Length;
 		for(int row = 0; row < LevelStructure.instance.numberOfRows; row++) {
 			foreach(ColumnScript column in gameColumns) {
-				int colour = LevelStructure.instance.columnStructures[column.columnIndex].itemAvailability[row];
+				int cell = LevelStructure.instance.columnStructures[column.columnIndex].itemAvailability[row];
+				int colour = cell % 10;
 				if(colour > 0) {
 					colour = (colour - 1 + LevelStructure.instance.constantOffset) % colours + 1;
 				} else {
@@ -52,7 +54,7 @@ public class ColumnsManager : MonoBehaviour
 						colour = Random.Range(1, colours + 1);
 					}
 				}
-				DropPeg(AddPeg(ObjectType.None, colour, column, row, row - LevelStructure.instance.numberOfRows), row);
+				DropPeg(AddPeg((ObjectType)(cell / 10), colour, column, row, row - LevelStructure.instance.numberOfRows), row);
 			}
 		}
 		BoardOperations.instance.AssignNeighboursForSwap();

@@ -237,6 +237,77 @@ public class BoardTests
 		});
 	}
 
+	[Fact]
+	public void OnLevelThreeTheMentorPointsAtTwoLinePegsWhoseSwapCastsLightningBoltAndItsTipMarksTheTutorialDone()
+	{
+		Host.Run(() => {
+			// A seed whose refill after the pair makes no line: the hero would attack first, and the
+			// bolt's tip shows only while no move has been fought.
+			UnityEngine.Random.seed = 1;
+			GameScene scene = StartLevel(3, null, TutorialsEnum.LightningBolt);
+			UILabel mentor = scene.master.transform.FindChild("Dialog").FindChild("Label").GetComponent<UILabel>();
+			Assert.True(EngineHost.RunUntil(() => mentor.text == "You can match two special pegs to summon magical powers.", 300));
+			GameObject hand = null;
+			Assert.True(EngineHost.RunUntil(() => (hand = GameObject.Find("hand(Clone)")) != null, 600));
+			PlayingObject first = Peg(3, 2), second = Peg(2, 2);
+			Assert.Equal(first.transform.position, hand.transform.position);
+			Assert.True(EngineHost.RunUntil(() => hand.transform.position == second.transform.position, 60));
+			Assert.All(new[] { first, second }, peg => Assert.Contains(peg.objectType, new[] { ObjectType.Horizontal, ObjectType.Vertical }));
+
+			Enemy orc = scene.Combat.LevelWaves[0].Enemies[0], shaman = scene.Combat.LevelWaves[0].Enemies[1];
+			Move(first, Direction.Left);
+			Assert.True(first.isDestroyed && second.isDestroyed);
+			Assert.True(EngineHost.RunUntil(() => mentor.text == "Try other combinations for powerful effects.", 600));
+			BalancingKnobs knobs = GameDirector.instance.networkManager.metaManager.BalancingKnobs;
+			Assert.Equal(orc.enemyModel.totalHealth - CombatTests.SpellHit(scene, knobs.LightningBoltDamage, orc), orc.currentHealth, 2);
+			Assert.Equal(shaman.enemyModel.totalHealth, shaman.currentHealth);
+			Assert.Equal(0, BoardOperations.instance.difficultyManager.moves);
+			Assert.True(EngineHost.RunUntil(() => !scene.master.activeSelf, 300));
+			List<JSONObject> saved = new JSONObject(File.ReadAllText(Path.Combine(Application.persistentDataPath, "user")))["TutorialCompleted"].list;
+			Assert.Equal("True", saved[(int)TutorialsEnum.LightningBolt].str);
+		});
+	}
+
+	/// <summary>
+	/// A board with no line where bursting (2,2) and (3,2) lets no line fall, and the two new pegs
+	/// make one only in one colour of 36; (5,5) and (5,6) have the same colour.
+	/// </summary>
+	const string PairLayout = "346442 553634 341334 324116 542312 414553 241243";
+
+	/// <summary>
+	/// Makes the layout's cells given special pegs of the type and of their colour, as a level file
+	/// does.
+	/// </summary>
+	static Action Specials(ObjectType type, params string[] cells)
+	{
+		return () => {
+			foreach(string cell in cells)
+			{
+				LevelStructure.instance.GetComponentsInChildren<ColumnStructure>()[cell[0] - '0'].itemAvailability[cell[1] - '0'] += 10 * (int)type;
+			}
+		};
+	}
+
+	[Fact]
+	public void TwoBlastPegsTradedSummonWildBoarsThatHurtEveryEnemyOnceWhileTheLaterTurnsCastNothing()
+	{
+		Host.Run(() => {
+			// A seed whose new pegs miss PairLayout's one colour that makes a line.
+			UnityEngine.Random.seed = 1;
+			GameScene scene = StartLevel(3, PairLayout, null, Specials(ObjectType.Blast, "22", "32"));
+			List<Enemy> enemies = scene.Combat.LevelWaves[0].Enemies;
+			Move(Peg(3, 2), Direction.Left);
+			Assert.True(EngineHost.RunUntil(() => enemies.All(enemy => enemy.currentHealth < enemy.enemyModel.totalHealth), 600));
+			BalancingKnobs knobs = GameDirector.instance.networkManager.metaManager.BalancingKnobs;
+			Assert.All(enemies, enemy => Assert.Equal(enemy.enemyModel.totalHealth - CombatTests.SpellHit(scene, knobs.BoarsDamage, enemy), enemy.currentHealth, 2));
+
+			// Two pegs of one colour traded: no line, and the turn ends with nothing cast.
+			Move(Peg(5, 5), Direction.Down);
+			EngineHost.RunFrames(300);
+			Assert.All(enemies, enemy => Assert.Equal(enemy.enemyModel.totalHealth - CombatTests.SpellHit(scene, knobs.BoarsDamage, enemy), enemy.currentHealth, 2));
+		});
+	}
+
 	/// <summary>
 	/// A board on level 3 whose first possible move (scanning column by column) trades (0,1) with
 	/// (0,2): the blockers aim at those pegs.

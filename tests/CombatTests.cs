@@ -139,7 +139,7 @@ public class CombatTests
 		}
 	}
 
-	static float SpellHit(GameScene scene, float knob, Enemy enemy)
+	internal static float SpellHit(GameScene scene, float knob, Enemy enemy)
 	{
 		Hero hero = scene.Combat.Hero;
 		return knob * hero.heroModel.baseDamage * GameDirector.instance.gameConstants.DAMAGE_MULTIPLIERS[(int)hero.heroModel.heroType, (int)enemy.enemyModel.enemyType];
@@ -167,14 +167,6 @@ public class CombatTests
 			Cast(scene, combat.MegaStrike);
 			Assert.Equal(1000f - SpellHit(scene, knobs.MegaStrikeDamage, goblin), goblin.currentHealth, 2);
 			Assert.Equal(1000f, orc.currentHealth);
-			Cast(scene, combat.LightningBolt);
-			Assert.Equal(1000f - SpellHit(scene, knobs.MegaStrikeDamage + knobs.LightningBoltDamage, goblin), goblin.currentHealth, 2);
-			Assert.Equal(1000f, orc.currentHealth);
-
-			goblin.currentHealth = 1000f;
-			Cast(scene, combat.WildBoars);
-			Assert.Equal(1000f - SpellHit(scene, knobs.BoarsDamage, goblin), goblin.currentHealth, 2);
-			Assert.Equal(1000f - SpellHit(scene, knobs.BoarsDamage, orc), orc.currentHealth, 2);
 
 			// Earthen spirits hit each enemy once per enemy of the wave and stun them all.
 			goblin.currentHealth = orc.currentHealth = 1000f;
@@ -239,7 +231,7 @@ public class CombatTests
 		Assert.True(EngineHost.RunUntil(() => scene.Combat.Hero.isDead, 600));
 	}
 
-	static GameObject WaitFor(string name, int frames = 120)
+	internal static GameObject WaitFor(string name, int frames = 120)
 	{
 		GameObject found = null;
 		Assert.True(EngineHost.RunUntil(() => (found = GameObject.Find(name)) != null, frames), name);
