@@ -663,7 +663,7 @@ public class CombatManager : MonoBehaviour
     public int TotalAliveEnmies(int waveIndex)
     {
         int Count = 0;
-        for (int i = 0; i < LevelWaves[waveIndex].Enemies.Count; ++i)
+        for (int i = 0; waveIndex < LevelWaves.Count && i < LevelWaves[waveIndex].Enemies.Count; ++i)
         {
             if (!LevelWaves[waveIndex].Enemies[i].isDead)
             {
@@ -943,7 +943,7 @@ public class CombatManager : MonoBehaviour
         {
             if (isMultipleEnemyAttack)
             {
-                for (int i = 0; i < LevelWaves[CurrentWaveIndex].Enemies.Count; i++)
+                for (int i = 0; CurrentWaveIndex < LevelWaves.Count && i < LevelWaves[CurrentWaveIndex].Enemies.Count; i++)
                 {
                     if (!LevelWaves[CurrentWaveIndex].Enemies[i].isDead)
                     {
@@ -985,10 +985,11 @@ public class CombatManager : MonoBehaviour
                 Debug.Log("LevelWaves[CurrentWaveIndex].Enemies[magicalEnemyIndex].lwf.CurrentClip  " + LevelWaves[CurrentWaveIndex].Enemies[magicalEnemyIndex].lwf.CurrentClip);
             // Waits until this enemy is back in an idle clip before applying damage, so a hit that
             // lands mid-animation is not overwritten by the hurt reaction. If the enemy never
-            // returns to one of these three clips, this coroutine never finishes.
+            // returns to one of these three clips, this coroutine never finishes, unless its wave ends.
             while (LevelWaves[CurrentWaveIndex].Enemies[magicalEnemyIndex].lwf.CurrentClip != "Idle" && LevelWaves[CurrentWaveIndex].Enemies[magicalEnemyIndex].lwf.CurrentClip != "IdleHurt1" && LevelWaves[CurrentWaveIndex].Enemies[magicalEnemyIndex].lwf.CurrentClip != "IdleHurt2")
             {
                 yield return null;
+                if (waveIndex != CurrentWaveIndex) yield break;
             }
 
             float remainingDamage = 0;
@@ -1001,6 +1002,7 @@ public class CombatManager : MonoBehaviour
                 if (GameDirector.instance.gameConstants.DEBUG)
                     Debug.Log("Remaining Magical Damage" + remainingDamage);
                 DistributeDamage(remainingDamage, magicalEnemyIndex, CurrentWaveIndex);
+                if (waveIndex != CurrentWaveIndex) yield break;
             }
 
             Enemy lastEnemy = null;

@@ -309,6 +309,40 @@ public class BoardTests
 	}
 
 	/// <summary>
+	/// Level 1 with three enemies at their last health point, the orc with orcHits of a spirits hit;
+	/// the spirits hit each enemy once per enemy. With none, the goblin's hit spills over and fells
+	/// the others: the wave ends inside that hit. With half, the orc outlives the spill and falls to
+	/// a later hit that waited for its hurt clip, while more still wait.
+	/// </summary>
+	[Theory]
+	[InlineData(0f)]
+	[InlineData(0.5f)]
+	public void APowerThatClearsTheLastWaveEndsInTheWin(float orcHits)
+	{
+		Host.Run(() => {
+			string meta = Resources.Load<TextAsset>("meta").text.Replace("\"LevelNumber\":\"1\",\"WaveNumber\":\"1\",\"Enemy1\":\"1.1\"", "\"LevelNumber\":\"1\",\"WaveNumber\":\"1\",\"Enemy1\":\"1.1\",\"Enemy2\":\"2.1\",\"Enemy3\":\"3.1\"");
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, "meta"), meta);
+			// A seed whose new pegs miss PairLayout's one colour that makes a line.
+			UnityEngine.Random.seed = 1;
+			GameScene scene = StartLevel(1, PairLayout, null, Specials(ObjectType.Universal, "22", "32"));
+			List<Enemy> enemies = scene.Combat.LevelWaves[0].Enemies;
+			Assert.Equal(3, enemies.Count);
+			foreach(Enemy enemy in enemies)
+			{
+				enemy.currentHealth = 1f;
+			}
+			enemies[1].currentHealth = Mathf.Max(1f, CombatTests.SpellHit(scene, GameDirector.instance.networkManager.metaManager.BalancingKnobs.EarthenSpiritsDamage, enemies[1]) * orcHits);
+			Move(Peg(3, 2), Direction.Left);
+			CombatTests.WaitFor("WinPopUp(Clone)", 600);
+			Assert.Equal(0, BoardOperations.instance.difficultyManager.moves);
+			Assert.All(enemies, enemy => Assert.True(enemy.isDead));
+			Assert.Equal(2, GameDirector.instance.userModel.GetLevelsUnlocked());
+			// The hits and the dying enemies' callbacks left over run out.
+			EngineHost.RunFrames(300);
+		});
+	}
+
+	/// <summary>
 	/// A board on level 3 whose first possible move (scanning column by column) trades (0,1) with
 	/// (0,2): the blockers aim at those pegs.
 	/// </summary>
