@@ -35,6 +35,8 @@ public class ColumnsManager : MonoBehaviour
 	/// <summary>
 	/// Fills every row of every column. A level that LevelStructure read from a file fixes the
 	/// colour of each cell it gives (shifted by its constantOffset); other cells get FreeColour's.
+	/// A cell's tens digit, when given, is the ObjectType of a special peg there and its ones digit
+	/// the colour: 13 is a horizontal peg of colour 3, 20 a vertical one of any colour.
 	/// Once the pegs have fallen, a board with no move left is recoloured before touch is given.
 	/// </summary>
 	IEnumerator PopulateColumns()
@@ -42,13 +44,14 @@ public class ColumnsManager : MonoBehaviour
 		int colours = GameScenePrefabs.instance.playingObjectPrefabs.Length;
 		for(int row = 0; row < LevelStructure.instance.numberOfRows; row++) {
 			foreach(ColumnScript column in gameColumns) {
-				int colour = LevelStructure.instance.columnStructures[column.columnIndex].itemAvailability[row];
+				int cell = LevelStructure.instance.columnStructures[column.columnIndex].itemAvailability[row];
+				int colour = cell % 10;
 				if(colour > 0) {
 					colour = (colour - 1 + LevelStructure.instance.constantOffset) % colours + 1;
 				} else {
 					colour = FreeColour(column.columnIndex, row);
 				}
-				DropPeg(AddPeg(ObjectType.None, colour, column, row, row - LevelStructure.instance.numberOfRows), row);
+				DropPeg(AddPeg((ObjectType)(cell / 10), colour, column, row, row - LevelStructure.instance.numberOfRows), row);
 			}
 		}
 		BoardOperations.instance.AssignNeighboursForSwap();
