@@ -77,7 +77,8 @@ public class BoardTests
 
 	static void Swipe(PlayingObject peg, Direction direction)
 	{
-		Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 900), "the board is busy");
+		// The greyout's collider takes touches until it has faded out.
+		Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled && !GameScene.Last.Combat.transparentOverlay.activeSelf, 900), "the board is busy");
 		FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), direction, 1f);
 		Assert.False(BoardOperations.instance.IsBoardTouchEnabled);
 	}

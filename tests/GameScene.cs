@@ -72,6 +72,7 @@ public class GameScene
 		GameObject mainCamera = new GameObject("Main Camera");
 		mainCamera.tag = "MainCamera";
 		mainCamera.AddComponent<Camera>();
+		mainCamera.transform.position = new Vector3(0, 0, -10);
 		new GameObject("LWF Camera").AddComponent<Camera>();
 		scene.prefabs = new GameObject("GameScenePrefabs").AddComponent<GameScenePrefabs>();
 		FillPrefabs(scene.prefabs);
