@@ -706,11 +706,12 @@ public class CombatManager : MonoBehaviour
         remainingDamage = LevelWaves[CurrentWaveIndex].Enemies[SelectedEnemyIndex].Hurt();
         if (remainingDamage > 0)
         {
-            int selIndex = SelectedEnemyIndex;
+            int selIndex = SelectedEnemyIndex, waveIndex = CurrentWaveIndex;
             DistributeDamage(remainingDamage, SelectedEnemyIndex, CurrentWaveIndex);
             // Put SelectedEnemyIndex back after spreading the overflow, so later death handling
             // acts on the enemy that was actually struck.
             SelectedEnemyIndex = selIndex;
+            if (waveIndex != CurrentWaveIndex) return;
         }
 
         if (LevelWaves[CurrentWaveIndex].Enemies[SelectedEnemyIndex].isDead)

@@ -386,6 +386,42 @@ public class CombatTests
 		});
 	}
 
+	/// <summary>
+	/// A goblin and the selected orc at their last health point: the hero's blow on the orc spills
+	/// over and fells the goblin, so the wave ends inside that blow. On level 1 (given an orc) it is
+	/// the last wave; on level 2 the next wave, a lone orc, comes in and the fight goes on.
+	/// </summary>
+	[Theory]
+	[InlineData(1)]
+	[InlineData(2)]
+	public void AHeroBlowWhoseSpillFellsTheRestOfTheWaveEndsItAsAKillDoes(int level)
+	{
+		Host.Run(() => {
+			string meta = Resources.Load<TextAsset>("meta").text.Replace("\"LevelNumber\":\"1\",\"WaveNumber\":\"1\",\"Enemy1\":\"1.1\"", "\"LevelNumber\":\"1\",\"WaveNumber\":\"1\",\"Enemy1\":\"1.1\",\"Enemy2\":\"2.1\"");
+			System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "meta"), meta);
+			GameScene scene = StartLevel(level);
+			CombatManager combat = scene.Combat;
+			Enemy orc = EnemyOf(scene, 0, 1);
+			FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(orc.transform.FindChild("Orc").position));
+			Assert.True(EngineHost.RunUntil(() => combat.SelectedEnemyIndex == 1, 60));
+			EngineHost.RunFrames(30);
+			EnemyOf(scene, 0, 0).currentHealth = orc.currentHealth = 1f;
+			Match(scene, 3);
+			if(level == 1)
+			{
+				WaitFor("WinPopUp(Clone)", 600);
+				// The dying enemies' callbacks left over run out.
+				EngineHost.RunFrames(300);
+				return;
+			}
+			Assert.True(EngineHost.RunUntil(() => combat.CurrentWaveIndex == 1 && !combat.transparentOverlay.activeSelf, 600));
+			Assert.Equal(0, combat.SelectedEnemyIndex);
+			Match(scene, 3);
+			Assert.True(EngineHost.RunUntil(() => combat.Hero.currentHealth == combat.Hero.heroModel.totalHealth - EnemyOf(scene, 1, 0).enemyModel.damage, 600));
+			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 600));
+		});
+	}
+
 	[Fact]
 	public void WinningAnEarlierLevelAgainPaysButUnlocksNothingAndRecordsNoExperience()
 	{
