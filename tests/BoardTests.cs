@@ -368,8 +368,7 @@ public class BoardTests
 	public void APowerThatClearsTheLastWaveEndsInTheWin(float orcHits)
 	{
 		Host.Run(() => {
-			string meta = Resources.Load<TextAsset>("meta").text.Replace("\"LevelNumber\":\"1\",\"WaveNumber\":\"1\",\"Enemy1\":\"1.1\"", "\"LevelNumber\":\"1\",\"WaveNumber\":\"1\",\"Enemy1\":\"1.1\",\"Enemy2\":\"2.1\",\"Enemy3\":\"3.1\"");
-			File.WriteAllText(Path.Combine(Application.persistentDataPath, "meta"), meta);
+			CombatTests.GiveLevelOneWave(",\"Enemy2\":\"2.1\",\"Enemy3\":\"3.1\"");
 			// A seed whose new pegs miss PairLayout's one colour that makes a line.
 			UnityEngine.Random.seed = 1;
 			GameScene scene = StartLevel(1, PairLayout, null, Specials(ObjectType.Universal, "22", "32"));

@@ -231,6 +231,15 @@ public class CombatTests
 		Assert.True(EngineHost.RunUntil(() => scene.Combat.Hero.isDead, 600));
 	}
 
+	/// <summary>
+	/// Saves the shipped meta, where the game reads it first, with more enemies after level 1's goblin.
+	/// </summary>
+	internal static void GiveLevelOneWave(string moreEnemies)
+	{
+		string wave = "\"LevelNumber\":\"1\",\"WaveNumber\":\"1\",\"Enemy1\":\"1.1\"";
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "meta"), Resources.Load<TextAsset>("meta").text.Replace(wave, wave + moreEnemies));
+	}
+
 	internal static GameObject WaitFor(string name, int frames = 120)
 	{
 		GameObject found = null;
@@ -397,8 +406,7 @@ public class CombatTests
 	public void AHeroBlowWhoseSpillFellsTheRestOfTheWaveEndsItAsAKillDoes(int level)
 	{
 		Host.Run(() => {
-			string meta = Resources.Load<TextAsset>("meta").text.Replace("\"LevelNumber\":\"1\",\"WaveNumber\":\"1\",\"Enemy1\":\"1.1\"", "\"LevelNumber\":\"1\",\"WaveNumber\":\"1\",\"Enemy1\":\"1.1\",\"Enemy2\":\"2.1\"");
-			System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "meta"), meta);
+			GiveLevelOneWave(",\"Enemy2\":\"2.1\"");
 			GameScene scene = StartLevel(level);
 			CombatManager combat = scene.Combat;
 			Enemy orc = EnemyOf(scene, 0, 1);
