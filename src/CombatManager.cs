@@ -791,6 +791,9 @@ public class CombatManager : MonoBehaviour
     public void EnemyHurtMagePosition2()
     {
         int alive = TotalAliveEnmies(CurrentWaveIndex);
+        // The attack counters are 0 through the hero's attack; once an earlier target's kill has
+        // moved on to the next wave they hold its enemy count, and the rest of the volley is void.
+        if (enemyAttackCount > 0) return;
         // After an earlier position's enemy died in this mage attack (mageKilled), the later
         // targets shift down one slot. So a slot is still hit with one fewer enemy alive, and the
         // last hit target then sets the callback.
@@ -806,6 +809,7 @@ public class CombatManager : MonoBehaviour
     public void EnemyHurtMagePosition3()
     {
         int alive = TotalAliveEnmies(CurrentWaveIndex);
+        if (enemyAttackCount > 0) return;
         if (alive >= 3 || (mageKilled && alive >= 2))
         {
             if (alive == 3 || (mageKilled && alive == 2))
@@ -824,9 +828,10 @@ public class CombatManager : MonoBehaviour
         remainingDamage = LevelWaves[CurrentWaveIndex].Enemies[enemyIndex].Hurt();
         if (remainingDamage > 0)
         {
-            int selIndex = enemyIndex;
+            int selIndex = enemyIndex, waveIndex = CurrentWaveIndex;
             DistributeDamage(remainingDamage, enemyIndex, CurrentWaveIndex);
             enemyIndex = selIndex;
+            if (waveIndex != CurrentWaveIndex) return;
         }
 
         if (LevelWaves[CurrentWaveIndex].Enemies[enemyIndex].isDead)

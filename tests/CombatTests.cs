@@ -396,24 +396,28 @@ public class CombatTests
 	}
 
 	/// <summary>
-	/// A goblin and the selected orc at their last health point: the hero's blow on the orc spills
-	/// over and fells the goblin, so the wave ends inside that blow. On level 1 (given an orc) it is
-	/// the last wave; on level 2 the next wave, a lone orc, comes in and the fight goes on.
+	/// Both enemies at their last health point, the second selected: the knight's blow, or the
+	/// mage's first beam, on it spills over and fells the other, so the wave ends inside that blow.
+	/// On level 1 (given an orc) it is the last wave; on level 2 (a lone orc next) and 3 (three
+	/// enemies next, in reach of the mage's later beams) the next wave comes in unhurt and the
+	/// fight goes on.
 	/// </summary>
 	[Theory]
-	[InlineData(1)]
-	[InlineData(2)]
-	public void AHeroBlowWhoseSpillFellsTheRestOfTheWaveEndsItAsAKillDoes(int level)
+	[InlineData(1, 1)]
+	[InlineData(2, 1)]
+	[InlineData(1, 2)]
+	[InlineData(3, 2)]
+	public void AHeroBlowWhoseSpillFellsTheRestOfTheWaveEndsItAsAKillDoes(int level, int hero)
 	{
 		Host.Run(() => {
 			GiveLevelOneWave(",\"Enemy2\":\"2.1\"");
-			GameScene scene = StartLevel(level);
+			GameScene scene = StartLevel(level, user => GameDirector.instance.currentHero = hero);
 			CombatManager combat = scene.Combat;
-			Enemy orc = EnemyOf(scene, 0, 1);
-			FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(orc.transform.FindChild("Orc").position));
+			Enemy struck = EnemyOf(scene, 0, 1);
+			FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(struck.transform.FindChild(struck.enemyModel.codeName).position));
 			Assert.True(EngineHost.RunUntil(() => combat.SelectedEnemyIndex == 1, 60));
 			EngineHost.RunFrames(30);
-			EnemyOf(scene, 0, 0).currentHealth = orc.currentHealth = 1f;
+			EnemyOf(scene, 0, 0).currentHealth = struck.currentHealth = 1f;
 			Match(scene, 3);
 			if(level == 1)
 			{
@@ -424,8 +428,9 @@ public class CombatTests
 			}
 			Assert.True(EngineHost.RunUntil(() => combat.CurrentWaveIndex == 1 && !combat.transparentOverlay.activeSelf, 600));
 			Assert.Equal(0, combat.SelectedEnemyIndex);
+			Assert.All(combat.LevelWaves[1].Enemies, enemy => Assert.Equal(enemy.enemyModel.totalHealth, enemy.currentHealth));
 			Match(scene, 3);
-			Assert.True(EngineHost.RunUntil(() => combat.Hero.currentHealth == combat.Hero.heroModel.totalHealth - EnemyOf(scene, 1, 0).enemyModel.damage, 600));
+			Assert.True(EngineHost.RunUntil(() => combat.Hero.currentHealth == combat.Hero.heroModel.totalHealth - combat.LevelWaves[1].Enemies.Sum(enemy => enemy.enemyModel.damage), 600));
 			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 600));
 		});
 	}

@@ -29,19 +29,19 @@ public class GameScene
 
 	/// <summary>
 	/// After a real launch and setUp of the player's data (levels unlocked: level), loads the Game
-	/// scene for a fight on level with the knight (hero 1), Single unless mode says otherwise; the
-	/// scene is built, not yet started.
+	/// scene for a fight on level with the knight (hero 1) unless setUp picks another hero, Single
+	/// unless mode says otherwise; the scene is built, not yet started.
 	/// </summary>
 	public static GameScene Load(int level, System.Action<UserModel> setUp = null, PlayingMode mode = PlayingMode.Single)
 	{
 		Host.Launch();
 		GameDirector.instance.userModel.SetLevelsUnlocked(level);
+		GameDirector.instance.currentHero = 1;
 		if(setUp != null)
 		{
 			setUp(GameDirector.instance.userModel);
 		}
 		GameDirector.instance.currentLevel = level;
-		GameDirector.instance.currentHero = 1;
 		GameDirector.instance.playingMode = mode;
 		EngineHost.SceneBuilder = Build;
 		Application.LoadLevel("Game");
@@ -190,6 +190,17 @@ public class GameScene
 		prefabs.enemyStats = InfoPopup("CharacterInfoPopUp", typeof(PopUpController));
 		prefabs.HeroInfoPopup = InfoPopup("HeroInfoPopUp", typeof(HeroPopUpController));
 
+		// The mage's chain lightning: its beams and hurt effects, each of these with its after-smoke.
+		ChainLightning lightning = prefabs.MageChainLightning.AddComponent<ChainLightning>();
+		foreach(FieldInfo field in typeof(ChainLightning).GetFields())
+		{
+			if(field.FieldType == typeof(GameObject) && field.Name != "callbackTarget")
+			{
+				GameObject part = BootScene.Child(prefabs.MageChainLightning, field.Name);
+				BootScene.Child(part, "afterSmoke");
+				field.SetValue(lightning, part);
+			}
+		}
 		prefabs.Hero = BootScene.Prefab("Hero", typeof(Hero));
 		BootScene.Child(prefabs.Hero, "knight1");
 		prefabs.Enemy = EnemyPrefab("Enemy", typeof(Enemy));
