@@ -30,6 +30,15 @@ public class ShopTests
 	}
 
 	/// <summary>
+	/// The titles of the generic popups shown, in order.
+	/// </summary>
+	static IEnumerable<string> ShownTitles()
+	{
+		return EngineHost.SceneObjects.Where(g => g.name == "GenericPopUp(Clone)" && g.activeSelf)
+			.Select(g => g.GetComponent<GenericPopupViewController>()._popupTitle.text);
+	}
+
+	/// <summary>
 	/// The upgrade cells of a list, in order, as "name:state".
 	/// </summary>
 	static string[] Cells(string offset)
@@ -272,8 +281,7 @@ public class ShopTests
 			Assert.True(Wait(() => Utility.GetLocalTransactions().Count == 0));
 			Assert.Equal(new[] { "verifyInapp TEST-1", "verifyInapp TEST-1", "claimInAppPurchaseReward TEST-1", "verifyInapp TEST-2" }, Calls(server));
 			Assert.Equal(50, user.GetCrystals());
-			Assert.Equal(new[] { "HURRAY!", "PURCHASE REJECTED" }, EngineHost.SceneObjects.Where(g => g.name == "GenericPopUp(Clone)" && g.activeSelf)
-				.Select(g => g.GetComponent<GenericPopupViewController>()._popupTitle.text));
+			Assert.Equal(new[] { "HURRAY!", "PURCHASE REJECTED" }, ShownTitles());
 		});
 	}
 
@@ -301,8 +309,7 @@ public class ShopTests
 			Assert.True(Wait(() => Utility.GetLocalTransactions().Count == 0));
 			Assert.Equal(new[] { "verifyInapp TEST-1", "claimInAppPurchaseReward TEST-1", "verifyInapp TEST-2", "claimInAppPurchaseReward TEST-2" }, Calls(server));
 			Assert.Equal(100, user.GetCrystals());
-			Assert.Equal(new[] { "HURRAY!", "HURRAY!" }, EngineHost.SceneObjects.Where(g => g.name == "GenericPopUp(Clone)" && g.activeSelf)
-				.Select(g => g.GetComponent<GenericPopupViewController>()._popupTitle.text));
+			Assert.Equal(new[] { "HURRAY!", "HURRAY!" }, ShownTitles());
 		});
 	}
 
