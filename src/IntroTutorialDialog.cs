@@ -111,6 +111,8 @@ public class IntroTutorialDialog : MonoBehaviour {
 		combatManager.LevelWaves[0].IsCleared = true;
 		combatManager.SelectedEnemyIndex = 0;
 		combatManager.CurrentWaveIndex = 1;
+		// As at any wave's end, the board takes no touch until PrepareForNextWave.
+		BoardOperations.instance.IsBoardTouchEnabled = false;
 		StartCoroutine("ShowAvatarAndCalloutCoroutine", "PostMatch4ReiterateAnimationsComplete");
 	}
 		

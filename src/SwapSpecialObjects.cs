@@ -71,7 +71,9 @@ public class SwapSpecialObjects : MonoBehaviour
 	/// <summary>
 	/// The pair gives the hero nothing to attack with, so once the board has settled PegDestroyer
 	/// sets callNow (or CombatManager does after the enemies' turn, when the refill made lines):
-	/// the power is cast then, once.
+	/// the power is cast then, once. The greyout, whose collider keeps swipes off the board, is
+	/// brought up first, so that the fade-out the enemies' turn began leaves it up until the power
+	/// has played.
 	/// </summary>
 	IEnumerator CastWhenSettled(string power)
 	{
@@ -79,6 +81,7 @@ public class SwapSpecialObjects : MonoBehaviour
 		while(!callNow) {
 			yield return null;
 		}
+		GameDirector.instance.GetManager().combatManager.GreyoutBoard();
 		GameDirector.instance.GetManager().combatManager.SendMessage(power);
 	}
 }

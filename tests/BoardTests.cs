@@ -356,6 +356,31 @@ public class BoardTests
 		});
 	}
 
+	[Fact]
+	public void APowerCastAfterTheEnemiesTurnTakesNoSwipeUntilItHasPlayed()
+	{
+		Host.Run(() => {
+			// PairLayout with (1,2) of (0,2)'s colour: bursting the pair drops (2,1) into a line with them.
+			GameScene scene = StartLevel(3, "346442 553634 331334 324116 542312 414553 241243", null, Specials(ObjectType.Blast, "22", "32"));
+			DifficultyManager difficulty = BoardOperations.instance.difficultyManager;
+			List<Enemy> enemies = scene.Combat.LevelWaves[0].Enemies;
+			Move(Peg(3, 2), Direction.Left);
+			int[] counts = { difficulty.moves, difficulty.invalidMovesCount };
+			Assert.Equal(1, counts[0]);
+			float[] health = enemies.Select(enemy => enemy.currentHealth).ToArray();
+
+			// The enemies have hit back and the boars run: the board takes no swipe.
+			EngineHost.RunFrames(10);
+			PlayingObject peg = Peg(0, 6);
+			FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), Direction.Right, 1f);
+			Assert.True(EngineHost.RunUntil(() => enemies.All(enemy => enemy.currentHealth < health[enemies.IndexOf(enemy)]), 600));
+			Assert.Same(peg, Peg(0, 6));
+			Assert.Equal(counts, new[] { difficulty.moves, difficulty.invalidMovesCount });
+			// Once they have, it does.
+			Swipe(peg, Direction.Right);
+		});
+	}
+
 	/// <summary>
 	/// Level 1 with three enemies at their last health point, the orc with orcHits of a spirits hit;
 	/// the spirits hit each enemy once per enemy. With none, the goblin's hit spills over and fells

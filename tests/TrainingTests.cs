@@ -158,13 +158,51 @@ public class TrainingTests
 		return run;
 	}
 
+	/// <summary>
+	/// Once the mentor greets, skips the walk and makes the moves the training asks for, as the
+	/// player does: the three that the hand shows, then unaided a line of three and lines of four
+	/// until one fells the first dummy; each brings its tip. Returns as the scene starts to move on
+	/// to the second dummy.
+	/// </summary>
+	static void FellTheFirstDummy(GameScene scene)
+	{
+		Enemy dummy = scene.Combat.LevelWaves[0].Enemies[0];
+		// The refills are random: a seed whose boards offer the plain lines of three and four that
+		// the steps below look for.
+		Random.seed = 1;
+		Assert.True(EngineHost.RunUntil(() => scene.master.activeSelf, 600));
+		scene.attach.SendMessage("OnSkip");
+		Assert.False(scene.master.activeSelf || scene.panelSkip.activeSelf);
+		Assert.True(EngineHost.RunUntil(() => GameObject.Find("hand(Clone)") != null, 600));
+
+		// Three swaps the hand shows: a line of three, one of four that leaves a line peg, and that
+		// peg burst. Each brings the mentor's tip, whose end marks its step done.
+		Move(Peg(3, 2), Direction.Up);
+		Assert.True(Done(TutorialsEnum.Match3) && !Done(TutorialsEnum.Match4));
+		Assert.True(dummy.currentHealth < dummy.enemyModel.totalHealth);
+		Move(Peg(3, 4), Direction.Down);
+		Assert.True(Done(TutorialsEnum.Match4));
+		Assert.Contains(Peg(3, 5).objectType, new[] { ObjectType.Horizontal, ObjectType.Vertical });
+		Move(Peg(3, 5), Direction.Down);
+		Assert.True(Done(TutorialsEnum.Match4Burst));
+
+		// Unaided, a line of three leaves the dummy a fifth of its health and one of four fells it:
+		// the scene moves on to the second dummy and the mentor shows its health bar.
+		Assert.True(MoveMaking(3));
+		Assert.True(Done(TutorialsEnum.Match3Reiterate));
+		Assert.Equal(dummy.enemyModel.totalHealth * 0.2f, dummy.currentHealth);
+		for(int moves = 0; !Done(TutorialsEnum.Match4Reiterate) && moves < 20; moves++)
+		{
+			Assert.True(MoveMaking(4) || MoveMaking(3));
+		}
+		Assert.True(dummy.isDead);
+		Assert.Equal(1, scene.Combat.CurrentWaveIndex);
+	}
+
 	[Fact]
 	public void TheTrainingPlaysItsStepsAsThePlayerMakesTheMovesItAsksForAndItsWinUnlocksLevelOneAndLeadsToTheMap()
 	{
 		Host.Run(() => {
-			// The refills are random: a seed whose boards offer the plain lines of three and four that
-			// the steps below look for.
-			Random.seed = 1;
 			GameScene scene = GameScene.Load(0, null, PlayingMode.Training);
 			UserModel user = GameDirector.instance.userModel;
 			CombatManager combat = scene.Combat;
@@ -180,32 +218,7 @@ public class TrainingTests
 			Assert.True(EngineHost.RunUntil(() => label.text.StartsWith("Greetings Knight"), 600));
 			FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(scene.master.transform.FindChild("TutorialCollider").position));
 			Assert.True(EngineHost.RunUntil(() => label.text.StartsWith("I'm your mentor"), 30));
-			scene.attach.SendMessage("OnSkip");
-			Assert.False(scene.master.activeSelf || scene.panelSkip.activeSelf);
-			Assert.True(EngineHost.RunUntil(() => GameObject.Find("hand(Clone)") != null, 600));
-
-			// Three swaps the hand shows: a line of three, one of four that leaves a line peg, and that
-			// peg burst. Each brings the mentor's tip, whose end marks its step done.
-			Move(Peg(3, 2), Direction.Up);
-			Assert.True(Done(TutorialsEnum.Match3) && !Done(TutorialsEnum.Match4));
-			Assert.True(dummy.currentHealth < dummy.enemyModel.totalHealth);
-			Move(Peg(3, 4), Direction.Down);
-			Assert.True(Done(TutorialsEnum.Match4));
-			Assert.Contains(Peg(3, 5).objectType, new[] { ObjectType.Horizontal, ObjectType.Vertical });
-			Move(Peg(3, 5), Direction.Down);
-			Assert.True(Done(TutorialsEnum.Match4Burst));
-
-			// Unaided, a line of three leaves the dummy a fifth of its health and one of four fells it:
-			// the scene moves on to the second dummy and the mentor shows its health bar.
-			Assert.True(MoveMaking(3));
-			Assert.True(Done(TutorialsEnum.Match3Reiterate));
-			Assert.Equal(dummy.enemyModel.totalHealth * 0.2f, dummy.currentHealth);
-			for(int moves = 0; !Done(TutorialsEnum.Match4Reiterate) && moves < 20; moves++)
-			{
-				Assert.True(MoveMaking(4) || MoveMaking(3));
-			}
-			Assert.True(dummy.isDead);
-			Assert.Equal(1, combat.CurrentWaveIndex);
+			FellTheFirstDummy(scene);
 			Assert.True(EngineHost.RunUntil(() => Done(TutorialsEnum.Healthbar), 900));
 
 			for(int moves = 0; !last.isDead && moves < 60; moves++)
@@ -230,27 +243,29 @@ public class TrainingTests
 	{
 		Host.Run(() => {
 			GameScene scene = GameScene.Load(0, null, PlayingMode.Training);
-			CombatManager combat = scene.Combat;
 			DifficultyManager difficulty = BoardOperations.instance.difficultyManager;
 			EngineHost.Frame();
-			scene.attach.SendMessage("OnSkip");
-			Assert.True(EngineHost.RunUntil(() => GameObject.Find("hand(Clone)") != null, 600));
-			// A dummy at its last health point falls to the first swap the hand shows.
-			combat.LevelWaves[0].Enemies[0].currentHealth = 1f;
-			FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(Peg(3, 2).transform.position), Direction.Up, 1f);
-			Assert.True(EngineHost.RunUntil(() => combat.CurrentWaveIndex == 1, 300));
+			FellTheFirstDummy(scene);
+			int[] counts = { difficulty.moves, difficulty.invalidMovesCount };
 
-			// Late in the scroll, the swipe that the hand shows next.
-			EngineHost.RunFrames(90);
-			Assert.True(combat.transparentOverlay.activeSelf);
+			// Swipes half a second into the scroll, and three and a half, as the health bar's tip shows.
 			PlayingObject peg = Peg(3, 4);
+			EngineHost.RunFrames(15);
 			FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), Direction.Down, 1f);
-			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 300));
-			EngineHost.RunFrames(150);
+			EngineHost.RunFrames(90);
+			Assert.True(scene.master.activeSelf);
+			FingerGestures.RaiseFingerSwipe(0, Camera.main.WorldToScreenPoint(peg.transform.position), Direction.Down, 1f);
+			Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 300));
 			Assert.Same(peg, Peg(3, 4));
-			Assert.Equal(1, difficulty.moves);
-			Assert.Equal(0, difficulty.invalidMovesCount);
-			Assert.True(BoardOperations.instance.IsBoardTouchEnabled);
+			Assert.Equal(counts, new[] { difficulty.moves, difficulty.invalidMovesCount });
+
+			// The second dummy stands ready: the training goes on and is won.
+			Enemy last = scene.Combat.LevelWaves[1].Enemies[0];
+			for(int moves = 0; !last.isDead && moves < 60; moves++)
+			{
+				Assert.True(MoveMaking(0));
+			}
+			Assert.True(EngineHost.RunUntil(() => GameObject.Find("TrainingWinPopup(Clone)") != null, 300));
 		});
 	}
 
