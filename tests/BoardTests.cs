@@ -14,9 +14,10 @@ using Direction = FingerGestures.SwipeDirection;
 /// </summary>
 public class BoardTests
 {
-	static GameScene StartLevel(int level, string layout = null, TutorialsEnum? tutorialLeft = null, Action beforeFill = null)
+	static GameScene StartLevel(int level, string layout = null, TutorialsEnum? tutorialLeft = null, Action beforeFill = null, int hero = 1)
 	{
 		GameScene.Load(level, user => {
+			GameDirector.instance.currentHero = hero;
 			foreach(TutorialsEnum tutorial in Enum.GetValues(typeof(TutorialsEnum)))
 			{
 				if(tutorial != tutorialLeft)
@@ -378,6 +379,21 @@ public class BoardTests
 			Assert.Equal(counts, new[] { difficulty.moves, difficulty.invalidMovesCount });
 			// Once they have, it does.
 			Swipe(peg, Direction.Right);
+		});
+	}
+
+	[Fact]
+	public void TheMagesBlowOfSevenPegsOrMoreStrikesEveryEnemyWithMegaLightningAndTheTurnGoesOn()
+	{
+		Host.Run(() => {
+			CombatTests.GiveLevelOneWave(",\"Enemy2\":\"2.1\",\"Enemy3\":\"3.1\"");
+			// PairLayout's (2,2) traded up makes a line with (3,2), here a vertical peg that bursts its
+			// column too: eight pegs.
+			GameScene scene = StartLevel(1, PairLayout, null, Specials(ObjectType.Vertical, "32"), 2);
+			List<Enemy> enemies = scene.Combat.LevelWaves[0].Enemies;
+			Move(Peg(2, 2), Direction.Up);
+			Assert.True(scene.Combat.Hero.lastNoOfItemsPopped > 6);
+			Assert.All(enemies, enemy => Assert.True(enemy.currentHealth < enemy.enemyModel.totalHealth));
 		});
 	}
 

@@ -292,7 +292,7 @@ public class CombatTests
 	}
 
 	[Fact]
-	public void LosingLevelSixWithoutTheArmouryTutorialLeadsToTheInventory()
+	public void LosingLevelSixWithoutTheArmouryTutorialLeadsToTheInventoryAtATapOnItsHint()
 	{
 		Host.Run(() => {
 			GameScene scene = StartLevel(6);
@@ -302,7 +302,10 @@ public class CombatTests
 			Assert.True(EngineHost.RunUntil(() => dialog.GetComponentInChildren<UILabel>().text == dialog.text[0], 60));
 			Assert.StartsWith("Oh, Seems like enemies are getting stronger. Head to the armory", dialog.text[0]);
 			Assert.Null(GameObject.Find("LosePopUp(Clone)"));
-			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 1200));
+			// The hint waits 19 seconds; a tap on it, over the greyed board, moves on at once.
+			Assert.True(scene.Combat.transparentOverlay.activeSelf);
+			FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(scene.master.transform.FindChild("TutorialCollider").position));
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 90));
 			Assert.True(GameDirector.instance.loadInventory);
 		});
 	}

@@ -130,7 +130,10 @@ public class GameScene
 		}
 		BootScene.Child(BootScene.Child(dialog, "Scroll"), "Ribbon");
 		dialog.AddComponent<IntroTutorialDialog>();
-		BootScene.Child(scene.master, "TutorialCollider").AddComponent<BoxCollider2D>();
+		// The tutorial is shown over the board: its collider stands in front of the greyout's.
+		GameObject tutorialCollider = BootScene.Child(scene.master, "TutorialCollider");
+		tutorialCollider.transform.position = new Vector3(0f, 0f, -9.95f);
+		tutorialCollider.AddComponent<BoxCollider2D>();
 	}
 
 	/// <summary>
@@ -190,17 +193,8 @@ public class GameScene
 		prefabs.enemyStats = InfoPopup("CharacterInfoPopUp", typeof(PopUpController));
 		prefabs.HeroInfoPopup = InfoPopup("HeroInfoPopUp", typeof(HeroPopUpController));
 
-		// The mage's chain lightning: its beams and hurt effects, each of these with its after-smoke.
-		ChainLightning lightning = prefabs.MageChainLightning.AddComponent<ChainLightning>();
-		foreach(FieldInfo field in typeof(ChainLightning).GetFields())
-		{
-			if(field.FieldType == typeof(GameObject) && field.Name != "callbackTarget")
-			{
-				GameObject part = BootScene.Child(prefabs.MageChainLightning, field.Name);
-				BootScene.Child(part, "afterSmoke");
-				field.SetValue(lightning, part);
-			}
-		}
+		Lightning(prefabs.MageChainLightning, typeof(ChainLightning));
+		Lightning(prefabs.MageMegaLightning, typeof(MegaLightning));
 		prefabs.Hero = BootScene.Prefab("Hero", typeof(Hero));
 		BootScene.Child(prefabs.Hero, "knight1");
 		prefabs.Enemy = EnemyPrefab("Enemy", typeof(Enemy));
@@ -236,6 +230,24 @@ public class GameScene
 		prefabs.ShopPopup = ShopPopup();
 		prefabs.AddLivesScreen = LivesScreens.AddLivesScreen();
 		prefabs.TrainingWinPopup.AddComponent<TrainingWinController>().MainObject = prefabs.TrainingWinPopup;
+	}
+
+	/// <summary>
+	/// The mage's chain or mega lightning: its beams and hurt effects, each of these with its
+	/// after-smoke.
+	/// </summary>
+	static void Lightning(GameObject prefab, System.Type effect)
+	{
+		Component lightning = prefab.AddComponent(effect);
+		foreach(FieldInfo field in effect.GetFields())
+		{
+			if(field.FieldType == typeof(GameObject) && field.Name != "callbackTarget")
+			{
+				GameObject part = BootScene.Child(prefab, field.Name);
+				BootScene.Child(part, "afterSmoke");
+				field.SetValue(lightning, part);
+			}
+		}
 	}
 
 	static GameObject InfoPopup(string name, System.Type controller)
