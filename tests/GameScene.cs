@@ -76,6 +76,10 @@ public class GameScene
 		new GameObject("LWF Camera").AddComponent<Camera>();
 		scene.prefabs = new GameObject("GameScenePrefabs").AddComponent<GameScenePrefabs>();
 		FillPrefabs(scene.prefabs);
+		// The lives screen opens the Map's shop and Facebook screens from here too.
+		MapScenePrefabs mapPrefabs = new GameObject("MapScenePrefabs").AddComponent<MapScenePrefabs>();
+		LivesScreens.Build(mapPrefabs);
+		mapPrefabs.ShopPopup = ShopScreens.ShopPopup();
 		// "Enemies" and "Top" stand where the cut scenes' skips put them less the walk-in (2.5 in
 		// Single; 8 in Training, whose enemies start 5 further), so the enemies end on their slots.
 		scene.enemies = new GameObject("Enemies");

@@ -132,4 +132,26 @@ public class LivesTests
 			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 600));
 		});
 	}
+
+	[Fact]
+	public void InTheGameSceneTheLivesScreensYesToTooFewCrystalsOpensTheShopOverItWhichClosesBackToIt()
+	{
+		Host.Run(() => {
+			GameScene scene = CombatTests.StartLevel(2, user => user.UpdateLivesRemaining(-4, false));
+			LoseAndTryAgain(scene);
+			LivesScreens.Press("BuyALifeButton");
+			ShopTests.Answer("NOT ENOUGH CRYSTALS");
+			EngineHost.RunFrames(10);
+			Assert.NotNull(GameObject.Find("AddLivesScreen(Clone)"));
+			GameObject.Find("CrystalOffset").GetComponentInChildren<CellCrystal>().SendMessage("OnClick");
+			ShopTests.Answer("BUY CRYSTALS");
+			ShopTests.Answer("PURCHASE FAILED");
+
+			LivesScreens.Press("CloseShop");
+			Assert.True(EngineHost.RunUntil(() => GameObject.Find("ShopPopup(Clone)") == null, 60));
+			Assert.NotNull(GameObject.Find("AddLivesScreen(Clone)"));
+			LivesScreens.Press("LivesCloseButton");
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 600));
+		});
+	}
 }

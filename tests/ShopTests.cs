@@ -21,7 +21,7 @@ public class ShopTests
 	/// <summary>
 	/// The open popup: checks its title, presses one of its buttons and returns its message.
 	/// </summary>
-	static string Answer(string title, string button = "OnOkButtonClick")
+	internal static string Answer(string title, string button = "OnOkButtonClick")
 	{
 		GenericPopupViewController popup = GameObject.Find("GenericPopUp(Clone)").GetComponent<GenericPopupViewController>();
 		Assert.Equal(title, popup._popupTitle.text);
