@@ -353,6 +353,7 @@ public class SingleplayManager : GameManager {
 	/// <summary>
 	/// Snaps the scenery and enemy to their end-of-cutscene positions. CancelInvoke keeps
 	/// PostCutsceneReadyForFight from running a second time when the pending invoke fires.
+	/// StopCoroutine does the same, and stops the scroll, when Skip comes before the invoke is made.
 	/// </summary>
 	public void SkipCutScene(){
 		enemyHero.transform.position = new Vector3(4.108f, 1.870f, -11.5775f);
@@ -360,6 +361,7 @@ public class SingleplayManager : GameManager {
 		iTween.Stop (top);
 		iTween.Stop (enemyHero);
 		CancelInvoke("StopMainHeroWalking");
+		StopCoroutine("InitialCutSceneCoroutine");
 		PostCutsceneReadyForFight ();
 	}
 

@@ -127,6 +127,7 @@ public class TrainingManager : GameManager
 		// Both pending stops are cancelled; otherwise a later StopNearEnemy would start the
 		// match-three coroutine a second time.
 		CancelInvoke("StopNearMaster");
+		StopCoroutine("InitialCutSceneCoroutine");
 		CancelInvoke("StopNearEnemy");
 
 		// Hide the current selected dialog 

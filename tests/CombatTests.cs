@@ -128,6 +128,22 @@ public class CombatTests
 		});
 	}
 
+	[Fact]
+	public void SkipPressedWhileTheHeroStillWalksInLeavesTheSceneAsItSetsItAndStartsTheFightOnce()
+	{
+		Host.Run(() => {
+			GameScene scene = GameScene.Load(2, user => user.SetTutorialCompleted(TutorialsEnum.Match5L));
+			// Skip a second into the walk-in, before the scenery's scroll has begun.
+			EngineHost.RunFrames(30);
+			scene.attach.SendMessage("OnSkip");
+			Assert.True(EngineHost.RunUntil(() => ColumnsManager.instance.ColumnPopulationDone, 300));
+			Vector3 goblin = EnemyOf(scene, 0, 0).transform.position;
+			EngineHost.RunFrames(180);
+			Assert.Equal(goblin, EnemyOf(scene, 0, 0).transform.position);
+			Assert.Single(Object.FindObjectsOfType(typeof(PowerUpController)));
+		});
+	}
+
 	/// <summary>
 	/// Gives the first wave's enemies health enough to take every spell.
 	/// </summary>
