@@ -720,7 +720,7 @@ public class CombatManager : MonoBehaviour
                 Debug.Log("Enmey dead");
             if (BoardOperations.instance.difficultyManager.metaMoves > 0)
             {
-                for (int i = 0; i < BoardOperations.instance.difficultyManager.moves; ++i)
+                for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
                 {
                     if (enemyDyingHistory[i] == -2)
                     {
@@ -840,7 +840,7 @@ public class CombatManager : MonoBehaviour
                 Debug.Log("Enmey dead");
             if (BoardOperations.instance.difficultyManager.metaMoves > 0)
             {
-                for (int i = 0; i < BoardOperations.instance.difficultyManager.moves; ++i)
+                for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
                 {
                     if (enemyDyingHistory[i] == -2)
                     {
@@ -1017,8 +1017,6 @@ public class CombatManager : MonoBehaviour
             {
                 if (BoardOperations.instance.difficultyManager.metaMoves > 0)
                 {
-                    // This loop is bounded by metaMoves, while the physical-hit version is bounded
-                    // by moves.
                     for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
                     {
                         if (enemyDyingHistory[i] == -2)

@@ -24,6 +24,9 @@ public static class Host
 			AnalyticsLog.Clear();
 			FingerGestures.ResetAll();
 			StoreBilling.Reset();
+			// A fresh sequence, as at launch: what a test draws (a level's colour offset) no longer
+			// hangs on the tests run before it.
+			UnityEngine.Random.seed = 0;
 			Application.persistentDataPath = NewFolder();
 			body();
 		});

@@ -162,9 +162,9 @@ public class TrainingTests
 	/// Once the mentor greets, skips the walk and makes the moves the training asks for, as the
 	/// player does: the three that the hand shows, then unaided a line of three and lines of four
 	/// until one fells the first dummy; each brings its tip. Returns as the scene starts to move on
-	/// to the second dummy.
+	/// to the second dummy. A slow player makes linesOfThree more lines of three before the fours.
 	/// </summary>
-	static void FellTheFirstDummy(GameScene scene)
+	static void FellTheFirstDummy(GameScene scene, int linesOfThree = 0)
 	{
 		Enemy dummy = scene.Combat.LevelWaves[0].Enemies[0];
 		// The refills are random: a seed whose boards offer the plain lines of three and four that
@@ -191,6 +191,10 @@ public class TrainingTests
 		Assert.True(MoveMaking(3));
 		Assert.True(Done(TutorialsEnum.Match3Reiterate));
 		Assert.Equal(dummy.enemyModel.totalHealth * 0.2f, dummy.currentHealth);
+		for(int moves = 0; moves < linesOfThree; moves++)
+		{
+			Assert.True(MoveMaking(3));
+		}
 		for(int moves = 0; !Done(TutorialsEnum.Match4Reiterate) && moves < 20; moves++)
 		{
 			Assert.True(MoveMaking(4) || MoveMaking(3));
@@ -235,6 +239,23 @@ public class TrainingTests
 			popup.SendMessage("onOKClick");
 			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 300));
 			Assert.Equal(PlayingMode.Single, GameDirector.instance.playingMode);
+		});
+	}
+
+	[Fact]
+	public void ATrainingOfMoreThanFiftyMovesIsWonAsAShorterOneIs()
+	{
+		Host.Run(() => {
+			GameScene scene = GameScene.Load(0, null, PlayingMode.Training);
+			EngineHost.Frame();
+			Enemy last = scene.Combat.LevelWaves[1].Enemies[0];
+			FellTheFirstDummy(scene, 26);
+			for(int moves = 0; !last.isDead && moves < 50; moves++)
+			{
+				Assert.True(MoveMaking(3) || MoveMaking(0));
+			}
+			Assert.True(BoardOperations.instance.difficultyManager.moves > 50);
+			Assert.True(EngineHost.RunUntil(() => GameObject.Find("TrainingWinPopup(Clone)") != null, 300));
 		});
 	}
 
