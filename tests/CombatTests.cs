@@ -144,6 +144,34 @@ public class CombatTests
 		});
 	}
 
+	[Fact]
+	public void ADoubleTapOnTheHeroShowsItsStatsOverTheEnemysAndItsCloseButtonHidesThem()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(3);
+			Hero hero = scene.Combat.Hero;
+			DoubleTap(EnemyOf(scene, 0, 1).transform.FindChild("Shaman"));
+			GameObject enemyStats = GameObject.Find("CharacterInfoPopUp(Clone)");
+			Assert.NotNull(enemyStats);
+			DoubleTap(hero.transform.FindChild("StrengthHero"));
+			GameObject heroStats = GameObject.Find("HeroInfoPopUp(Clone)");
+			Assert.False(enemyStats.activeSelf);
+			Assert.True(heroStats.activeSelf);
+			HeroPopUpController stats = heroStats.GetComponentInChildren<HeroPopUpController>();
+			Assert.Equal(new[] { "KNIGHT", ((int)hero.heroModel.baseDamage).ToString(), ((int)hero.heroModel.totalHealth).ToString() }, new[] { stats.CharacterName.text, stats.Attack.text, stats.Health.text });
+
+			stats.transform.FindChild("CloseButton").SendMessage("OnPress", true);
+			Assert.True(EngineHost.RunUntil(() => !heroStats.activeSelf, 60));
+		});
+	}
+
+	static void DoubleTap(Transform tapped)
+	{
+		FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(tapped.position));
+		EngineHost.RunFrames(3);
+		FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(tapped.position));
+	}
+
 	/// <summary>
 	/// Gives the first wave's enemies health enough to take every spell.
 	/// </summary>

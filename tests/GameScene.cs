@@ -200,7 +200,8 @@ public class GameScene
 		Lightning(prefabs.MageChainLightning, typeof(ChainLightning));
 		Lightning(prefabs.MageMegaLightning, typeof(MegaLightning));
 		prefabs.Hero = BootScene.Prefab("Hero", typeof(Hero));
-		BootScene.Child(prefabs.Hero, "knight1");
+		// The hero's LWF holder takes taps as the enemies' do; a double tap there shows its stats.
+		BootScene.Child(prefabs.Hero, "knight1").AddComponent<BoxCollider2D>();
 		prefabs.Enemy = EnemyPrefab("Enemy", typeof(Enemy));
 		prefabs.EnemyTraining = EnemyPrefab("EnemyTraining", typeof(EnemyTraining));
 		prefabs.arrow.AddComponent<SpriteRenderer>();
@@ -270,6 +271,8 @@ public class GameScene
 				field.SetValue(view, BootScene.Child(animation, field.Name));
 			}
 		}
+		// The popup's own button, whose Close squashes the popup and hides it.
+		MapScene.Button(animation, "CloseButton", animation, "Close");
 		PopUpController enemyView = view as PopUpController;
 		if(enemyView != null)
 		{
