@@ -24,8 +24,8 @@ public static class Host
 			AnalyticsLog.Clear();
 			FingerGestures.ResetAll();
 			StoreBilling.Reset();
-			// A fresh sequence, as at launch: what a test draws (a level's colour offset) no longer
-			// hangs on the tests run before it.
+			// One seed for every test: what a test draws (a level's colour offset) no longer hangs on
+			// the tests run before it.
 			UnityEngine.Random.seed = 0;
 			Application.persistentDataPath = NewFolder();
 			body();
