@@ -1640,7 +1640,7 @@ public class MetaManager : MonoBehaviour
         float difficultyIndexModifier = 0;
 
         List<UpgradeModel> upgrades = GetAllPremiumArmorUpgradesForHeroId(heroId);
-        int purchaseLevelIndex = -1;
+        int purchaseLevelIndex = upgrades.Count() - 1;
         int equippedLevelIndex = -1;
 
         int levelsClearedWithoutUpgrading = 0;
@@ -1656,9 +1656,9 @@ public class MetaManager : MonoBehaviour
             }
             if (upgrades[i].unlockLevel > currentLevel && upgrades[i].IsPremium)
             {
+                purchaseLevelIndex = i-1;
                 if (i > 0)
                 {
-                    purchaseLevelIndex = i-1;
                     levelsClearedWithoutUpgrading = currentLevel - upgrades[i - 1].unlockLevel;
                     levelsBetweenUnlockedAndLockedUpgrade = upgrades[i].unlockLevel - upgrades[i - 1].unlockLevel;
                     // Example: tiers unlock at 10 and 20, currentLevel 14: (10 - 4) / 10 = 0.6 of
@@ -1668,10 +1668,9 @@ public class MetaManager : MonoBehaviour
                 break;
             }
         }
-        // If no later tier exists, or the first tier is still locked, purchaseLevelIndex stays -1.
-        // In that case this matches only when nothing in the list is equipped, and the full
-        // penalty then applies.
-        if(equippedLevelIndex == purchaseLevelIndex)
+        // If no later tier exists, the newest tier is the one to own and the full penalty
+        // applies; if the first tier is still locked, purchaseLevelIndex is -1 and none applies.
+        if(purchaseLevelIndex >= 0 && equippedLevelIndex == purchaseLevelIndex)
         {
             difficultyIndexModifier = GameDirector.instance.gameConstants.MAX_IN_APP_UPGRADE_DIFFICULTY_INDEX_MODIFIER * percentageOfPenaltyRemaining;
         }
@@ -1684,7 +1683,7 @@ public class MetaManager : MonoBehaviour
         float difficultyIndexModifier = 0;
 
         List<UpgradeModel> upgrades = GetAllPremiumSwordUpgradesForHeroId(heroId);
-        int purchaseLevelIndex = -1;
+        int purchaseLevelIndex = upgrades.Count() - 1;
         int equippedLevelIndex = -1;
 
         int levelsClearedWithoutUpgrading = 0;
@@ -1700,10 +1699,9 @@ public class MetaManager : MonoBehaviour
             }
             if (upgrades[i].unlockLevel > currentLevel && upgrades[i].IsPremium)
             {
-
+                purchaseLevelIndex = i - 1;
                 if (i > 0)
                 {
-                    purchaseLevelIndex = i - 1;
                     levelsClearedWithoutUpgrading = currentLevel - upgrades[i - 1].unlockLevel;
                     levelsBetweenUnlockedAndLockedUpgrade = upgrades[i].unlockLevel - upgrades[i - 1].unlockLevel;
                     percentageOfPenaltyRemaining = (float)(levelsBetweenUnlockedAndLockedUpgrade - levelsClearedWithoutUpgrading) / (float)levelsBetweenUnlockedAndLockedUpgrade;
@@ -1711,7 +1709,7 @@ public class MetaManager : MonoBehaviour
                 break;
             }
         }
-        if (equippedLevelIndex == purchaseLevelIndex)
+        if (purchaseLevelIndex >= 0 && equippedLevelIndex == purchaseLevelIndex)
         {
             difficultyIndexModifier = GameDirector.instance.gameConstants.MAX_IN_APP_UPGRADE_DIFFICULTY_INDEX_MODIFIER * percentageOfPenaltyRemaining;
         }
@@ -1743,8 +1741,9 @@ public class MetaManager : MonoBehaviour
         float percentageOfPenaltyRemaining = 1;
 
 		// Having the current premium sword equipped cancels the penalty. The premium getter
-		// returns null when no premium tier is unlocked, so the access would then throw.
-		if (GameDirector.instance.userModel.GetEquippedSwordUpgradeID()[heroId] == GetPremiumSwordUpgradeForHeroId(heroId).upgradeId)
+		// returns null when no premium tier is unlocked, and then nothing cancels it.
+		UpgradeModel premiumSword = GetPremiumSwordUpgradeForHeroId(heroId);
+		if (premiumSword != null && GameDirector.instance.userModel.GetEquippedSwordUpgradeID()[heroId] == premiumSword.upgradeId)
 		{
 			return swordUpgradePenalty;
 		}
@@ -1807,8 +1806,9 @@ public class MetaManager : MonoBehaviour
         float percentageOfPenaltyRemaining = 1;
 
         // Same as the sword case: having the current premium armor equipped returns no penalty,
-        // and a null premium result would throw here.
-        if (GameDirector.instance.userModel.GetEquippedArmorUpgradeID()[heroId] == GetPremiumArmorUpgradeForHeroId(heroId).upgradeId)
+        // and a null premium result cancels nothing.
+        UpgradeModel premiumArmor = GetPremiumArmorUpgradeForHeroId(heroId);
+        if (premiumArmor != null && GameDirector.instance.userModel.GetEquippedArmorUpgradeID()[heroId] == premiumArmor.upgradeId)
         {
             return armorUpgradePenalty;
         }

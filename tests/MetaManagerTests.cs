@@ -31,4 +31,26 @@ public class MetaManagerTests
 			Assert.Equal(1, meta.stepCompleted);
 		});
 	}
+
+	[Fact]
+	public void AFightStartsBeforeThePremiumTiersUnlockAndOnlyTheirOwnerGetsTheInAppModifier()
+	{
+		Host.Run(() => {
+			MetaManager meta = null;
+			// Premium tiers that unlock at level 5: a fight on level 1 starts, and no one gets the modifier.
+			CombatTests.StartLevel(1, u => {
+				meta = GameDirector.instance.networkManager.metaManager;
+				meta.Upgrades.Where(up => up.IsPremium).ToList().ForEach(up => up.unlockLevel = 5);
+			});
+			Assert.NotEqual(-99f, BoardOperations.instance.difficultyManager.winningChance);
+			Assert.Equal(0f, meta.GetDifficultyIndexModifierInAppUpgrade(1, 1));
+
+			// Unlocked (level 0, as shipped): the knight's default items get none, its premium sword and armour each get theirs.
+			meta.Upgrades.Where(up => up.IsPremium).ToList().ForEach(up => up.unlockLevel = 0);
+			Assert.Equal(0f, meta.GetDifficultyIndexModifierInAppUpgrade(1, 1));
+			GameDirector.instance.userModel.SetEquippedSwordUpgradeID(105, 1);
+			GameDirector.instance.userModel.SetEquippedArmorUpgradeID(155, 1);
+			Assert.Equal(2 * GameDirector.instance.gameConstants.MAX_IN_APP_UPGRADE_DIFFICULTY_INDEX_MODIFIER, meta.GetDifficultyIndexModifierInAppUpgrade(1, 1));
+		});
+	}
 }
