@@ -465,7 +465,7 @@ public class MetaManager : MonoBehaviour
     /// <summary>
     /// The shared Upgrades list is sorted in place by the id comparer, so its order changes for
     /// every other reader. The search stops at the first matching tier that is still locked and
-    /// then steps back one entry.
+    /// then steps back to the hero's previous regular entry.
     /// </summary>
     public UpgradeModel GetLatestUpgradeForHeroId(int heroId)
 	{
@@ -482,9 +482,9 @@ public class MetaManager : MonoBehaviour
 			}
 		}
 		indexOfUpgradeFound--;
-        // Steps past one premium entry only. If the loop finished at index 0 the index is already
-        // -1 and this read throws; the result may also belong to another hero.
-        if(Upgrades[indexOfUpgradeFound].IsPremium)
+        // Steps past premium entries and other heroes' entries; null when none of the hero's is
+        // left before the locked tier.
+        while(indexOfUpgradeFound >= 0 && (Upgrades[indexOfUpgradeFound].IsPremium || Upgrades[indexOfUpgradeFound].heroId != heroId))
         {
             indexOfUpgradeFound--;
         }
@@ -509,7 +509,7 @@ public class MetaManager : MonoBehaviour
             }
         }
         indexOfUpgradeFound--;
-        if (Upgrades[indexOfUpgradeFound].IsPremium)
+        while (indexOfUpgradeFound >= 0 && (Upgrades[indexOfUpgradeFound].IsPremium || Upgrades[indexOfUpgradeFound].heroId != heroId))
         {
             indexOfUpgradeFound--;
         }
@@ -535,7 +535,7 @@ public class MetaManager : MonoBehaviour
             }
         }
         indexOfUpgradeFound--;
-        if (Upgrades[indexOfUpgradeFound].IsPremium)
+        while (indexOfUpgradeFound >= 0 && (Upgrades[indexOfUpgradeFound].IsPremium || Upgrades[indexOfUpgradeFound].heroId != heroId || Upgrades[indexOfUpgradeFound].upgradeType != upgradeTypeToCheck))
         {
             indexOfUpgradeFound--;
         }

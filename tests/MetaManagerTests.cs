@@ -53,4 +53,17 @@ public class MetaManagerTests
 			Assert.Equal(2 * GameDirector.instance.gameConstants.MAX_IN_APP_UPGRADE_DIFFICULTY_INDEX_MODIFIER, meta.GetDifficultyIndexModifierInAppUpgrade(1, 1));
 		});
 	}
+
+	[Fact]
+	public void WithEveryRegularUpgradeUnlockedTheInventoryOpensOnTheHerosOwnNextOne()
+	{
+		Host.Run(() => {
+			// Level 15 unlocks the last regular tiers; Lina owns her newest armour (Ranger Mail), so her newest sword is next.
+			MapTests.OpenMap(15, 15, director => director.userModel.AddPurchasedArmorUpgradeID(52, 0));
+			GameObject.Find("InventoryHUDButton").SendMessage("OnPress", true);
+			EngineHost.RunFrames(40);
+			Assert.Equal("Lina", GameObject.Find("InventoryController").GetComponent<InventoryController>().WarriorName.text);
+			Assert.Equal("Hunter Bow", GameDirector.instance.UpgradeModelToShowInInventory.upgradeName);
+		});
+	}
 }
