@@ -1541,18 +1541,18 @@ public class MetaManager : MonoBehaviour
 	/// <summary>
 	/// For each move index, a hero earns a point for any outbound move and a point for matching the
 	/// highest max-moves count. An outbound hero counts as 0 moves. Iteration is bounded by hero
-	/// 0's count, so the other two lists must be at least as long.
+	/// 1's count, the one always filled; a hero left empty counts as 0 moves.
 	/// </summary>
 	private List<int> GetScoresForWaveMovesInfo(List<List<List<TotalMovesInfo>>> movesInfo)
 	{
 		List<int> judgementScoresForHeroes = new List<int>(new int[3]) ;
 		List<int> movesOfHeroes = new List<int>(new int[3]) ;
 		
-		for (int moveNo = 0; moveNo < movesInfo[0].Count; moveNo++) 
+		for (int moveNo = 0; moveNo < movesInfo[1].Count; moveNo++) 
 		{
-			List<TotalMovesInfo> heroMoves1 = movesInfo[0][moveNo];
+			List<TotalMovesInfo> heroMoves1 = moveNo < movesInfo[0].Count ? movesInfo[0][moveNo] : new List<TotalMovesInfo>();
 			List<TotalMovesInfo> heroMoves2 = movesInfo[1][moveNo];
-			List<TotalMovesInfo> heroMoves3 = movesInfo[2][moveNo];
+			List<TotalMovesInfo> heroMoves3 = moveNo < movesInfo[2].Count ? movesInfo[2][moveNo] : new List<TotalMovesInfo>();
 			if (IsOutboundPresent (heroMoves1)) 
 			{
 				judgementScoresForHeroes [0]++;	
