@@ -328,8 +328,7 @@ public class MetaManager : MonoBehaviour
 	}
     /// <summary>
     /// Armor and sword purchases are both counted against a single total, so the result can exceed
-    /// 100. With no matching upgrades the division gives NaN, and its int cast is not a meaningful
-    /// percentage.
+    /// 100. With no matching upgrades it is 0.
     /// </summary>
     public int GetPercentageOfPurchasedBelowLevelInclusive(int level)
     {
@@ -351,7 +350,7 @@ public class MetaManager : MonoBehaviour
             }
 
         }
-        return (int)((float)purchased/(float)total*100);
+        return total == 0 ? 0 : (int)((float)purchased/(float)total*100);
     }
     public int GetPercentageOfPurchasedPremiumBelowLevelInclusive(int level)
     {
@@ -373,7 +372,7 @@ public class MetaManager : MonoBehaviour
             }
 
         }
-        return (int)((float)purchased / (float)total * 100);
+        return total == 0 ? 0 : (int)((float)purchased / (float)total * 100);
     }
     public List<UpgradeModel> GetArmorUpgradesForHeroId(int heroId)
     {
