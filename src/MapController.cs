@@ -836,6 +836,11 @@ public class MapController : MonoBehaviour
 			// The avatar is placed at the last point of its path for the level, relative to its
 			// page.
 			avatar.transform.position = AvatarMapPageObject.transform.position + avatarLocalPosition[avatarLocalPosition.Count-1].position;
+			// The path's points were made only to hold its positions.
+			foreach (Transform point in avatarLocalPosition)
+			{
+				Destroy(point.gameObject);
+			}
 
 			Debug.Log("Loading" + "---" + "avatarGlobalPosition is " + avatar.transform.position.ToString() +
 				" MapPageNumber is " + AvatarMapPageNumber +
@@ -912,6 +917,7 @@ public class MapController : MonoBehaviour
 			});
 		}
 
+		progress = 0;
 		isAvatarMoving = true;
 		IsMapTouchEnabled = false;
 		SoundFxManager.instance.PlaySound(SoundFxManager.instance.outgameAvatarMovesStart);
@@ -965,6 +971,7 @@ public class MapController : MonoBehaviour
 	    {
     		inputPosX [i] = this.avatarGlobalPosition[i].position.x;
     		inputPosY [i] = this.avatarGlobalPosition[i].position.y;
+    		Destroy(this.avatarGlobalPosition[i].gameObject);
 	    }
 	    float newZpos =this.avatarGlobalPosition[0].position.z;
 		
@@ -990,6 +997,10 @@ public class MapController : MonoBehaviour
 		IsMapTouchEnabled = true;
 		isAvatarMoving = false;
 		avatar.transform.parent = AvatarMapPageObject.transform;
+		foreach (Transform point in avatarGlobalPosition)
+		{
+			Destroy(point.gameObject);
+		}
 	}
 
 	Vector3 GetAvatarPositionForLeveNumber (int levelNumber)

@@ -83,6 +83,24 @@ public class MapTests
 	}
 
 	[Fact]
+	public void APlayerTwoLevelsAheadWalksBothPathsAndThePathPointsGoWithTheWalks()
+	{
+		Host.Run(() => {
+			OpenMap(3, 1);
+			Assert.True(EngineHost.RunUntil(() => GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight() == 2, 600));
+			GameObject avatar = GameObject.Find("Avatar");
+			Vector3 level3 = GameObject.Find("LevelObject3Page2").transform.position;
+			EngineHost.RunFrames(10);
+			Assert.True(Vector2.Distance(avatar.transform.position, level3) > 1, "the second walk jumped to its end");
+			Assert.True(EngineHost.RunUntil(() => GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight() == 3, 600));
+			Assert.Equal(level3.x, avatar.transform.position.x, 2);
+			Assert.Equal(level3.y, avatar.transform.position.y, 2);
+			EngineHost.Frame();
+			Assert.Null(GameObject.Find("New Game Object"));
+		});
+	}
+
+	[Fact]
 	public void TappingALevelOpensHeroSelectionWithItsEnemiesAndStartFightLoadsGameThroughIntermediateScene()
 	{
 		Host.Run(() => {
