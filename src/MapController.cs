@@ -558,7 +558,7 @@ public class MapController : MonoBehaviour
 									currentLevelOverallDrag = totalDelta;
 								}
 							}
-							else if (overallDrag > totalDelta)
+							else if (overallDrag >= totalDelta)
 							{
 								if ((float)(overallDrag-totalDelta) > 10.0f)
 								{
