@@ -517,8 +517,8 @@ public class MapHUDController : MonoBehaviour {
             // continuation sets it.
             ParseUser.Query.WhereEqualTo("objectId",ParseUser.CurrentUser.ObjectId).FindAsync().ContinueWith(t =>
             {
-                    Debug.Log("tdsasd"+t.Result);
-                if (t.IsCompleted)
+                    Debug.Log("tdsasd"+t.Status);
+                if (!t.IsFaulted && !t.IsCanceled)
                 {
                     var result = t.Result;
                     Debug.Log("result"+result);
