@@ -1802,9 +1802,8 @@ public class MapController : MonoBehaviour
 		// integer.
 		int frontPageNumber = int.Parse(frontPage.GetComponent<SpriteRenderer>().sprite.texture.name);
 		newPageNumber = frontPageNumber + PagesInMemory;
-		// The head page is re-added at the tail and moved above the current tail. The old head
-		// node is removed only when the new texture loads, so on failure the page appears twice in
-		// the list.
+		// The head page is re-added at the tail and moved above the current tail, and its old head
+		// node is removed whether or not the new texture loads.
 		mapBufferList.AddLast(frontPage);
 		frontPage.transform.position = new Vector3(lastPage.transform.position.x, lastPage.transform.position.y + PageHeight / 100.0f, lastPage.transform.position.z);
 
@@ -1820,12 +1819,12 @@ public class MapController : MonoBehaviour
 			frontPage.GetComponent<SpriteRenderer>().sprite = Sprite.Create(mapBundle.Load((PagesInMemory + frontPageNumber).ToString()) as Texture2D,
 			                                                                new Rect(0f, 0f, PageWidth, PageHeight),
 			                                                                new Vector2(0.5f, 0.5f), 100.0f);
-			mapBufferList.RemoveHead();
 		}
 		else
 		{
 			Debug.Log("Error Loading asset");
 		}
+		mapBufferList.RemoveHead();
 	}
 
 	void RepositionAndRenameChildObjects (GameObject parentObject, int mapPageNumber, int oldMapPageNumber)
@@ -2004,12 +2003,12 @@ public class MapController : MonoBehaviour
 		{
 		lastPage.GetComponent<SpriteRenderer>().sprite = Sprite.Create(mapBundle.Load((lastPageNumber - PagesInMemory).ToString()) as Texture2D,
 		                                                               new Rect(0f, 0f, PageWidth, PageHeight), new Vector2(0.5f, 0.5f), 100.0f);
-		mapBufferList.RemoveTail();
 		}
 		else
 		{
 			Debug.Log("Error Loading asset");
 		}
+		mapBufferList.RemoveTail();
 	}
 	
 	AssetBundle GetAssetBundleForTexture (string textureName)
