@@ -558,7 +558,7 @@ public class MapController : MonoBehaviour
 									currentLevelOverallDrag = totalDelta;
 								}
 							}
-							else if (overallDrag > totalDelta)
+							else if (overallDrag >= totalDelta)
 							{
 								if ((float)(overallDrag-totalDelta) > 10.0f)
 								{
@@ -836,6 +836,11 @@ public class MapController : MonoBehaviour
 			// The avatar is placed at the last point of its path for the level, relative to its
 			// page.
 			avatar.transform.position = AvatarMapPageObject.transform.position + avatarLocalPosition[avatarLocalPosition.Count-1].position;
+			// The path's points were made only to hold its positions.
+			foreach (Transform point in avatarLocalPosition)
+			{
+				Destroy(point.gameObject);
+			}
 
 			Debug.Log("Loading" + "---" + "avatarGlobalPosition is " + avatar.transform.position.ToString() +
 				" MapPageNumber is " + AvatarMapPageNumber +
@@ -912,6 +917,7 @@ public class MapController : MonoBehaviour
 			});
 		}
 
+		progress = 0;
 		isAvatarMoving = true;
 		IsMapTouchEnabled = false;
 		SoundFxManager.instance.PlaySound(SoundFxManager.instance.outgameAvatarMovesStart);
@@ -965,6 +971,7 @@ public class MapController : MonoBehaviour
 	    {
     		inputPosX [i] = this.avatarGlobalPosition[i].position.x;
     		inputPosY [i] = this.avatarGlobalPosition[i].position.y;
+    		Destroy(this.avatarGlobalPosition[i].gameObject);
 	    }
 	    float newZpos =this.avatarGlobalPosition[0].position.z;
 		
@@ -990,6 +997,10 @@ public class MapController : MonoBehaviour
 		IsMapTouchEnabled = true;
 		isAvatarMoving = false;
 		avatar.transform.parent = AvatarMapPageObject.transform;
+		foreach (Transform point in avatarGlobalPosition)
+		{
+			Destroy(point.gameObject);
+		}
 	}
 
 	Vector3 GetAvatarPositionForLeveNumber (int levelNumber)
@@ -1791,9 +1802,8 @@ public class MapController : MonoBehaviour
 		// integer.
 		int frontPageNumber = int.Parse(frontPage.GetComponent<SpriteRenderer>().sprite.texture.name);
 		newPageNumber = frontPageNumber + PagesInMemory;
-		// The head page is re-added at the tail and moved above the current tail. The old head
-		// node is removed only when the new texture loads, so on failure the page appears twice in
-		// the list.
+		// The head page is re-added at the tail and moved above the current tail, and its old head
+		// node is removed whether or not the new texture loads.
 		mapBufferList.AddLast(frontPage);
 		frontPage.transform.position = new Vector3(lastPage.transform.position.x, lastPage.transform.position.y + PageHeight / 100.0f, lastPage.transform.position.z);
 
@@ -1809,12 +1819,12 @@ public class MapController : MonoBehaviour
 			frontPage.GetComponent<SpriteRenderer>().sprite = Sprite.Create(mapBundle.Load((PagesInMemory + frontPageNumber).ToString()) as Texture2D,
 			                                                                new Rect(0f, 0f, PageWidth, PageHeight),
 			                                                                new Vector2(0.5f, 0.5f), 100.0f);
-			mapBufferList.RemoveHead();
 		}
 		else
 		{
 			Debug.Log("Error Loading asset");
 		}
+		mapBufferList.RemoveHead();
 	}
 
 	void RepositionAndRenameChildObjects (GameObject parentObject, int mapPageNumber, int oldMapPageNumber)
@@ -1993,12 +2003,12 @@ public class MapController : MonoBehaviour
 		{
 		lastPage.GetComponent<SpriteRenderer>().sprite = Sprite.Create(mapBundle.Load((lastPageNumber - PagesInMemory).ToString()) as Texture2D,
 		                                                               new Rect(0f, 0f, PageWidth, PageHeight), new Vector2(0.5f, 0.5f), 100.0f);
-		mapBufferList.RemoveTail();
 		}
 		else
 		{
 			Debug.Log("Error Loading asset");
 		}
+		mapBufferList.RemoveTail();
 	}
 	
 	AssetBundle GetAssetBundleForTexture (string textureName)
