@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// The defaults stay in effect until PopulateBalancingKnobs overwrites them. Only keys the server
@@ -43,33 +44,33 @@ public class BalancingKnobs {
 	public void PopulateBalancingKnobs(JSONObject jsonObject) {
 						
 		// Each entry needs "Key" and a string "Value". Unknown keys are ignored, and a repeated
-		// key keeps its last value. int.Parse throws on text such as "1.5". float.Parse follows
-		// the device's current culture.
+		// key keeps its last value. int.Parse throws on text such as "1.5". float.Parse reads the
+		// server's dotted decimals whatever the device's culture.
 		foreach(JSONObject jsonObj in jsonObject.list) {
 			
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "MissChanceMovesDuration") {
 			   MissChanceMovesDuration = int.Parse(jsonObj["Value"].str);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "MissChance") {
-			   MissChance = float.Parse(jsonObj["Value"].str);
+			   MissChance = float.Parse(jsonObj["Value"].str, CultureInfo.InvariantCulture);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "BoarsDamage") {
-			   BoarsDamage = float.Parse(jsonObj["Value"].str);
+			   BoarsDamage = float.Parse(jsonObj["Value"].str, CultureInfo.InvariantCulture);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "EarthenSpiritsStunMovesDuration") {
 			   EarthenSpiritsStunMovesDuration = int.Parse(jsonObj["Value"].str);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "EarthenSpiritsDamage") {
-			   EarthenSpiritsDamage = float.Parse(jsonObj["Value"].str);
+			   EarthenSpiritsDamage = float.Parse(jsonObj["Value"].str, CultureInfo.InvariantCulture);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "StunMovesDuration") {
 			   StunMovesDuration = int.Parse(jsonObj["Value"].str);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "MegaStrikeDamage") {
-			   MegaStrikeDamage = float.Parse(jsonObj["Value"].str);
+			   MegaStrikeDamage = float.Parse(jsonObj["Value"].str, CultureInfo.InvariantCulture);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "LightningBoltDamage") {
-			  LightningBoltDamage = float.Parse(jsonObj["Value"].str);
+			  LightningBoltDamage = float.Parse(jsonObj["Value"].str, CultureInfo.InvariantCulture);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "ConvertPowerupCost") {
 			  ConvertPowerupCost = int.Parse(jsonObj["Value"].str);
@@ -81,16 +82,16 @@ public class BalancingKnobs {
 			  ShieldPowerupCost = int.Parse(jsonObj["Value"].str);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "InvalidMovePenaltyFactor") {
-			  InvalidMovePenaltyFactor = float.Parse(jsonObj["Value"].str);
+			  InvalidMovePenaltyFactor = float.Parse(jsonObj["Value"].str, CultureInfo.InvariantCulture);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "BadComboPenaltyFactor") {
-			   BadComboPenaltyFactor = float.Parse(jsonObj["Value"].str);
+			   BadComboPenaltyFactor = float.Parse(jsonObj["Value"].str, CultureInfo.InvariantCulture);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "BadHeroSelectionPenaltyFactor") {
-			   BadHeroSelectionPenaltyFactor = float.Parse(jsonObj["Value"].str);
+			   BadHeroSelectionPenaltyFactor = float.Parse(jsonObj["Value"].str, CultureInfo.InvariantCulture);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "ONoDifficultyIndex") {
-			   ONoDifficultyIndex = float.Parse(jsonObj["Value"].str);
+			   ONoDifficultyIndex = float.Parse(jsonObj["Value"].str, CultureInfo.InvariantCulture);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "TreasureBoxRegenDuration") {
 			   TreasureBoxRegenDuration = int.Parse(jsonObj["Value"].str);
@@ -108,10 +109,10 @@ public class BalancingKnobs {
 			   HeroReccuringRevivalPenalty = int.Parse(jsonObj["Value"].str);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "HardLevelThreshold") {
-			   HardLevelThreshold = float.Parse(jsonObj["Value"].str);
+			   HardLevelThreshold = float.Parse(jsonObj["Value"].str, CultureInfo.InvariantCulture);
 			}
 			if(jsonObj.HasField("Key") && jsonObj["Key"].str == "InvalidMovePenaltyFactorMultiplierForHardLevels") {
-			   InvalidMovePenaltyFactorMultiplierForHardLevels = float.Parse(jsonObj["Value"].str);
+			   InvalidMovePenaltyFactorMultiplierForHardLevels = float.Parse(jsonObj["Value"].str, CultureInfo.InvariantCulture);
 		    }
 		}
 	}	 

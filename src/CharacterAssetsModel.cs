@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 public class CharacterAssetsModel
 {
@@ -33,18 +34,18 @@ public class CharacterAssetsModel
 	}
 	
 	/// <summary>
-	/// All values are written as strings; a null string field throws on ToString.
+	/// All values are written as strings; a null string field is written as an empty string.
 	/// </summary>
 	public JSONObject CreateJsonObject()
 	{
 		JSONObject obj = new JSONObject(JSONObject.Type.OBJECT);
 		obj.AddField("Id", this.id.ToString());
-		obj.AddField("CharacterType", this.characterType.ToString());
-		obj.AddField("AssetUrl", this.assetUrl.ToString());
-		obj.AddField("FileName", this.fileName.ToString());
+		obj.AddField("CharacterType", this.characterType);
+		obj.AddField("AssetUrl", this.assetUrl);
+		obj.AddField("FileName", this.fileName);
 		obj.AddField("Version", this.version.ToString());
-		obj.AddField("GameVersion", this.gameVersion.ToString());
-		obj.AddField("AssetMeta", this.assetMeta.ToString());
+		obj.AddField("GameVersion", this.gameVersion.ToString(CultureInfo.InvariantCulture));
+		obj.AddField("AssetMeta", this.assetMeta);
 		// Written under updatedAt, the key PopulateCharacterAssetsModel reads it back from.
 		obj.AddField("updatedAt", this.modifiedDate.ToString());
 		
@@ -79,7 +80,7 @@ public class CharacterAssetsModel
 		}
 		if(selectedCharacterAssets.HasField("GameVersion"))
 		{
-			this.gameVersion = float.Parse(selectedCharacterAssets["GameVersion"].str);
+			this.gameVersion = float.Parse(selectedCharacterAssets["GameVersion"].str, CultureInfo.InvariantCulture);
 		}
 		if(selectedCharacterAssets.HasField("AssetMeta"))
 		{

@@ -33,7 +33,7 @@ public class Configurations
         
         }
         if (obj ["Key"].str == "GameVersion") {
-          GameVersion = float.Parse(obj["Value"].str);    
+          GameVersion = float.Parse(obj["Value"].str, System.Globalization.CultureInfo.InvariantCulture);    
         
         }
 				if(obj["Key"].str == "TotalLevels"){
@@ -62,7 +62,7 @@ public class Configurations
         }
 
 				if(obj["Key"].str == "RateusPopupTime"){
-					RateusPopupTime = float.Parse(obj["Value"].str);  
+					RateusPopupTime = float.Parse(obj["Value"].str, System.Globalization.CultureInfo.InvariantCulture);  
 				}
         // A GameVersion entry also supplies its updatedAt timestamp, parsed into
         // GameVersionUpdateTime.

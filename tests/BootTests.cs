@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Parse;
@@ -122,6 +123,37 @@ public class BootTests
 			Assert.Equal(2, scene.director.userModel.GetLevelsUnlocked());
 			scene.splash.LoadLevel();
 			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 300));
+		});
+	}
+
+	/// <summary>
+	/// A device whose culture writes decimals with a comma (de-DE's number format) reads the dotted numbers
+	/// of the config (a rate-us time of 1.5 here), the meta's balancing knobs and the content list as written.
+	/// </summary>
+	[Fact]
+	public void ACommaDecimalDeviceReadsTheDottedNumbersOfTheConfigMetaAndContentAndShowsPlay()
+	{
+		Host.Run(() => {
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			CultureInfo.CurrentCulture = comma;
+			try
+			{
+				string config = Resources.Load<TextAsset>("config").text.Replace("\"RateusPopupTime\",\"Value\":\"15\"", "\"RateusPopupTime\",\"Value\":\"1.5\"");
+				File.WriteAllText(Path.Combine(Application.persistentDataPath, "config"), config);
+				BootScene scene = Host.Launch();
+				Assert.Equal(new[] { 1.25f, 1.5f }, new[] { scene.director.configurations.GameVersion, scene.director.configurations.RateusPopupTime });
+				BalancingKnobs knobs = scene.network.metaManager.BalancingKnobs;
+				Assert.Equal(new[] { 0.3f, 1.5f, 1.5f, 0.02f, 0.03f, 0.15f, 0.42f, 0.5f }, new[] { knobs.MissChance, knobs.BoarsDamage, knobs.EarthenSpiritsDamage,
+					knobs.InvalidMovePenaltyFactor, knobs.BadComboPenaltyFactor, knobs.BadHeroSelectionPenaltyFactor, knobs.ONoDifficultyIndex, knobs.HardLevelThreshold });
+				Assert.All(scene.network.contentManager.characterAssetsModels, asset => Assert.Equal(1.25f, asset.gameVersion));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		});
 	}
 }
