@@ -103,7 +103,11 @@ public class CutScenesController : MonoBehaviour {
 		{
 			cutScenes[currentSceneId].GetComponent<Animator>().SetBool("FadeOut", false);
 			// The delayed call destroys index currentSceneId-1, so it relies on the increment
-			// below.
+			// below; one still pending from a Next within 0.2 s runs now, before that increment.
+			if (IsInvoking("DeactivateCurrentCutscene")) {
+				CancelInvoke("DeactivateCurrentCutscene");
+				DeactivateCurrentCutscene();
+			}
 			Invoke("DeactivateCurrentCutscene", 0.2f);
 			cutScenes[++currentSceneId].SetActive(true);
 		    cutScenes[currentSceneId].GetComponent<Animator>().SetBool("FadeIn", true);

@@ -41,6 +41,22 @@ public class TrainingTests
 	}
 
 	[Fact]
+	public void TwoNextsWithinAFifthOfASecondLeaveOnlyTheThirdSceneOnScreen()
+	{
+		Host.Run(() => {
+			CutScenes cut = CutScenes.Play(Host.Launch());
+			cut.scenes[0].SendMessage("CurrentSceneFadeInCompleted");
+			EngineHost.RunFrames(60);
+			cut.next.SendMessage("OnPress", true);
+			EngineHost.RunFrames(3);
+			cut.next.SendMessage("OnPress", true);
+			EngineHost.RunFrames(30);
+			Assert.True(cut.scenes[0] == null && cut.callouts[0] == null && cut.scenes[1] == null && cut.callouts[1] == null);
+			Assert.True(cut.scenes[2].activeSelf);
+		});
+	}
+
+	[Fact]
 	public void AnIdlePlayerIsMovedOnSceneBySceneAndSkipLeadsAPlayerWithLevelsToTheMapOnce()
 	{
 		Host.Run(() => {
