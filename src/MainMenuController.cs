@@ -79,7 +79,7 @@ public class MainMenuController : MonoBehaviour {
 		{
 			// Non-numeric text throws here.
 			currentLevel= int.Parse (levelString );
-			if (currentLevel == 0)
+			if (currentLevel <= 0)
 			{
 				GameDirector.instance.playingMode = PlayingMode.Training ;
 			}
@@ -91,7 +91,7 @@ public class MainMenuController : MonoBehaviour {
 		
 		
 		
-		// Negative input becomes 0, but the mode chosen above stays Single.
+		// Negative input becomes 0, the training level chosen above.
 		currentLevel = Mathf.Clamp (currentLevel,0,GameDirector .instance .configurations .TotalLevels);
 		GameDirector.instance.currentLevel  = currentLevel;
 		GameDirector.instance.currentHero = 1;

@@ -37,11 +37,11 @@ public class DevToolsTests
 	}
 
 	[Fact]
-	public void MainMenuLevelFieldEmptyOrZeroTrainsAndALevelBeyondTheLastIsClamped()
+	public void MainMenuLevelFieldEmptyZeroOrNegativeTrainsAndALevelBeyondTheLastIsClamped()
 	{
 		Host.Run(() => {
 			GameObject menu = DevScenes.Open("MainMenu");
-			foreach(string typed in new[] { "", "0", "32" })
+			foreach(string typed in new[] { "", "0", "-3", "32" })
 			{
 				Field("LevelInput").value = typed;
 				menu.SendMessage("StartSelectedLevel");
