@@ -214,6 +214,8 @@ public class MetaSceneScript : MonoBehaviour
 				}
 				dataStrength += "\n\r";
 				dataStrength += "Burst%::: ";
+				// The multiplier reads this wave's own difficulty, not the last wave's.
+				ManipulateWinningChanceBasedOnWave(i);
 				for (int j = 0; j < allMovesAllWaves[i].Count; j++)	// burst % 
 				{
 					dataStrength += "   ";
@@ -246,6 +248,7 @@ public class MetaSceneScript : MonoBehaviour
 				}
 				dataAgility += "\n\r";
 				dataAgility += "Burst%::: ";
+				ManipulateWinningChanceBasedOnWave(i);
 				for (int j = 0; j < allMovesAllWaves[i].Count; j++)	// burst % 
 				{
 					dataAgility += "   ";
@@ -275,6 +278,7 @@ public class MetaSceneScript : MonoBehaviour
 				}
 				dataMage += "\n\r";
 				dataMage += "Burst%::: ";
+				ManipulateWinningChanceBasedOnWave(i);
 				for (int j = 0; j < allMovesAllWaves[i].Count; j++)	// burst % 
 				{
 					dataMage += "   ";

@@ -121,6 +121,27 @@ public class DevToolsTests
 		});
 	}
 
+	/// <summary>
+	/// Level 1, two waves of a shaman each at difficulty 0.9 (held at 0.7): the knight survives both at the
+	/// first try (10 a move); the first wave, half the health, is eased to 0.6, a multiplier of 1.2, so its
+	/// burst is (12 - 10) / 12 = 16.7 %; the last keeps 0.7, (14 - 10) / 14 = 28.6 %.
+	/// </summary>
+	[Fact]
+	public void MetaSceneShowsEachWavesBurstAtThatWavesOwnDifficulty()
+	{
+		Host.Run(() => {
+			DevScenes.Open("MainMenu").SendMessage("StartMetaTest");
+			EngineHost.RunFrames(2);
+			TypeWave(1, "3.1 0 0");
+			TypeWave(2, "3.1 0 0");
+			Field("LevelNumber").value = "1";
+			Field("Difficulty").value = "0.9";
+			GameObject.Find("MetaScene").SendMessage("GoPressed");
+			string[] bursts = Shown().Split("\n\r").Where(line => line.StartsWith("Burst%")).ToArray();
+			Assert.Equal(new[] { "16.7", "28.6" }, bursts.Select(line => line.Split(' ', System.StringSplitOptions.RemoveEmptyEntries).Skip(1).Distinct().Single()));
+		});
+	}
+
 	[Fact]
 	public void MetaSceneDropsAnEmptyWaveAndShowsAgilityFromLevel11AndMageFromLevel31()
 	{
