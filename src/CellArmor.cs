@@ -370,22 +370,30 @@ public class CellArmor : MonoBehaviour
         // must carry a CellArmor.
         GameObject scrollingView = inventoryController.gameObject.transform.parent.FindChild("Armor").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
         int childCount = scrollingView.transform.childCount;
+        bool previewOn = this.previewingArmor;
         for(int i=0;i<childCount;i++)
         {
             CellArmor component = scrollingView.transform.GetChild(i).GetComponent<CellArmor>();
-            // Clears the preview flag on other cells so only one cell previews at a time.
+            // Clears the preview flag on other cells so only one cell previews at a time. Their saved
+            // ID is the real one, so this cell takes it over.
             if (!this.Equals(component))
             {
                 if (component.previewingArmor == true)
                 {
                     component.previewingArmor = false;
+                    this.originallyEquipped = component.originallyEquipped;
+                    previewOn = true;
                 }
             }
             
         }
         this.previewingArmor = true;
-        // Must be read before SetEquippedArmorUpgradeID overwrites it.
-        this.originallyEquipped = GameDirector.instance.userModel.GetEquippedArmorUpgradeID()[inventoryController.selectedWarriorId];
+        // Must be read before SetEquippedArmorUpgradeID overwrites it. During a preview the equipped
+        // ID is the previewed one, so the saved ID stays.
+        if (!previewOn)
+        {
+            this.originallyEquipped = GameDirector.instance.userModel.GetEquippedArmorUpgradeID()[inventoryController.selectedWarriorId];
+        }
         GameDirector.instance.userModel.SetEquippedArmorUpgradeID(upgradeModel.upgradeId, inventoryController.selectedWarriorId);        
         inventoryController.DestroyAndLoadHeroAgain();
     }

@@ -461,19 +461,26 @@ public class CellWeapon:MonoBehaviour
 		// hierarchy breaks this lookup.
 		GameObject weaponOffset = inventoryController.gameObject.transform.parent.FindChild("Weapon").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
 		int count = weaponOffset.transform.childCount;
+		bool previewOn = previewingWeapon;
 		for(int i=0; i<count; i++)
 		{
 			CellWeapon cellWeapon = weaponOffset.transform.GetChild(i).GetComponent<CellWeapon>();
-			// Clears the preview flag on other cells so that only one cell previews at a time.
+			// Clears the preview flag on other cells so that only one cell previews at a time. Their
+			// saved weapon is the real one, so this cell takes it over.
 			if(!cellWeapon.Equals(this) && cellWeapon.previewingWeapon)
 			{
 				cellWeapon.previewingWeapon = false;
+				originallyEquipped = cellWeapon.originallyEquipped;
+				previewOn = true;
 			}
 		}
 		previewingWeapon = true;
 		// Saves the real equipped weapon before the preview overwrites it, so it can be restored
-		// later. A second preview from the same cell saves the previewed weapon instead.
-		originallyEquipped = GameDirector.instance.userModel.GetEquippedSwordUpgradeID()[inventoryController.selectedWarriorId];
+		// later. During a preview the equipped weapon is the previewed one, so the saved one stays.
+		if(!previewOn)
+		{
+			originallyEquipped = GameDirector.instance.userModel.GetEquippedSwordUpgradeID()[inventoryController.selectedWarriorId];
+		}
 		GameDirector.instance.userModel.SetEquippedSwordUpgradeID(upgradeModel.upgradeId,inventoryController.selectedWarriorId);
 		inventoryController.DestroyAndLoadHeroAgain();
 	}

@@ -111,6 +111,33 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void PreviewingOneUpgradeAfterAnotherOrTheSameTwiceStillRestoresTheOneEquippedBefore()
+	{
+		Host.Run(() => {
+			InventoryController inventory = OpenInventory();
+			UserModel user = GameDirector.instance.userModel;
+			Cell("WeaponOffset", "Steel Sword").SendMessage("OnClick");
+			Cell("WeaponOffset", "Royal Sword").SendMessage("OnClick");
+			EngineHost.Frame();
+			Assert.Equal(105, user.GetEquippedSwordUpgradeID()[1]);
+			Press(GameObject.Find("ArmorTab"));
+			Assert.Equal("Do you want to purchase equipped weapon for 20 Crystals", Answer("BUY EQUIPPED WEAPON", "OnCancelButtonClick"));
+			EngineHost.RunFrames(15);
+			Assert.True(inventory.InventoryArmor.activeSelf);
+			Assert.Equal(101, user.GetEquippedSwordUpgradeID()[1]);
+
+			Cell("ArmorOffset", "Royal Armor").SendMessage("OnClick");
+			Cell("ArmorOffset", "Royal Armor").SendMessage("OnClick");
+			EngineHost.Frame();
+			Press(GameObject.Find("CloseInventory"));
+			Answer("BUY EQUIPPED ARMOR", "OnCancelButtonClick");
+			EngineHost.RunFrames(15);
+			Assert.Null(GameObject.Find("InventoryScreen(Clone)"));
+			Assert.Equal(new[] { "101", "151" }, new[] { Saved()["EquippedSwordUpgradeID"].list[1].str, Saved()["EquippedArmorUpgradeID"].list[1].str });
+		});
+	}
+
+	[Fact]
 	public void AnUpgradeIsBoughtWithCoinsOrAPremiumOneWithCrystalsAndTooFewCrystalsOfferTheShop()
 	{
 		Host.Run(() => {
