@@ -420,9 +420,9 @@ public class InventoryController : MonoBehaviour
 			{
 				// The tab switch runs only when both lists are nearly still on x, so the list is
 				// not rebuilt under a moving drag.
-				if( dragCameraArmor.currentMomentum.x < 0.01f)
+				if( Mathf.Abs(dragCameraArmor.currentMomentum.x) < 0.01f)
 				{
-					if( dragCameraWeapon.currentMomentum.x < 0.01f)
+					if( Mathf.Abs(dragCameraWeapon.currentMomentum.x) < 0.01f)
 					{
 						SoundFxManager.instance.PlaySound(SoundFxManager.instance.outgameButtonClick);
 						Debug.Log ("1");
@@ -464,9 +464,9 @@ public class InventoryController : MonoBehaviour
 		{
 			if(!disableClick && !ActiveArmor)
 			{
-				if( dragCameraArmor.currentMomentum.x < 0.01f)
+				if( Mathf.Abs(dragCameraArmor.currentMomentum.x) < 0.01f)
 				{
-					if( dragCameraWeapon.currentMomentum.x < 0.01f)
+					if( Mathf.Abs(dragCameraWeapon.currentMomentum.x) < 0.01f)
 					{
 						SoundFxManager.instance.PlaySound(SoundFxManager.instance.outgameButtonClick);
 						disableClick = true;

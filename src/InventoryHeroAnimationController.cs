@@ -77,8 +77,8 @@ public class InventoryHeroAnimationController : MonoBehaviour {
 				if(GameDirector.instance.userModel.GetLevelsUnlocked() >= 31){
 					if(anim){
 						
-						if(dragCameraArmor.currentMomentum.x < 0.01f){
-							if(dragCameraWeapon.currentMomentum.x < 0.01f){
+						if(Mathf.Abs(dragCameraArmor.currentMomentum.x) < 0.01f){
+							if(Mathf.Abs(dragCameraWeapon.currentMomentum.x) < 0.01f){
 								
 								if(spArmor.enabled == false && spWeapon.enabled == false){
 					
@@ -114,8 +114,8 @@ public class InventoryHeroAnimationController : MonoBehaviour {
 					Debug.Log("right click"+spWeapon);
 					if(anim){
 		
-						if(dragCameraArmor.currentMomentum.x < 0.01f){
-							if(dragCameraWeapon.currentMomentum.x < 0.01f){
+						if(Mathf.Abs(dragCameraArmor.currentMomentum.x) < 0.01f){
+							if(Mathf.Abs(dragCameraWeapon.currentMomentum.x) < 0.01f){
 								
 								if(spArmor.enabled == false && spWeapon.enabled == false){
 									
@@ -154,8 +154,8 @@ public class InventoryHeroAnimationController : MonoBehaviour {
 					
 					if(anim){
 						
-						if(dragCameraArmor.currentMomentum.x < 0.01f){
-							if(dragCameraWeapon.currentMomentum.x < 0.01f){
+						if(Mathf.Abs(dragCameraArmor.currentMomentum.x) < 0.01f){
+							if(Mathf.Abs(dragCameraWeapon.currentMomentum.x) < 0.01f){
 								
 								if(spArmor.enabled == false && spWeapon.enabled == false){
 									iTween.Defaults.easeType = iTween.EaseType.easeOutQuad;
@@ -184,8 +184,8 @@ public class InventoryHeroAnimationController : MonoBehaviour {
 				}
 				else if(anim){
 						
-						if(dragCameraArmor.currentMomentum.x < 0.01f){
-							if(dragCameraWeapon.currentMomentum.x < 0.01f){
+						if(Mathf.Abs(dragCameraArmor.currentMomentum.x) < 0.01f){
+							if(Mathf.Abs(dragCameraWeapon.currentMomentum.x) < 0.01f){
 								
 								if(spArmor.enabled == false && spWeapon.enabled == false){
 									

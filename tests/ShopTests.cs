@@ -138,6 +138,39 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void WhileAListStillScrollsEitherWayNeitherTheTabNorTheHeroChanges()
+	{
+		Host.Run(() => {
+			InventoryController inventory = OpenInventory(director => director.userModel.SetLevelsUnlocked(31));
+			GameObject swipeArea = GameObject.Find("SwipeArea");
+			int hero = inventory.selectedWarriorId;
+			Assert.False(inventory.InventoryWeapon.activeSelf);
+			inventory.dragCameraArmor.currentMomentum = new Vector2(-0.5f, 0f);
+			Press(GameObject.Find("WeaponTab"));
+			FingerGestures.RaiseFingerSwipe(0, MapScene.ScreenPoint(swipeArea), FingerGestures.SwipeDirection.Left, 500);
+			EngineHost.RunFrames(15);
+			Assert.False(inventory.InventoryWeapon.activeSelf);
+			Assert.Equal(hero, inventory.selectedWarriorId);
+
+			EngineHost.RunFrames(60);
+			Press(GameObject.Find("WeaponTab"));
+			EngineHost.RunFrames(15);
+			Assert.True(inventory.InventoryWeapon.activeSelf);
+			inventory.dragCameraWeapon.currentMomentum = new Vector2(-0.5f, 0f);
+			Press(GameObject.Find("ArmorTab"));
+			FingerGestures.RaiseFingerSwipe(0, MapScene.ScreenPoint(swipeArea), FingerGestures.SwipeDirection.Right, 500);
+			EngineHost.RunFrames(15);
+			Assert.True(inventory.InventoryWeapon.activeSelf);
+			Assert.Equal(hero, inventory.selectedWarriorId);
+
+			EngineHost.RunFrames(60);
+			FingerGestures.RaiseFingerSwipe(0, MapScene.ScreenPoint(swipeArea), FingerGestures.SwipeDirection.Right, 500);
+			EngineHost.RunFrames(15);
+			Assert.NotEqual(hero, inventory.selectedWarriorId);
+		});
+	}
+
+	[Fact]
 	public void AnUpgradeIsBoughtWithCoinsOrAPremiumOneWithCrystalsAndTooFewCrystalsOfferTheShop()
 	{
 		Host.Run(() => {
