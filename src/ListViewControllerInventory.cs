@@ -134,10 +134,10 @@ public class ListViewControllerInventory : MonoBehaviour {
 				if(upgradeModelFromData.IsPremium == true && (premiumUpgrade == null || upgradeModelFromData.upgradeId!=premiumUpgrade.upgradeId))
 				{
 					// The item goes before the first entry with a higher upgradeValue. If no entry
-					// is higher, it is not added at all.
-					for(int j = 0 ; j < upgradesList.Count ; j ++)
+					// is higher, it goes at the end.
+					for(int j = 0 ; j <= upgradesList.Count ; j ++)
 					{
-						if(upgradesList[j].upgradeValue > upgradeModelFromData.upgradeValue)
+						if(j == upgradesList.Count || upgradesList[j].upgradeValue > upgradeModelFromData.upgradeValue)
 						{
 							upgradesList.Insert(j ,  upgradeModelFromData);
 							break;

@@ -171,6 +171,20 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void AnOwnedPremiumArmorWorthAsMuchAsAnyInTheListIsListedLast()
+	{
+		Host.Run(() => {
+			OpenInventory(director => {
+				director.networkManager.metaManager.Upgrades.Add(new UpgradeModel { upgradeId = 156, heroId = 1, upgradeType = UpgradeType.ArmorUpgrade, upgradeName = "Dragon Armor", unlockLevel = 1, IsPremium = true, upgradeValue = 30, upgradeCost = 25 });
+				director.userModel.AddPurchasedArmorUpgradeID(155, 1);
+			});
+			Press(GameObject.Find("ArmorTab"));
+			EngineHost.RunFrames(15);
+			Assert.Equal(new[] { "Iron Armor:Equipped", "Dragon Armor:BuyWithCoinsCrystals", "Steel Armor:Locked", "Royal Armor:Owned" }, Cells("ArmorOffset"));
+		});
+	}
+
+	[Fact]
 	public void AnUpgradeIsBoughtWithCoinsOrAPremiumOneWithCrystalsAndTooFewCrystalsOfferTheShop()
 	{
 		Host.Run(() => {
