@@ -28,13 +28,13 @@ public class InventoryFingureGesture : SampleBase
 	
 	/// <summary>
 	/// Only swipes that start on swipeObject rotate the heroes. A swipe that starts over nothing
-	/// makes PickObject's result null, so the log line below would throw before the check.
+	/// makes PickObject's result null.
 	/// </summary>
 	void FingerGestures_OnFingerSwipe(int fingerIndex, Vector2 startPos, FingerGestures.SwipeDirection direction, float velocity)
 	{
 		GameObject selection = PickObject(startPos);
 		
-		Debug.Log("selection"+selection.name);
+		Debug.Log("selection"+(selection != null ? selection.name : null));
 		if(selection == swipeObject)
 		{
 			//Sending moves to inventoryheroAnimation script

@@ -42,8 +42,11 @@ public class ShopListViewController : MonoBehaviour
         }
 
         // Columns are the count halved and rounded up, which lays the cells out in two rows. For
-        // example, 7 offers give 3 + 1 = 4 columns.
-        GetComponent<UITable>().columns = (inAppsList.Count / 2) + (inAppsList.Count % 2);
+        // example, 7 offers give 3 + 1 = 4 columns. A grid keeps its own layout.
+        if (GetComponent<UITable>())
+        {
+            GetComponent<UITable>().columns = (inAppsList.Count / 2) + (inAppsList.Count % 2);
+        }
 
         _count = inAppsList.Count;
 
