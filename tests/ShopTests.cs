@@ -117,6 +117,7 @@ public class ShopTests
 			InventoryController inventory = OpenInventory();
 			UserModel user = GameDirector.instance.userModel;
 			Cell("WeaponOffset", "Steel Sword").SendMessage("OnClick");
+			EngineHost.Frame();
 			Cell("WeaponOffset", "Royal Sword").SendMessage("OnClick");
 			EngineHost.Frame();
 			Assert.Equal(105, user.GetEquippedSwordUpgradeID()[1]);
@@ -127,6 +128,7 @@ public class ShopTests
 			Assert.Equal(101, user.GetEquippedSwordUpgradeID()[1]);
 
 			Cell("ArmorOffset", "Royal Armor").SendMessage("OnClick");
+			EngineHost.Frame();
 			Cell("ArmorOffset", "Royal Armor").SendMessage("OnClick");
 			EngineHost.Frame();
 			Press(GameObject.Find("CloseInventory"));
