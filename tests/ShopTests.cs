@@ -111,6 +111,82 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void PreviewingOneUpgradeAfterAnotherOrTheSameTwiceStillRestoresTheOneEquippedBefore()
+	{
+		Host.Run(() => {
+			InventoryController inventory = OpenInventory();
+			UserModel user = GameDirector.instance.userModel;
+			Cell("WeaponOffset", "Steel Sword").SendMessage("OnClick");
+			EngineHost.Frame();
+			Cell("WeaponOffset", "Royal Sword").SendMessage("OnClick");
+			EngineHost.Frame();
+			Assert.Equal(105, user.GetEquippedSwordUpgradeID()[1]);
+			Press(GameObject.Find("ArmorTab"));
+			Assert.Equal("Do you want to purchase equipped weapon for 20 Crystals", Answer("BUY EQUIPPED WEAPON", "OnCancelButtonClick"));
+			EngineHost.RunFrames(15);
+			Assert.True(inventory.InventoryArmor.activeSelf);
+			Assert.Equal(101, user.GetEquippedSwordUpgradeID()[1]);
+
+			Cell("ArmorOffset", "Royal Armor").SendMessage("OnClick");
+			EngineHost.Frame();
+			Cell("ArmorOffset", "Royal Armor").SendMessage("OnClick");
+			EngineHost.Frame();
+			Press(GameObject.Find("CloseInventory"));
+			Answer("BUY EQUIPPED ARMOR", "OnCancelButtonClick");
+			EngineHost.RunFrames(15);
+			Assert.Null(GameObject.Find("InventoryScreen(Clone)"));
+			Assert.Equal(new[] { "101", "151" }, new[] { Saved()["EquippedSwordUpgradeID"].list[1].str, Saved()["EquippedArmorUpgradeID"].list[1].str });
+		});
+	}
+
+	[Fact]
+	public void WhileAListStillScrollsEitherWayNeitherTheTabNorTheHeroChanges()
+	{
+		Host.Run(() => {
+			InventoryController inventory = OpenInventory(director => director.userModel.SetLevelsUnlocked(31));
+			GameObject swipeArea = GameObject.Find("SwipeArea");
+			int hero = inventory.selectedWarriorId;
+			Assert.False(inventory.InventoryWeapon.activeSelf);
+			inventory.dragCameraArmor.currentMomentum = new Vector2(-0.5f, 0f);
+			Press(GameObject.Find("WeaponTab"));
+			FingerGestures.RaiseFingerSwipe(0, MapScene.ScreenPoint(swipeArea), FingerGestures.SwipeDirection.Left, 500);
+			EngineHost.RunFrames(15);
+			Assert.False(inventory.InventoryWeapon.activeSelf);
+			Assert.Equal(hero, inventory.selectedWarriorId);
+
+			EngineHost.RunFrames(60);
+			Press(GameObject.Find("WeaponTab"));
+			EngineHost.RunFrames(15);
+			Assert.True(inventory.InventoryWeapon.activeSelf);
+			inventory.dragCameraWeapon.currentMomentum = new Vector2(-0.5f, 0f);
+			Press(GameObject.Find("ArmorTab"));
+			FingerGestures.RaiseFingerSwipe(0, MapScene.ScreenPoint(swipeArea), FingerGestures.SwipeDirection.Right, 500);
+			EngineHost.RunFrames(15);
+			Assert.True(inventory.InventoryWeapon.activeSelf);
+			Assert.Equal(hero, inventory.selectedWarriorId);
+
+			EngineHost.RunFrames(60);
+			FingerGestures.RaiseFingerSwipe(0, MapScene.ScreenPoint(swipeArea), FingerGestures.SwipeDirection.Right, 500);
+			EngineHost.RunFrames(15);
+			Assert.NotEqual(hero, inventory.selectedWarriorId);
+		});
+	}
+
+	[Fact]
+	public void AnOwnedPremiumArmorWorthAsMuchAsAnyInTheListIsListedLast()
+	{
+		Host.Run(() => {
+			OpenInventory(director => {
+				director.networkManager.metaManager.Upgrades.Add(new UpgradeModel { upgradeId = 156, heroId = 1, upgradeType = UpgradeType.ArmorUpgrade, upgradeName = "Dragon Armor", unlockLevel = 1, IsPremium = true, upgradeValue = 30, upgradeCost = 25 });
+				director.userModel.AddPurchasedArmorUpgradeID(155, 1);
+			});
+			Press(GameObject.Find("ArmorTab"));
+			EngineHost.RunFrames(15);
+			Assert.Equal(new[] { "Iron Armor:Equipped", "Dragon Armor:BuyWithCoinsCrystals", "Steel Armor:Locked", "Royal Armor:Owned" }, Cells("ArmorOffset"));
+		});
+	}
+
+	[Fact]
 	public void AnUpgradeIsBoughtWithCoinsOrAPremiumOneWithCrystalsAndTooFewCrystalsOfferTheShop()
 	{
 		Host.Run(() => {
