@@ -41,7 +41,7 @@ public class LevelStructure : MonoBehaviour
 
 						string stats = CSV.text;
 
-						string[] allLines = stats.Split ('\n');
+						string[] allLines = stats.TrimEnd ().Split ('\n');
 
 						int count, count2;
 
@@ -51,8 +51,8 @@ public class LevelStructure : MonoBehaviour
 						};
 			
 						// Line n fills itemAvailability[n] for each column. Column order is
-						// reversed, so the first CSV value goes to the last column. A trailing
-						// newline gives an empty line that int.Parse rejects.
+						// reversed, so the first CSV value goes to the last column. Trailing
+						// newlines are trimmed first, so no empty line reaches int.Parse.
 						for (count = 0; count < allLines.Length; count++) {
 								string[] allElements = allLines [count].Split (delimiterChars);
 

@@ -114,21 +114,40 @@ public class BoardTests
 	public void TheBoardFillsFromTheLevelFileElseRandomlyWithoutLinesAndStopsRetryingWhenLinesCannotBeAvoided()
 	{
 		// Level 2's file: colours, its columns reversed, shifted by the level's offset; its tutorial
-		// swap makes an L of five, which leaves a blast peg.
-		Host.Run(() => {
-			StartLevel(2);
-			string[] file = Resources.Load<TextAsset>("Level2").text.Split('\n');
-			for(int column = 0; column < 6; column++)
+		// swap makes an L of five, which leaves a blast peg. The file ending in a newline, as text
+		// files often do, fills the board alike.
+		string shipped = Resources.rootPath, ending = Host.NewFolder();
+		foreach(string file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(ending, Path.GetRelativePath(shipped, file))));
+			File.Copy(file, Path.Combine(ending, Path.GetRelativePath(shipped, file)));
+		}
+		File.AppendAllText(Path.Combine(ending, "Level2.txt"), "\n");
+		try
+		{
+			foreach(string root in new[] { shipped, ending })
 			{
-				for(int row = 0; row < 7; row++)
-				{
-					int colour = int.Parse(file[row].Split(',')[5 - column]);
-					Assert.Equal((colour - 1 + LevelStructure.instance.constantOffset) % 6 + 1, Peg(column, row).GetColour());
-				}
+				Resources.rootPath = root;
+				Host.Run(() => {
+					StartLevel(2);
+					string[] file = Resources.Load<TextAsset>("Level2").text.Split('\n');
+					for(int column = 0; column < 6; column++)
+					{
+						for(int row = 0; row < 7; row++)
+						{
+							int colour = int.Parse(file[row].Split(',')[5 - column]);
+							Assert.Equal((colour - 1 + LevelStructure.instance.constantOffset) % 6 + 1, Peg(column, row).GetColour());
+						}
+					}
+					Swipe(Peg(4, 1), Direction.Left);
+					Assert.True(EngineHost.RunUntil(() => Pegs().Any(peg => peg.objectType == ObjectType.Blast), 300));
+				});
 			}
-			Swipe(Peg(4, 1), Direction.Left);
-			Assert.True(EngineHost.RunUntil(() => Pegs().Any(peg => peg.objectType == ObjectType.Blast), 300));
-		});
+		}
+		finally
+		{
+			Resources.rootPath = null;
+		}
 		Host.Run(() => {
 			StartLevel(3);
 			AssertBoardSettled();
