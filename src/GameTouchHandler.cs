@@ -88,21 +88,23 @@ public class GameTouchHandler : SampleBase
     }
 
     /// <summary>
-    /// Waits until the double-tap window has passed since the last tap, then treats the remembered
-    /// object as a single tap. The window is measured from lastTapTime, not from when this started.
+    /// Waits until the double-tap window has passed since the last tap, then treats the object its
+    /// own tap hit as a single tap. The window is measured from lastTapTime, not from when this
+    /// started.
     /// </summary>
     IEnumerator ForwardTapEvent(object _fingerPos)
     {
         Vector2 fingerPos = (Vector2)_fingerPos;
+        GameObject tappedObject = lastTappedObject;
         while ((Time.time - lastTapTime) < doubleTapDelay)
         {            
             yield return null;
         }
 
         Debug.Log("Single Tap");
-        // lastTappedObject may be null when the tap hit nothing; both callees get it unchecked.
-        GameDirector.instance.GetManager().combatManager.SelectEnemyManually(lastTappedObject);
-        GameDirector.instance.GetManager().Tapped(lastTappedObject);
+        // tappedObject may be null when the tap hit nothing; both callees get it unchecked.
+        GameDirector.instance.GetManager().combatManager.SelectEnemyManually(tappedObject);
+        GameDirector.instance.GetManager().Tapped(tappedObject);
         lastTappedObject = null;
         yield return null;
 
@@ -145,8 +147,8 @@ public class GameTouchHandler : SampleBase
             {
                 lastTapTime = Time.time;
                 lastTappedObject = PickObject(fingerPos);
-                // Each tap starts a new waiter; an earlier waiter that is still running will also
-                // fire once the window passes.
+                // Each tap starts a new waiter; an earlier waiter that is still running also fires
+                // once the window passes, with the object of its own tap.
                 StartCoroutine("ForwardTapEvent", fingerPos);
             }        
     }

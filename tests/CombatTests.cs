@@ -72,9 +72,11 @@ public class CombatTests
 			Assert.Equal(Mathf.RoundToInt(knight.baseDamage + knight.damageGain * 2 + 4), combat.Hero.heroModel.baseDamage);
 			Assert.Equal(combat.Hero.heroModel.totalHealth, combat.Hero.currentHealth);
 
-			// Tapping the second enemy selects it.
+			// Tapping the second enemy selects it, also when the hero is tapped at once after it.
 			Enemy orc = EnemyOf(scene, 0, 1);
 			FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(orc.transform.FindChild("Orc").position));
+			EngineHost.RunFrames(3);
+			FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(combat.Hero.transform.FindChild("StrengthHero").position));
 			Assert.True(EngineHost.RunUntil(() => combat.SelectedEnemyIndex == 1, 60));
 			EngineHost.RunFrames(30);
 
