@@ -26,7 +26,7 @@ public class ZzzAnimation : MonoBehaviour
         {
             Debug.Log("Zzzzzz" + i);
 
-            GameObject ZzzObject = GameObject.Find("Zzz" + i);
+            GameObject ZzzObject = new GameObject[] { Zzz1, Zzz2, Zzz3 }[i - 1];
             iTween.MoveBy(ZzzObject, iTween.Hash("x", -0.95f, "y", 1.2f, "time", loopDuration, "looptype", iTween.LoopType.loop, "easetype", iTween.EaseType.linear));
             iTween.ScaleTo(ZzzObject, iTween.Hash("scale", new Vector3(1f, 1f, -4f), "time", loopDuration, "looptype", iTween.LoopType.loop, "easetype", iTween.EaseType.linear));
             iTween.FadeTo(ZzzObject, iTween.Hash("amount",0.3f,"time", loopDuration, "looptype", iTween.LoopType.loop, "easetype",iTween.EaseType.easeInQuad));

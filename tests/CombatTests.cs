@@ -220,7 +220,14 @@ public class CombatTests
 			Assert.Equal(1000f - 2 * SpellHit(scene, knobs.EarthenSpiritsDamage, goblin), goblin.currentHealth, 2);
 			Assert.Equal(1000f - 2 * SpellHit(scene, knobs.EarthenSpiritsDamage, orc), orc.currentHealth, 2);
 			Assert.True(goblin.isStunned && orc.isStunned);
-			Assert.Equal(2, Object.FindObjectsOfType<ZzzAnimation>().Length);
+			// Each sleeper's own three Zzzs rise over it.
+			ZzzAnimation[] sleepers = Object.FindObjectsOfType<ZzzAnimation>();
+			Assert.Equal(2, sleepers.Length);
+			GameObject[] zzzs = sleepers.SelectMany(sleeper => new[] { sleeper.Zzz1, sleeper.Zzz2, sleeper.Zzz3 }).ToArray();
+			EngineHost.RunFrames(180);
+			Vector3[] at = zzzs.Select(zzz => zzz.transform.position).ToArray();
+			EngineHost.RunFrames(10);
+			Assert.All(zzzs, zzz => Assert.NotEqual(at[System.Array.IndexOf(zzzs, zzz)], zzz.transform.position));
 		});
 	}
 
