@@ -134,7 +134,7 @@ public class Hero : MonoBehaviour
 	private void Update(){
 
 		// The walking sound is kept in walkingSource so it starts once per Walk clip rather than
-		// every frame. Any other clip stops it.
+		// every frame. Any other clip stops and drops it, so the next walk starts it again.
 		if(lwf != null && lwf.CurrentClip == "Walk"){
 			if(walkingSource == null){
 				walkingSource = SoundFxManager.instance.PlayMusic(SoundFxManager.instance.heroWalk[(int)heroModel.heroType]);
@@ -142,7 +142,8 @@ public class Hero : MonoBehaviour
 		}
 		else{
 			if(walkingSource != null && walkingSource.isPlaying){
-				walkingSource.Stop();
+				SoundFxManager.instance.StopMusic(walkingSource);
+				walkingSource = null;
 			}
 		}
 	}

@@ -179,9 +179,14 @@ public class SoundFxManager : MonoBehaviour {
 			sound.Stop();
 	}
 	
+	/// <summary>
+	/// Stops the music and removes its object; a later PlayMusic makes a fresh one.
+	/// </summary>
 	public void StopMusic(AudioSource sound) {
-		if(sound != null) 
+		if(sound != null) {
 			sound.Stop();
+			Destroy(sound.gameObject);
+		}
 	}
 
 }

@@ -100,8 +100,11 @@ public class CombatTests
 			Assert.True(EngineHost.RunUntil(() => combat.SelectedEnemyIndex == 0 && goblin.lwf.CurrentClip == "Attack", 600));
 			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 600));
 
-			// Killing the goblin clears the wave: the hero walks on to wave 2.
+			// Killing the goblin clears the wave: the hero walks on to wave 2, his steps heard again.
 			Match(scene, PegsToKill(scene, goblin));
+			Assert.True(EngineHost.RunUntil(() => combat.Hero.lwf.CurrentClip == "Walk", 600));
+			EngineHost.Frame();
+			Assert.Contains(Object.FindObjectsOfType<AudioSource>(), source => source.clip == SoundFxManager.instance.heroWalk[(int)HeroType.Strength] && source.loop && source.isPlaying);
 			Assert.True(EngineHost.RunUntil(() => combat.CurrentWaveIndex == 1, 600));
 			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 600));
 			Assert.Equal(0, combat.SelectedEnemyIndex);

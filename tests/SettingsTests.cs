@@ -83,6 +83,9 @@ public class SettingsTests
 			Assert.NotSame(theme, restarted);
 			Assert.Equal(SoundFxManager.instance.mapThemeMusic2, restarted.clip);
 			Assert.Equal(1f, restarted.volume);
+			// The stopped theme's object is gone; only the restarted one is left.
+			EngineHost.Frame();
+			Assert.Single(Object.FindObjectsOfType<AudioSource>(), source => source.clip == SoundFxManager.instance.mapThemeMusic2);
 			Assert.Equal("on", GameObject.Find("SettingsPopup(Clone)").GetComponent<SettingsController>().music.normalSprite);
 
 			Press("SettingsCloseButton");
