@@ -50,6 +50,9 @@ public class OverlayAlphaAnimation : MonoBehaviour {
 			this.gameObject.SetActive(true);
 		}
 
+		//A fade still running is stopped, so only one coroutine steps the alpha
+		StopCoroutine("animateAlphaCoroutine");
+
 		//Check to see if the gameobject is active and start coroutine
 		if(this.gameObject.activeSelf){
 			// Start may not have run yet when this is called on an object that was just activated,
