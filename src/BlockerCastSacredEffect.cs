@@ -90,12 +90,12 @@ public class BlockerCastSacredEffect : MonoBehaviour {
 		
 
 		// Only height1 ends the climb. height2 and height3 rise faster, so they reach maxHeight
-		// sooner.
+		// sooner and wait there, at the funnel's tip.
 		if (height1 < maxHeight) {
 			
 			height1 += randHeight1;
-			height2 += randHeight2;
-			height3 += randHeight3;
+			height2 = Mathf.Min(height2 + randHeight2, maxHeight);
+			height3 = Mathf.Min(height3 + randHeight3, maxHeight);
 			
             //Modulate it by a cosine function with a random wave length to get a natural
             // helical type pattern. 
