@@ -116,7 +116,7 @@ public class WinController : MonoBehaviour
 		yield return new WaitForSeconds (0.35f);
 		iTween.ScaleTo (OverKillBonusText.gameObject, iTween.Hash ("scale", new Vector3 (1.0f, 1.0f, 1.0f), "time", 0.35f, "easetype", iTween.EaseType.easeOutBack));
 		yield return new WaitForSeconds (0.35f);
-		if (!tallyMusic.isPlaying) {
+		if (tallyMusic != null && !tallyMusic.isPlaying) {
 			tallyMusic.Play ();
 		}
 		int count = 0;
