@@ -204,6 +204,22 @@ public class TrainingTests
 	}
 
 	[Fact]
+	public void SkipWhileTheHeroStillWalksInLeavesTheSceneWhereSkipPutsItAndTheMentorAway()
+	{
+		Host.Run(() => {
+			GameScene scene = GameScene.Load(0, null, PlayingMode.Training);
+			// Skip a second into the walk-in, before the scenery's scroll has begun.
+			EngineHost.RunFrames(30);
+			scene.attach.SendMessage("OnSkip");
+			Vector3 top = scene.top.transform.position;
+			Assert.True(EngineHost.RunUntil(() => GameObject.Find("hand(Clone)") != null, 600));
+			EngineHost.RunFrames(30 * 10);
+			Assert.Equal(top, scene.top.transform.position);
+			Assert.False(scene.master.activeSelf);
+		});
+	}
+
+	[Fact]
 	public void TheTrainingPlaysItsStepsAsThePlayerMakesTheMovesItAsksForAndItsWinUnlocksLevelOneAndLeadsToTheMap()
 	{
 		Host.Run(() => {
