@@ -72,9 +72,11 @@ public class CombatTests
 			Assert.Equal(Mathf.RoundToInt(knight.baseDamage + knight.damageGain * 2 + 4), combat.Hero.heroModel.baseDamage);
 			Assert.Equal(combat.Hero.heroModel.totalHealth, combat.Hero.currentHealth);
 
-			// Tapping the second enemy selects it.
+			// Tapping the second enemy selects it, also when the hero is tapped at once after it.
 			Enemy orc = EnemyOf(scene, 0, 1);
 			FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(orc.transform.FindChild("Orc").position));
+			EngineHost.RunFrames(3);
+			FingerGestures.SimulateTap(Camera.main.WorldToScreenPoint(combat.Hero.transform.FindChild("StrengthHero").position));
 			Assert.True(EngineHost.RunUntil(() => combat.SelectedEnemyIndex == 1, 60));
 			EngineHost.RunFrames(30);
 
@@ -98,8 +100,11 @@ public class CombatTests
 			Assert.True(EngineHost.RunUntil(() => combat.SelectedEnemyIndex == 0 && goblin.lwf.CurrentClip == "Attack", 600));
 			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 600));
 
-			// Killing the goblin clears the wave: the hero walks on to wave 2.
+			// Killing the goblin clears the wave: the hero walks on to wave 2, his steps heard again.
 			Match(scene, PegsToKill(scene, goblin));
+			Assert.True(EngineHost.RunUntil(() => combat.Hero.lwf.CurrentClip == "Walk", 600));
+			EngineHost.Frame();
+			Assert.Contains(Object.FindObjectsOfType<AudioSource>(), source => source.clip == SoundFxManager.instance.heroWalk[(int)HeroType.Strength] && source.loop && source.isPlaying);
 			Assert.True(EngineHost.RunUntil(() => combat.CurrentWaveIndex == 1, 600));
 			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 600));
 			Assert.Equal(0, combat.SelectedEnemyIndex);
@@ -218,7 +223,14 @@ public class CombatTests
 			Assert.Equal(1000f - 2 * SpellHit(scene, knobs.EarthenSpiritsDamage, goblin), goblin.currentHealth, 2);
 			Assert.Equal(1000f - 2 * SpellHit(scene, knobs.EarthenSpiritsDamage, orc), orc.currentHealth, 2);
 			Assert.True(goblin.isStunned && orc.isStunned);
-			Assert.Equal(2, Object.FindObjectsOfType<ZzzAnimation>().Length);
+			// Each sleeper's own three Zzzs rise over it.
+			ZzzAnimation[] sleepers = Object.FindObjectsOfType<ZzzAnimation>();
+			Assert.Equal(2, sleepers.Length);
+			GameObject[] zzzs = sleepers.SelectMany(sleeper => new[] { sleeper.Zzz1, sleeper.Zzz2, sleeper.Zzz3 }).ToArray();
+			EngineHost.RunFrames(180);
+			Vector3[] at = zzzs.Select(zzz => zzz.transform.position).ToArray();
+			EngineHost.RunFrames(10);
+			Assert.All(zzzs, zzz => Assert.NotEqual(at[System.Array.IndexOf(zzzs, zzz)], zzz.transform.position));
 		});
 	}
 
