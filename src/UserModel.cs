@@ -437,12 +437,12 @@ public class UserModel {
 	
 	public void RemoveTreasureBox(Vector2 BoxPosition) {
 		// This goes through the shared GameDirector instance rather than this object. When no box
-		// matches, the lookup returns 0, so the first box is removed if any exists.
+		// matches, the lookup returns -1 and nothing is removed.
 		int index = GameDirector.instance.userModel.GetTreasureBoxIndexForPosition(BoxPosition);
 		// The three treasure box lists are parallel and must stay the same length. This removal
 		// changes them without calling SaveJson, so the change persists only when some later save
 		// runs.
-		if (index < this.TreasureBoxPositionsX.Count) {
+		if (index >= 0 && index < this.TreasureBoxPositionsX.Count) {
 			this.TreasureBoxPositionsX.RemoveAt(index);
 			this.TreasureBoxPositionsY.RemoveAt(index);
 			this.TreasureBoxPages.RemoveAt(index);
@@ -453,8 +453,7 @@ public class UserModel {
 	}
 	
 	/// <summary>
-	/// Returns 0 both for a match at index 0 and for no match, so callers cannot tell the two
-	/// apart. Positions are compared with exact float equality.
+	/// Returns -1 when no box matches. Positions are compared with exact float equality.
 	/// </summary>
 	public int GetTreasureBoxIndexForPosition(Vector2 BoxPosition) {
 		// The loop bound comes from the page list's count while it indexes the X and Y lists, so
@@ -470,7 +469,7 @@ public class UserModel {
 		if (GameDirector.instance.gameConstants.DEBUG) {
 			Debug.Log ("Treasure Box Not Found For Position");
 		}
-		return 0;
+		return -1;
 	}
 
 	public List<Vector2> GetTreasureBoxPoisitionsAvailableAtMapPage(int MapPage) {

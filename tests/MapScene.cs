@@ -95,7 +95,10 @@ public static class MapScene
 		prefabs.TreasureBoxSparkle = BootScene.Prefab("TreasureBoxSparkle");
 		prefabs.TreasureBoxText = BootScene.Prefab("TreasureBoxText");
 		BootScene.Child(prefabs.TreasureBoxText, "Label").AddComponent<UILabel>();
-		prefabs.TreasureBoxOpen = new Sprite { name = "TreasureBoxOpen" };
+		// The open chest is as big as the closed one, so it stays where a tap finds it.
+		Texture2D chest = Resources.Load("TreasureBox") as Texture2D;
+		prefabs.TreasureBoxOpen = Sprite.Create(chest, new Rect(0, 0, chest.width, chest.height), new Vector2(0.5f, 0.5f));
+		prefabs.TreasureBoxOpen.name = "TreasureBoxOpen";
 		prefabs.TreasureBoxEmpty = new Sprite { name = "TreasureBoxEmpty" };
 		SettingsScreens.Add(prefabs);
 	}

@@ -198,7 +198,11 @@ public class MapTests
 			Assert.True(EngineHost.RunUntil(() => chest.transform.localPosition.y > 1.05f, 200));
 
 			FingerGestures.SimulateTap(MapScene.ScreenPoint(chest));
+			// A second tap before it is gone leaves the other chest's entry.
+			EngineHost.Frame();
+			FingerGestures.SimulateTap(MapScene.ScreenPoint(chest));
 			Assert.True(EngineHost.RunUntil(() => chest == null, 150));
+			Assert.Equal(1, GameDirector.instance.userModel.GetCurrentTreasureBoxCount());
 			Assert.Equal(new Vector2(-2f, -3.5f), GameDirector.instance.userModel.GetTreasureBoxPosition(0));
 			GameDirector.instance.LoadLevel("Map");
 			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map" && !GameDirector.instance.LoadingScreenInFront, 300));
