@@ -53,13 +53,14 @@ public class SendLivesController : MonoBehaviour
 
     /// <summary>
     /// Runs after AppRequest. The stored request ids are deleted only when the response has no
-    /// error, so a failed send leaves them in place.
+    /// error and a request id, so a failed or cancelled send leaves them in place.
     /// </summary>
     void LogCallback(FBResult response)
     {
         // Some quick error handling – if something went wrong, and AppRequest returns null,
-        // then we just stop, since we don't have anywhere to send the request to.
-        if (!String.IsNullOrEmpty(response.Error))
+        // then we just stop, since we don't have anywhere to send the request to. A cancelled
+        // dialog answers without a request id.
+        if (!String.IsNullOrEmpty(response.Error) || new JSONObject(response.Text)["request"] == null)
         {
             if (GameDirector.instance.gameConstants.DEBUG)
             {

@@ -82,6 +82,11 @@ public class FacebookTests
 			SendLivesController send = GameObject.Find("SendLivesFacebook(Clone)").GetComponent<SendLivesController>();
 			Assert.Equal(new[] { "Carol", "Dan" }, Names(send.friendOffset));
 			LivesScreens.Press("CheckAll");
+			// A cancelled send dialog sends nothing and keeps the friends' asks.
+			FBGraph.NextRequestCancelled = true;
+			LivesScreens.Press("SendLivesButton");
+			Assert.Empty(Sent());
+			Assert.Equal(2, FBGraph.RequestsTo(FBGraph.Player.id).Count);
 			LivesScreens.Press("SendLivesButton");
 			Assert.Equal(new[] { constants.SEND_LIVES_MESSAGE + " to Carol", constants.SEND_LIVES_MESSAGE + " to Dan" }, Sent());
 			Assert.Empty(FBGraph.RequestsTo(FBGraph.Player.id));

@@ -74,7 +74,8 @@ public static class FB
 
 	/// <summary>
 	/// Sends one request to each id of "to" (from the player). With to == null the request dialog is taken to pick
-	/// every friend not in excludeIds, up to maxRecipients. Answers {"request":"&lt;id&gt;","to":["id",...]}.
+	/// every friend not in excludeIds, up to maxRecipients. Answers {"request":"&lt;id&gt;","to":["id",...]}, or
+	/// {"cancelled":true} with nothing sent when FBGraph.NextRequestCancelled is set.
 	/// </summary>
 	public static void AppRequest(string message, string[] to, List<object> filters, string[] excludeIds, int? maxRecipients,
 			string data, string title, FacebookDelegate callback) {
@@ -85,6 +86,9 @@ public static class FB
 			FBGraph.NextApiError = null;
 		} else if (!FBGraph.loggedIn) {
 			result = ErrorResult("The user is not logged in.");
+		} else if (FBGraph.NextRequestCancelled) {
+			FBGraph.NextRequestCancelled = false;
+			result = new FBResult("{\"cancelled\":true}");
 		} else {
 			List<string> recipients = new List<string>();
 			if (to != null) {

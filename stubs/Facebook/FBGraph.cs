@@ -28,6 +28,9 @@ public static class FBGraph
 	/// <summary>Test switch: the next FB.API or FB.AppRequest answers with this error. Cleared when used.</summary>
 	public static string NextApiError;
 
+	/// <summary>Test switch: the user cancels the next FB.AppRequest dialog (nothing sent, no error). Cleared when used.</summary>
+	public static bool NextRequestCancelled;
+
 	/// <summary>One line per FB call, e.g. "init", "login user_about_me, ...", "api GET /me?fields=picture,name,cover".</summary>
 	public static List<string> Calls = new List<string>();
 
@@ -48,6 +51,7 @@ public static class FBGraph
 		AppId = "000000000000000";
 		NextLoginCancelled = false;
 		NextApiError = null;
+		NextRequestCancelled = false;
 		initialized = false;
 		loggedIn = false;
 		userId = string.Empty;
