@@ -140,12 +140,18 @@ public class FacebookController : MonoBehaviour {
 						while (!queryUsername.IsCompleted) {
 							yield return null;
 						}
+						// Without an answer the device id stays the username until the next load.
 						if(queryUsername.IsFaulted) {
 							_isErrorOccurred = true;
 							ErrorResponseHandler("User name already exists");
+							break;
 						} else if(queryUsername.IsCanceled){
 							_isErrorOccurred = true;
 							ErrorResponseHandler("Task Canceled");
+							break;
+						} else if(queryUsername.Result.Count() > 0){
+							// Taken by another user: try another id
+							continue;
 						} else {
 							// Username is updated
 							Debug.Log("UserId Changed");
@@ -177,6 +183,10 @@ public class FacebookController : MonoBehaviour {
 				if (query.Exception != null) {
 					Debug.Log("Exception finding existing user");
 					PrintExceptionsRecursively( query.Exception );
+					// The load goes on with the local file, as offline (only the load at start comes here).
+					GameDirector.instance.userModel = userModelLocal;
+					GameDirector.instance.userModel.SaveJson();
+					GameDirector.instance.networkManager.metaManager.stepCompleted++;
 					yield break;
 				}
 				var results = query.Result;
@@ -243,7 +253,9 @@ public class FacebookController : MonoBehaviour {
 					userModelServer = new UserModel();
 					serverModelLoaded = true;
 				}else {
-					LoadUserState(false,null,null);
+					// The new load takes over from this one.
+					LoadUserState(connectFacebook,target,callbackMethod);
+					yield break;
 				}
 			}
 		}else{
@@ -630,7 +642,8 @@ public class FacebookController : MonoBehaviour {
 		ResponseObject responseObj2;
 		responseObj2.error = true;
 		responseObj2.errorMessage = errorMsg;
-		_target.SendMessage(_callbackMethod, responseObj2);
+		// The load at start passes no target: nobody is waiting for an answer.
+		if(_target != null) _target.SendMessage(_callbackMethod, responseObj2);
 	}
 
 	public void inviteFacebookFriends(GameObject target, string callbackMethod) {
@@ -652,6 +665,11 @@ public class FacebookController : MonoBehaviour {
 		
 		Debug.Log("result : "+result.Text);
 		JSONObject userJson = new JSONObject(result.Text);
+		if(userJson["to"] == null){
+			// Cancelled or failed: no friends were picked.
+			ErrorResponseHandler(result.Error);
+			return;
+		}
 		List<JSONObject> friends = userJson["to"].list;
 		List<string> friendsTemp = new List<string>();
 		for(int i=0;i<friends.Count;i++){
@@ -701,7 +719,8 @@ public class FacebookController : MonoBehaviour {
 	private void FriendResponse(FBResult result)
 	{
 		JSONObject userJson = new JSONObject(result.Text);
-		List<JSONObject> friends = userJson["data"].list;
+		// An error answer holds no friends: the caller gets an empty list.
+		List<JSONObject> friends = string.IsNullOrEmpty(result.Error) ? userJson["data"].list : new List<JSONObject>();
 
 		ArrayList arrFriends = new ArrayList();
 		foreach(JSONObject user in friends) {

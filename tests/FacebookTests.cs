@@ -62,6 +62,20 @@ public class FacebookTests
 	}
 
 	[Fact]
+	public void AFriendsListThatFailsToLoadLeavesTheAskScreenEmpty()
+	{
+		Host.Run(() => {
+			OpenMapSignedIn(3);
+			FBGraph.NextApiError = "An unexpected error has occurred.";
+			LivesScreens.Press("FacebookButton");
+			EngineHost.RunFrames(2);
+			AskLivesController ask = GameObject.Find("AskLivesFacebook(Clone)").GetComponent<AskLivesController>();
+			Assert.Empty(Names(ask.friendOffset));
+			Assert.False(ask.SendRequestButton.isEnabled);
+		});
+	}
+
+	[Fact]
 	public void LivesSentByFriendsAreCreditedOncePerSenderAndFriendsWhoAskedGetLivesSent()
 	{
 		Host.Run(() => {
