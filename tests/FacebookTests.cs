@@ -62,6 +62,20 @@ public class FacebookTests
 	}
 
 	[Fact]
+	public void AFriendsListThatFailsToLoadLeavesTheAskScreenEmpty()
+	{
+		Host.Run(() => {
+			OpenMapSignedIn(3);
+			FBGraph.NextApiError = "An unexpected error has occurred.";
+			LivesScreens.Press("FacebookButton");
+			EngineHost.RunFrames(2);
+			AskLivesController ask = GameObject.Find("AskLivesFacebook(Clone)").GetComponent<AskLivesController>();
+			Assert.Empty(Names(ask.friendOffset));
+			Assert.False(ask.SendRequestButton.isEnabled);
+		});
+	}
+
+	[Fact]
 	public void LivesSentByFriendsAreCreditedOncePerSenderAndFriendsWhoAskedGetLivesSent()
 	{
 		Host.Run(() => {
@@ -82,6 +96,11 @@ public class FacebookTests
 			SendLivesController send = GameObject.Find("SendLivesFacebook(Clone)").GetComponent<SendLivesController>();
 			Assert.Equal(new[] { "Carol", "Dan" }, Names(send.friendOffset));
 			LivesScreens.Press("CheckAll");
+			// A cancelled send dialog sends nothing and keeps the friends' asks.
+			FBGraph.NextRequestCancelled = true;
+			LivesScreens.Press("SendLivesButton");
+			Assert.Empty(Sent());
+			Assert.Equal(2, FBGraph.RequestsTo(FBGraph.Player.id).Count);
 			LivesScreens.Press("SendLivesButton");
 			Assert.Equal(new[] { constants.SEND_LIVES_MESSAGE + " to Carol", constants.SEND_LIVES_MESSAGE + " to Dan" }, Sent());
 			Assert.Empty(FBGraph.RequestsTo(FBGraph.Player.id));
