@@ -152,11 +152,11 @@ public class KCMetaPost : MonoBehaviour {
 				} else {
 
 						errorText += "meta, backup not complete\n";
-						// A failed class starts a whole new backup of CLASSES_TO_BACKUP1 while
-						// this loop goes on with the next class. Because i misses the failure,
-						// this run never posts.
+						// A failed class starts a whole new backup of CLASSES_TO_BACKUP1 and ends
+						// this run, so only one backup runs at a time and only it posts.
 						StartCoroutine(BackupParseClasses(CLASSES_TO_BACKUP1));
 						print("Meta, Backup not complete");
+						yield break;
 				}
 				
 		}

@@ -239,8 +239,8 @@ public class DevToolsTests
 		Host.Run(() => {
 			StartMetaPost(new JSONObject(Resources.Load<TextAsset>("meta").text));
 			ParseStore.Offline = true;
-			// The first class is read after 5 + 1 s.
-			EngineHost.RunFrames(200);
+			// Offline until 8.7 s, past the reads of the first three classes at 5 + 1, 7 and 8 s.
+			EngineHost.RunFrames(260);
 			ParseStore.Offline = false;
 			Assert.True(EngineHost.RunUntil(() => MetaRow("1.04").ContainsKey("data"), 900));
 			EngineHost.RunFrames(600);
