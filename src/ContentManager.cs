@@ -377,8 +377,8 @@ public class ContentManager : MonoBehaviour
 						else if(cam.modifiedDate.CompareTo(GameDirector.instance.configurations.GameVersionUpdateTime)<0)	
 						{
 							// Only enemy ids strictly between 1 and 2, 2 and 3, or 3 and 4 have a
-							// built-in copy. Whole ids such as 2.0 fall through to `continue` with
-							// no bundle.
+							// built-in copy. Whole ids such as 2.0 get no bundle here and are
+							// downloaded below.
 							if((cam.id > 1.0f && cam.id < 2.0f) || (cam.id > 2.0f && cam.id < 3.0f) || (cam.id > 3.0f && cam.id < 4.0f))
 							{
 								EnemyModel enemy = GameDirector.instance.networkManager.metaManager.GetEnemyWithCodeName(cam.fileName);
@@ -391,9 +391,10 @@ public class ContentManager : MonoBehaviour
 								cam.assetBundle = request.assetBundle;
 							}
 						}
-						// Built-in entries skip the download below, even when no built-in copy
-						// matched.
-						continue;
+						// Built-in entries skip the download below; one that no built-in copy
+						// matched is downloaded like a newer entry.
+						if(cam.assetBundle != null)
+							continue;
 					}
 				}
 				if(cam.assetBundle == null)

@@ -124,4 +124,40 @@ public class BootTests
 			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map", 300));
 		});
 	}
+
+	/// <summary>
+	/// Writes the package list a previous run saved: the built-in list with each (entry, replacement) swapped in.
+	/// </summary>
+	static void SaveList(params string[] swaps)
+	{
+		string list = Resources.Load<TextAsset>("characterAssetsModels").text;
+		for(int i = 0; i < swaps.Length; i += 2)
+		{
+			Assert.Contains(swaps[i], list);
+			list = list.Replace(swaps[i], swaps[i + 1]);
+		}
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, "characterAssetsModels"), list);
+	}
+
+	/// <summary>
+	/// A built-in bundle copied to a file of the save folder, as a file:// url.
+	/// </summary>
+	static string BundleFile(string name)
+	{
+		string path = Path.Combine(Application.persistentDataPath, name);
+		File.WriteAllBytes(path, Resources.Load<TextAsset>(name + "Android.unity3d").bytes);
+		return new Uri(path).AbsoluteUri;
+	}
+
+	[Fact]
+	public void AnOldEnemyWithAWholeNumberIdIsDownloadedLikeAnyEnemyWithoutABuiltInCopy()
+	{
+		Host.Run(() => {
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, "meta"), Resources.Load<TextAsset>("meta").text.Replace("\"3.1\"", "\"4\""));
+			SaveList("\"Id\":\"3.1\",\"CharacterType\":\"Enemy\",\"FileName\":\"Shaman\",\"AssetUrl\":\"\"",
+				"\"Id\":\"4\",\"CharacterType\":\"Enemy\",\"FileName\":\"Shaman\",\"AssetUrl\":\"" + BundleFile("Shaman") + "\"");
+			BootScene scene = Host.Launch();
+			Assert.NotNull(scene.network.metaManager.GetEnemyWithEnemyId(4f).assetBundle);
+		});
+	}
 }
