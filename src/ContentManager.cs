@@ -87,8 +87,11 @@ public class ContentManager : MonoBehaviour
 			{
 				if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Retrying with connection");
 				// Restarting load makes it wait on isAssetDownloadingDone again, which
-				// DownloadFromServer sets once the package list is settled.
+				// DownloadFromServer sets once the package list is settled. An earlier
+				// LoadLocally pass is stopped, as below.
+				StopCoroutine("LoadLocally");
 				StopCoroutine("load");
+				isAssetDownloadingDone = false;
 				StartCoroutine("load");
 				StartCoroutine(DownloadFromServer());
 			}else
@@ -441,7 +444,7 @@ public class ContentManager : MonoBehaviour
 				{
 					www = WWW.LoadFromCacheOrDownload(cam.assetUrl,cam.version);
 					yield return www;
-					if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Asset undle downloaded in background " + www.assetBundle.name + "Camname " + cam.fileName);
+					if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Asset undle downloaded in background " + (www.assetBundle != null ? www.assetBundle.name : www.error) + "Camname " + cam.fileName);
 					cam.assetBundle = www.assetBundle;
 
 					if(cam.assetBundle != null)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -54,13 +55,18 @@ public class BootTests
 
 	/// <summary>
 	/// The content server on a free loopback port: answers each path with its file's bytes and records the paths asked for.
+	/// While Open is reset it holds its answers back, as a slow server does; Asked counts the requests it has taken.
 	/// </summary>
 	sealed class ContentServer : LoopbackServer
 	{
 		public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+		public readonly ManualResetEventSlim Open = new ManualResetEventSlim(true);
+		public volatile int Asked;
 
 		protected override byte[] Answer(Uri url)
 		{
+			Asked++;
+			Open.Wait(10000);
 			return Files[url.AbsolutePath];
 		}
 	}
@@ -126,17 +132,26 @@ public class BootTests
 	}
 
 	/// <summary>
-	/// Writes the package list a previous run saved: the built-in list with each (entry, replacement) swapped in.
+	/// A file of the save folder.
 	/// </summary>
-	static void SaveList(params string[] swaps)
+	static string Saved(string name)
 	{
-		string list = Resources.Load<TextAsset>("characterAssetsModels").text;
-		for(int i = 0; i < swaps.Length; i += 2)
+		return Path.Combine(Application.persistentDataPath, name);
+	}
+
+	/// <summary>
+	/// Writes the package list a previous run saved: the built-in one, where each named file's bundle is at the url
+	/// after it and that entry was saved in 2016, after the game version's update time (2015-06-01).
+	/// </summary>
+	static void SaveList(params string[] filesAndUrls)
+	{
+		string[] lines = Resources.Load<TextAsset>("characterAssetsModels").text.Split('\n');
+		for(int i = 0; i < filesAndUrls.Length; i += 2)
 		{
-			Assert.Contains(swaps[i], list);
-			list = list.Replace(swaps[i], swaps[i + 1]);
+			int line = Array.FindIndex(lines, l => l.Contains("\"FileName\":\"" + filesAndUrls[i] + "\""));
+			lines[line] = lines[line].Replace("\"AssetUrl\":\"\"", "\"AssetUrl\":\"" + filesAndUrls[i + 1] + "\"").Replace("2015-01-01", "2016-01-01");
 		}
-		File.WriteAllText(Path.Combine(Application.persistentDataPath, "characterAssetsModels"), list);
+		File.WriteAllText(Saved("characterAssetsModels"), string.Join("\n", lines));
 	}
 
 	/// <summary>
@@ -144,20 +159,109 @@ public class BootTests
 	/// </summary>
 	static string BundleFile(string name)
 	{
-		string path = Path.Combine(Application.persistentDataPath, name);
-		File.WriteAllBytes(path, Resources.Load<TextAsset>(name + "Android.unity3d").bytes);
-		return new Uri(path).AbsoluteUri;
+		File.WriteAllBytes(Saved(name), Resources.Load<TextAsset>(name + "Android.unity3d").bytes);
+		return new Uri(Saved(name)).AbsoluteUri;
+	}
+
+	/// <summary>
+	/// Puts the built-in package list on the server, its rows saved before the game version's update time but
+	/// <paramref name="file"/>'s, saved now with its bundle at <paramref name="url"/>.
+	/// </summary>
+	static void SeedList(string file, string url)
+	{
+		foreach(JSONObject row in new JSONObject(Resources.Load<TextAsset>("characterAssetsModels").text)["CharacterAssetsModels"].list)
+		{
+			string name = row["FileName"].str;
+			ParseStore.Clock = () => name == file ? DateTime.UtcNow : new DateTime(2015, 1, 1);
+			ParseStore.Seed("CharacterAssets", new Dictionary<string, object> {
+				{ "Id", float.Parse(row["Id"].str) }, { "CharacterType", row["CharacterType"].str }, { "FileName", name }, { "AssetMeta", row["AssetMeta"].str },
+				{ "GameVersion", "1.25" }, { "Version", "1" }, { "AssetBundleAndroid", new ParseFile(name, new Uri(name == file ? url : "file:///" + name)) } });
+		}
+	}
+
+	/// <summary>
+	/// The CONNECTION REQUIRED popup, once it shows.
+	/// </summary>
+	static GenericPopupViewController Popup()
+	{
+		GameObject popup = null;
+		Assert.True(ShopTests.Wait(() => (popup = GameObject.Find("GenericPopUp(Clone)")) != null));
+		Assert.Equal("CONNECTION REQUIRED", popup.GetComponent<GenericPopupViewController>()._popupTitle.text);
+		return popup.GetComponent<GenericPopupViewController>();
 	}
 
 	[Fact]
 	public void AnOldEnemyWithAWholeNumberIdIsDownloadedLikeAnyEnemyWithoutABuiltInCopy()
 	{
 		Host.Run(() => {
-			File.WriteAllText(Path.Combine(Application.persistentDataPath, "meta"), Resources.Load<TextAsset>("meta").text.Replace("\"3.1\"", "\"4\""));
-			SaveList("\"Id\":\"3.1\",\"CharacterType\":\"Enemy\",\"FileName\":\"Shaman\",\"AssetUrl\":\"\"",
-				"\"Id\":\"4\",\"CharacterType\":\"Enemy\",\"FileName\":\"Shaman\",\"AssetUrl\":\"" + BundleFile("Shaman") + "\"");
+			File.WriteAllText(Saved("meta"), Resources.Load<TextAsset>("meta").text.Replace("\"3.1\"", "\"4\""));
+			File.WriteAllText(Saved("characterAssetsModels"), Resources.Load<TextAsset>("characterAssetsModels").text.Replace(
+				"{\"Id\":\"3.1\",\"CharacterType\":\"Enemy\",\"FileName\":\"Shaman\",\"AssetUrl\":\"\"",
+				"{\"Id\":\"4\",\"CharacterType\":\"Enemy\",\"FileName\":\"Shaman\",\"AssetUrl\":\"" + BundleFile("Shaman") + "\""));
 			BootScene scene = Host.Launch();
 			Assert.NotNull(scene.network.metaManager.GetEnemyWithEnemyId(4f).assetBundle);
+		});
+	}
+
+	[Fact]
+	public void RetryTakesTheListTheServerSendsAfterAFailedListQuery()
+	{
+		Host.Run(() => {
+			SaveList("Background0Green", new Uri(Saved("gone")).AbsoluteUri);
+			SeedList("Background0Green", BundleFile("Background0Green"));
+			BootScene scene = BootScene.Build();
+			// Offline, the saved list's background cannot be had.
+			GenericPopupViewController popup = Popup();
+			Assert.False(scene.playButton.activeSelf);
+
+			// The connection is back for the check, but the list query then fails: the saved list is used again.
+			ParseStore.Offline = false;
+			popup.OnOkButtonClick();
+			ParseStore.Offline = true;
+			popup = Popup();
+
+			ParseStore.Offline = false;
+			popup.OnOkButtonClick();
+			Assert.True(ShopTests.Wait(() => scene.playButton.activeSelf));
+			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+			Assert.All(scene.network.metaManager.Heroes, h => Assert.NotNull(h.assetBundle));
+			Assert.True(scene.network.contentManager.backgroundBundles[0].Contains("Green01"));
+		});
+	}
+
+	[Fact]
+	public void RetryStopsTheEarlierPassAndTheStepCountsOnceAndAFailedBackgroundDownloadIsPassed()
+	{
+		Host.Run(() => {
+			using ContentServer server = new ContentServer();
+			server.Files["/Background1Dark"] = Resources.Load<TextAsset>("Background1DarkAndroid.unity3d").bytes;
+			server.Open.Reset();
+			// Map1Dark, from level 4 on, is left to the download in the background, which fails.
+			SaveList("Background0Green", new Uri(Saved("Background0Green")).AbsoluteUri, "Background1Dark", server.Url + "Background1Dark", "Map1Dark", new Uri(Saved("gone")).AbsoluteUri);
+			PlayerPrefs.SetInt("contentVersion", 1);
+			ParseStore.Offline = false;
+			BootScene scene = BootScene.Build();
+			// A development build, which logs each download in the background.
+			scene.director.gameConstants.DEBUG = true;
+			GenericPopupViewController popup = Popup();
+
+			// Retry while the first pass still waits for the slow server.
+			Assert.True(ShopTests.Wait(() => server.Asked == 1));
+			BundleFile("Background0Green");
+			popup.OnOkButtonClick();
+			ContentManager content = scene.network.contentManager;
+			Assert.True(ShopTests.Wait(() => content.GetCharacterAssetWithIdAndType(20000f, "Background").assetBundle != null));
+			server.Open.Set();
+			Assert.True(ShopTests.Wait(() => content.GetCharacterAssetWithIdAndType(20000.1f, "Background").assetBundle != null && server.Asked == 2));
+			for(int i = 0; i < 60; i++)
+			{
+				EngineHost.Frame();
+				Thread.Sleep(5);
+			}
+			Assert.True(scene.playButton.activeSelf);
+			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+			Assert.Equal((int)StepCompletionMeta.ContentComplete, scene.network.metaManager.stepCompleted);
+			Assert.True(content.backgroundBundles[1].Contains("Dark01"));
 		});
 	}
 }
