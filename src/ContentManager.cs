@@ -558,6 +558,11 @@ public class ContentManager : MonoBehaviour
 							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("file" +cam.fileName);
 							yield return www;
 							cam.assetBundle = www.assetBundle;
+							if(!string.IsNullOrEmpty(www.error))
+							{
+								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+								retry = true;
+							}
 						}
 					}
 				}
@@ -571,6 +576,11 @@ public class ContentManager : MonoBehaviour
 							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("file" +cam.fileName);
 							yield return www;
 							cam.assetBundle = www.assetBundle;
+							if(!string.IsNullOrEmpty(www.error))
+							{
+								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+								retry = true;
+							}
 						}
 					}
 				}
@@ -581,6 +591,11 @@ public class ContentManager : MonoBehaviour
 						if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("file" +cam.fileName);
 						yield return www;
 						cam.assetBundle = www.assetBundle;
+						if(!string.IsNullOrEmpty(www.error))
+						{
+							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+							retry = true;
+						}
 					}
 				}
 				if(cam.assetBundle == null)
@@ -594,15 +609,24 @@ public class ContentManager : MonoBehaviour
 							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("file" +cam.fileName);
 							yield return www;
 							cam.assetBundle = www.assetBundle;
+							if(!string.IsNullOrEmpty(www.error))
+							{
+								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+								retry = true;
+							}
 						}
 					}
 				}
 			}
 			AssignAssetBundlesToRespectiveModels();
 			
-			if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Bundles loaded");
-			isAssetbundleLoaded = true;
-			GameDirector.instance.networkManager.metaManager.stepCompleted++;
+			// As in LoadLocally, the step counts only when no download failed.
+			if(!retry)
+			{
+				if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Bundles loaded");
+				isAssetbundleLoaded = true;
+				GameDirector.instance.networkManager.metaManager.stepCompleted++;
+			}
 			
 			if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Loading rest from server or cache");
 			// Loading the rest in the background happens here only on a local-area connection,
@@ -621,7 +645,7 @@ public class ContentManager : MonoBehaviour
 						using(www = WWW.LoadFromCacheOrDownload(cam.assetUrl,cam.version))
 						{
 							yield return www;
-							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Asset bundle downloaded in background " + www.assetBundle.name + " Camname " + cam.fileName);
+							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Asset bundle downloaded in background " + (www.assetBundle != null ? www.assetBundle.name : www.error) + " Camname " + cam.fileName);
 							cam.assetBundle = www.assetBundle;
 						}
 						if(cam.assetBundle != null)

@@ -264,4 +264,45 @@ public class BootTests
 			Assert.True(content.backgroundBundles[1].Contains("Dark01"));
 		});
 	}
+
+	/// <summary>
+	/// A player 37 levels into a game of 40, which is past the levels shipped with the app: the packages come from the
+	/// saved list's urls, here each bundle's file, but Map1Dark's, which is not there yet.
+	/// </summary>
+	static BootScene LaunchFarIn()
+	{
+		Host.Launch().director.userModel.SetLevelsUnlocked(37);
+		File.WriteAllText(Saved("config"), File.ReadAllText(Saved("config")).Replace("\"TotalLevels\",\"Value\":\"31\"", "\"TotalLevels\",\"Value\":\"40\""));
+		EngineHost.Reset();
+		string[] files = { "AgilityHero", "StrengthHero", "MageHero", "Goblin", "Orc", "Shaman", "Map0Green", "Background0Green", "Background1Dark" };
+		SaveList(files.SelectMany(f => new[] { f, BundleFile(f) }).Concat(new[] { "MapMeta", BundleFile("Maps"), "Map1Dark", new Uri(Saved("Map1Dark")).AbsoluteUri }).ToArray());
+		PlayerPrefs.SetInt("contentVersion", 1);
+		ParseStore.Offline = false;
+		return BootScene.Build();
+	}
+
+	[Fact]
+	public void FarInAFailedMapDownloadAsksToRetryAndRetryLoadsIt()
+	{
+		Host.Run(() => {
+			BootScene scene = LaunchFarIn();
+			scene.director.gameConstants.DEBUG = true;
+			GenericPopupViewController popup = Popup();
+			// On Wi-Fi the map is asked for once more in the background, and fails again.
+			for(int i = 0; i < 60; i++)
+			{
+				EngineHost.Frame();
+				Thread.Sleep(5);
+			}
+			Assert.Equal(7, scene.network.metaManager.stepCompleted);
+			Assert.False(scene.playButton.activeSelf);
+
+			BundleFile("Map1Dark");
+			popup.OnOkButtonClick();
+			Assert.True(ShopTests.Wait(() => scene.playButton.activeSelf));
+			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+			Assert.True(scene.network.contentManager.mapBundles[1].Contains("3"));
+			Assert.All(scene.network.metaManager.Heroes, h => Assert.NotNull(h.assetBundle));
+		});
+	}
 }
