@@ -97,8 +97,9 @@ public class ContentManager : MonoBehaviour
 			}else
 			{
 				if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Retrying without connection");
-				// Stopped before restarting so two LoadLocally passes never fill the same models
-				// at once.
+				// Stopped before restarting so two LoadLocally passes, or load and LoadLocally,
+				// never fill the same models at once.
+				StopCoroutine("load");
 				StopCoroutine("LoadLocally");
 				startLoadingLocally = true;
 				StartCoroutine("LoadLocally");

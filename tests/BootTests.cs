@@ -267,15 +267,17 @@ public class BootTests
 
 	/// <summary>
 	/// A player 37 levels into a game of 40, which is past the levels shipped with the app: the packages come from the
-	/// saved list's urls, here each bundle's file, but Map1Dark's, which is not there yet.
+	/// saved list's urls, here each bundle's file (Background0Green's may be given), but Map1Dark's, which is not there
+	/// yet.
 	/// </summary>
-	static BootScene LaunchFarIn()
+	static BootScene LaunchFarIn(string background0 = null)
 	{
 		Host.Launch().director.userModel.SetLevelsUnlocked(37);
 		File.WriteAllText(Saved("config"), File.ReadAllText(Saved("config")).Replace("\"TotalLevels\",\"Value\":\"31\"", "\"TotalLevels\",\"Value\":\"40\""));
 		EngineHost.Reset();
-		string[] files = { "AgilityHero", "StrengthHero", "MageHero", "Goblin", "Orc", "Shaman", "Map0Green", "Background0Green", "Background1Dark" };
-		SaveList(files.SelectMany(f => new[] { f, BundleFile(f) }).Concat(new[] { "MapMeta", BundleFile("Maps"), "Map1Dark", new Uri(Saved("Map1Dark")).AbsoluteUri }).ToArray());
+		string[] files = { "AgilityHero", "StrengthHero", "MageHero", "Goblin", "Orc", "Shaman", "Map0Green", "Background1Dark" };
+		SaveList(files.SelectMany(f => new[] { f, BundleFile(f) }).Concat(new[] { "MapMeta", BundleFile("Maps"),
+			"Background0Green", background0 ?? BundleFile("Background0Green"), "Map1Dark", new Uri(Saved("Map1Dark")).AbsoluteUri }).ToArray());
 		PlayerPrefs.SetInt("contentVersion", 1);
 		ParseStore.Offline = false;
 		return BootScene.Build();
@@ -303,6 +305,36 @@ public class BootTests
 			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
 			Assert.True(scene.network.contentManager.mapBundles[1].Contains("3"));
 			Assert.All(scene.network.metaManager.Heroes, h => Assert.NotNull(h.assetBundle));
+		});
+	}
+
+	[Fact]
+	public void FarInARetryOfflineStopsTheEarlierPassAndTheStepCountsOnce()
+	{
+		Host.Run(() => {
+			using ContentServer server = new ContentServer();
+			server.Files["/Background0Green"] = Resources.Load<TextAsset>("Background0GreenAndroid.unity3d").bytes;
+			server.Open.Reset();
+			BootScene scene = LaunchFarIn(server.Url + "Background0Green");
+			GenericPopupViewController popup = Popup();
+			Assert.True(ShopTests.Wait(() => server.Asked == 1));
+
+			// The connection is lost while the first pass waits for the slow server; the map's file is there now.
+			ParseStore.Offline = true;
+			BundleFile("Map1Dark");
+			popup.OnOkButtonClick();
+			ContentManager content = scene.network.contentManager;
+			Assert.True(ShopTests.Wait(() => content.GetCharacterAssetWithIdAndType(10000.1f, "Map").assetBundle != null));
+			server.Open.Set();
+			Assert.True(ShopTests.Wait(() => content.GetCharacterAssetWithIdAndType(20000f, "Background").assetBundle != null && server.Asked == 2));
+			for(int i = 0; i < 60; i++)
+			{
+				EngineHost.Frame();
+				Thread.Sleep(5);
+			}
+			Assert.True(scene.playButton.activeSelf);
+			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+			Assert.Equal((int)StepCompletionMeta.ContentComplete, scene.network.metaManager.stepCompleted);
 		});
 	}
 }
