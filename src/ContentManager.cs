@@ -4,6 +4,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using System;
+using System.Globalization;
 using Parse;
 using System.Threading.Tasks;
 
@@ -461,10 +462,10 @@ public class ContentManager : MonoBehaviour
 							// Background ids encode a list slot after "20000". For example,
 							// 20000.3 becomes "20000.3", which reduces to "3" and gives slot 3. A
 							// plain 20000 reduces to the empty string and gives slot 0.
-							if(cam.id.ToString().StartsWith("20000"))
+							if(cam.id.ToString(CultureInfo.InvariantCulture).StartsWith("20000"))
 							{
 								int index = 0;
-								string camString = cam.id.ToString().Replace("20000",string.Empty).Replace(".",string.Empty);
+								string camString = cam.id.ToString(CultureInfo.InvariantCulture).Replace("20000",string.Empty).Replace(".",string.Empty);
 								if(camString != string.Empty)
 								{
 									index = int.Parse(camString);
@@ -483,10 +484,10 @@ public class ContentManager : MonoBehaviour
 						}else if(cam.characterType == "Map")
 						{
 							// Map ids use the same scheme with "10000": 10000.12 gives slot 12.
-							if(cam.id.ToString().StartsWith("10000"))
+							if(cam.id.ToString(CultureInfo.InvariantCulture).StartsWith("10000"))
 							{
 								int index = 0;
-								string camString = cam.id.ToString().Replace("10000",string.Empty).Replace(".",string.Empty);
+								string camString = cam.id.ToString(CultureInfo.InvariantCulture).Replace("10000",string.Empty).Replace(".",string.Empty);
 								if(camString != string.Empty)
 								{
 									index = int.Parse(camString);
@@ -659,10 +660,10 @@ public class ContentManager : MonoBehaviour
 								GameDirector.instance.networkManager.metaManager.GetEnemyWithEnemyId(cam.id).assetBundle = cam.assetBundle;
 							}else if(cam.characterType == "Background")
 							{
-								if(cam.id.ToString().StartsWith("20000"))
+								if(cam.id.ToString(CultureInfo.InvariantCulture).StartsWith("20000"))
 								{
 									int index = 0;
-									string camString = cam.id.ToString().Replace("20000",string.Empty).Replace(".",string.Empty);
+									string camString = cam.id.ToString(CultureInfo.InvariantCulture).Replace("20000",string.Empty).Replace(".",string.Empty);
 									if(camString != string.Empty)
 									{
 										index = int.Parse(camString);
@@ -678,10 +679,10 @@ public class ContentManager : MonoBehaviour
 								}
 							}else if(cam.characterType == "Map")
 							{
-								if(cam.id.ToString().StartsWith("10000"))
+								if(cam.id.ToString(CultureInfo.InvariantCulture).StartsWith("10000"))
 								{
 									int index = 0;
-									string camString = cam.id.ToString().Replace("10000",string.Empty).Replace(".",string.Empty);
+									string camString = cam.id.ToString(CultureInfo.InvariantCulture).Replace("10000",string.Empty).Replace(".",string.Empty);
 									if(camString != string.Empty)
 									{
 										index = int.Parse(camString);
@@ -745,10 +746,10 @@ public class ContentManager : MonoBehaviour
 		}
 		foreach(CharacterAssetsModel cam in characterAssetsModels)
 		{
-			if(cam.id.ToString().StartsWith("20000"))
+			if(cam.id.ToString(CultureInfo.InvariantCulture).StartsWith("20000"))
 			{
 				int index = 0;
-				string camString = cam.id.ToString().Replace("20000",string.Empty).Replace(".",string.Empty);
+				string camString = cam.id.ToString(CultureInfo.InvariantCulture).Replace("20000",string.Empty).Replace(".",string.Empty);
 				if(camString != string.Empty)
 				{
 					index = int.Parse(camString);
@@ -767,10 +768,10 @@ public class ContentManager : MonoBehaviour
 		}
 		foreach(CharacterAssetsModel cam in characterAssetsModels)
 		{
-			if(cam.id.ToString().StartsWith("10000"))
+			if(cam.id.ToString(CultureInfo.InvariantCulture).StartsWith("10000"))
 			{
 				int index = 0;
-				string camString = cam.id.ToString().Replace("10000",string.Empty).Replace(".",string.Empty);
+				string camString = cam.id.ToString(CultureInfo.InvariantCulture).Replace("10000",string.Empty).Replace(".",string.Empty);
 				if(camString != string.Empty)
 				{
 					index = int.Parse(camString);

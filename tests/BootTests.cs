@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -335,6 +336,37 @@ public class BootTests
 			Assert.True(scene.playButton.activeSelf);
 			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
 			Assert.Equal((int)StepCompletionMeta.ContentComplete, scene.network.metaManager.stepCompleted);
+		});
+	}
+
+	[Fact]
+	public void OnADeviceWithACommaDecimalCultureTheSavedMapsAndBackgroundsTakeTheirSlots()
+	{
+		Host.Run(() => {
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			CultureInfo.CurrentCulture = comma;
+			try
+			{
+				// The list as this device saves it, its ids written with a decimal comma. Its enemies are left out: under
+				// this culture the meta's enemy ids read otherwise, which is not this test's concern.
+				File.WriteAllText(Saved("characterAssetsModels"), string.Join("\n", Resources.Load<TextAsset>("characterAssetsModels").text.Split('\n')
+					.Where(line => !line.Contains("\"Enemy\"")).Select(line => line.Replace("\"10000.1\"", "\"10000,1\"").Replace("\"20000.1\"", "\"20000,1\""))));
+				BootScene scene = BootScene.Build();
+				// The configured game version reads as newer here too; the player closes the optional update.
+				GameObject popup = null;
+				Assert.True(EngineHost.RunUntil(() => (popup = GameObject.Find("GenericPopUp(Clone)")) != null, 3000));
+				popup.SendMessage("OnCloseButtonClick");
+				Assert.True(EngineHost.RunUntil(() => scene.playButton.activeSelf, 3000));
+				Assert.True(scene.network.contentManager.mapBundles[1].Contains("3"));
+				Assert.True(scene.network.contentManager.backgroundBundles[1].Contains("Dark01"));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		});
 	}
 }
