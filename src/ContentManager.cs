@@ -828,7 +828,7 @@ public class ContentManager : MonoBehaviour
 						// Rows built for a newer game version are skipped. A file name already
 						// taken is skipped too, which keeps only the first, newest row for each
 						// file.
-						if(float.Parse(obj["GameVersion"].ToString()) <= GameDirector.instance.gameConstants.GAME_VERSION && !filenames.Contains(obj["FileName"].ToString()))
+						if(float.Parse(obj["GameVersion"].ToString(), CultureInfo.InvariantCulture) <= GameDirector.instance.gameConstants.GAME_VERSION && !filenames.Contains(obj["FileName"].ToString()))
 						{
 							CharacterAssetsModel asset = new CharacterAssetsModel();
 							asset.id = obj.Get<float>("Id");
@@ -837,7 +837,7 @@ public class ContentManager : MonoBehaviour
 							ParseFile file = obj.Get<ParseFile>("AssetBundleAndroid");
 							asset.assetUrl = file.Url.ToString();
 							asset.fileName = obj["FileName"].ToString();
-							asset.gameVersion = float.Parse(obj["GameVersion"].ToString());
+							asset.gameVersion = float.Parse(obj["GameVersion"].ToString(), CultureInfo.InvariantCulture);
 							asset.version = int.Parse(obj["Version"].ToString());
 							asset.modifiedDate = DateTime.Parse(obj.UpdatedAt.ToString());
 							characterAssetsModels.Add(asset);

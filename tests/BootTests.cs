@@ -166,16 +166,20 @@ public class BootTests
 
 	/// <summary>
 	/// Puts the built-in package list on the server, its rows saved before the game version's update time but
-	/// <paramref name="file"/>'s, saved now with its bundle at <paramref name="url"/>.
+	/// <paramref name="file"/>'s, saved now with its bundle at <paramref name="url"/>; its enemies only when asked.
 	/// </summary>
-	static void SeedList(string file, string url)
+	static void SeedList(string file, string url, bool enemies = true)
 	{
 		foreach(JSONObject row in new JSONObject(Resources.Load<TextAsset>("characterAssetsModels").text)["CharacterAssetsModels"].list)
 		{
 			string name = row["FileName"].str;
+			if(!enemies && row["CharacterType"].str == "Enemy")
+			{
+				continue;
+			}
 			ParseStore.Clock = () => name == file ? DateTime.UtcNow : new DateTime(2015, 1, 1);
 			ParseStore.Seed("CharacterAssets", new Dictionary<string, object> {
-				{ "Id", float.Parse(row["Id"].str) }, { "CharacterType", row["CharacterType"].str }, { "FileName", name }, { "AssetMeta", row["AssetMeta"].str },
+				{ "Id", float.Parse(row["Id"].str, CultureInfo.InvariantCulture) }, { "CharacterType", row["CharacterType"].str }, { "FileName", name }, { "AssetMeta", row["AssetMeta"].str },
 				{ "GameVersion", "1.25" }, { "Version", "1" }, { "AssetBundleAndroid", new ParseFile(name, new Uri(name == file ? url : "file:///" + name)) } });
 		}
 	}
@@ -350,16 +354,18 @@ public class BootTests
 			CultureInfo.CurrentCulture = comma;
 			try
 			{
-				// The list as this device saves it, its ids written with a decimal comma. Its enemies are left out: under
-				// this culture the meta's enemy ids read otherwise, which is not this test's concern.
-				File.WriteAllText(Saved("characterAssetsModels"), string.Join("\n", Resources.Load<TextAsset>("characterAssetsModels").text.Split('\n')
-					.Where(line => !line.Contains("\"Enemy\"")).Select(line => line.Replace("\"10000.1\"", "\"10000,1\"").Replace("\"20000.1\"", "\"20000,1\""))));
+				// The server's list, which the device saves with its ids written with a decimal comma. Its enemies are left
+				// out: under this culture the meta's enemy ids read otherwise, which is not this test's concern.
+				SeedList(null, null, false);
+				ParseStore.Offline = false;
 				BootScene scene = BootScene.Build();
 				// The configured game version reads as newer here too; the player closes the optional update.
 				GameObject popup = null;
 				Assert.True(EngineHost.RunUntil(() => (popup = GameObject.Find("GenericPopUp(Clone)")) != null, 3000));
 				popup.SendMessage("OnCloseButtonClick");
 				Assert.True(EngineHost.RunUntil(() => scene.playButton.activeSelf, 3000));
+				Assert.Contains("\"Id\":\"10000,1\"", File.ReadAllText(Saved("characterAssetsModels")));
+				Assert.All(scene.network.metaManager.Heroes, h => Assert.NotNull(h.assetBundle));
 				Assert.True(scene.network.contentManager.mapBundles[1].Contains("3"));
 				Assert.True(scene.network.contentManager.backgroundBundles[1].Contains("Dark01"));
 			}
