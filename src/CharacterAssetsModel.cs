@@ -39,7 +39,7 @@ public class CharacterAssetsModel
 	public JSONObject CreateJsonObject()
 	{
 		JSONObject obj = new JSONObject(JSONObject.Type.OBJECT);
-		obj.AddField("Id", this.id.ToString());
+		obj.AddField("Id", this.id.ToString(CultureInfo.InvariantCulture));
 		obj.AddField("CharacterType", this.characterType);
 		obj.AddField("AssetUrl", this.assetUrl);
 		obj.AddField("FileName", this.fileName);
@@ -60,7 +60,7 @@ public class CharacterAssetsModel
 		{
 			// Parse throws on text that is not a number; the same holds for Version and
 			// GameVersion.
-			this.id = float.Parse(selectedCharacterAssets["Id"].str);
+			this.id = float.Parse(selectedCharacterAssets["Id"].str, CultureInfo.InvariantCulture);
 		}
 		if(selectedCharacterAssets.HasField("CharacterType"))
 		{

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using System;
+using System.Globalization;
 using Parse;
 using System.Threading.Tasks;
 
@@ -87,15 +88,19 @@ public class ContentManager : MonoBehaviour
 			{
 				if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Retrying with connection");
 				// Restarting load makes it wait on isAssetDownloadingDone again, which
-				// DownloadFromServer sets once the package list is settled.
+				// DownloadFromServer sets once the package list is settled. An earlier
+				// LoadLocally pass is stopped, as below.
+				StopCoroutine("LoadLocally");
 				StopCoroutine("load");
+				isAssetDownloadingDone = false;
 				StartCoroutine("load");
 				StartCoroutine(DownloadFromServer());
 			}else
 			{
 				if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Retrying without connection");
-				// Stopped before restarting so two LoadLocally passes never fill the same models
-				// at once.
+				// Stopped before restarting so two LoadLocally passes, or load and LoadLocally,
+				// never fill the same models at once.
+				StopCoroutine("load");
 				StopCoroutine("LoadLocally");
 				startLoadingLocally = true;
 				StartCoroutine("LoadLocally");
@@ -377,8 +382,8 @@ public class ContentManager : MonoBehaviour
 						else if(cam.modifiedDate.CompareTo(GameDirector.instance.configurations.GameVersionUpdateTime)<0)	
 						{
 							// Only enemy ids strictly between 1 and 2, 2 and 3, or 3 and 4 have a
-							// built-in copy. Whole ids such as 2.0 fall through to `continue` with
-							// no bundle.
+							// built-in copy. Whole ids such as 2.0 get no bundle here and are
+							// downloaded below.
 							if((cam.id > 1.0f && cam.id < 2.0f) || (cam.id > 2.0f && cam.id < 3.0f) || (cam.id > 3.0f && cam.id < 4.0f))
 							{
 								EnemyModel enemy = GameDirector.instance.networkManager.metaManager.GetEnemyWithCodeName(cam.fileName);
@@ -391,9 +396,10 @@ public class ContentManager : MonoBehaviour
 								cam.assetBundle = request.assetBundle;
 							}
 						}
-						// Built-in entries skip the download below, even when no built-in copy
-						// matched.
-						continue;
+						// Built-in entries skip the download below; one that no built-in copy
+						// matched is downloaded like a newer entry.
+						if(cam.assetBundle != null)
+							continue;
 					}
 				}
 				if(cam.assetBundle == null)
@@ -440,7 +446,7 @@ public class ContentManager : MonoBehaviour
 				{
 					www = WWW.LoadFromCacheOrDownload(cam.assetUrl,cam.version);
 					yield return www;
-					if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Asset undle downloaded in background " + www.assetBundle.name + "Camname " + cam.fileName);
+					if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Asset undle downloaded in background " + (www.assetBundle != null ? www.assetBundle.name : www.error) + "Camname " + cam.fileName);
 					cam.assetBundle = www.assetBundle;
 
 					if(cam.assetBundle != null)
@@ -456,10 +462,10 @@ public class ContentManager : MonoBehaviour
 							// Background ids encode a list slot after "20000". For example,
 							// 20000.3 becomes "20000.3", which reduces to "3" and gives slot 3. A
 							// plain 20000 reduces to the empty string and gives slot 0.
-							if(cam.id.ToString().StartsWith("20000"))
+							if(cam.id.ToString(CultureInfo.InvariantCulture).StartsWith("20000"))
 							{
 								int index = 0;
-								string camString = cam.id.ToString().Replace("20000",string.Empty).Replace(".",string.Empty);
+								string camString = cam.id.ToString(CultureInfo.InvariantCulture).Replace("20000",string.Empty).Replace(".",string.Empty);
 								if(camString != string.Empty)
 								{
 									index = int.Parse(camString);
@@ -478,10 +484,10 @@ public class ContentManager : MonoBehaviour
 						}else if(cam.characterType == "Map")
 						{
 							// Map ids use the same scheme with "10000": 10000.12 gives slot 12.
-							if(cam.id.ToString().StartsWith("10000"))
+							if(cam.id.ToString(CultureInfo.InvariantCulture).StartsWith("10000"))
 							{
 								int index = 0;
-								string camString = cam.id.ToString().Replace("10000",string.Empty).Replace(".",string.Empty);
+								string camString = cam.id.ToString(CultureInfo.InvariantCulture).Replace("10000",string.Empty).Replace(".",string.Empty);
 								if(camString != string.Empty)
 								{
 									index = int.Parse(camString);
@@ -554,6 +560,11 @@ public class ContentManager : MonoBehaviour
 							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("file" +cam.fileName);
 							yield return www;
 							cam.assetBundle = www.assetBundle;
+							if(!string.IsNullOrEmpty(www.error))
+							{
+								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+								retry = true;
+							}
 						}
 					}
 				}
@@ -567,6 +578,11 @@ public class ContentManager : MonoBehaviour
 							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("file" +cam.fileName);
 							yield return www;
 							cam.assetBundle = www.assetBundle;
+							if(!string.IsNullOrEmpty(www.error))
+							{
+								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+								retry = true;
+							}
 						}
 					}
 				}
@@ -577,6 +593,11 @@ public class ContentManager : MonoBehaviour
 						if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("file" +cam.fileName);
 						yield return www;
 						cam.assetBundle = www.assetBundle;
+						if(!string.IsNullOrEmpty(www.error))
+						{
+							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+							retry = true;
+						}
 					}
 				}
 				if(cam.assetBundle == null)
@@ -590,15 +611,24 @@ public class ContentManager : MonoBehaviour
 							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("file" +cam.fileName);
 							yield return www;
 							cam.assetBundle = www.assetBundle;
+							if(!string.IsNullOrEmpty(www.error))
+							{
+								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+								retry = true;
+							}
 						}
 					}
 				}
 			}
 			AssignAssetBundlesToRespectiveModels();
 			
-			if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Bundles loaded");
-			isAssetbundleLoaded = true;
-			GameDirector.instance.networkManager.metaManager.stepCompleted++;
+			// As in LoadLocally, the step counts only when no download failed.
+			if(!retry)
+			{
+				if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Bundles loaded");
+				isAssetbundleLoaded = true;
+				GameDirector.instance.networkManager.metaManager.stepCompleted++;
+			}
 			
 			if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Loading rest from server or cache");
 			// Loading the rest in the background happens here only on a local-area connection,
@@ -617,7 +647,7 @@ public class ContentManager : MonoBehaviour
 						using(www = WWW.LoadFromCacheOrDownload(cam.assetUrl,cam.version))
 						{
 							yield return www;
-							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Asset bundle downloaded in background " + www.assetBundle.name + " Camname " + cam.fileName);
+							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Asset bundle downloaded in background " + (www.assetBundle != null ? www.assetBundle.name : www.error) + " Camname " + cam.fileName);
 							cam.assetBundle = www.assetBundle;
 						}
 						if(cam.assetBundle != null)
@@ -630,10 +660,10 @@ public class ContentManager : MonoBehaviour
 								GameDirector.instance.networkManager.metaManager.GetEnemyWithEnemyId(cam.id).assetBundle = cam.assetBundle;
 							}else if(cam.characterType == "Background")
 							{
-								if(cam.id.ToString().StartsWith("20000"))
+								if(cam.id.ToString(CultureInfo.InvariantCulture).StartsWith("20000"))
 								{
 									int index = 0;
-									string camString = cam.id.ToString().Replace("20000",string.Empty).Replace(".",string.Empty);
+									string camString = cam.id.ToString(CultureInfo.InvariantCulture).Replace("20000",string.Empty).Replace(".",string.Empty);
 									if(camString != string.Empty)
 									{
 										index = int.Parse(camString);
@@ -649,10 +679,10 @@ public class ContentManager : MonoBehaviour
 								}
 							}else if(cam.characterType == "Map")
 							{
-								if(cam.id.ToString().StartsWith("10000"))
+								if(cam.id.ToString(CultureInfo.InvariantCulture).StartsWith("10000"))
 								{
 									int index = 0;
-									string camString = cam.id.ToString().Replace("10000",string.Empty).Replace(".",string.Empty);
+									string camString = cam.id.ToString(CultureInfo.InvariantCulture).Replace("10000",string.Empty).Replace(".",string.Empty);
 									if(camString != string.Empty)
 									{
 										index = int.Parse(camString);
@@ -716,10 +746,10 @@ public class ContentManager : MonoBehaviour
 		}
 		foreach(CharacterAssetsModel cam in characterAssetsModels)
 		{
-			if(cam.id.ToString().StartsWith("20000"))
+			if(cam.id.ToString(CultureInfo.InvariantCulture).StartsWith("20000"))
 			{
 				int index = 0;
-				string camString = cam.id.ToString().Replace("20000",string.Empty).Replace(".",string.Empty);
+				string camString = cam.id.ToString(CultureInfo.InvariantCulture).Replace("20000",string.Empty).Replace(".",string.Empty);
 				if(camString != string.Empty)
 				{
 					index = int.Parse(camString);
@@ -738,10 +768,10 @@ public class ContentManager : MonoBehaviour
 		}
 		foreach(CharacterAssetsModel cam in characterAssetsModels)
 		{
-			if(cam.id.ToString().StartsWith("10000"))
+			if(cam.id.ToString(CultureInfo.InvariantCulture).StartsWith("10000"))
 			{
 				int index = 0;
-				string camString = cam.id.ToString().Replace("10000",string.Empty).Replace(".",string.Empty);
+				string camString = cam.id.ToString(CultureInfo.InvariantCulture).Replace("10000",string.Empty).Replace(".",string.Empty);
 				if(camString != string.Empty)
 				{
 					index = int.Parse(camString);
@@ -798,7 +828,7 @@ public class ContentManager : MonoBehaviour
 						// Rows built for a newer game version are skipped. A file name already
 						// taken is skipped too, which keeps only the first, newest row for each
 						// file.
-						if(float.Parse(obj["GameVersion"].ToString()) <= GameDirector.instance.gameConstants.GAME_VERSION && !filenames.Contains(obj["FileName"].ToString()))
+						if(float.Parse(obj["GameVersion"].ToString(), CultureInfo.InvariantCulture) <= GameDirector.instance.gameConstants.GAME_VERSION && !filenames.Contains(obj["FileName"].ToString()))
 						{
 							CharacterAssetsModel asset = new CharacterAssetsModel();
 							asset.id = obj.Get<float>("Id");
@@ -807,7 +837,7 @@ public class ContentManager : MonoBehaviour
 							ParseFile file = obj.Get<ParseFile>("AssetBundleAndroid");
 							asset.assetUrl = file.Url.ToString();
 							asset.fileName = obj["FileName"].ToString();
-							asset.gameVersion = float.Parse(obj["GameVersion"].ToString());
+							asset.gameVersion = float.Parse(obj["GameVersion"].ToString(), CultureInfo.InvariantCulture);
 							asset.version = int.Parse(obj["Version"].ToString());
 							asset.modifiedDate = DateTime.Parse(obj.UpdatedAt.ToString());
 							characterAssetsModels.Add(asset);

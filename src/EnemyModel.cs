@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -43,12 +44,11 @@ public class EnemyModel {
 
 	/// <summary>
 	/// Missing fields and unrecognised enum names leave the current values unchanged. Numbers are
-	/// stored as strings, and float.Parse throws on non-numeric text and follows the current
-	/// culture.
+	/// stored as strings with a dot for decimals, and float.Parse throws on non-numeric text.
 	/// </summary>
 	public void PopulateEnemyModel(JSONObject selectedEnemy){
 		if(selectedEnemy.HasField("EnemyId")){
-			enemyId = float.Parse(selectedEnemy["EnemyId"].str);
+			enemyId = float.Parse(selectedEnemy["EnemyId"].str, CultureInfo.InvariantCulture);
 		}else{
 		}
 		if(selectedEnemy.HasField("Characteristic")){
@@ -72,11 +72,11 @@ public class EnemyModel {
 		}else{
 		}
 		if(selectedEnemy.HasField("Health")){
-			totalHealth = float.Parse(selectedEnemy["Health"].str);
+			totalHealth = float.Parse(selectedEnemy["Health"].str, CultureInfo.InvariantCulture);
 		}else{
 		}
 		if(selectedEnemy.HasField("Damage")){
-			damage = float.Parse(selectedEnemy["Damage"].str);
+			damage = float.Parse(selectedEnemy["Damage"].str, CultureInfo.InvariantCulture);
 		}else{
 		}
 		if(selectedEnemy.HasField("CodeName")){
@@ -92,7 +92,7 @@ public class EnemyModel {
 		}else{
 		}
 		if(selectedEnemy.HasField("RelativeScale")){
-			relativeScale = float.Parse(selectedEnemy["RelativeScale"].str);
+			relativeScale = float.Parse(selectedEnemy["RelativeScale"].str, CultureInfo.InvariantCulture);
 		}else{
 		}
 	}

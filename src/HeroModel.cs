@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -35,8 +36,8 @@ public class HeroModel {
 
 	/// <summary>
 	/// Missing fields and unrecognised enum names leave the current values unchanged. Numbers are
-	/// stored as strings, and float.Parse/int.Parse throw on non-numeric text and follow the
-	/// current culture.
+	/// stored as strings with a dot for decimals, and float.Parse/int.Parse throw on non-numeric
+	/// text.
 	/// </summary>
 	public void PopulateHeroModel(JSONObject selectedHero){
 		if(selectedHero.HasField("Characteristic")){
@@ -62,11 +63,11 @@ public class HeroModel {
 		}else{
 		}
 		if(selectedHero.HasField("Health")){
-			totalHealth = float.Parse(selectedHero["Health"].str);
+			totalHealth = float.Parse(selectedHero["Health"].str, CultureInfo.InvariantCulture);
 		}else{
 		}
 		if(selectedHero.HasField("Damage")){
-			baseDamage = float.Parse(selectedHero["Damage"].str);
+			baseDamage = float.Parse(selectedHero["Damage"].str, CultureInfo.InvariantCulture);
 		}else{
 		}
 
@@ -75,11 +76,11 @@ public class HeroModel {
 		}else{
 		}
 		if(selectedHero.HasField("DamageGain")){
-			damageGain = float.Parse(selectedHero["DamageGain"].str);
+			damageGain = float.Parse(selectedHero["DamageGain"].str, CultureInfo.InvariantCulture);
 		}else{
 		}
 		if(selectedHero.HasField("HealthGain")){
-			healthGain = float.Parse(selectedHero["HealthGain"].str);
+			healthGain = float.Parse(selectedHero["HealthGain"].str, CultureInfo.InvariantCulture);
 		}else{
 		}
 		if(selectedHero.HasField("CodeName")){

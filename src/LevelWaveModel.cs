@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class LevelWaveModel
@@ -28,7 +29,7 @@ public class LevelWaveModel
 	public void PopulateLevelWaveModel(JSONObject selectedLevelWave) {
 
 		if(selectedLevelWave.HasField("Enemy1")) {
-			Enemy1 = float.Parse (selectedLevelWave["Enemy1"].str); 
+			Enemy1 = float.Parse (selectedLevelWave["Enemy1"].str, CultureInfo.InvariantCulture); 
 		}
 		else {
 			Enemy1 = 0;
@@ -36,7 +37,7 @@ public class LevelWaveModel
 		}
 		
 		if(selectedLevelWave.HasField("Enemy2")) {
-			Enemy2 = float.Parse (selectedLevelWave["Enemy2"].str); 
+			Enemy2 = float.Parse (selectedLevelWave["Enemy2"].str, CultureInfo.InvariantCulture); 
 		}
 		else {
 			Enemy2 = 0;
@@ -44,7 +45,7 @@ public class LevelWaveModel
 		}
 		
 		if(selectedLevelWave.HasField("Enemy3")) {
-			Enemy3 = float.Parse (selectedLevelWave["Enemy3"].str); 
+			Enemy3 = float.Parse (selectedLevelWave["Enemy3"].str, CultureInfo.InvariantCulture); 
 		}
 		else {
 			Enemy3 = 0;
@@ -67,7 +68,7 @@ public class LevelWaveModel
 		}
 		
 		if(selectedLevelWave.HasField("LevelDifficulty")) {
-			LevelDifficulty = float.Parse (selectedLevelWave["LevelDifficulty"].str); 
+			LevelDifficulty = float.Parse (selectedLevelWave["LevelDifficulty"].str, CultureInfo.InvariantCulture); 
 		}
 		else {
 			
@@ -118,7 +119,7 @@ public class LevelWaveModel
 		}
 		
 		if(selectedLevelWave.HasField("RideLinearIncrement")) {
-			RideLinearIncrement = float.Parse (selectedLevelWave["RideLinearIncrement"].str); 
+			RideLinearIncrement = float.Parse (selectedLevelWave["RideLinearIncrement"].str, CultureInfo.InvariantCulture); 
 		}
 		else {
 			

@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Parse;
 
@@ -835,7 +836,7 @@ public class MetaManager : MonoBehaviour
 		{
 			if(j["Key"].str =="MetaVersion")
 			{
-				if(float.Parse(j["Value"].str) > metaVersion)
+				if(float.Parse(j["Value"].str, CultureInfo.InvariantCulture) > metaVersion)
 				{
 					return false;
 				}
@@ -872,7 +873,7 @@ public class MetaManager : MonoBehaviour
 	private IEnumerator BackupMetaData(String backupFile)
 	{
 
-		Task<IEnumerable<ParseObject>> t = ParseObject.GetQuery("MetaData").WhereEqualTo("version",GameDirector.instance.gameConstants.GAME_VERSION+string.Empty).FindAsync();
+		Task<IEnumerable<ParseObject>> t = ParseObject.GetQuery("MetaData").WhereEqualTo("version",GameDirector.instance.gameConstants.GAME_VERSION.ToString(CultureInfo.InvariantCulture)).FindAsync();
 		while (!t.IsCompleted)
 			yield return null;
 		if (!(t.IsFaulted || t.IsCanceled))

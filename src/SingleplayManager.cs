@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,7 +33,7 @@ public class SingleplayManager : GameManager {
                 {
                     // The digits left after removing that prefix and the dots become the index
                     // into backgroundBundles. An empty result maps to bundle 0.
-                    string content = model.id.ToString().Replace("20000",string.Empty).Replace(".",string.Empty);
+                    string content = model.id.ToString(CultureInfo.InvariantCulture).Replace("20000",string.Empty).Replace(".",string.Empty);
                     if(content!=string.Empty)
                     {
                      contentPosition=int.Parse(content);   

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -55,7 +56,7 @@ public class UpgradeModel {
 		}else{
 		}
 		if(selectedUpgrade.HasField("UpgradeValue")){
-			upgradeValue = float.Parse(selectedUpgrade["UpgradeValue"].str);
+			upgradeValue = float.Parse(selectedUpgrade["UpgradeValue"].str, CultureInfo.InvariantCulture);
 		}else{
 		}
 		if(selectedUpgrade.HasField("UpgradeCost")){
@@ -63,7 +64,7 @@ public class UpgradeModel {
 		}else{
 		}
 		if(selectedUpgrade.HasField("DifficultyIndexPenalty")){
-			difficultyIndexPenalty = float.Parse(selectedUpgrade["DifficultyIndexPenalty"].str);
+			difficultyIndexPenalty = float.Parse(selectedUpgrade["DifficultyIndexPenalty"].str, CultureInfo.InvariantCulture);
 		}else{
 		}
 	}
