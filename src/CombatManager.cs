@@ -1976,6 +1976,7 @@ public class CombatManager : MonoBehaviour
     }
     public void RunBossSpellFailAnimation()
     {
+        bool bossPlays = LevelWaves[CurrentWaveIndex].Enemies.Exists(enemy => enemy.enemyModel.codeName.EndsWith("Boss") && !enemy.isDead && !enemy.enemyModel.codeName.Contains("Goblin"));
         for (int i = 0; i < LevelWaves[CurrentWaveIndex].Enemies.Count; i++)
         {
             if (LevelWaves[CurrentWaveIndex].Enemies[i].enemyModel.codeName.EndsWith("Boss"))
@@ -1984,15 +1985,17 @@ public class CombatManager : MonoBehaviour
                 {
                     LevelWaves[CurrentWaveIndex].Enemies[i].lwf.PlayClip("SpellFail");
                     SoundFxManager.instance.PlaySound(LevelWaves[CurrentWaveIndex].Enemies[i].enemyModel.assetBundle.Load("enemySigh") as AudioClip);
+                    // The peg destroyer is released once the fail animation has played.
+                    LevelWaves[CurrentWaveIndex].Enemies[i].SetAnimationCallback(new CallBackObject(BoardOperations.instance.pegDestroyer.gameObject, "ReleaseBusy"));
                 }
-                else
+                else if (!bossPlays)
                 {
                     // When there is no boss to play a fail animation, the peg destroyer is
                     // released.
                     BoardOperations.instance.pegDestroyer.busy = false;
                 }
             }
-            else
+            else if (!bossPlays)
             {
                 BoardOperations.instance.pegDestroyer.busy = false;
             }

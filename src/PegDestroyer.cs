@@ -1061,11 +1061,20 @@ public class PegDestroyer : MonoBehaviour {
 		
 		iTween.ScaleTo((GameObject)score, iTween.Hash("scale", new Vector3(.8f,.8f,1), "time", .03f));
 		// busy is released here only when no blocker was burst. Otherwise, for haunted pieces,
-		// HauntedEffectCoroutine clears it after applying damage.
+		// HauntedEffectCoroutine clears it after applying damage, for disabled ones
+		// CombatManager.RunBossSpellFailAnimation, or the boss at the end of its fail animation.
 		if(!delayBusiness)
 		{
 			busy = false;
 		}
+	}
+
+	/// <summary>
+	/// Sent by the boss when its spell-fail animation, played for a burst Disabled blocker, ends.
+	/// </summary>
+	void ReleaseBusy()
+	{
+		busy = false;
 	}
 
 	void ScaleOutScore()

@@ -493,6 +493,33 @@ public class BoardTests
 		});
 	}
 
+	/// <summary>
+	/// Level 3 with the orc a boss, alone on the first wave or beside the shaman: a Disabled peg
+	/// burst in a line makes it play its spell-fail animation, and the hero attacks once it has.
+	/// </summary>
+	[Theory]
+	[InlineData(",\"Enemy2\":\"3.1\"")]
+	[InlineData("")]
+	public void ADisabledPegBurstBeforeABossMakesTheHeroAttackOnceItsSpellFailHasPlayed(string shaman)
+	{
+		Host.Run(() => {
+			string wave = "\"LevelNumber\":\"3\",\"WaveNumber\":\"1\",\"Enemy1\":\"2.1\"";
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, "meta"), Resources.Load<TextAsset>("meta").text.Replace(wave + ",\"Enemy2\":\"3.1\"", wave + shaman));
+			GameScene scene = StartLevel(3, BlockerLayout);
+			Enemy boss = scene.Combat.LevelWaves[0].Enemies[0];
+			boss.enemyModel.codeName = "OrcBoss";
+			Assert.True(BoardOperations.instance.blockersManager.randomlyDisablePeg());
+			Assert.True(EngineHost.RunUntil(() => Peg("02").objectType == ObjectType.Disabled && BoardOperations.instance.IsBoardTouchEnabled, 600));
+			int heroClips = scene.Combat.Hero.lwf.playedClips.Count;
+			Swipe(Peg("22"), Direction.Down);
+			Assert.True(EngineHost.RunUntil(() => scene.Combat.Hero.lwf.playedClips.Count > heroClips, 600), "the hero did not attack");
+			Assert.Contains("SpellFail", boss.lwf.playedClips);
+			Assert.NotEqual("SpellFail", boss.lwf.CurrentClip);
+			EndTurn();
+			Assert.True(boss.currentHealth < boss.enemyModel.totalHealth);
+		});
+	}
+
 	[Fact]
 	public void AHauntedPegBurstInALineHurtsTheHero()
 	{
