@@ -1830,11 +1830,11 @@ public class CombatManager : MonoBehaviour
             yield return new WaitForSeconds(UnityEngine.Random.Range(minTimeDifference, maxTimeDifference));
         }
 
-        foreach (Enemy enemy in LevelWaves[CurrentWaveIndex].Enemies)
+        // One hit to every living enemy, then the wave's survivors are stunned.
+        List<Enemy> enemies = LevelWaves[CurrentWaveIndex].Enemies;
+        EnemyHurtMagically(GameDirector.instance.networkManager.metaManager.BalancingKnobs.EarthenSpiritsDamage * Hero.heroModel.baseDamage, true, CurrentWaveIndex);
+        foreach (Enemy enemy in enemies)
         {
-            // Each pass sends a hit to every living enemy, so enemies take this damage once per
-            // enemy in the wave, including dead ones in the list.
-            EnemyHurtMagically(GameDirector.instance.networkManager.metaManager.BalancingKnobs.EarthenSpiritsDamage * Hero.heroModel.baseDamage, true, CurrentWaveIndex);
             if (!enemy.isDead)
             {
                 enemy.isStunned = true;

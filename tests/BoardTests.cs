@@ -399,9 +399,9 @@ public class BoardTests
 
 	/// <summary>
 	/// Level 1 with three enemies at their last health point, the orc with orcHits of a spirits hit;
-	/// the spirits hit each enemy once per enemy. With none, the goblin's hit spills over and fells
-	/// the others: the wave ends inside that hit. With half, the orc outlives the spill and falls to
-	/// a later hit that waited for its hurt clip, while more still wait.
+	/// the spirits hit each enemy once. With none, the goblin's hit spills over and fells the others:
+	/// the wave ends inside that hit. With half, the orc outlives the spill and falls to its own hit,
+	/// which waited for its hurt clip.
 	/// </summary>
 	[Theory]
 	[InlineData(0f)]

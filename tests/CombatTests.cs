@@ -212,11 +212,11 @@ public class CombatTests
 			Assert.Equal(1000f - SpellHit(scene, knobs.MegaStrikeDamage, goblin), goblin.currentHealth, 2);
 			Assert.Equal(1000f, orc.currentHealth);
 
-			// Earthen spirits hit each enemy once per enemy of the wave and stun them all.
+			// Earthen spirits hit each enemy once and stun them all.
 			goblin.currentHealth = orc.currentHealth = 1000f;
 			Cast(scene, combat.EarthenSpirits);
-			Assert.Equal(1000f - 2 * SpellHit(scene, knobs.EarthenSpiritsDamage, goblin), goblin.currentHealth, 2);
-			Assert.Equal(1000f - 2 * SpellHit(scene, knobs.EarthenSpiritsDamage, orc), orc.currentHealth, 2);
+			Assert.Equal(1000f - SpellHit(scene, knobs.EarthenSpiritsDamage, goblin), goblin.currentHealth, 2);
+			Assert.Equal(1000f - SpellHit(scene, knobs.EarthenSpiritsDamage, orc), orc.currentHealth, 2);
 			Assert.True(goblin.isStunned && orc.isStunned);
 			Assert.Equal(2, Object.FindObjectsOfType<ZzzAnimation>().Length);
 		});
