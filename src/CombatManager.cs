@@ -757,9 +757,8 @@ public class CombatManager : MonoBehaviour
             }
             else
             {
-                // The loop runs up to the alive count while indexing all enemies, so with dead
-                // enemies at the front, some living ones later in the list are not cleared.
-                for (int i = 0; i < TotalAliveEnmies(CurrentWaveIndex); ++i)
+                // Every living enemy's callback is cleared.
+                for (int i = 0; i < LevelWaves[CurrentWaveIndex].Enemies.Count; ++i)
                 {
                     if (!LevelWaves[CurrentWaveIndex].Enemies[i].isDead)
                         LevelWaves[CurrentWaveIndex].Enemies[i].callback = null;
@@ -870,7 +869,7 @@ public class CombatManager : MonoBehaviour
             }
             else
             {
-                for (int i = 0; i < TotalAliveEnmies(CurrentWaveIndex); ++i)
+                for (int i = 0; i < LevelWaves[CurrentWaveIndex].Enemies.Count; ++i)
                 {
                     if (!LevelWaves[CurrentWaveIndex].Enemies[i].isDead)
                         LevelWaves[CurrentWaveIndex].Enemies[i].callback = null;
@@ -1050,7 +1049,7 @@ public class CombatManager : MonoBehaviour
                 }
                 else
                 {
-                    for (int i = 0; i < TotalAliveEnmies(CurrentWaveIndex); ++i)
+                    for (int i = 0; i < LevelWaves[CurrentWaveIndex].Enemies.Count; ++i)
                     {
                         if (!LevelWaves[CurrentWaveIndex].Enemies[i].isDead)
                             LevelWaves[CurrentWaveIndex].Enemies[i].callback = null;
