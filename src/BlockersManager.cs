@@ -730,6 +730,7 @@ public class BlockersManager : MonoBehaviour {
 			// relative to the peg.
 			pegMovesLeft.transform.localScale = new Vector3(0.5f,0.5f,0.5f);
 			pegMovesLeft.transform.parent = tempObj.transform;
+			thugPeg.setUILabel (pegMovesLeft.transform.GetChild (0).GetComponent<UILabel>());
 			// The same 4-call countdown as haunting. When it runs out, the hero takes damage
 			// instead of the boss spell failing.
 			thugPeg.setMoves(4);
@@ -810,8 +811,8 @@ public class BlockersManager : MonoBehaviour {
 		}
 		
 		for (int i=0; i<hauntedPegs.Count; i++) {
-			// Entries that reach 1 stay in the list. On later calls the objectType check stops the
-			// release from running again.
+			// An entry that has reached 1 is released and leaves the list, so a peg haunted again
+			// later counts its own moves.
 			if (hauntedPegs[i].getMoves()>1) {
 				hauntedPegs[i].setMoves(hauntedPegs[i].getMoves()-1);
 			}else
@@ -830,6 +831,8 @@ public class BlockersManager : MonoBehaviour {
 
 					GameDirector.instance.GetManager().combatManager.RunBossSpellFailAnimation();
 				}
+				hauntedPegs.RemoveAt(i);
+				i--;
 			}
 		}
 		
@@ -850,6 +853,8 @@ public class BlockersManager : MonoBehaviour {
 					
 					StartCoroutine("DestroyThuggedPeg",tempObj.gameObject);
 				}
+				thuggedPegs.RemoveAt(i);
+				i--;
 			}
 		}
 	}

@@ -549,6 +549,49 @@ public class BoardTests
 		});
 	}
 
+	static UILabel MovesLeft(PlayingObject peg)
+	{
+		Transform counter = peg.transform.FindChild("MovesLeftHaunted(Clone)");
+		return counter == null ? null : counter.GetChild(0).GetComponent<UILabel>();
+	}
+
+	/// <summary>
+	/// Turns fought with no swipe (CombatTests.Match): a haunted or thugged peg shows its moves
+	/// left and is freed after four; cast on it again, it counts four anew.
+	/// </summary>
+	[Fact]
+	public void AHauntedOrThuggedPegCountsItsMovesAndCastAgainOnceFreedCountsThemAnew()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(3, BlockerLayout);
+			int turns = 0;
+			foreach(Func<BlockersManager, bool> cast in new Func<BlockersManager, bool>[] { blockers => blockers.randomlyHauntPeg(), blockers => blockers.randomlyThugPeg() })
+			{
+				PlayingObject peg = null;
+				for(int round = 0; round < 2; round++)
+				{
+					// Health enough for sixteen turns.
+					scene.Combat.Hero.currentHealth = scene.Combat.Hero.heroModel.totalHealth;
+					Assert.True(cast(BoardOperations.instance.blockersManager));
+					Assert.True(EngineHost.RunUntil(() => Pegs().Any(p => MovesLeft(p) != null) && BoardOperations.instance.IsBoardTouchEnabled, 600));
+					PlayingObject blocked = Pegs().Single(p => MovesLeft(p) != null);
+					Assert.True(peg == null || peg == blocked);
+					peg = blocked;
+					for(int left = 3; left >= 0; left--)
+					{
+						Assert.Equal((left + 1).ToString(), MovesLeft(peg).text);
+						CombatTests.Match(scene, 3);
+						turns++;
+						Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.difficultyManager.moves == turns && !scene.Combat.transparentOverlay.activeSelf, 600));
+						EngineHost.RunFrames(2);
+					}
+					Assert.Null(MovesLeft(peg));
+					Assert.Equal(ObjectType.None, peg.objectType);
+				}
+			}
+		});
+	}
+
 	[Fact]
 	public void TheSwapBlockerTradesAPegOfEachHalfThatHaveMovesWithoutMakingALine()
 	{
