@@ -677,16 +677,15 @@ public class BlockersManager : MonoBehaviour {
 		for (int j=0; j<ColumnsManager.instance.gameColumns.Length; j++) {
 			for (int i = 0; i < ColumnsManager.instance.gameColumns [j].playingObjectsScriptList.Count; i++) {
 				if (ColumnsManager.instance.gameColumns [j].playingObjectsScriptList [i] != null && !((PlayingObject)ColumnsManager.instance.gameColumns [j].playingObjectsScriptList [i]).CheckIfInSomeMatch (MatchType.MatchGeneric) && BoardOperations.instance.PlayingObjectToDisableOrThug != null && ! isAlreadyBlocked (BoardOperations.instance.PlayingObjectToDisableOrThug)) {
-					// Passes the loop's own row i and column j, not the BoardOperations target
-					// checked in the condition.
-					thugPeg(i,j); 
-					if(!GameDirector.instance.userModel.GetTutorialCompleted(TutorialsEnum.BlockerThugPegIntro))
+					// The peg thugged is the BoardOperations target checked in the condition, as
+					// disablePeg's is; a special peg there takes no thug, and none is reported.
+					foundPeg = thugPeg(BoardOperations.instance.PlayingObjectToDisableOrThug.indexInColumn, BoardOperations.instance.PlayingObjectToDisableOrThug.myColumnScript.columnIndex);
+					if(foundPeg && !GameDirector.instance.userModel.GetTutorialCompleted(TutorialsEnum.BlockerThugPegIntro))
 					{
 						IntroTutorialDialog dialogScript=GameDirector.instance.gameManager.ActivateMaster();
 						dialogScript.BlockerThugPegIntro();
 					}
 					Debug.Log("Peg To Thug Found");
-					foundPeg = true;
 					return foundPeg;
 				}
 			}

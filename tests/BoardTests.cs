@@ -549,6 +549,30 @@ public class BoardTests
 		});
 	}
 
+	/// <summary>
+	/// Level 3's board takes casts of a disable then three thugs, twice: each cast said done blocks
+	/// one more peg, a thug the one BoardOperations aims at; on the second round, the first peg that
+	/// has no move is one already blocked.
+	/// </summary>
+	[Fact]
+	public void EachThugSaidDoneBlocksThePegAimedAt()
+	{
+		Host.Run(() => {
+			StartLevel(3);
+			BlockersManager blockers = BoardOperations.instance.blockersManager;
+			for(int cast = 0; cast < 8; cast++)
+			{
+				List<PlayingObject> blocked = Pegs().Where(peg => peg.objectType >= ObjectType.Disabled).ToList();
+				bool done = cast % 4 == 0 ? blockers.randomlyDisablePeg() : blockers.randomlyThugPeg();
+				Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 600));
+				EngineHost.RunFrames(100);
+				List<PlayingObject> added = Pegs().Where(peg => peg.objectType >= ObjectType.Disabled).Except(blocked).ToList();
+				Assert.Equal(done ? 1 : 0, added.Count);
+				Assert.True(!done || cast % 4 == 0 || added[0] == BoardOperations.instance.PlayingObjectToDisableOrThug);
+			}
+		});
+	}
+
 	static UILabel MovesLeft(PlayingObject peg)
 	{
 		Transform counter = peg.transform.FindChild("MovesLeftHaunted(Clone)");
