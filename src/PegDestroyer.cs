@@ -1010,9 +1010,7 @@ public class PegDestroyer : MonoBehaviour {
 		
 		iTween.Defaults.easeType = iTween.EaseType.linear;
 		iTween.ScaleTo(GameDirector.instance.GetManager().prevScore, iTween.Hash("scale", new Vector3(scale,scale,1), "time", 0.03f, "oncompletetarget", gameObject, "oncomplete", "ScaleDownScore", "oncompleteparams", GameDirector.instance.GetManager().prevScore ));
-		// The damage icon's tween completion also passes prevScore, so ScaleDownScore runs twice
-		// on the score label and never on the icon.
-		iTween.ScaleTo(GameDirector.instance.GetManager().damage, 	iTween.Hash("scale", new Vector3(scale,scale,1), "time", 0.03f, "oncompletetarget", gameObject, "oncomplete", "ScaleDownScore", "oncompleteparams", GameDirector.instance.GetManager().prevScore ));
+		iTween.ScaleTo(GameDirector.instance.GetManager().damage, 	iTween.Hash("scale", new Vector3(scale,scale,1), "time", 0.03f, "oncompletetarget", gameObject, "oncomplete", "ScaleDownScore", "oncompleteparams", GameDirector.instance.GetManager().damage ));
 	}
 
 	public IEnumerator HeroAttack()

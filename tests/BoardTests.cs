@@ -178,7 +178,10 @@ public class BoardTests
 			Hero hero = scene.Combat.Hero;
 			// Level1's layout: the peg below (4,1) completes row 1 from column 2.
 			PlayingObject[] line = { Peg(2, 1), Peg(3, 1), Peg(4, 2) };
-			Move(Peg(4, 2), Direction.Up);
+			Swipe(Peg(4, 2), Direction.Up);
+			// The score merges into the total: the damage icon pulses and settles back as the total does.
+			Assert.True(EngineHost.RunUntil(() => scene.Manager.damage != null && scene.Manager.damage.transform.localScale == new Vector3(.8f, .8f, 1f), 300));
+			EndTurn();
 
 			Assert.All(line, peg => Assert.True(peg.isDestroyed && peg == null));
 			Assert.Equal(3, hero.itemPoppingSequence[0][0].count);
