@@ -718,7 +718,7 @@ public class CombatManager : MonoBehaviour
         {
             if (GameDirector.instance.gameConstants.DEBUG)
                 Debug.Log("Enmey dead");
-            if (BoardOperations.instance.difficultyManager.metaMoves > 0)
+            if (BoardOperations.instance.difficultyManager.metaMoves > 0 && BoardOperations.instance.difficultyManager.metaMoves <= enemyDyingHistory.Length)
             {
                 for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
                 {
@@ -729,7 +729,7 @@ public class CombatManager : MonoBehaviour
                 }
                 // Moves up to the current move count that have no death recorded are marked -1.
                 // Then the slot for the current move records which enemy died. -2 means the move
-                // has not been filled in.
+                // has not been filled in. Moves past the history's length are not recorded.
                 enemyDyingHistory[BoardOperations.instance.difficultyManager.metaMoves - 1] = SelectedEnemyIndex;
 
             }
@@ -837,7 +837,7 @@ public class CombatManager : MonoBehaviour
         {
             if (GameDirector.instance.gameConstants.DEBUG)
                 Debug.Log("Enmey dead");
-            if (BoardOperations.instance.difficultyManager.metaMoves > 0)
+            if (BoardOperations.instance.difficultyManager.metaMoves > 0 && BoardOperations.instance.difficultyManager.metaMoves <= enemyDyingHistory.Length)
             {
                 for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
                 {
@@ -1014,7 +1014,7 @@ public class CombatManager : MonoBehaviour
             Enemy lastEnemy = null;
             if (LevelWaves[CurrentWaveIndex].Enemies[magicalEnemyIndex].isDead)
             {
-                if (BoardOperations.instance.difficultyManager.metaMoves > 0)
+                if (BoardOperations.instance.difficultyManager.metaMoves > 0 && BoardOperations.instance.difficultyManager.metaMoves <= enemyDyingHistory.Length)
                 {
                     for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
                     {
@@ -1267,6 +1267,9 @@ public class CombatManager : MonoBehaviour
     {
         int moveNumber = BoardOperations.instance.difficultyManager.metaMoves;
         // metaMoves is used as a 1-based move number. A value of 0 would index -1 and throw.
+        // Moves past the arrays' length (MAX_CURVE_ARRAY_SIZE) are not recorded.
+        if (moveNumber > BoardOperations.instance.difficultyManager.testTotalDamages.Length)
+            return;
         BoardOperations.instance.difficultyManager.testTotalDamages[moveNumber - 1] = Hero.heroModel.totalHealth - Hero.currentHealth;
         // Average damage per move so far. For example, 120 damage taken by move 4 gives 30.
         BoardOperations.instance.difficultyManager.testAverageDamages[moveNumber - 1] = BoardOperations.instance.difficultyManager.testTotalDamages[moveNumber - 1] / moveNumber;

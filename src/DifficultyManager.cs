@@ -1222,7 +1222,8 @@ public class DifficultyManager : MonoBehaviour {
         // combination prefix change. Other moves keep the existing curves.
         if (metaMoves > 0)
         {
-            if (combatManager.enemyDyingHistory[metaMoves - 1] != -2 && combatManager.enemyDyingHistory[metaMoves - 1] != -1)
+            // Moves past the history's length recorded no death.
+            if (metaMoves <= combatManager.enemyDyingHistory.Length && combatManager.enemyDyingHistory[metaMoves - 1] != -2 && combatManager.enemyDyingHistory[metaMoves - 1] != -1)
             {
                 UpdateCurves(SelectedEnemyIndex);
             }
@@ -1304,8 +1305,8 @@ public class DifficultyManager : MonoBehaviour {
             currentCurve = new float[GameDirector.instance.gameConstants.MAX_CURVE_ARRAY_SIZE];
         }
 
-        // Damage beyond MAX_CURVE_ARRAY_SIZE moves is not stored, but the counters still advance.
-        // Later reads at metaMoves can then run past the array.
+        // Damage beyond MAX_CURVE_ARRAY_SIZE moves is not stored, but the counters still advance;
+        // the reads at metaMoves stop at the arrays' end.
         if (metaMoves < currentCurve.Length)
         {
             if (metaMoves - 1 >= 0)
@@ -1358,11 +1359,12 @@ public class DifficultyManager : MonoBehaviour {
             }
             return;
         }
-        else if (metaMoves > 0)
+        else if (metaMoves > 0 && metaMoves < toFollowCurve.Length)
         {
             // The player's running total plus this move's pending damage is compared with the
             // target for the next slot. Below it, the probability is pushed upward, above it
-            // downward, and an exact match leaves it at 0.
+            // downward, and an exact match leaves it at 0. Past the curves' last slot the board
+            // stays random.
             if (currentCurve[metaMoves - 1] + GameDirector.instance.GetManager().totalDamage < toFollowCurve[metaMoves])
             {
                 // On the final wave with ONo set, once the board's special pegs and a cascade

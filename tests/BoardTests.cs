@@ -196,6 +196,35 @@ public class BoardTests
 		});
 	}
 
+	/// <summary>
+	/// The difficulty curves hold 50 moves of a wave (MAX_CURVE_ARRAY_SIZE); a wave fought longer
+	/// goes on, and is won.
+	/// </summary>
+	[Fact]
+	public void AWaveFoughtOverFiftyMovesGoesOnAndIsWon()
+	{
+		Host.Run(() => {
+			CombatTests.GiveLevelOneWave(",\"Enemy2\":\"2.1\"");
+			GameScene scene = StartLevel(1);
+			CombatManager combat = scene.Combat;
+			combat.Hero.currentHealth = combat.Hero.heroModel.totalHealth = 100000;
+			for(int move = 0; move < 52; move++)
+			{
+				Assert.True(TrainingTests.MoveMaking(0), "no line to make");
+			}
+			Assert.Equal(52, BoardOperations.instance.difficultyManager.metaMoves);
+			// The goblin falls, the orc comes forward; then the orc falls.
+			foreach(Enemy enemy in combat.LevelWaves[0].Enemies)
+			{
+				Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 600));
+				enemy.currentHealth = 1f;
+				CombatTests.Match(scene, 3);
+				Assert.True(EngineHost.RunUntil(() => enemy.isDead, 300));
+			}
+			CombatTests.WaitFor("WinPopUp(Clone)", 600);
+		});
+	}
+
 	[Fact]
 	public void ASwipeWhileTheEnemiesHitBackIsIgnored()
 	{
