@@ -479,8 +479,7 @@ public class PegDestroyer : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The universal piece bursts every other piece in the batch, skipping centerOfBurst rather
-	/// than the special piece itself, and shakes the camera for 0.5 s.
+	/// The universal piece bursts every other piece in the batch and shakes the camera for 0.5 s.
 	/// </summary>
 	private IEnumerator DestroyUniversal( object _specialPeg )
 	{
@@ -491,7 +490,7 @@ public class PegDestroyer : MonoBehaviour {
 		for(int i=0; i<playingObjectsToDestroy.Count; i++)
 		{
 			
-			if(playingObjectsToDestroy[i].Equals(centerOfBurst) == false )
+			if(playingObjectsToDestroy[i].Equals(specialPeg) == false )
 			{
 				List<PlayingObject> pegsToExplode = new List<PlayingObject>();
 				pegsToExplode.Add(playingObjectsToDestroy[i]);
