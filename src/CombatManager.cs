@@ -1065,7 +1065,9 @@ public class CombatManager : MonoBehaviour
     /// </summary>
     public virtual void EnemyAttack()
     {
-        if (Hero.isDead)
+        // A hit that fell the last wave's last enemy during this turn has won the fight: the
+        // turn ends there.
+        if (Hero.isDead || CurrentWaveIndex == LevelWaves.Count)
             return;
 
         // Each living enemy attacks once per turn. enemyAttackCount moves forward in HeroHurt and

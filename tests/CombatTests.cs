@@ -482,6 +482,29 @@ public class CombatTests
 		});
 	}
 
+	/// <summary>
+	/// Level 1 with three enemies, the goblin at its last health point, the orc and the shaman at 8:
+	/// a blow of six fells the goblin, and its spill the orc; the shaman, wounded, strikes back while
+	/// the orc's spill waits for its hurt clip, then falls to it in the enemies' turn.
+	/// </summary>
+	[Fact]
+	public void TheLastEnemyFallingInTheEnemiesTurnEndsTheFightInTheWin()
+	{
+		Host.Run(() => {
+			GiveLevelOneWave(",\"Enemy2\":\"2.1\",\"Enemy3\":\"3.1\"");
+			GameScene scene = StartLevel(1);
+			List<Enemy> enemies = scene.Combat.LevelWaves[0].Enemies;
+			enemies[0].currentHealth = 1f;
+			enemies[1].currentHealth = enemies[2].currentHealth = 8f;
+			Match(scene, 6);
+			Assert.True(EngineHost.RunUntil(() => enemies[2].lwf.CurrentClip == "Attack", 600));
+			WaitFor("WinPopUp(Clone)", 600);
+			Assert.All(enemies, enemy => Assert.True(enemy.isDead));
+			// The hero's hurt clip ends after the win: the enemies' turn is over.
+			EngineHost.RunFrames(300);
+		});
+	}
+
 	[Fact]
 	public void WinningAnEarlierLevelAgainPaysButUnlocksNothingAndRecordsNoExperience()
 	{
