@@ -677,16 +677,15 @@ public class BlockersManager : MonoBehaviour {
 		for (int j=0; j<ColumnsManager.instance.gameColumns.Length; j++) {
 			for (int i = 0; i < ColumnsManager.instance.gameColumns [j].playingObjectsScriptList.Count; i++) {
 				if (ColumnsManager.instance.gameColumns [j].playingObjectsScriptList [i] != null && !((PlayingObject)ColumnsManager.instance.gameColumns [j].playingObjectsScriptList [i]).CheckIfInSomeMatch (MatchType.MatchGeneric) && BoardOperations.instance.PlayingObjectToDisableOrThug != null && ! isAlreadyBlocked (BoardOperations.instance.PlayingObjectToDisableOrThug)) {
-					// Passes the loop's own row i and column j, not the BoardOperations target
-					// checked in the condition.
-					thugPeg(i,j); 
-					if(!GameDirector.instance.userModel.GetTutorialCompleted(TutorialsEnum.BlockerThugPegIntro))
+					// The peg thugged is the BoardOperations target checked in the condition, as
+					// disablePeg's is; a special peg there takes no thug, and none is reported.
+					foundPeg = thugPeg(BoardOperations.instance.PlayingObjectToDisableOrThug.indexInColumn, BoardOperations.instance.PlayingObjectToDisableOrThug.myColumnScript.columnIndex);
+					if(foundPeg && !GameDirector.instance.userModel.GetTutorialCompleted(TutorialsEnum.BlockerThugPegIntro))
 					{
 						IntroTutorialDialog dialogScript=GameDirector.instance.gameManager.ActivateMaster();
 						dialogScript.BlockerThugPegIntro();
 					}
 					Debug.Log("Peg To Thug Found");
-					foundPeg = true;
 					return foundPeg;
 				}
 			}
@@ -730,6 +729,7 @@ public class BlockersManager : MonoBehaviour {
 			// relative to the peg.
 			pegMovesLeft.transform.localScale = new Vector3(0.5f,0.5f,0.5f);
 			pegMovesLeft.transform.parent = tempObj.transform;
+			thugPeg.setUILabel (pegMovesLeft.transform.GetChild (0).GetComponent<UILabel>());
 			// The same 4-call countdown as haunting. When it runs out, the hero takes damage
 			// instead of the boss spell failing.
 			thugPeg.setMoves(4);
@@ -810,8 +810,8 @@ public class BlockersManager : MonoBehaviour {
 		}
 		
 		for (int i=0; i<hauntedPegs.Count; i++) {
-			// Entries that reach 1 stay in the list. On later calls the objectType check stops the
-			// release from running again.
+			// An entry that has reached 1 is released and leaves the list, so a peg haunted again
+			// later counts its own moves.
 			if (hauntedPegs[i].getMoves()>1) {
 				hauntedPegs[i].setMoves(hauntedPegs[i].getMoves()-1);
 			}else
@@ -830,6 +830,8 @@ public class BlockersManager : MonoBehaviour {
 
 					GameDirector.instance.GetManager().combatManager.RunBossSpellFailAnimation();
 				}
+				hauntedPegs.RemoveAt(i);
+				i--;
 			}
 		}
 		
@@ -850,6 +852,8 @@ public class BlockersManager : MonoBehaviour {
 					
 					StartCoroutine("DestroyThuggedPeg",tempObj.gameObject);
 				}
+				thuggedPegs.RemoveAt(i);
+				i--;
 			}
 		}
 	}

@@ -718,7 +718,7 @@ public class CombatManager : MonoBehaviour
         {
             if (GameDirector.instance.gameConstants.DEBUG)
                 Debug.Log("Enmey dead");
-            if (BoardOperations.instance.difficultyManager.metaMoves > 0)
+            if (BoardOperations.instance.difficultyManager.metaMoves > 0 && BoardOperations.instance.difficultyManager.metaMoves <= enemyDyingHistory.Length)
             {
                 for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
                 {
@@ -729,7 +729,7 @@ public class CombatManager : MonoBehaviour
                 }
                 // Moves up to the current move count that have no death recorded are marked -1.
                 // Then the slot for the current move records which enemy died. -2 means the move
-                // has not been filled in.
+                // has not been filled in. Moves past the history's length are not recorded.
                 enemyDyingHistory[BoardOperations.instance.difficultyManager.metaMoves - 1] = SelectedEnemyIndex;
 
             }
@@ -757,9 +757,8 @@ public class CombatManager : MonoBehaviour
             }
             else
             {
-                // The loop runs up to the alive count while indexing all enemies, so with dead
-                // enemies at the front, some living ones later in the list are not cleared.
-                for (int i = 0; i < TotalAliveEnmies(CurrentWaveIndex); ++i)
+                // Every living enemy's callback is cleared.
+                for (int i = 0; i < LevelWaves[CurrentWaveIndex].Enemies.Count; ++i)
                 {
                     if (!LevelWaves[CurrentWaveIndex].Enemies[i].isDead)
                         LevelWaves[CurrentWaveIndex].Enemies[i].callback = null;
@@ -838,7 +837,7 @@ public class CombatManager : MonoBehaviour
         {
             if (GameDirector.instance.gameConstants.DEBUG)
                 Debug.Log("Enmey dead");
-            if (BoardOperations.instance.difficultyManager.metaMoves > 0)
+            if (BoardOperations.instance.difficultyManager.metaMoves > 0 && BoardOperations.instance.difficultyManager.metaMoves <= enemyDyingHistory.Length)
             {
                 for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
                 {
@@ -870,7 +869,7 @@ public class CombatManager : MonoBehaviour
             }
             else
             {
-                for (int i = 0; i < TotalAliveEnmies(CurrentWaveIndex); ++i)
+                for (int i = 0; i < LevelWaves[CurrentWaveIndex].Enemies.Count; ++i)
                 {
                     if (!LevelWaves[CurrentWaveIndex].Enemies[i].isDead)
                         LevelWaves[CurrentWaveIndex].Enemies[i].callback = null;
@@ -1015,7 +1014,7 @@ public class CombatManager : MonoBehaviour
             Enemy lastEnemy = null;
             if (LevelWaves[CurrentWaveIndex].Enemies[magicalEnemyIndex].isDead)
             {
-                if (BoardOperations.instance.difficultyManager.metaMoves > 0)
+                if (BoardOperations.instance.difficultyManager.metaMoves > 0 && BoardOperations.instance.difficultyManager.metaMoves <= enemyDyingHistory.Length)
                 {
                     for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
                     {
@@ -1050,7 +1049,7 @@ public class CombatManager : MonoBehaviour
                 }
                 else
                 {
-                    for (int i = 0; i < TotalAliveEnmies(CurrentWaveIndex); ++i)
+                    for (int i = 0; i < LevelWaves[CurrentWaveIndex].Enemies.Count; ++i)
                     {
                         if (!LevelWaves[CurrentWaveIndex].Enemies[i].isDead)
                             LevelWaves[CurrentWaveIndex].Enemies[i].callback = null;
@@ -1066,7 +1065,9 @@ public class CombatManager : MonoBehaviour
     /// </summary>
     public virtual void EnemyAttack()
     {
-        if (Hero.isDead)
+        // A hit that fell the last wave's last enemy during this turn has won the fight: the
+        // turn ends there.
+        if (Hero.isDead || CurrentWaveIndex == LevelWaves.Count)
             return;
 
         // Each living enemy attacks once per turn. enemyAttackCount moves forward in HeroHurt and
@@ -1268,6 +1269,9 @@ public class CombatManager : MonoBehaviour
     {
         int moveNumber = BoardOperations.instance.difficultyManager.metaMoves;
         // metaMoves is used as a 1-based move number. A value of 0 would index -1 and throw.
+        // Moves past the arrays' length (MAX_CURVE_ARRAY_SIZE) are not recorded.
+        if (moveNumber > BoardOperations.instance.difficultyManager.testTotalDamages.Length)
+            return;
         BoardOperations.instance.difficultyManager.testTotalDamages[moveNumber - 1] = Hero.heroModel.totalHealth - Hero.currentHealth;
         // Average damage per move so far. For example, 120 damage taken by move 4 gives 30.
         BoardOperations.instance.difficultyManager.testAverageDamages[moveNumber - 1] = BoardOperations.instance.difficultyManager.testTotalDamages[moveNumber - 1] / moveNumber;
@@ -1830,11 +1834,11 @@ public class CombatManager : MonoBehaviour
             yield return new WaitForSeconds(UnityEngine.Random.Range(minTimeDifference, maxTimeDifference));
         }
 
-        foreach (Enemy enemy in LevelWaves[CurrentWaveIndex].Enemies)
+        // One hit to every living enemy, then the wave's survivors are stunned.
+        List<Enemy> enemies = LevelWaves[CurrentWaveIndex].Enemies;
+        EnemyHurtMagically(GameDirector.instance.networkManager.metaManager.BalancingKnobs.EarthenSpiritsDamage * Hero.heroModel.baseDamage, true, CurrentWaveIndex);
+        foreach (Enemy enemy in enemies)
         {
-            // Each pass sends a hit to every living enemy, so enemies take this damage once per
-            // enemy in the wave, including dead ones in the list.
-            EnemyHurtMagically(GameDirector.instance.networkManager.metaManager.BalancingKnobs.EarthenSpiritsDamage * Hero.heroModel.baseDamage, true, CurrentWaveIndex);
             if (!enemy.isDead)
             {
                 enemy.isStunned = true;
@@ -1976,6 +1980,7 @@ public class CombatManager : MonoBehaviour
     }
     public void RunBossSpellFailAnimation()
     {
+        bool bossPlays = LevelWaves[CurrentWaveIndex].Enemies.Exists(enemy => enemy.enemyModel.codeName.EndsWith("Boss") && !enemy.isDead && !enemy.enemyModel.codeName.Contains("Goblin"));
         for (int i = 0; i < LevelWaves[CurrentWaveIndex].Enemies.Count; i++)
         {
             if (LevelWaves[CurrentWaveIndex].Enemies[i].enemyModel.codeName.EndsWith("Boss"))
@@ -1984,15 +1989,17 @@ public class CombatManager : MonoBehaviour
                 {
                     LevelWaves[CurrentWaveIndex].Enemies[i].lwf.PlayClip("SpellFail");
                     SoundFxManager.instance.PlaySound(LevelWaves[CurrentWaveIndex].Enemies[i].enemyModel.assetBundle.Load("enemySigh") as AudioClip);
+                    // The peg destroyer is released once the fail animation has played.
+                    LevelWaves[CurrentWaveIndex].Enemies[i].SetAnimationCallback(new CallBackObject(BoardOperations.instance.pegDestroyer.gameObject, "ReleaseBusy"));
                 }
-                else
+                else if (!bossPlays)
                 {
                     // When there is no boss to play a fail animation, the peg destroyer is
                     // released.
                     BoardOperations.instance.pegDestroyer.busy = false;
                 }
             }
-            else
+            else if (!bossPlays)
             {
                 BoardOperations.instance.pegDestroyer.busy = false;
             }

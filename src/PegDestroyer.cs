@@ -479,8 +479,7 @@ public class PegDestroyer : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The universal piece bursts every other piece in the batch, skipping centerOfBurst rather
-	/// than the special piece itself, and shakes the camera for 0.5 s.
+	/// The universal piece bursts every other piece in the batch and shakes the camera for 0.5 s.
 	/// </summary>
 	private IEnumerator DestroyUniversal( object _specialPeg )
 	{
@@ -491,7 +490,7 @@ public class PegDestroyer : MonoBehaviour {
 		for(int i=0; i<playingObjectsToDestroy.Count; i++)
 		{
 			
-			if(playingObjectsToDestroy[i].Equals(centerOfBurst) == false )
+			if(playingObjectsToDestroy[i].Equals(specialPeg) == false )
 			{
 				List<PlayingObject> pegsToExplode = new List<PlayingObject>();
 				pegsToExplode.Add(playingObjectsToDestroy[i]);
@@ -1010,9 +1009,7 @@ public class PegDestroyer : MonoBehaviour {
 		
 		iTween.Defaults.easeType = iTween.EaseType.linear;
 		iTween.ScaleTo(GameDirector.instance.GetManager().prevScore, iTween.Hash("scale", new Vector3(scale,scale,1), "time", 0.03f, "oncompletetarget", gameObject, "oncomplete", "ScaleDownScore", "oncompleteparams", GameDirector.instance.GetManager().prevScore ));
-		// The damage icon's tween completion also passes prevScore, so ScaleDownScore runs twice
-		// on the score label and never on the icon.
-		iTween.ScaleTo(GameDirector.instance.GetManager().damage, 	iTween.Hash("scale", new Vector3(scale,scale,1), "time", 0.03f, "oncompletetarget", gameObject, "oncomplete", "ScaleDownScore", "oncompleteparams", GameDirector.instance.GetManager().prevScore ));
+		iTween.ScaleTo(GameDirector.instance.GetManager().damage, 	iTween.Hash("scale", new Vector3(scale,scale,1), "time", 0.03f, "oncompletetarget", gameObject, "oncomplete", "ScaleDownScore", "oncompleteparams", GameDirector.instance.GetManager().damage ));
 	}
 
 	public IEnumerator HeroAttack()
@@ -1061,11 +1058,20 @@ public class PegDestroyer : MonoBehaviour {
 		
 		iTween.ScaleTo((GameObject)score, iTween.Hash("scale", new Vector3(.8f,.8f,1), "time", .03f));
 		// busy is released here only when no blocker was burst. Otherwise, for haunted pieces,
-		// HauntedEffectCoroutine clears it after applying damage.
+		// HauntedEffectCoroutine clears it after applying damage, for disabled ones
+		// CombatManager.RunBossSpellFailAnimation, or the boss at the end of its fail animation.
 		if(!delayBusiness)
 		{
 			busy = false;
 		}
+	}
+
+	/// <summary>
+	/// Sent by the boss when its spell-fail animation, played for a burst Disabled blocker, ends.
+	/// </summary>
+	void ReleaseBusy()
+	{
+		busy = false;
 	}
 
 	void ScaleOutScore()

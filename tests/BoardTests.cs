@@ -197,7 +197,10 @@ public class BoardTests
 			Hero hero = scene.Combat.Hero;
 			// Level1's layout: the peg below (4,1) completes row 1 from column 2.
 			PlayingObject[] line = { Peg(2, 1), Peg(3, 1), Peg(4, 2) };
-			Move(Peg(4, 2), Direction.Up);
+			Swipe(Peg(4, 2), Direction.Up);
+			// The score merges into the total: the damage icon pulses and settles back as the total does.
+			Assert.True(EngineHost.RunUntil(() => scene.Manager.damage != null && scene.Manager.damage.transform.localScale == new Vector3(.8f, .8f, 1f), 300));
+			EndTurn();
 
 			Assert.All(line, peg => Assert.True(peg.isDestroyed && peg == null));
 			Assert.Equal(3, hero.itemPoppingSequence[0][0].count);
@@ -209,6 +212,35 @@ public class BoardTests
 			// A regular level: no blocker is cast at the turn's end.
 			EngineHost.RunFrames(150);
 			Assert.DoesNotContain(Pegs(), peg => peg.objectType >= ObjectType.Disabled);
+		});
+	}
+
+	/// <summary>
+	/// The difficulty curves hold 50 moves of a wave (MAX_CURVE_ARRAY_SIZE); a wave fought longer
+	/// goes on, and is won.
+	/// </summary>
+	[Fact]
+	public void AWaveFoughtOverFiftyMovesGoesOnAndIsWon()
+	{
+		Host.Run(() => {
+			CombatTests.GiveLevelOneWave(",\"Enemy2\":\"2.1\"");
+			GameScene scene = StartLevel(1);
+			CombatManager combat = scene.Combat;
+			combat.Hero.currentHealth = combat.Hero.heroModel.totalHealth = 100000;
+			for(int move = 0; move < 52; move++)
+			{
+				Assert.True(TrainingTests.MoveMaking(0), "no line to make");
+			}
+			Assert.Equal(52, BoardOperations.instance.difficultyManager.metaMoves);
+			// The goblin falls, the orc comes forward; then the orc falls.
+			foreach(Enemy enemy in combat.LevelWaves[0].Enemies)
+			{
+				Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 600));
+				enemy.currentHealth = 1f;
+				CombatTests.Match(scene, 3);
+				Assert.True(EngineHost.RunUntil(() => enemy.isDead, 300));
+			}
+			CombatTests.WaitFor("WinPopUp(Clone)", 600);
 		});
 	}
 
@@ -418,9 +450,9 @@ public class BoardTests
 
 	/// <summary>
 	/// Level 1 with three enemies at their last health point, the orc with orcHits of a spirits hit;
-	/// the spirits hit each enemy once per enemy. With none, the goblin's hit spills over and fells
-	/// the others: the wave ends inside that hit. With half, the orc outlives the spill and falls to
-	/// a later hit that waited for its hurt clip, while more still wait.
+	/// the spirits hit each enemy once. With none, the goblin's hit spills over and fells the others:
+	/// the wave ends inside that hit. With half, the orc outlives the spill and falls to its own hit,
+	/// which waited for its hurt clip.
 	/// </summary>
 	[Theory]
 	[InlineData(0f)]
@@ -512,6 +544,33 @@ public class BoardTests
 		});
 	}
 
+	/// <summary>
+	/// Level 3 with the orc a boss, alone on the first wave or beside the shaman: a Disabled peg
+	/// burst in a line makes it play its spell-fail animation, and the hero attacks once it has.
+	/// </summary>
+	[Theory]
+	[InlineData(",\"Enemy2\":\"3.1\"")]
+	[InlineData("")]
+	public void ADisabledPegBurstBeforeABossMakesTheHeroAttackOnceItsSpellFailHasPlayed(string shaman)
+	{
+		Host.Run(() => {
+			string wave = "\"LevelNumber\":\"3\",\"WaveNumber\":\"1\",\"Enemy1\":\"2.1\"";
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, "meta"), Resources.Load<TextAsset>("meta").text.Replace(wave + ",\"Enemy2\":\"3.1\"", wave + shaman));
+			GameScene scene = StartLevel(3, BlockerLayout);
+			Enemy boss = scene.Combat.LevelWaves[0].Enemies[0];
+			boss.enemyModel.codeName = "OrcBoss";
+			Assert.True(BoardOperations.instance.blockersManager.randomlyDisablePeg());
+			Assert.True(EngineHost.RunUntil(() => Peg("02").objectType == ObjectType.Disabled && BoardOperations.instance.IsBoardTouchEnabled, 600));
+			int heroClips = scene.Combat.Hero.lwf.playedClips.Count;
+			Swipe(Peg("22"), Direction.Down);
+			Assert.True(EngineHost.RunUntil(() => scene.Combat.Hero.lwf.playedClips.Count > heroClips, 600), "the hero did not attack");
+			Assert.Contains("SpellFail", boss.lwf.playedClips);
+			Assert.NotEqual("SpellFail", boss.lwf.CurrentClip);
+			EndTurn();
+			Assert.True(boss.currentHealth < boss.enemyModel.totalHealth);
+		});
+	}
+
 	[Fact]
 	public void AHauntedPegBurstInALineHurtsTheHero()
 	{
@@ -538,6 +597,73 @@ public class BoardTests
 		Host.Run(() => {
 			GameScene scene = StartLevel(3, BlockerLayout);
 			BlockAndBurst(blockers => blockers.randomlyThugPeg(), ObjectType.Thugged, scene.prefabs.thugSprites, "02", "22D");
+		});
+	}
+
+	/// <summary>
+	/// Level 3's board takes casts of a disable then three thugs, twice: each cast said done blocks
+	/// one more peg, a thug the one BoardOperations aims at; on the second round, the first peg that
+	/// has no move is one already blocked.
+	/// </summary>
+	[Fact]
+	public void EachThugSaidDoneBlocksThePegAimedAt()
+	{
+		Host.Run(() => {
+			StartLevel(3);
+			BlockersManager blockers = BoardOperations.instance.blockersManager;
+			for(int cast = 0; cast < 8; cast++)
+			{
+				List<PlayingObject> blocked = Pegs().Where(peg => peg.objectType >= ObjectType.Disabled).ToList();
+				bool done = cast % 4 == 0 ? blockers.randomlyDisablePeg() : blockers.randomlyThugPeg();
+				Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.IsBoardTouchEnabled, 600));
+				EngineHost.RunFrames(100);
+				List<PlayingObject> added = Pegs().Where(peg => peg.objectType >= ObjectType.Disabled).Except(blocked).ToList();
+				Assert.Equal(done ? 1 : 0, added.Count);
+				Assert.True(!done || cast % 4 == 0 || added[0] == BoardOperations.instance.PlayingObjectToDisableOrThug);
+			}
+		});
+	}
+
+	static UILabel MovesLeft(PlayingObject peg)
+	{
+		Transform counter = peg.transform.FindChild("MovesLeftHaunted(Clone)");
+		return counter == null ? null : counter.GetChild(0).GetComponent<UILabel>();
+	}
+
+	/// <summary>
+	/// Turns fought with no swipe (CombatTests.Match): a haunted or thugged peg shows its moves
+	/// left and is freed after four; cast on it again, it counts four anew.
+	/// </summary>
+	[Fact]
+	public void AHauntedOrThuggedPegCountsItsMovesAndCastAgainOnceFreedCountsThemAnew()
+	{
+		Host.Run(() => {
+			GameScene scene = StartLevel(3, BlockerLayout);
+			int turns = 0;
+			foreach(Func<BlockersManager, bool> cast in new Func<BlockersManager, bool>[] { blockers => blockers.randomlyHauntPeg(), blockers => blockers.randomlyThugPeg() })
+			{
+				PlayingObject peg = null;
+				for(int round = 0; round < 2; round++)
+				{
+					// Health enough for sixteen turns.
+					scene.Combat.Hero.currentHealth = scene.Combat.Hero.heroModel.totalHealth;
+					Assert.True(cast(BoardOperations.instance.blockersManager));
+					Assert.True(EngineHost.RunUntil(() => Pegs().Any(p => MovesLeft(p) != null) && BoardOperations.instance.IsBoardTouchEnabled, 600));
+					PlayingObject blocked = Pegs().Single(p => MovesLeft(p) != null);
+					Assert.True(peg == null || peg == blocked);
+					peg = blocked;
+					for(int left = 3; left >= 0; left--)
+					{
+						Assert.Equal((left + 1).ToString(), MovesLeft(peg).text);
+						CombatTests.Match(scene, 3);
+						turns++;
+						Assert.True(EngineHost.RunUntil(() => BoardOperations.instance.difficultyManager.moves == turns && !scene.Combat.transparentOverlay.activeSelf, 600));
+						EngineHost.RunFrames(2);
+					}
+					Assert.Null(MovesLeft(peg));
+					Assert.Equal(ObjectType.None, peg.objectType);
+				}
+			}
 		});
 	}
 

@@ -217,11 +217,11 @@ public class CombatTests
 			Assert.Equal(1000f - SpellHit(scene, knobs.MegaStrikeDamage, goblin), goblin.currentHealth, 2);
 			Assert.Equal(1000f, orc.currentHealth);
 
-			// Earthen spirits hit each enemy once per enemy of the wave and stun them all.
+			// Earthen spirits hit each enemy once and stun them all.
 			goblin.currentHealth = orc.currentHealth = 1000f;
 			Cast(scene, combat.EarthenSpirits);
-			Assert.Equal(1000f - 2 * SpellHit(scene, knobs.EarthenSpiritsDamage, goblin), goblin.currentHealth, 2);
-			Assert.Equal(1000f - 2 * SpellHit(scene, knobs.EarthenSpiritsDamage, orc), orc.currentHealth, 2);
+			Assert.Equal(1000f - SpellHit(scene, knobs.EarthenSpiritsDamage, goblin), goblin.currentHealth, 2);
+			Assert.Equal(1000f - SpellHit(scene, knobs.EarthenSpiritsDamage, orc), orc.currentHealth, 2);
 			Assert.True(goblin.isStunned && orc.isStunned);
 			// Each sleeper's own three Zzzs rise over it.
 			ZzzAnimation[] sleepers = Object.FindObjectsOfType<ZzzAnimation>();
@@ -491,6 +491,29 @@ public class CombatTests
 			Match(scene, 3);
 			Assert.True(EngineHost.RunUntil(() => combat.Hero.currentHealth == combat.Hero.heroModel.totalHealth - combat.LevelWaves[1].Enemies.Sum(enemy => enemy.enemyModel.damage), 600));
 			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 600));
+		});
+	}
+
+	/// <summary>
+	/// Level 1 with three enemies, the goblin at its last health point, the orc and the shaman at 8:
+	/// a blow of six fells the goblin, and its spill the orc; the shaman, wounded, strikes back while
+	/// the orc's spill waits for its hurt clip, then falls to it in the enemies' turn.
+	/// </summary>
+	[Fact]
+	public void TheLastEnemyFallingInTheEnemiesTurnEndsTheFightInTheWin()
+	{
+		Host.Run(() => {
+			GiveLevelOneWave(",\"Enemy2\":\"2.1\",\"Enemy3\":\"3.1\"");
+			GameScene scene = StartLevel(1);
+			List<Enemy> enemies = scene.Combat.LevelWaves[0].Enemies;
+			enemies[0].currentHealth = 1f;
+			enemies[1].currentHealth = enemies[2].currentHealth = 8f;
+			Match(scene, 6);
+			Assert.True(EngineHost.RunUntil(() => enemies[2].lwf.CurrentClip == "Attack", 600));
+			WaitFor("WinPopUp(Clone)", 600);
+			Assert.All(enemies, enemy => Assert.True(enemy.isDead));
+			// The hero's hurt clip ends after the win: the enemies' turn is over.
+			EngineHost.RunFrames(300);
 		});
 	}
 
