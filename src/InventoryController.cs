@@ -253,7 +253,8 @@ public class InventoryController : MonoBehaviour
 	/// <summary>
 	/// The search chain starts from whichever type the latest upgrade is. Sword-first order is
 	/// latest sword, latest armour, premium sword, premium armour. Armour-first order mirrors it.
-	/// The first unbought item is returned, and null means all four are bought.
+	/// The first unbought item is returned, and null means all four are bought, or that the premium
+	/// one reached is not unlocked yet (a locked premium tier counts as not bought).
 	/// </summary>
 	private UpgradeModel GetUpgradeModelToShowInInventoryForHeroId(int heroId)
 	{
@@ -269,11 +270,11 @@ public class InventoryController : MonoBehaviour
 				{
 					Debug.Log ("Armor AlreadyPurchased. FindingPremiumUnboughtSwordforHero #" + heroId);
 					tempUpgradeModel = GameDirector.instance.networkManager.metaManager.GetPremiumSwordUpgradeForHeroId(heroId);
-					if(IsSwordUpgradePurchased(tempUpgradeModel))
+					if(tempUpgradeModel != null && IsSwordUpgradePurchased(tempUpgradeModel))
 					{
 						Debug.Log ("PremiumSword AlreadyPurchased. FindingPremiumUnboughtArmorforHero #" + heroId);
 						tempUpgradeModel = GameDirector.instance.networkManager.metaManager.GetPremiumArmorUpgradeForHeroId(heroId);
-						if(IsArmorUpgradePurchased(tempUpgradeModel))
+						if(tempUpgradeModel != null && IsArmorUpgradePurchased(tempUpgradeModel))
 						{
 							Debug.Log ("PremiumArmor AlreadyPurchased. FullyUpgradedforHero #" + heroId);
 							return null;
@@ -313,11 +314,11 @@ public class InventoryController : MonoBehaviour
 				{
 					Debug.Log ("Sword AlreadyPurchased. FindingPremiumUnboughtArmorforHero #" + heroId);
 					tempUpgradeModel = GameDirector.instance.networkManager.metaManager.GetPremiumArmorUpgradeForHeroId(heroId);
-					if(IsArmorUpgradePurchased(tempUpgradeModel))
+					if(tempUpgradeModel != null && IsArmorUpgradePurchased(tempUpgradeModel))
 					{
 						Debug.Log ("PremiumArmor AlreadyPurchased. FindingPremiumUnboughtSwordforHero #" + heroId);
 						tempUpgradeModel = GameDirector.instance.networkManager.metaManager.GetPremiumSwordUpgradeForHeroId(heroId);
-						if(IsSwordUpgradePurchased(tempUpgradeModel))
+						if(tempUpgradeModel != null && IsSwordUpgradePurchased(tempUpgradeModel))
 						{
 							Debug.Log ("PremiumSword AlreadyPurchased. FullyUpgradedforHero #" + heroId);
 							return null;

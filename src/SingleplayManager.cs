@@ -594,17 +594,20 @@ public class SingleplayManager : GameManager {
 					bool swordArmorUpgrade = false;
 					bool swordPremiumArmorUpgrade = false;
 					// Checks heroes 0 to 2 for matching sword and armor purchases up to the
-					// frontier level. A flag, once set, stays true for the rest of the loop.
+					// frontier level. A flag, once set, stays true for the rest of the loop. A premium tier
+					// not yet unlocked there matches nothing.
 					for(int i = 0; i < 3; i++) {
-						if(Utility.Contains(GameDirector.instance.userModel.GetPurchasedArmorUpgradeID(), GameDirector.instance.networkManager.metaManager.GetPremiumArmorUpgradeForHeroIdBelowLevelInclusive(i, GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight()).upgradeId)) {
+						UpgradeModel premiumArmor = GameDirector.instance.networkManager.metaManager.GetPremiumArmorUpgradeForHeroIdBelowLevelInclusive(i, GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight());
+						UpgradeModel premiumSword = GameDirector.instance.networkManager.metaManager.GetPremiumSwordUpgradeForHeroIdBelowLevelInclusive(i, GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight());
+						if(premiumArmor != null && Utility.Contains(GameDirector.instance.userModel.GetPurchasedArmorUpgradeID(), premiumArmor.upgradeId)) {
 							if(Utility.Contains(GameDirector.instance.userModel.GetPurchasedSwordUpgradeID(), GameDirector.instance.networkManager.metaManager.GetLatestUpgradeForHeroIdBelowLevelInclusive(i, GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight(), UpgradeType.SwordUpgrade).upgradeId) ||
-							   Utility.Contains(GameDirector.instance.userModel.GetPurchasedSwordUpgradeID(), GameDirector.instance.networkManager.metaManager.GetPremiumSwordUpgradeForHeroIdBelowLevelInclusive(i, GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight()).upgradeId)) {
+							   premiumSword != null && Utility.Contains(GameDirector.instance.userModel.GetPurchasedSwordUpgradeID(), premiumSword.upgradeId)) {
 								swordArmorUpgrade = true;
 							}
 						}
-						if(Utility.Contains(GameDirector.instance.userModel.GetPurchasedSwordUpgradeID(), GameDirector.instance.networkManager.metaManager.GetPremiumSwordUpgradeForHeroIdBelowLevelInclusive(i, GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight()).upgradeId)) {
+						if(premiumSword != null && Utility.Contains(GameDirector.instance.userModel.GetPurchasedSwordUpgradeID(), premiumSword.upgradeId)) {
 							if(Utility.Contains(GameDirector.instance.userModel.GetPurchasedArmorUpgradeID(), GameDirector.instance.networkManager.metaManager.GetLatestUpgradeForHeroIdBelowLevelInclusive(i, GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight(), UpgradeType.ArmorUpgrade).upgradeId) ||
-							   Utility.Contains(GameDirector.instance.userModel.GetPurchasedArmorUpgradeID(), GameDirector.instance.networkManager.metaManager.GetPremiumArmorUpgradeForHeroIdBelowLevelInclusive(i, GameDirector.instance.userModel.GetLevelsUnlockedBeforeFight()).upgradeId)) {
+							   premiumArmor != null && Utility.Contains(GameDirector.instance.userModel.GetPurchasedArmorUpgradeID(), premiumArmor.upgradeId)) {
 								swordArmorUpgrade = true;
 							}
 						}

@@ -38,12 +38,24 @@ public class MetaManagerTests
 		Host.Run(() => {
 			MetaManager meta = null;
 			// Premium tiers that unlock at level 5: a fight on level 1 starts, and no one gets the modifier.
-			CombatTests.StartLevel(1, u => {
+			GameScene scene = CombatTests.StartLevel(1, u => {
 				meta = GameDirector.instance.networkManager.metaManager;
 				meta.Upgrades.Where(up => up.IsPremium).ToList().ForEach(up => up.unlockLevel = 5);
 			});
 			Assert.NotEqual(-99f, BoardOperations.instance.difficultyManager.winningChance);
 			Assert.Equal(0f, meta.GetDifficultyIndexModifierInAppUpgrade(1, 1));
+			// The win is recorded; with the Steel Sword bought, the knight's locked premium tier counts as
+			// not bought, so the inventory opens on his equipped sword.
+			CombatTests.Match(scene, 30);
+			WinController win = CombatTests.WaitFor("WinPopUp(Clone)", 300).GetComponentInChildren<WinController>();
+			Assert.Contains(AnalyticsLog.Events, e => e.name == "LevelCleared 1");
+			EngineHost.SceneBuilder = MapScene.Build;
+			win.onButtonClick();
+			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map" && !GameDirector.instance.LoadingScreenInFront, 600));
+			GameDirector.instance.userModel.AddPurchasedSwordUpgradeID(102, 1);
+			GameObject.Find("InventoryHUDButton").SendMessage("OnPress", true);
+			EngineHost.RunFrames(40);
+			Assert.Equal("Iron Sword", GameDirector.instance.UpgradeModelToShowInInventory.upgradeName);
 
 			// Unlocked (level 0, as shipped): the knight's default items get none, its premium sword and armour each get theirs.
 			meta.Upgrades.Where(up => up.IsPremium).ToList().ForEach(up => up.unlockLevel = 0);
