@@ -876,7 +876,8 @@ public class CombatManager : MonoBehaviour
                 }
                 if (GameDirector.instance.gameConstants.DEBUG)
                     Debug.Log("...........");
-                if (setCallback)
+                // A second target whose spill has felled the third leaves no third hit to chain on.
+                if (setCallback || (enemyIndex == enemyAttackOrder[1] && TotalAliveEnmies(CurrentWaveIndex) == 1))
                 {
                     if (GameDirector.instance.gameConstants.DEBUG)
                         Debug.Log("Select next enemy if dead.. . . . . . . . .  ");

@@ -517,6 +517,27 @@ public class CombatTests
 		});
 	}
 
+	/// <summary>
+	/// Level 1 with three enemies, the orc and the shaman at their last health point: the mage's
+	/// second beam fells the orc, and its spill the shaman, so no third beam comes; the goblin, hurt
+	/// by the first beam and the spill, then strikes and the board is handed back.
+	/// </summary>
+	[Fact]
+	public void AMageBeamWhoseSpillFellsTheThirdEnemyLeavesTheTurnToTheSurvivor()
+	{
+		Host.Run(() => {
+			GiveLevelOneWave(",\"Enemy2\":\"2.1\",\"Enemy3\":\"3.1\"");
+			GameScene scene = StartLevel(1, user => GameDirector.instance.currentHero = 2);
+			CombatManager combat = scene.Combat;
+			List<Enemy> enemies = combat.LevelWaves[0].Enemies;
+			enemies[1].currentHealth = enemies[2].currentHealth = 1f;
+			Match(scene, 3);
+			Assert.True(EngineHost.RunUntil(() => combat.Hero.currentHealth == combat.Hero.heroModel.totalHealth - enemies[0].enemyModel.damage, 600));
+			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 600));
+			Assert.True(enemies[1].isDead && enemies[2].isDead && enemies[0].currentHealth < enemies[0].enemyModel.totalHealth && !enemies[0].isDead);
+		});
+	}
+
 	[Fact]
 	public void WinningAnEarlierLevelAgainPaysButUnlocksNothingAndRecordsNoExperience()
 	{
