@@ -876,8 +876,9 @@ public class CombatManager : MonoBehaviour
                 }
                 if (GameDirector.instance.gameConstants.DEBUG)
                     Debug.Log("...........");
-                // A second target whose spill has felled the third leaves no third hit to chain on.
-                if (setCallback || (enemyIndex == enemyAttackOrder[1] && TotalAliveEnmies(CurrentWaveIndex) == 1))
+                // Once the second target is down (by this hit or this first target's spill) and one
+                // enemy is left, no later hit comes to chain on.
+                if (setCallback || (LevelWaves[CurrentWaveIndex].Enemies[enemyAttackOrder[1]].isDead && TotalAliveEnmies(CurrentWaveIndex) == 1))
                 {
                     if (GameDirector.instance.gameConstants.DEBUG)
                         Debug.Log("Select next enemy if dead.. . . . . . . . .  ");

@@ -518,23 +518,28 @@ public class CombatTests
 	}
 
 	/// <summary>
-	/// Level 1 with three enemies, the orc and the shaman at their last health point: the mage's
-	/// second beam fells the orc, and its spill the shaman, so no third beam comes; the goblin, hurt
-	/// by the first beam and the spill, then strikes and the board is handed back.
+	/// Level 1 with three enemies, all but the survivor at their last health point. Survivor 0: the
+	/// mage's second beam fells the orc, and its spill the shaman, so no third beam comes. Survivor
+	/// 2: the first beam fells the goblin, and its spill the orc, so no later beam strikes. The
+	/// survivor, hurt, then strikes and the board is handed back; each felled enemy dies once.
 	/// </summary>
-	[Fact]
-	public void AMageBeamWhoseSpillFellsTheThirdEnemyLeavesTheTurnToTheSurvivor()
+	[Theory]
+	[InlineData(0)]
+	[InlineData(2)]
+	public void AMageBeamWhoseSpillFellsTheThirdEnemyLeavesTheTurnToTheSurvivor(int survivor)
 	{
 		Host.Run(() => {
 			GiveLevelOneWave(",\"Enemy2\":\"2.1\",\"Enemy3\":\"3.1\"");
 			GameScene scene = StartLevel(1, user => GameDirector.instance.currentHero = 2);
 			CombatManager combat = scene.Combat;
 			List<Enemy> enemies = combat.LevelWaves[0].Enemies;
-			enemies[1].currentHealth = enemies[2].currentHealth = 1f;
+			List<Enemy> felled = enemies.Where(enemy => enemy != enemies[survivor]).ToList();
+			felled[0].currentHealth = felled[1].currentHealth = 1f;
 			Match(scene, 3);
-			Assert.True(EngineHost.RunUntil(() => combat.Hero.currentHealth == combat.Hero.heroModel.totalHealth - enemies[0].enemyModel.damage, 600));
+			Assert.True(EngineHost.RunUntil(() => combat.Hero.currentHealth == combat.Hero.heroModel.totalHealth - enemies[survivor].enemyModel.damage, 600));
 			Assert.True(EngineHost.RunUntil(() => !combat.transparentOverlay.activeSelf, 600));
-			Assert.True(enemies[1].isDead && enemies[2].isDead && enemies[0].currentHealth < enemies[0].enemyModel.totalHealth && !enemies[0].isDead);
+			Assert.True(felled.All(enemy => enemy.isDead && enemy.lwf.playedClips.Count(clip => clip == "Dying") == 1));
+			Assert.True(enemies[survivor].currentHealth < enemies[survivor].enemyModel.totalHealth && !enemies[survivor].isDead);
 		});
 	}
 
