@@ -185,6 +185,18 @@ public class BootTests
 	}
 
 	/// <summary>
+	/// Sixty frames, 5 ms of real time apart, so that downloads in the background are answered meanwhile.
+	/// </summary>
+	static void RunFramesAsTimePasses()
+	{
+		for(int i = 0; i < 60; i++)
+		{
+			EngineHost.Frame();
+			Thread.Sleep(5);
+		}
+	}
+
+	/// <summary>
 	/// The CONNECTION REQUIRED popup, once it shows.
 	/// </summary>
 	static GenericPopupViewController Popup()
@@ -258,11 +270,7 @@ public class BootTests
 			Assert.True(ShopTests.Wait(() => content.GetCharacterAssetWithIdAndType(20000f, "Background").assetBundle != null));
 			server.Open.Set();
 			Assert.True(ShopTests.Wait(() => content.GetCharacterAssetWithIdAndType(20000.1f, "Background").assetBundle != null && server.Asked == 2));
-			for(int i = 0; i < 60; i++)
-			{
-				EngineHost.Frame();
-				Thread.Sleep(5);
-			}
+			RunFramesAsTimePasses();
 			Assert.True(scene.playButton.activeSelf);
 			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
 			Assert.Equal((int)StepCompletionMeta.ContentComplete, scene.network.metaManager.stepCompleted);
@@ -296,11 +304,7 @@ public class BootTests
 			scene.director.gameConstants.DEBUG = true;
 			GenericPopupViewController popup = Popup();
 			// On Wi-Fi the map is asked for once more in the background, and fails again.
-			for(int i = 0; i < 60; i++)
-			{
-				EngineHost.Frame();
-				Thread.Sleep(5);
-			}
+			RunFramesAsTimePasses();
 			Assert.Equal(7, scene.network.metaManager.stepCompleted);
 			Assert.False(scene.playButton.activeSelf);
 
@@ -332,11 +336,7 @@ public class BootTests
 			Assert.True(ShopTests.Wait(() => content.GetCharacterAssetWithIdAndType(10000.1f, "Map").assetBundle != null));
 			server.Open.Set();
 			Assert.True(ShopTests.Wait(() => content.GetCharacterAssetWithIdAndType(20000f, "Background").assetBundle != null && server.Asked == 2));
-			for(int i = 0; i < 60; i++)
-			{
-				EngineHost.Frame();
-				Thread.Sleep(5);
-			}
+			RunFramesAsTimePasses();
 			Assert.True(scene.playButton.activeSelf);
 			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
 			Assert.Equal((int)StepCompletionMeta.ContentComplete, scene.network.metaManager.stepCompleted);
