@@ -197,6 +197,39 @@ public class BootTests
 	}
 
 	/// <summary>
+	/// Once the background downloads have had their time, Play shows, no popup is left and the content step counted once.
+	/// </summary>
+	static void AssertLoadedOnce(BootScene scene)
+	{
+		RunFramesAsTimePasses();
+		Assert.True(scene.playButton.activeSelf);
+		Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
+		Assert.Equal((int)StepCompletionMeta.ContentComplete, scene.network.metaManager.stepCompleted);
+	}
+
+	/// <summary>
+	/// Runs a test on a device whose culture writes decimals with a comma and groups with a dot, as de-DE's does.
+	/// </summary>
+	static void OnACommaDecimalDevice(Action run)
+	{
+		Host.Run(() => {
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			CultureInfo.CurrentCulture = comma;
+			try
+			{
+				run();
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+		});
+	}
+
+	/// <summary>
 	/// The CONNECTION REQUIRED popup, once it shows.
 	/// </summary>
 	static GenericPopupViewController Popup()
@@ -270,10 +303,7 @@ public class BootTests
 			Assert.True(ShopTests.Wait(() => content.GetCharacterAssetWithIdAndType(20000f, "Background").assetBundle != null));
 			server.Open.Set();
 			Assert.True(ShopTests.Wait(() => content.GetCharacterAssetWithIdAndType(20000.1f, "Background").assetBundle != null && server.Asked == 2));
-			RunFramesAsTimePasses();
-			Assert.True(scene.playButton.activeSelf);
-			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
-			Assert.Equal((int)StepCompletionMeta.ContentComplete, scene.network.metaManager.stepCompleted);
+			AssertLoadedOnce(scene);
 			Assert.True(content.backgroundBundles[1].Contains("Dark01"));
 		});
 	}
@@ -336,39 +366,24 @@ public class BootTests
 			Assert.True(ShopTests.Wait(() => content.GetCharacterAssetWithIdAndType(10000.1f, "Map").assetBundle != null));
 			server.Open.Set();
 			Assert.True(ShopTests.Wait(() => content.GetCharacterAssetWithIdAndType(20000f, "Background").assetBundle != null && server.Asked == 2));
-			RunFramesAsTimePasses();
-			Assert.True(scene.playButton.activeSelf);
-			Assert.Null(GameObject.Find("GenericPopUp(Clone)"));
-			Assert.Equal((int)StepCompletionMeta.ContentComplete, scene.network.metaManager.stepCompleted);
+			AssertLoadedOnce(scene);
 		});
 	}
 
 	[Fact]
 	public void OnADeviceWithACommaDecimalCultureTheSavedMapsAndBackgroundsTakeTheirSlots()
 	{
-		Host.Run(() => {
-			CultureInfo culture = CultureInfo.CurrentCulture;
-			CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
-			comma.NumberFormat.NumberDecimalSeparator = ",";
-			comma.NumberFormat.NumberGroupSeparator = ".";
-			CultureInfo.CurrentCulture = comma;
-			try
-			{
-				// The server's list, which the device saves with its ids as the server wrote them.
-				SeedList(null, null);
-				ParseStore.Offline = false;
-				BootScene scene = BootScene.Build();
-				Assert.True(EngineHost.RunUntil(() => scene.playButton.activeSelf, 3000));
-				Assert.Contains("\"Id\":\"10000.1\"", File.ReadAllText(Saved("characterAssetsModels")));
-				Assert.All(scene.network.metaManager.Heroes, h => Assert.NotNull(h.assetBundle));
-				Assert.All(scene.network.metaManager.Enemies, e => Assert.NotNull(e.assetBundle));
-				Assert.True(scene.network.contentManager.mapBundles[1].Contains("3"));
-				Assert.True(scene.network.contentManager.backgroundBundles[1].Contains("Dark01"));
-			}
-			finally
-			{
-				CultureInfo.CurrentCulture = culture;
-			}
+		OnACommaDecimalDevice(() => {
+			// The server's list, which the device saves with its ids as the server wrote them.
+			SeedList(null, null);
+			ParseStore.Offline = false;
+			BootScene scene = BootScene.Build();
+			Assert.True(EngineHost.RunUntil(() => scene.playButton.activeSelf, 3000));
+			Assert.Contains("\"Id\":\"10000.1\"", File.ReadAllText(Saved("characterAssetsModels")));
+			Assert.All(scene.network.metaManager.Heroes, h => Assert.NotNull(h.assetBundle));
+			Assert.All(scene.network.metaManager.Enemies, e => Assert.NotNull(e.assetBundle));
+			Assert.True(scene.network.contentManager.mapBundles[1].Contains("3"));
+			Assert.True(scene.network.contentManager.backgroundBundles[1].Contains("Dark01"));
 		});
 	}
 
@@ -379,30 +394,18 @@ public class BootTests
 	[Fact]
 	public void ACommaDecimalDeviceReadsTheDottedNumbersOfTheConfigMetaAndContentAndShowsPlay()
 	{
-		Host.Run(() => {
-			CultureInfo culture = CultureInfo.CurrentCulture;
-			CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
-			comma.NumberFormat.NumberDecimalSeparator = ",";
-			comma.NumberFormat.NumberGroupSeparator = ".";
-			CultureInfo.CurrentCulture = comma;
-			try
-			{
-				string config = Resources.Load<TextAsset>("config").text.Replace("\"RateusPopupTime\",\"Value\":\"15\"", "\"RateusPopupTime\",\"Value\":\"1.5\"");
-				File.WriteAllText(Path.Combine(Application.persistentDataPath, "config"), config);
-				BootScene scene = Host.Launch();
-				Assert.Equal(new[] { 1.25f, 1.5f }, new[] { scene.director.configurations.GameVersion, scene.director.configurations.RateusPopupTime });
-				BalancingKnobs knobs = scene.network.metaManager.BalancingKnobs;
-				Assert.Equal(new[] { 0.3f, 1.5f, 1.5f, 0.02f, 0.03f, 0.15f, 0.42f, 0.5f }, new[] { knobs.MissChance, knobs.BoarsDamage, knobs.EarthenSpiritsDamage,
-					knobs.InvalidMovePenaltyFactor, knobs.BadComboPenaltyFactor, knobs.BadHeroSelectionPenaltyFactor, knobs.ONoDifficultyIndex, knobs.HardLevelThreshold });
-				Assert.All(scene.network.contentManager.characterAssetsModels, asset => Assert.Equal(1.25f, asset.gameVersion));
-				// The meta's own numbers: an enemy's id, which its bundle and the waves name it by, and a level's difficulty.
-				Assert.NotNull(scene.network.metaManager.GetEnemyWithEnemyId(1.1f).assetBundle);
-				Assert.Equal(0.6f, scene.network.metaManager.LevelWaves[0].LevelDifficulty);
-			}
-			finally
-			{
-				CultureInfo.CurrentCulture = culture;
-			}
+		OnACommaDecimalDevice(() => {
+			string config = Resources.Load<TextAsset>("config").text.Replace("\"RateusPopupTime\",\"Value\":\"15\"", "\"RateusPopupTime\",\"Value\":\"1.5\"");
+			File.WriteAllText(Path.Combine(Application.persistentDataPath, "config"), config);
+			BootScene scene = Host.Launch();
+			Assert.Equal(new[] { 1.25f, 1.5f }, new[] { scene.director.configurations.GameVersion, scene.director.configurations.RateusPopupTime });
+			BalancingKnobs knobs = scene.network.metaManager.BalancingKnobs;
+			Assert.Equal(new[] { 0.3f, 1.5f, 1.5f, 0.02f, 0.03f, 0.15f, 0.42f, 0.5f }, new[] { knobs.MissChance, knobs.BoarsDamage, knobs.EarthenSpiritsDamage,
+				knobs.InvalidMovePenaltyFactor, knobs.BadComboPenaltyFactor, knobs.BadHeroSelectionPenaltyFactor, knobs.ONoDifficultyIndex, knobs.HardLevelThreshold });
+			Assert.All(scene.network.contentManager.characterAssetsModels, asset => Assert.Equal(1.25f, asset.gameVersion));
+			// The meta's own numbers: an enemy's id, which its bundle and the waves name it by, and a level's difficulty.
+			Assert.NotNull(scene.network.metaManager.GetEnemyWithEnemyId(1.1f).assetBundle);
+			Assert.Equal(0.6f, scene.network.metaManager.LevelWaves[0].LevelDifficulty);
 		});
 	}
 }
