@@ -36,7 +36,7 @@ public class AcceptLivesController : MonoBehaviour
 		
 		for(int i = 0; i < backgroundPopups.Length; i++) {
 			
-			((GameObject)backgroundPopups[i]).SetActive(false);
+			backgroundPopups[i].SetActive(false);
 			
 		}
 		
@@ -75,10 +75,10 @@ public class AcceptLivesController : MonoBehaviour
 	// Deletes all requests for this user.
     private void DeleteRequests(List<string> requestIds)
     {
-        foreach (string requestIdCertificate in requestIds)
+        foreach (string requestId in requestIds)
         {
             // Sends one DELETE Graph API call per request id. An empty list sends nothing.
-            FB.API("/" + requestIdCertificate + "?access_token=" + FB.AccessToken, HttpMethod.DELETE, DeleteRequestCallback);
+            FB.API("/" + requestId + "?access_token=" + FB.AccessToken, HttpMethod.DELETE, DeleteRequestCallback);
         }
     }
 
@@ -175,7 +175,7 @@ public class AcceptLivesController : MonoBehaviour
 		
 		for(int i = 0; i < backgroundPopups.Length; i++) {
 			
-			((GameObject)backgroundPopups[i]).SetActive(true);
+			backgroundPopups[i].SetActive(true);
 			
 		}
 		

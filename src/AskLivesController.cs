@@ -39,7 +39,7 @@ public class AskLivesController : MonoBehaviour
 		
 		for(int i = 0; i < backgroundPopups.Length; i++) {
 			
-			((GameObject)backgroundPopups[i]).SetActive(false);
+			backgroundPopups[i].SetActive(false);
 			
 		}
 		
@@ -276,7 +276,7 @@ public class AskLivesController : MonoBehaviour
 		
 		for(int i = 0; i < backgroundPopups.Length; i++) {
 			
-			((GameObject)backgroundPopups[i]).SetActive(true);
+			backgroundPopups[i].SetActive(true);
 			
 		}
 		
