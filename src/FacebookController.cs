@@ -11,7 +11,7 @@ using System.IO;
 
 public class FacebookController : MonoBehaviour {
 
-	private bool _isTaskPending = false;
+	private bool _isTaskComplete = false;
 	private bool _isErrorOccurred = false;
 	private bool _isUserExist = false;
 	private GameObject _target;
@@ -304,8 +304,7 @@ public class FacebookController : MonoBehaviour {
 		headers.Add ("X-Parse-REST-API-Key", "YOUR_PARSE_REST_API_KEY");
 		headers.Add ("Content-Type", "application/json");
 		Debug.Log("url : "+url);
-		WWW www = new WWW(url, (byte[])null, headers);
-		return www;
+		return new WWW(url, (byte[])null, headers);
 	}
 
 	public IEnumerator WaitForRequest(WWW www)
@@ -321,7 +320,7 @@ public class FacebookController : MonoBehaviour {
 	}
 
 	public void GameLogin(string username, string password,GameObject target, string callbackMethod) {
-		_isTaskPending = false;
+		_isTaskComplete = false;
 		_isErrorOccurred = false;
 		_target = target;
 		_callbackMethod = callbackMethod;
@@ -330,15 +329,15 @@ public class FacebookController : MonoBehaviour {
 			if(t.IsFaulted || t.IsCanceled){
 				Debug.Log("UserLogin error");
 				_isErrorOccurred = true;
-				_isTaskPending = true;
+				_isTaskComplete = true;
 			}else{
-				_isTaskPending = true;
+				_isTaskComplete = true;
 			}
 		});
 	}
 
 	public IEnumerator WaitForRequestResponce() {
-		while(!_isTaskPending){
+		while(!_isTaskComplete){
 			yield return null;
 		}
 		ResponseObject responseObj;
@@ -353,7 +352,7 @@ public class FacebookController : MonoBehaviour {
 	}
 
 	public void GameSignup(string username, string password,string emailAddress, int avatar, GameObject target, string callbackMethod) {
-		_isTaskPending = false;
+		_isTaskComplete = false;
 		_isErrorOccurred = false;
 		_target = target;
 		_callbackMethod = callbackMethod;
@@ -372,24 +371,24 @@ public class FacebookController : MonoBehaviour {
 			if(t.IsFaulted){
 				Debug.Log("Handle error for user signup");
 				_isErrorOccurred = true;
-				_isTaskPending = true;
+				_isTaskComplete = true;
 			}else if(t.IsCanceled){
 				_isErrorOccurred = true;
-				_isTaskPending = true;
+				_isTaskComplete = true;
 			}else {
 				ParseUser.LogInAsync(username, password).ContinueWith(t1 => {
 					if(t1.IsFaulted){
 						Debug.Log("UserLogin error");
 						_isErrorOccurred = true;
-						_isTaskPending = true;
+						_isTaskComplete = true;
 						ParseUser.LogOut ();
 					}else if(t1.IsCanceled){
 						_isErrorOccurred = true;
-						_isTaskPending = true;
+						_isTaskComplete = true;
 						ParseUser.LogOut ();
 					}else {
 						Debug.Log("UserLogin Success");
-						_isTaskPending = true;
+						_isTaskComplete = true;
 					}
 				});
 			}
@@ -425,7 +424,7 @@ public class FacebookController : MonoBehaviour {
 	private IEnumerator FBLoginSyncCallbackCoroutine(FBResult result){
 		if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("Login facebook successful");
 		_isErrorOccurred = false;
-		_isTaskPending = false;
+		_isTaskComplete = false;
 		_isUserExist = false;
 
 		var query = ParseUser.Query;
@@ -436,17 +435,17 @@ public class FacebookController : MonoBehaviour {
 
 		if(task.IsFaulted || task.IsCanceled){
 			_isErrorOccurred = true;
-			_isTaskPending = true;
+			_isTaskComplete = true;
 		}else {
 			if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("User counts : "+task.Result.Count());
 
 			if(task.Result.Count() == 0) {
-				_isTaskPending = true;
+				_isTaskComplete = true;
 			} else {
 
 		
 				_isUserExist = true;
-				_isTaskPending = true;
+				_isTaskComplete = true;
 				ParseUser.LogOut();
 
 				var userResult = task.Result;
@@ -480,7 +479,7 @@ public class FacebookController : MonoBehaviour {
 
 	IEnumerator CheckUserExist() {
 		if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("CheckUserExist");
-		while(!_isTaskPending){
+		while(!_isTaskComplete){
 			yield return null;
 		}
 		if(_isErrorOccurred){
@@ -551,11 +550,11 @@ public class FacebookController : MonoBehaviour {
 		FB.Logout();
 	}
 
-	public void RecoverAccount(string username, GameObject callbackMethod, string methodName){
-		StartCoroutine(RecoverAccountCoroutine(username, callbackMethod, methodName));
+	public void RecoverAccount(string username, GameObject target, string methodName){
+		StartCoroutine(RecoverAccountCoroutine(username, target, methodName));
 	}
 
-	private IEnumerator RecoverAccountCoroutine(string username, GameObject callbackMethod, string methodName){
+	private IEnumerator RecoverAccountCoroutine(string username, GameObject target, string methodName){
 		var task = ParseUser.Query.WhereEqualTo("username", username).FindAsync();
 		while (!task.IsCompleted) {
 			yield return null;
@@ -575,15 +574,15 @@ public class FacebookController : MonoBehaviour {
 				
 				if(!task1.IsFaulted){
 					GameDirector.instance.userModel = usermodel;
-					callbackMethod.SendMessage(methodName, "Done");
+					target.SendMessage(methodName, "Done");
 				}else{
-					callbackMethod.SendMessage(methodName, "Error");
+					target.SendMessage(methodName, "Error");
 				}
 			}else{
-				callbackMethod.SendMessage(methodName, "Error");
+				target.SendMessage(methodName, "Error");
 			}
 		}else{
-			callbackMethod.SendMessage(methodName, "Error");
+			target.SendMessage(methodName, "Error");
 		}
 	}
 
@@ -639,11 +638,11 @@ public class FacebookController : MonoBehaviour {
 	}
 
 	private void ErrorResponseHandler(string errorMsg) {
-		ResponseObject responseObj2;
-		responseObj2.error = true;
-		responseObj2.errorMessage = errorMsg;
+		ResponseObject responseObj;
+		responseObj.error = true;
+		responseObj.errorMessage = errorMsg;
 		// The load at start passes no target: nobody is waiting for an answer.
-		if(_target != null) _target.SendMessage(_callbackMethod, responseObj2);
+		if(_target != null) _target.SendMessage(_callbackMethod, responseObj);
 	}
 
 	public void inviteFacebookFriends(GameObject target, string callbackMethod) {
@@ -671,12 +670,11 @@ public class FacebookController : MonoBehaviour {
 			return;
 		}
 		List<JSONObject> friends = userJson["to"].list;
-		List<string> friendsTemp = new List<string>();
+		List<string> friendIds = new List<string>();
 		for(int i=0;i<friends.Count;i++){
-			string tempStr = friends[i].str;
-			friendsTemp.Add(tempStr);
+			friendIds.Add(friends[i].str);
 		}
-		string[] arrFriends = friendsTemp.ToArray();
+		string[] arrFriends = friendIds.ToArray();
 		FB.AppRequest(
 			GameDirector.instance.gameConstants.INVITE_MESSAGE,// Notification text
 			arrFriends,// Recipients
@@ -724,11 +722,11 @@ public class FacebookController : MonoBehaviour {
 
 		ArrayList arrFriends = new ArrayList();
 		foreach(JSONObject user in friends) {
-			JSONObject temp = new JSONObject();
-			temp.AddField("id", user["id"].str);
-			temp.AddField("name", user["name"].str);
-			temp.AddField("picture", user["picture"]["data"]["url"].str);
-			arrFriends.Add(temp);
+			JSONObject friend = new JSONObject();
+			friend.AddField("id", user["id"].str);
+			friend.AddField("name", user["name"].str);
+			friend.AddField("picture", user["picture"]["data"]["url"].str);
+			arrFriends.Add(friend);
 		}
 		_target.SendMessage(_callbackMethod, arrFriends);
 	}
