@@ -17,15 +17,15 @@ public class KCListViewController : MonoBehaviour
 
 		for(int i = 0;i < _array.Count;i++)
 		{
-			GameObject cellPrefab = (GameObject) Instantiate(_cellPrefab, Vector3.zero, Quaternion.identity);
+			GameObject newCell = (GameObject) Instantiate(_cellPrefab, Vector3.zero, Quaternion.identity);
 			// Parent is set first so the scale and position reset below are local to the list.
-			cellPrefab.transform.parent = this.gameObject.transform;
+			newCell.transform.parent = this.gameObject.transform;
 
-			cellPrefab.transform.localScale = Vector3.one;
-			cellPrefab.transform.localPosition = Vector3.zero;
+			newCell.transform.localScale = Vector3.one;
+			newCell.transform.localPosition = Vector3.zero;
 			
 			// Each cell gets the total count so it can show its wave out of all waves.
-			cellPrefab.GetComponent<EnemyCell>().Populate(_array[i],_array.Count);
+			newCell.GetComponent<EnemyCell>().Populate(_array[i],_array.Count);
 		}
 
 		RepositionCells();
