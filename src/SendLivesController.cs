@@ -222,10 +222,10 @@ public class SendLivesController : MonoBehaviour
     {
         //set ease type on the buttons to give a animation feeling
         iTween.Defaults.easeType = iTween.EaseType.easeInSine;
-        float height = 0.182f;
+        float tweenTime = 0.182f;
         // Shrinks the popup's y scale to 0 over 0.182 s. The callback target is this object, so
         // DestroyScreen must remain a method here.
-        iTween.ScaleTo(ParentObject, iTween.Hash("scale", new Vector3(ParentObject.transform.localScale.x,0, ParentObject.transform.localScale.z), "time", height, "easeType", iTween.EaseType.easeInBack, "looptype", iTween.LoopType.none, "islocal", true, "oncompletetarget", this.gameObject, "oncomplete", "DestroyScreen"));
+        iTween.ScaleTo(ParentObject, iTween.Hash("scale", new Vector3(ParentObject.transform.localScale.x,0, ParentObject.transform.localScale.z), "time", tweenTime, "easeType", iTween.EaseType.easeInBack, "looptype", iTween.LoopType.none, "islocal", true, "oncompletetarget", this.gameObject, "oncomplete", "DestroyScreen"));
 
         SoundFxManager.instance.PlaySound(SoundFxManager.instance.outgameClosePopup);
     }
