@@ -75,7 +75,7 @@ public class LivesController : MonoBehaviour {
 	{
 		DestroyScreen();
 		
-	    GameObject emptyPopup = (GameObject)Instantiate(MapScenePrefabs.instance.AskLivesFacebook, Vector3.zero, Quaternion.identity);
+	    GameObject askLivesPopup = (GameObject)Instantiate(MapScenePrefabs.instance.AskLivesFacebook, Vector3.zero, Quaternion.identity);
 	}
 	
 	public void RefillAllLives()
@@ -214,7 +214,7 @@ public class LivesController : MonoBehaviour {
 	{
 		Debug.Log("NotEnoughCrystalsOkButtonPressed");
 		GenericPopupController.instance.PopupComplete();
-		GameObject emptyPopup = (GameObject)Instantiate(MapScenePrefabs.instance.ShopPopup);
+		GameObject shopPopup = (GameObject)Instantiate(MapScenePrefabs.instance.ShopPopup);
 	}
 	
 	private void NotEnoughCrystalsCloseButtonPressed()

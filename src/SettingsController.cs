@@ -103,14 +103,14 @@ public class SettingsController : MonoBehaviour
 
 	public void RecoverAccount ()
 	{
-		GameObject InventoryCharacterPopUp = (GameObject)Instantiate (MapScenePrefabs.instance.RecoverPopup);
+		GameObject recoverPopup = (GameObject)Instantiate (MapScenePrefabs.instance.RecoverPopup);
 	}
 
 
 
 	public void SendEmail ()
 	{
-		GameObject InventoryCharacterPopUp = (GameObject)Instantiate (MapScenePrefabs.instance.SendEmailPopup);
+		GameObject sendEmailPopup = (GameObject)Instantiate (MapScenePrefabs.instance.SendEmailPopup);
 	}
 
 
