@@ -629,21 +629,21 @@ public class UserModel {
 
 		JSONObject PurchasedSwordUpgradeIDJSON = new JSONObject(JSONObject.Type.ARRAY);
 		for (int j = 0; j < PurchasedSwordUpgradeID.GetLength(0); j++) {
-			JSONObject Temp = new JSONObject(JSONObject.Type.ARRAY);
+			JSONObject heroUpgradeIDsJSON = new JSONObject(JSONObject.Type.ARRAY);
 			for (int i = 0; i < PurchasedSwordUpgradeID.GetLength(1); i++) {
-				Temp.Add(this.PurchasedSwordUpgradeID [j, i].ToString());
+				heroUpgradeIDsJSON.Add(this.PurchasedSwordUpgradeID [j, i].ToString());
 			}
-			PurchasedSwordUpgradeIDJSON.Add(Temp);
+			PurchasedSwordUpgradeIDJSON.Add(heroUpgradeIDsJSON);
 		}
 		data.AddField("PurchasedSwordUpgradeID", PurchasedSwordUpgradeIDJSON);
 		
 		JSONObject PurchasedArmorUpgradeIDJSON = new JSONObject(JSONObject.Type.ARRAY);
 		for (int j = 0; j < PurchasedArmorUpgradeID.GetLength(0); j++) {
-			JSONObject Temp = new JSONObject(JSONObject.Type.ARRAY);
+			JSONObject heroUpgradeIDsJSON = new JSONObject(JSONObject.Type.ARRAY);
 			for (int i = 0; i < PurchasedArmorUpgradeID.GetLength(1); i++) {
-				Temp.Add(this.PurchasedArmorUpgradeID [j, i].ToString());
+				heroUpgradeIDsJSON.Add(this.PurchasedArmorUpgradeID [j, i].ToString());
 			}
-			PurchasedArmorUpgradeIDJSON.Add(Temp);
+			PurchasedArmorUpgradeIDJSON.Add(heroUpgradeIDsJSON);
 		}
 		data.AddField("PurchasedArmorUpgradeID", PurchasedArmorUpgradeIDJSON);
 
@@ -656,22 +656,22 @@ public class UserModel {
 		data.AddField("Coins", this.Coins.ToString());
 		data.AddField("Crystals", this.Crystals.ToString());
 
-		JSONObject temp = new JSONObject(JSONObject.Type.ARRAY);
+		JSONObject TreasureBoxPositionsXJSON = new JSONObject(JSONObject.Type.ARRAY);
 		for (int i = 0; i < TreasureBoxPositionsX.Count; i++) {
-			temp.Add(TreasureBoxPositionsX [i].ToString());
+			TreasureBoxPositionsXJSON.Add(TreasureBoxPositionsX [i].ToString());
 		}
-		data.AddField("TreasureBoxPositionsX", temp);
-		JSONObject temp2 = new JSONObject(JSONObject.Type.ARRAY);
+		data.AddField("TreasureBoxPositionsX", TreasureBoxPositionsXJSON);
+		JSONObject TreasureBoxPositionsYJSON = new JSONObject(JSONObject.Type.ARRAY);
 		for (int i = 0; i < TreasureBoxPositionsY.Count; i++) {
-			temp2.Add(TreasureBoxPositionsY [i].ToString());
+			TreasureBoxPositionsYJSON.Add(TreasureBoxPositionsY [i].ToString());
 		}
-		data.AddField("TreasureBoxPositionsY", temp2);
+		data.AddField("TreasureBoxPositionsY", TreasureBoxPositionsYJSON);
 		
-		JSONObject temp3 = new JSONObject(JSONObject.Type.ARRAY);
+		JSONObject TreasureBoxPagesJSON = new JSONObject(JSONObject.Type.ARRAY);
 		for (int i = 0; i < TreasureBoxPages.Count; i++) {
-			temp3.Add(TreasureBoxPages [i].ToString());
+			TreasureBoxPagesJSON.Add(TreasureBoxPages [i].ToString());
 		}
-		data.AddField("TreasureBoxPages", temp3);
+		data.AddField("TreasureBoxPages", TreasureBoxPagesJSON);
 		
 		data.AddField("LastLoadingTime", LastLoadingTime.ToString());
 		data.AddField("TreasureBoxesAvailedPerDay", TreasureBoxesAvailedPerDay.ToString());
