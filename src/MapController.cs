@@ -766,17 +766,16 @@ public class MapController : MonoBehaviour
 	string GetThemeName()
 	{
 		JSONObject themeBufferJson;
-		float themeEndingMapPageNumberd;
-		double dragOverall = overallDrag;
+		float themeEndingMapPageNumber;
 		for (int i = 0; i < themesJson.Count; i ++)
 		{
 				int themeKey = i + 1;
 				themeBufferJson = themesJson.GetField(themeKey.ToString());
-				themeEndingMapPageNumberd = themeBufferJson["endingMapPageNumber"].n;
+				themeEndingMapPageNumber = themeBufferJson["endingMapPageNumber"].n;
 
 		// The theme shown is the first one whose last page is at or below the view and whose
 		// previous theme ends above it.
-		if(-overallDrag <= ((themeEndingMapPageNumberd-1) * PageHeight)){
+		if(-overallDrag <= ((themeEndingMapPageNumber-1) * PageHeight)){
 			if(themeKey == 1){
 				return themeBufferJson["name"].str;
 			}else{
@@ -1715,7 +1714,7 @@ public class MapController : MonoBehaviour
 			// While a new theme waits behind clouds, the scroll limit is cut to the pre-fight
 			// theme's last page. The real limit is restored below, so the clamp applies to this
 			// call only.
-			float temp = MaxPagesOverallDownloaded;
+			float realMaxPagesOverallDownloaded = MaxPagesOverallDownloaded;
 			if (isNewThemeUnlocked && !isCloudMoved)
 			{
 				MaxPagesOverallDownloaded = MaxPagesBeforeFight;
@@ -1750,7 +1749,7 @@ public class MapController : MonoBehaviour
 
 			if (isNewThemeUnlocked)
 			{
-				MaxPagesOverallDownloaded = temp;
+				MaxPagesOverallDownloaded = realMaxPagesOverallDownloaded;
 			}
 
 			// Below the last unlocked page the clouds are unparented and held at a fixed height,
@@ -2058,7 +2057,7 @@ public class MapController : MonoBehaviour
 					{
 						Debug.Log(string.Format("Try to unload <Texture2D> '{0}' (as is)", bufferTexturesToDestroyList[i].name));
 					}
-					Resources.UnloadAsset(bufferTexturesToDestroyList[i] as Object);
+					Resources.UnloadAsset(bufferTexturesToDestroyList[i]);
 					bufferTexturesToDestroyList[i] = null;
 				}
 				texturesNamesToUnloading_.Clear();
