@@ -526,11 +526,11 @@ public class MapHUDController : MonoBehaviour {
                     // failure.
                     if (result.Count() > 0 &&      result.ElementAt(0).Keys.Contains("userData"))
                     {
-                        string userFiledata2 = result.ElementAt(0)["userData"].ToString();
+                        string serverUserData = result.ElementAt(0)["userData"].ToString();
                         Debug.Log("Loaded server file"+result.ElementAt(0)["userData"].ToString());
-                        JSONObject userJson2 = new JSONObject(userFiledata2);
+                        JSONObject serverUserJson = new JSONObject(serverUserData);
                         userModelServer = new UserModel();
-                        userModelServer.PopulateUserModel(userJson2);
+                        userModelServer.PopulateUserModel(serverUserJson);
                         serverModelLoaded = true;
                     }
                     else
