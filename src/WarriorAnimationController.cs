@@ -180,8 +180,7 @@ public class WarriorAnimationController : MonoBehaviour {
 		// Reads the fifth character of the tag, so "hero2" gives 2. A shorter tag or a non-digit
 		// there throws.
 		int heroId = int.Parse(Warrior[1].gameObject.tag[4].ToString());
-		int position = heroId;
-		return LoadHero(position);
+		return LoadHero(heroId);
 	}
 
 	public Hero LoadHero( int heroId )
@@ -219,11 +218,11 @@ public class WarriorAnimationController : MonoBehaviour {
 
 		// The "knight1" child is renamed to the hero's codeName just below, so this lookup works
 		// only once per instance.
-		LWFSampleObject lwfScript = (heroReference.transform.FindChild("knight1") as Transform).gameObject.AddComponent<LWFSampleObject>();
+		LWFSampleObject lwfScript = heroReference.transform.FindChild("knight1").gameObject.AddComponent<LWFSampleObject>();
 		Hero heroClass = heroReference.GetComponent<Hero>();
 		heroClass.heroModel = GameDirector.instance.networkManager.metaManager.GetNewHeroWithHeroId(heroId);
 
-		(heroReference.transform.FindChild("knight1") as Transform).gameObject.name = heroClass.heroModel.codeName;
+		heroReference.transform.FindChild("knight1").gameObject.name = heroClass.heroModel.codeName;
 
 
 		lwfScript.assetBundle = heroClass.heroModel.assetBundle;
