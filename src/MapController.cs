@@ -1109,14 +1109,14 @@ public class MapController : MonoBehaviour
 		{
 				// Map keys start at "-1", so index i reads page i - 1 and the loop covers keys -1
 				// to Count - 2.
-				int mapBufferTempIndex = i - 1;
-				mapBufferJson = mapsJson.GetField(mapBufferTempIndex.ToString());
+				int mapPageNumber = i - 1;
+				mapBufferJson = mapsJson.GetField(mapPageNumber.ToString());
 				mapPageStartingLevel = (int)mapBufferJson["startingLevel"].n;
 				mapPageEndingLevel = (int)mapBufferJson["endingLevel"].n;
 
 				if (levelNumber >= mapPageStartingLevel && levelNumber <= mapPageEndingLevel)
 				{
-					return mapBufferTempIndex;
+					return mapPageNumber;
 				}
 		}
 		// -999 means no page contains the level, and callers index mapsJson with it.
@@ -1851,8 +1851,8 @@ public class MapController : MonoBehaviour
 			{
 				// Level objects are found by their old global names, so two live pages cannot
 				// share a level and page pair.
-				string levelSpriteName1 = "LevelObject" + (mapStartingLevelOld + i) + "Page" + oldMapPageNumber;
-				GameObject levelSpriteObject = GameObject.Find(levelSpriteName1);
+				string oldLevelSpriteName = "LevelObject" + (mapStartingLevelOld + i) + "Page" + oldMapPageNumber;
+				GameObject levelSpriteObject = GameObject.Find(oldLevelSpriteName);
 				levelSpriteObject.name = "LevelObject" + (mapStartingLevel + i) + "Page" + mapPageNumber;
 				
 				if ((i < mapLevelPositionsList.Count) && (mapStartingLevel+i <= currentThemeEndingLevel) && isThemeUnlockFeatureApproved)
@@ -1907,11 +1907,11 @@ public class MapController : MonoBehaviour
 				}
 				
 				//Add Label
-				string levelLabelName2 = "LabelLevelObject" + (mapStartingLevelOld + i) + "Page" + oldMapPageNumber;
-				string levelParentLabelName2 = "ParentLabelLevelObject" + (mapStartingLevelOld + i) + "Page" + oldMapPageNumber;
-				GameObject labelObject = GameObject.Find(levelLabelName2);
+				string oldLabelName = "LabelLevelObject" + (mapStartingLevelOld + i) + "Page" + oldMapPageNumber;
+				string oldParentLabelName = "ParentLabelLevelObject" + (mapStartingLevelOld + i) + "Page" + oldMapPageNumber;
+				GameObject labelObject = GameObject.Find(oldLabelName);
 				labelObject.name = "Label" + levelSpriteObject.name;
-				GameObject labelParentObject = GameObject.Find(levelParentLabelName2);
+				GameObject labelParentObject = GameObject.Find(oldParentLabelName);
 				labelParentObject.name = "ParentLabel" + levelSpriteObject.name;
 				labelParentObject.transform.localPosition = new Vector3(levelSpriteObject.transform.localPosition.x,
 				                                  levelSpriteObject.transform.localPosition.y - 0.93f,
