@@ -452,17 +452,17 @@ public class FacebookController : MonoBehaviour {
 
 				ParseUser newUser = userResult.ElementAt(0);
 				
-				var task1 = ParseUser.LogInAsync(newUser.Username, 
+				var loginTask = ParseUser.LogInAsync(newUser.Username, 
 				                                 GameDirector.instance.gameConstants.DEFAULT_PASSWORD);
 				
-				while (!task1.IsCompleted) {
+				while (!loginTask.IsCompleted) {
 					yield return null;
 				}
 					
-				if(task1.IsFaulted){
+				if(loginTask.IsFaulted){
 					_isErrorOccurred = true;
 					ErrorResponseHandler("Cannot login to facebook");
-				}else if(task1.IsCanceled){
+				}else if(loginTask.IsCanceled){
 					_isErrorOccurred = true;
 					ErrorResponseHandler("Cannot login to facebook");
 				}else {
@@ -567,12 +567,12 @@ public class FacebookController : MonoBehaviour {
 				JSONObject json = new JSONObject(results.ElementAt(0)["userData"].ToString());
 				usermodel.PopulateUserModel(json);
 				ParseUser.LogOut();
-				var task1 = ParseUser.LogInAsync(results.ElementAt(0)["username"].ToString(),GameDirector.instance.gameConstants.DEFAULT_PASSWORD);
-				while (!task1.IsCompleted) {
+				var loginTask = ParseUser.LogInAsync(results.ElementAt(0)["username"].ToString(),GameDirector.instance.gameConstants.DEFAULT_PASSWORD);
+				while (!loginTask.IsCompleted) {
 					yield return null;
 				}
 				
-				if(!task1.IsFaulted){
+				if(!loginTask.IsFaulted){
 					GameDirector.instance.userModel = usermodel;
 					target.SendMessage(methodName, "Done");
 				}else{
