@@ -14,7 +14,7 @@ public class CombatManager : MonoBehaviour
     public int[] enemyDyingHistory;
 
     public GameObject transparentOverlay;
-    private OverlayAlphaAnimation oaa;
+    private OverlayAlphaAnimation overlayAnimation;
 
     public bool OYeah, ONo;
     public int CurrentAttackingEnemy;
@@ -51,7 +51,7 @@ public class CombatManager : MonoBehaviour
         enemyAttackOrder = new int[3] { 0, 1, 2 };
 
         transparentOverlay = (GameObject)Instantiate(GameScenePrefabs.instance.transparentOverlay, new Vector3(GameDirector.instance.gameConstants.GREYOUT_COLLIDER_POSX, GameDirector.instance.gameConstants.GREYOUT_COLLIDER_POSY, GameDirector.instance.gameConstants.GREYOUT_COLLIDER_POSZ), Quaternion.identity);
-        oaa = transparentOverlay.GetComponent<OverlayAlphaAnimation>();
+        overlayAnimation = transparentOverlay.GetComponent<OverlayAlphaAnimation>();
 
         transparentOverlay.SetActive(false);
 
@@ -458,13 +458,13 @@ public class CombatManager : MonoBehaviour
 
     public void GreyoutBoard()
     {
-        oaa.AnimateToAlpha(0.8f, 0.2f, true);
+        overlayAnimation.AnimateToAlpha(0.8f, 0.2f, true);
     }
 
 
     protected void HideGreyoutBoard()
     {
-        oaa.AnimateToAlpha(0f, 0.2f, false);
+        overlayAnimation.AnimateToAlpha(0f, 0.2f, false);
     }
 
     public virtual void MoveToNextWave()
@@ -488,7 +488,7 @@ public class CombatManager : MonoBehaviour
                       new Vector3(-moveHorizontal, 0f, 0f),
                       moveHorizontal
         );
-        if (GameDirector.instance.gameConstants.DEBUG && GameDirector.instance.gameConstants.DEBUG)
+        if (GameDirector.instance.gameConstants.DEBUG)
             Debug.Log("Walking" + Hero.lwf);
 
         // The walk starts 0.2s after the scroll begins. The hero idles, and the new wave is set
@@ -678,18 +678,18 @@ public class CombatManager : MonoBehaviour
     {
         if (CurrentWaveIndex == waveIndex)
         {
-            int wholeIndex = 0;
+            int otherAliveCount = 0;
             for (int i = 0; i < LevelWaves[CurrentWaveIndex].Enemies.Count; ++i)
             {
                 if (!LevelWaves[CurrentWaveIndex].Enemies[i].isDead && i != currentEnemyIndex)
                 {
-                    wholeIndex++;
+                    otherAliveCount++;
                 }
             }
-            // wholeIndex counts the living enemies other than the one that overflowed. For
+            // otherAliveCount counts the living enemies other than the one that overflowed. For
             // example, 30 overflow damage with two others alive gives 15 each. If no other enemy
             // is alive this is 0, and float division by 0 gives infinity rather than throwing.
-            float perEnemyDamage = remainingDamage / wholeIndex;
+            float perEnemyDamage = remainingDamage / otherAliveCount;
             if (GameDirector.instance.gameConstants.DEBUG)
                 Debug.Log("perEnemyDamage " + perEnemyDamage);
             // The split is sent as a multi-enemy magical hit, which goes to every living enemy,
@@ -1859,10 +1859,10 @@ public class CombatManager : MonoBehaviour
         yield return null;
     }
 
-    private IEnumerator DeleteSerpent(SerpentsSpitController ssc)
+    private IEnumerator DeleteSerpent(SerpentsSpitController serpentController)
     {
         yield return new WaitForSeconds(2.0f);
-        ssc.DestroySerpent();
+        serpentController.DestroySerpent();
         yield return null;
     }
 
@@ -1873,50 +1873,50 @@ public class CombatManager : MonoBehaviour
     /// </summary>
     public void createStrike()
     {
-        Vector3 playerPosition1 = new Vector3(GameDirector.instance.gameConstants.POWERUP_TEXT_POSX, GameDirector.instance.gameConstants.POWERUP_TEXT_POSY, GameDirector.instance.gameConstants.POWERUP_TEXT_POSZ);
-        GameObject rainbowBurst = (GameObject)Instantiate(GameScenePrefabs.instance.rainbowBurst, playerPosition1, Quaternion.identity);
-        GameObject tempText = (GameObject)Instantiate(GameScenePrefabs.instance.PowerupText, playerPosition1, Quaternion.identity);
-        tempText.transform.FindChild("ScoreBlue").gameObject.GetComponent<UILabel>().text = "Endless Rage";
+        Vector3 textPosition = new Vector3(GameDirector.instance.gameConstants.POWERUP_TEXT_POSX, GameDirector.instance.gameConstants.POWERUP_TEXT_POSY, GameDirector.instance.gameConstants.POWERUP_TEXT_POSZ);
+        GameObject rainbowBurst = (GameObject)Instantiate(GameScenePrefabs.instance.rainbowBurst, textPosition, Quaternion.identity);
+        GameObject powerupText = (GameObject)Instantiate(GameScenePrefabs.instance.PowerupText, textPosition, Quaternion.identity);
+        powerupText.transform.FindChild("ScoreBlue").gameObject.GetComponent<UILabel>().text = "Endless Rage";
     }
 
     public void createBoars()
     {
-        Vector3 playerPosition2 = new Vector3(GameDirector.instance.gameConstants.POWERUP_TEXT_POSX, GameDirector.instance.gameConstants.POWERUP_TEXT_POSY, GameDirector.instance.gameConstants.POWERUP_TEXT_POSZ);
-        GameObject rainbowBurst2 = (GameObject)Instantiate(GameScenePrefabs.instance.rainbowBurst, playerPosition2, Quaternion.identity);
-        GameObject tempText2 = (GameObject)Instantiate(GameScenePrefabs.instance.PowerupText, playerPosition2, Quaternion.identity);
-        tempText2.transform.FindChild("ScoreBlue").gameObject.GetComponent<UILabel>().text = "Wrath\nof The Gods";
+        Vector3 textPosition = new Vector3(GameDirector.instance.gameConstants.POWERUP_TEXT_POSX, GameDirector.instance.gameConstants.POWERUP_TEXT_POSY, GameDirector.instance.gameConstants.POWERUP_TEXT_POSZ);
+        GameObject rainbowBurst = (GameObject)Instantiate(GameScenePrefabs.instance.rainbowBurst, textPosition, Quaternion.identity);
+        GameObject powerupText = (GameObject)Instantiate(GameScenePrefabs.instance.PowerupText, textPosition, Quaternion.identity);
+        powerupText.transform.FindChild("ScoreBlue").gameObject.GetComponent<UILabel>().text = "Wrath\nof The Gods";
     }
 
     public void createShout()
     {
-        Vector3 playerPosition3 = new Vector3(GameDirector.instance.gameConstants.POWERUP_TEXT_POSX, GameDirector.instance.gameConstants.POWERUP_TEXT_POSY, GameDirector.instance.gameConstants.POWERUP_TEXT_POSZ);
-        GameObject rainbowBurst3 = (GameObject)Instantiate(GameScenePrefabs.instance.rainbowBurst, playerPosition3, Quaternion.identity);
-        GameObject tempText3 = (GameObject)Instantiate(GameScenePrefabs.instance.PowerupText, playerPosition3, Quaternion.identity);
-        tempText3.transform.FindChild("ScoreBlue").gameObject.GetComponent<UILabel>().text = "Pit of Doom";
+        Vector3 textPosition = new Vector3(GameDirector.instance.gameConstants.POWERUP_TEXT_POSX, GameDirector.instance.gameConstants.POWERUP_TEXT_POSY, GameDirector.instance.gameConstants.POWERUP_TEXT_POSZ);
+        GameObject rainbowBurst = (GameObject)Instantiate(GameScenePrefabs.instance.rainbowBurst, textPosition, Quaternion.identity);
+        GameObject powerupText = (GameObject)Instantiate(GameScenePrefabs.instance.PowerupText, textPosition, Quaternion.identity);
+        powerupText.transform.FindChild("ScoreBlue").gameObject.GetComponent<UILabel>().text = "Pit of Doom";
     }
 
     public void createBolt()
     {
-        Vector3 playerPosition4 = new Vector3(GameDirector.instance.gameConstants.POWERUP_TEXT_POSX, GameDirector.instance.gameConstants.POWERUP_TEXT_POSY, GameDirector.instance.gameConstants.POWERUP_TEXT_POSZ);
-        GameObject rainbowBurst4 = (GameObject)Instantiate(GameScenePrefabs.instance.rainbowBurst, playerPosition4, Quaternion.identity);
-        GameObject tempText4 = (GameObject)Instantiate(GameScenePrefabs.instance.PowerupText, playerPosition4, Quaternion.identity);
-        tempText4.transform.FindChild("ScoreBlue").gameObject.GetComponent<UILabel>().text = "Thunderous\nFury";
+        Vector3 textPosition = new Vector3(GameDirector.instance.gameConstants.POWERUP_TEXT_POSX, GameDirector.instance.gameConstants.POWERUP_TEXT_POSY, GameDirector.instance.gameConstants.POWERUP_TEXT_POSZ);
+        GameObject rainbowBurst = (GameObject)Instantiate(GameScenePrefabs.instance.rainbowBurst, textPosition, Quaternion.identity);
+        GameObject powerupText = (GameObject)Instantiate(GameScenePrefabs.instance.PowerupText, textPosition, Quaternion.identity);
+        powerupText.transform.FindChild("ScoreBlue").gameObject.GetComponent<UILabel>().text = "Thunderous\nFury";
     }
 
     public void createLight()
     {
-        Vector3 playerPosition5 = new Vector3(GameDirector.instance.gameConstants.POWERUP_TEXT_POSX, GameDirector.instance.gameConstants.POWERUP_TEXT_POSY, GameDirector.instance.gameConstants.POWERUP_TEXT_POSZ);
-        GameObject rainbowBurst5 = (GameObject)Instantiate(GameScenePrefabs.instance.rainbowBurst, playerPosition5, Quaternion.identity);
-        GameObject tempText5 = (GameObject)Instantiate(GameScenePrefabs.instance.PowerupText, playerPosition5, Quaternion.identity);
-        tempText5.transform.FindChild("ScoreBlue").gameObject.GetComponent<UILabel>().text = "Divine\nIntervention";
+        Vector3 textPosition = new Vector3(GameDirector.instance.gameConstants.POWERUP_TEXT_POSX, GameDirector.instance.gameConstants.POWERUP_TEXT_POSY, GameDirector.instance.gameConstants.POWERUP_TEXT_POSZ);
+        GameObject rainbowBurst = (GameObject)Instantiate(GameScenePrefabs.instance.rainbowBurst, textPosition, Quaternion.identity);
+        GameObject powerupText = (GameObject)Instantiate(GameScenePrefabs.instance.PowerupText, textPosition, Quaternion.identity);
+        powerupText.transform.FindChild("ScoreBlue").gameObject.GetComponent<UILabel>().text = "Divine\nIntervention";
     }
 
     public void createQuake()
     {
-        Vector3 playerPosition6 = new Vector3(GameDirector.instance.gameConstants.POWERUP_TEXT_POSX, GameDirector.instance.gameConstants.POWERUP_TEXT_POSY, GameDirector.instance.gameConstants.POWERUP_TEXT_POSZ);
-        GameObject rainbowBurst6 = (GameObject)Instantiate(GameScenePrefabs.instance.rainbowBurst, playerPosition6, Quaternion.identity);
-        GameObject tempText6 = (GameObject)Instantiate(GameScenePrefabs.instance.PowerupText, playerPosition6, Quaternion.identity);
-        tempText6.transform.FindChild("ScoreBlue").gameObject.GetComponent<UILabel>().text = "Serpent's Spit";
+        Vector3 textPosition = new Vector3(GameDirector.instance.gameConstants.POWERUP_TEXT_POSX, GameDirector.instance.gameConstants.POWERUP_TEXT_POSY, GameDirector.instance.gameConstants.POWERUP_TEXT_POSZ);
+        GameObject rainbowBurst = (GameObject)Instantiate(GameScenePrefabs.instance.rainbowBurst, textPosition, Quaternion.identity);
+        GameObject powerupText = (GameObject)Instantiate(GameScenePrefabs.instance.PowerupText, textPosition, Quaternion.identity);
+        powerupText.transform.FindChild("ScoreBlue").gameObject.GetComponent<UILabel>().text = "Serpent's Spit";
     }
 
     /// <summary>
