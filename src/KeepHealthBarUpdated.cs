@@ -12,14 +12,14 @@ public class KeepHealthBarUpdated : MonoBehaviour {
 	/// </summary>
 	private bool orange = false, red = false;
 	private float time;
-	private float prevHeatlhHero;
+	private float prevHealthHero;
 	private float prevHealthEnemy;
 
 	// Use this for initialization
 	void Start () {
 		// Start time for the three-second delay before the numeric labels begin to update.
 		time = Time.time;
-		prevHeatlhHero = GameDirector.instance.GetManager().combatManager.Hero.currentHealth;
+		prevHealthHero = GameDirector.instance.GetManager().combatManager.Hero.currentHealth;
 		prevHealthEnemy = GameDirector.instance.GetManager().combatManager.SumAllEnemiesCurrentHealth(GameDirector.instance.GetManager().combatManager.CurrentWaveIndex);
 	}
 	
@@ -30,10 +30,10 @@ public class KeepHealthBarUpdated : MonoBehaviour {
 		if (ColumnsManager.instance.ColumnPopulationDone) {
 
 			if (gameObject.name == "HeroProgress") {
-				UILabel ht = transform.parent.FindChild ("HeroHealthLabel").gameObject.GetComponent ("UILabel") as UILabel;
+				UILabel healthLabel = transform.parent.FindChild ("HeroHealthLabel").gameObject.GetComponent ("UILabel") as UILabel;
 				// For the first three seconds the label keeps whatever text it started with.
 				if (Time.time - time > 3.0f) {
-					ht.text = ((int)GameDirector.instance.GetManager().combatManager.Hero.currentHealth) + " / " + ((int)GameDirector.instance.GetManager().combatManager.Hero.heroModel.totalHealth);
+					healthLabel.text = ((int)GameDirector.instance.GetManager().combatManager.Hero.currentHealth) + " / " + ((int)GameDirector.instance.GetManager().combatManager.Hero.heroModel.totalHealth);
 				}
 				UISlider hpSlider = gameObject.GetComponent("UISlider") as UISlider;
 				UISprite thumbSprite = gameObject.transform.FindChild ("Thumb").gameObject.GetComponent ("UISprite") as UISprite;
@@ -54,7 +54,7 @@ public class KeepHealthBarUpdated : MonoBehaviour {
 				if(hpSlider.value > 0.03f && hpSlider.value < 0.97f) {
 					// The computed direction is never used; only the x interpolation below moves
 					// the thumb.
-					Vector3 s = (thumbEndPos.transform.position - thumbStartPos.transform.position)/ Vector3.Distance(thumbEndPos.transform.position, thumbStartPos.transform.position) ;
+					Vector3 direction = (thumbEndPos.transform.position - thumbStartPos.transform.position)/ Vector3.Distance(thumbEndPos.transform.position, thumbStartPos.transform.position) ;
 					// Only x follows the fill. Example: start x 0, end x 4, value 0.25 gives thumb
 					// x 1.
 					thumbSprite.transform.position = new Vector3(
@@ -71,11 +71,11 @@ public class KeepHealthBarUpdated : MonoBehaviour {
 				}
 			}
 			else if (gameObject.name == "EnemyProgress") {
-				CombatManager enemy = GameDirector.instance.GetManager().combatManager;
-				UILabel ht = transform.parent.FindChild ("EnemyHealthLabel").gameObject.GetComponent ("UILabel") as UILabel;
+				CombatManager combatManager = GameDirector.instance.GetManager().combatManager;
+				UILabel healthLabel = transform.parent.FindChild ("EnemyHealthLabel").gameObject.GetComponent ("UILabel") as UILabel;
 				if(Time.time - time > 3.0f) {
 					// The label sums every enemy in the current wave, not a single enemy.
-					ht.text = ((int)enemy.SumAllEnemiesCurrentHealth (enemy.CurrentWaveIndex)) + " / " + ((int)enemy.SumAllEnemiesTotalHealth (enemy.CurrentWaveIndex));
+					healthLabel.text = ((int)combatManager.SumAllEnemiesCurrentHealth (combatManager.CurrentWaveIndex)) + " / " + ((int)combatManager.SumAllEnemiesTotalHealth (combatManager.CurrentWaveIndex));
 				}
 				UISlider hpSlider = gameObject.GetComponent("UISlider") as UISlider;
 				UISprite thumbSprite = gameObject.transform.FindChild ("Thumb").gameObject.GetComponent ("UISprite") as UISprite;
@@ -84,8 +84,8 @@ public class KeepHealthBarUpdated : MonoBehaviour {
 				if(hpSlider != null) {
 					hpSlider.value = Mathf.Lerp(
 						hpSlider.value,
-						enemy.SumAllEnemiesCurrentHealth (enemy.CurrentWaveIndex) /
-						enemy.SumAllEnemiesTotalHealth (enemy.CurrentWaveIndex),
+						combatManager.SumAllEnemiesCurrentHealth (combatManager.CurrentWaveIndex) /
+						combatManager.SumAllEnemiesTotalHealth (combatManager.CurrentWaveIndex),
 						0.1f);
 				}
 				if(hpSlider.value > 0.03f && hpSlider.value < 0.97f) {
@@ -105,9 +105,9 @@ public class KeepHealthBarUpdated : MonoBehaviour {
 
 				// Assumes the bar sits two levels under an Enemy object.
 				Enemy enemy = transform.parent.parent.GetComponent<Enemy> ();
-				UILabel ht = transform.parent.FindChild ("HealthText").gameObject.GetComponent ("UILabel") as UILabel;
+				UILabel healthLabel = transform.parent.FindChild ("HealthText").gameObject.GetComponent ("UILabel") as UILabel;
 				if(Time.time - time > 3.0f) {
-					ht.text = ((int)enemy.currentHealth) + " / " + (int)(enemy.enemyModel.totalHealth);
+					healthLabel.text = ((int)enemy.currentHealth) + " / " + (int)(enemy.enemyModel.totalHealth);
 				}
 				UISlider hpSlider = gameObject.GetComponent("UISlider") as UISlider;
 				UISprite thumbSprite = gameObject.transform.FindChild ("Thumb").gameObject.GetComponent ("UISprite") as UISprite;
