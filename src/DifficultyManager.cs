@@ -319,14 +319,14 @@ public class DifficultyManager : MonoBehaviour {
 			* we find out total health required
 			* to calculate average damage required per level
 			*/
-			float enemyTotalHeal = enemyHealth [0] + enemyHealth [1] + enemyHealth [2];
+			float enemyTotalHealth = enemyHealth [0] + enemyHealth [1] + enemyHealth [2];
             List<float> averageDamagePerMove = new List<float>();
             averageDamagePerMove.Clear();
             for (int i = 0; i < totalEnemyDamage.Count; i++)
             {
 				// The candidate damage for surviving i+1 moves is the total health spread over i+1
 				// moves.
-				averageDamagePerMove.Add(enemyTotalHeal / (i + 1));
+				averageDamagePerMove.Add(enemyTotalHealth / (i + 1));
             }
 
             /**
@@ -465,7 +465,7 @@ public class DifficultyManager : MonoBehaviour {
                 }
             }
 
-			float enemyTotalHeal = enemyHealth [0] + enemyHealth [1] + enemyHealth [2];
+			float enemyTotalHealth = enemyHealth [0] + enemyHealth [1] + enemyHealth [2];
             float heroMaxHealth = -1;
 
             heroMaxHealth = CalculateHeroHealthForCurrentWave();
@@ -1389,14 +1389,14 @@ public class DifficultyManager : MonoBehaviour {
                     // 0..1 range. Near the end of the wave the band has converged to zero width,
                     // so a width under 1 is replaced with 0.1 to avoid dividing by zero. The
                     // shortfall then becomes large and the final clamp caps it at 1.
-                    float mathTemp = toFollowCurve[metaMoves] - lowerCurve[metaMoves];
-                    if (mathTemp < 1)
+                    float bandWidth = toFollowCurve[metaMoves] - lowerCurve[metaMoves];
+                    if (bandWidth < 1)
                     {
-                        mathTemp = 0.1f;
+                        bandWidth = 0.1f;
                     }
                     // Example: target 100, lower 80, current plus pending 90 gives (100-90)/20 =
                     // 0.5.
-                    probability = (toFollowCurve[metaMoves] - (currentCurve[metaMoves - 1] + GameDirector.instance.GetManager().totalDamage)) / mathTemp;
+                    probability = (toFollowCurve[metaMoves] - (currentCurve[metaMoves - 1] + GameDirector.instance.GetManager().totalDamage)) / bandWidth;
 
                     // Early in the wave, small corrections below RandomnessThreshold are dropped
                     // so the board stays random. Both thresholds are inspector values.
@@ -1425,12 +1425,12 @@ public class DifficultyManager : MonoBehaviour {
                     // The band above the target normalises the overshoot, mirroring the shortfall
                     // case. The negation below turns it into a downward push. The threshold check
                     // runs on the positive magnitude, before the sign flips.
-                    float mathTemp = upperCurve[metaMoves] - toFollowCurve[metaMoves];
-                    if (mathTemp < 1)
+                    float bandWidth = upperCurve[metaMoves] - toFollowCurve[metaMoves];
+                    if (bandWidth < 1)
                     {
-                        mathTemp = 0.1f;
+                        bandWidth = 0.1f;
                     }
-                    probability = (currentCurve[metaMoves - 1] + GameDirector.instance.GetManager().totalDamage - toFollowCurve[metaMoves]) / mathTemp;
+                    probability = (currentCurve[metaMoves - 1] + GameDirector.instance.GetManager().totalDamage - toFollowCurve[metaMoves]) / bandWidth;
 
                     if (percentCompletion <= RandomnessThresholdMovesPercent && probability < RandomnessThreshold)
                     {
