@@ -16,11 +16,11 @@ public class BlockersManager : MonoBehaviour {
 	private List<BlockerInfo> hauntedPegs;
 	private List<BlockerInfo> thuggedPegs;
 	/// <summary>
-	/// tempObject1 and tempObject2 hold the two pegs of the current swap. moveObjectsBack reads
+	/// swapPeg1 and swapPeg2 hold the two pegs of the current swap. moveObjectsBack reads
 	/// them after the swap coroutine has ended.
 	/// </summary>
-	private PlayingObject tempObject1;
-	private PlayingObject tempObject2;
+	private PlayingObject swapPeg1;
+	private PlayingObject swapPeg2;
 	// Use this for initialization
 	void Start () {
 		hauntedPegs = new List<BlockerInfo> ();
@@ -57,9 +57,7 @@ public class BlockersManager : MonoBehaviour {
 	
 	public bool randomlyDisablePeg()
 	{
-		bool returnValueCondition=false;
-		returnValueCondition = disablePeg();
-		return returnValueCondition;
+		return disablePeg();
 	}
 	
 	/// <summary>
@@ -101,10 +99,10 @@ public class BlockersManager : MonoBehaviour {
 		{
 			return false;	
 		}
-		PlayingObject tempObj = (PlayingObject)ColumnsManager.instance.gameColumns [colIndex].playingObjectsScriptList[rowIndex];
-		if(tempObj.objectType == ObjectType.None)
+		PlayingObject peg = (PlayingObject)ColumnsManager.instance.gameColumns [colIndex].playingObjectsScriptList[rowIndex];
+		if(peg.objectType == ObjectType.None)
 		{
-			StartCoroutine(StartDisablePegAnimation(tempObj));
+			StartCoroutine(StartDisablePegAnimation(peg));
 			return true;	
 		}
 		return false;
@@ -233,9 +231,7 @@ public class BlockersManager : MonoBehaviour {
 	
 	public bool randomlySwapPegs(int n)
 	{
-		bool returnValueCondition=false;
-		returnValueCondition = swapPegs();
-		return returnValueCondition;
+		return swapPegs();
 	}
 	
 	/// <summary>
@@ -251,17 +247,17 @@ public class BlockersManager : MonoBehaviour {
 				// Both picks read PlayingObjectToSwapOrHaunt. The position and name checks below
 				// make sure the second pick is not the first peg and has a different name.
 				if (ColumnsManager.instance.gameColumns [j].playingObjectsScriptList [i] != null && ((PlayingObject)ColumnsManager.instance.gameColumns [j].playingObjectsScriptList [i]).CheckIfInSomeMatch (MatchType.MatchGeneric) && BoardOperations.instance.PlayingObjectToSwapOrHaunt != null && ! isAlreadyBlocked (BoardOperations.instance.PlayingObjectToSwapOrHaunt)) {
-					tempObject1=BoardOperations.instance.PlayingObjectToSwapOrHaunt;
-					row1 = tempObject1.indexInColumn;
-					col1 = tempObject1.myColumnScript.columnIndex;
+					swapPeg1=BoardOperations.instance.PlayingObjectToSwapOrHaunt;
+					row1 = swapPeg1.indexInColumn;
+					col1 = swapPeg1.myColumnScript.columnIndex;
 					for (int k=ColumnsManager.instance.gameColumns.Length-1; k>=ColumnsManager.instance.gameColumns.Length/2; k--) {
 						for (int l = 0; l < ColumnsManager.instance.gameColumns [k].playingObjectsScriptList.Count; l++) {
 							if (ColumnsManager.instance.gameColumns [k].playingObjectsScriptList [l] != null && ((PlayingObject)ColumnsManager.instance.gameColumns [k].playingObjectsScriptList [l]).CheckIfInSomeMatch (MatchType.MatchGeneric) && BoardOperations.instance.PlayingObjectToSwapOrHaunt != null && ! isAlreadyBlocked (BoardOperations.instance.PlayingObjectToSwapOrHaunt)) {
 								if (row1 != BoardOperations.instance.PlayingObjectToSwapOrHaunt.indexInColumn || col1 != BoardOperations.instance.PlayingObjectToSwapOrHaunt.myColumnScript.columnIndex) {
-									if (tempObject1.name != BoardOperations.instance.PlayingObjectToSwapOrHaunt.name) {
-										tempObject2=BoardOperations.instance.PlayingObjectToSwapOrHaunt;
-										row2 = tempObject2.indexInColumn;
-										col2 = tempObject2.myColumnScript.columnIndex;
+									if (swapPeg1.name != BoardOperations.instance.PlayingObjectToSwapOrHaunt.name) {
+										swapPeg2=BoardOperations.instance.PlayingObjectToSwapOrHaunt;
+										row2 = swapPeg2.indexInColumn;
+										col2 = swapPeg2.myColumnScript.columnIndex;
 										// A pair is accepted only if swapping it would not form a
 										// 3-burst on its own.
 										if(isSwapValid(col1,row1,col2,row2))
@@ -288,7 +284,7 @@ public class BlockersManager : MonoBehaviour {
 	/// </summary>
 	private bool isSwapValid(int col1, int row1, int col2, int row2)
 	{
-		bool returnValueCondition=false;
+		bool swapIsValid=false;
 		if(ColumnsManager.instance.gameColumns [col1] == null)
 		{
 			return false;	
@@ -324,7 +320,7 @@ public class BlockersManager : MonoBehaviour {
 		BoardOperations.instance.AssignNeighboursForSwap ();
 		if(!po1.CheckIfCanBrustNewlyAddedExcludeNew(BurstType.Burst3Excluded) && !po2.CheckIfCanBrustNewlyAddedExcludeNew(BurstType.Burst3Excluded))
 		{
-			returnValueCondition = true;	
+			swapIsValid = true;	
 		}
 		
 		// The slots now hold the swapped pegs, so re-reading them and running the same swap again
@@ -344,7 +340,7 @@ public class BlockersManager : MonoBehaviour {
 		ColumnsManager.instance.gameColumns [col1].playingObjectsScriptList [row1] = po2;
 		ColumnsManager.instance.gameColumns [col2].playingObjectsScriptList [row2] = po1;	
 		BoardOperations.instance.AssignNeighboursForSwap ();
-		return returnValueCondition;
+		return swapIsValid;
 	}
 	
 	/// <summary>
@@ -371,8 +367,8 @@ public class BlockersManager : MonoBehaviour {
 		
 		PlayingObject po1 = (PlayingObject)ColumnsManager.instance.gameColumns [col1].playingObjectsScriptList[row1];
 		PlayingObject po2 = (PlayingObject)ColumnsManager.instance.gameColumns [col2].playingObjectsScriptList[row2];
-		tempObject1=po1;
-		tempObject2=po2;
+		swapPeg1=po1;
+		swapPeg2=po2;
 		StartCoroutine(StartSwapPegAnimation(po1,po2,col1,row1,col2,row2));
 		return true;
 	}
@@ -404,8 +400,8 @@ public class BlockersManager : MonoBehaviour {
 			
 			yield return new WaitForSeconds(0.95f);
 			
-			BossSpellRadiations.transform.parent = tempObject1.transform;
-			BossSpellRadiations2.transform.parent = tempObject2.transform;
+			BossSpellRadiations.transform.parent = swapPeg1.transform;
+			BossSpellRadiations2.transform.parent = swapPeg2.transform;
 			Hashtable moveHashTable=new Hashtable();
 			moveHashTable.Add("time",0.65f);
 			moveHashTable.Add("islocal",true);
@@ -426,8 +422,8 @@ public class BlockersManager : MonoBehaviour {
 		iTween.Defaults.easeType = iTween.EaseType.spring;
 		// z is set to -1 so both pegs draw in front of the board while they cross. moveObjectsBack
 		// sets their local z back to 0.
-		tempObject1.transform.position = new Vector3(tempObject1.transform.position.x,tempObject1.transform.position.y,-1);
-		tempObject2.transform.position = new Vector3(tempObject2.transform.position.x,tempObject2.transform.position.y,-1);
+		swapPeg1.transform.position = new Vector3(swapPeg1.transform.position.x,swapPeg1.transform.position.y,-1);
+		swapPeg2.transform.position = new Vector3(swapPeg2.transform.position.x,swapPeg2.transform.position.y,-1);
 		iTween.ScaleTo(object1.gameObject,new Vector3(1.5f,1.5f,1),0.4f);
 		iTween.ScaleTo(object2.gameObject,new Vector3(1.5f,1.5f,1),0.4f);
 		SoundFxManager.instance.PlaySound(SoundFxManager.instance.makeSwapPeg);
@@ -476,8 +472,8 @@ public class BlockersManager : MonoBehaviour {
 	/// </summary>
 	void moveObjectsBack()
 	{
-		tempObject1.transform.localPosition = new Vector3(tempObject1.transform.localPosition.x,tempObject1.transform.localPosition.y, 0);
-		tempObject2.transform.localPosition = new Vector3(tempObject2.transform.localPosition.x,tempObject2.transform.localPosition.y, 0);
+		swapPeg1.transform.localPosition = new Vector3(swapPeg1.transform.localPosition.x,swapPeg1.transform.localPosition.y, 0);
+		swapPeg2.transform.localPosition = new Vector3(swapPeg2.transform.localPosition.x,swapPeg2.transform.localPosition.y, 0);
 		EnableTouchOnBoard();
 		if(!GameDirector.instance.userModel.GetTutorialCompleted(TutorialsEnum.BlockerSwapPegIntro))
 		{
@@ -489,9 +485,7 @@ public class BlockersManager : MonoBehaviour {
 	
 	public bool randomlyHauntPeg()
 	{
-		bool returnValueCondition=false;
-		returnValueCondition = hauntPeg();
-		return returnValueCondition;
+		return hauntPeg();
 	}
 	
 	/// <summary>
@@ -525,13 +519,13 @@ public class BlockersManager : MonoBehaviour {
 			return false;	
 		}
 		
-		PlayingObject tempObj = (PlayingObject)ColumnsManager.instance.gameColumns [colIndex].playingObjectsScriptList[rowIndex];
+		PlayingObject peg = (PlayingObject)ColumnsManager.instance.gameColumns [colIndex].playingObjectsScriptList[rowIndex];
 		// spriteName is read but never used in this method.
-		string spriteName = tempObj.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite.name;
+		string spriteName = peg.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite.name;
 		
-		if(tempObj.objectType == ObjectType.None)
+		if(peg.objectType == ObjectType.None)
 		{
-			StartCoroutine(StartHauntPegAnimation(tempObj));
+			StartCoroutine(StartHauntPegAnimation(peg));
 			return true;
 		}
 		return false;
@@ -662,9 +656,7 @@ public class BlockersManager : MonoBehaviour {
 	//thug section
 	public bool randomlyThugPeg()
 	{
-		bool returnValueCondition=false;
-		returnValueCondition = thugPeg();
-		return returnValueCondition;
+		return thugPeg();
 	}
 	
 	/// <summary>
@@ -716,24 +708,24 @@ public class BlockersManager : MonoBehaviour {
 		
 		thugPeg.colIndex = colIndex;
 		thugPeg.rowIndex = rowIndex;
-		PlayingObject tempObj = (PlayingObject)ColumnsManager.instance.gameColumns [colIndex].playingObjectsScriptList[rowIndex];
-		string spriteName = tempObj.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite.name;
-		if(tempObj.objectType == ObjectType.None)
+		PlayingObject peg = (PlayingObject)ColumnsManager.instance.gameColumns [colIndex].playingObjectsScriptList[rowIndex];
+		string spriteName = peg.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite.name;
+		if(peg.objectType == ObjectType.None)
 		{
-			tempObj.objectType = ObjectType.Thugged;
-			tempObj.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite = GameScenePrefabs.instance.thugSprites[int.Parse(spriteName[0].ToString())-1];
+			peg.objectType = ObjectType.Thugged;
+			peg.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite = GameScenePrefabs.instance.thugSprites[int.Parse(spriteName[0].ToString())-1];
 			
 			GameObject pegMovesLeft = (GameObject)Instantiate (GameScenePrefabs.instance.pegMovesLeft, 
-			                                                   new Vector3 (tempObj.transform.position.x, tempObj.transform.position.y, tempObj.transform.position.z - 0.1f), Quaternion.identity);
+			                                                   new Vector3 (peg.transform.position.x, peg.transform.position.y, peg.transform.position.z - 0.1f), Quaternion.identity);
 			// The scale is set before parenting, so 0.5 is taken in world terms and then kept
 			// relative to the peg.
 			pegMovesLeft.transform.localScale = new Vector3(0.5f,0.5f,0.5f);
-			pegMovesLeft.transform.parent = tempObj.transform;
+			pegMovesLeft.transform.parent = peg.transform;
 			thugPeg.setUILabel (pegMovesLeft.transform.GetChild (0).GetComponent<UILabel>());
 			// The same 4-call countdown as haunting. When it runs out, the hero takes damage
 			// instead of the boss spell failing.
 			thugPeg.setMoves(4);
-			thugPeg.blockerPeg=tempObj;
+			thugPeg.blockerPeg=peg;
 			this.thuggedPegs.Add (thugPeg);
 			
 			return true;	
@@ -772,14 +764,14 @@ public class BlockersManager : MonoBehaviour {
 		GameObject thuggedEffect = (GameObject)Instantiate(GameScenePrefabs.instance.ThuggedHeroHurtEffect,
 		                                                                  new Vector3(effectPos.x+0.31f,effectPos.y-1.5f,-21),Quaternion.identity);
 
-		CombatManager cm=GameDirector.instance.GetManager().combatManager;
+		CombatManager combatManager=GameDirector.instance.GetManager().combatManager;
 		// Damage is THUG_PEG_DAMAGE times the hero's base damage. For example, 2 × 15 gives 30.
-		cm.HeroHurtMagically(GameDirector.instance.gameConstants.THUG_PEG_DAMAGE * cm.Hero.heroModel.baseDamage);
+		combatManager.HeroHurtMagically(GameDirector.instance.gameConstants.THUG_PEG_DAMAGE * combatManager.Hero.heroModel.baseDamage);
 		
 		// The hero is flagged dead here as soon as health reaches 0 or below from this hit.
-		if(cm.Hero.currentHealth <= 0)
+		if(combatManager.Hero.currentHealth <= 0)
 		{
-			cm.Hero.isDead = true;
+			combatManager.Hero.isDead = true;
 		}
 		yield return null;
 	}
@@ -816,17 +808,17 @@ public class BlockersManager : MonoBehaviour {
 				hauntedPegs[i].setMoves(hauntedPegs[i].getMoves()-1);
 			}else
 			{
-				PlayingObject tempObj = hauntedPegs[i].blockerPeg;
-				string spriteName = tempObj.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite.name;
-				if(tempObj.objectType == ObjectType.Haunted)
+				PlayingObject peg = hauntedPegs[i].blockerPeg;
+				string spriteName = peg.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite.name;
+				if(peg.objectType == ObjectType.Haunted)
 				{
 					// The counter object is found by its instance name, which is the prefab name
 					// plus "(Clone)". Both blocker kinds look up "MovesLeftHaunted(Clone)".
-					Destroy(tempObj.transform.FindChild("MovesLeftHaunted(Clone)").gameObject);
-					tempObj.objectType = ObjectType.None;
+					Destroy(peg.transform.FindChild("MovesLeftHaunted(Clone)").gameObject);
+					peg.objectType = ObjectType.None;
 					// Restores the normal sprite: a name starting with digit n uses
 					// playingObjectSprites[n-1].
-					tempObj.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite = GameScenePrefabs.instance.playingObjectSprites[int.Parse(spriteName[0].ToString())-1];
+					peg.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite = GameScenePrefabs.instance.playingObjectSprites[int.Parse(spriteName[0].ToString())-1];
 
 					GameDirector.instance.GetManager().combatManager.RunBossSpellFailAnimation();
 				}
@@ -840,17 +832,17 @@ public class BlockersManager : MonoBehaviour {
 				thuggedPegs[i].setMoves(thuggedPegs[i].getMoves()-1);
 			}else
 			{
-				PlayingObject tempObj = thuggedPegs[i].blockerPeg;
-				string spriteName = tempObj.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite.name;
-				if(tempObj.objectType == ObjectType.Thugged)
+				PlayingObject peg = thuggedPegs[i].blockerPeg;
+				string spriteName = peg.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite.name;
+				if(peg.objectType == ObjectType.Thugged)
 				{
 					// The peg returns to None before the fireball coroutine starts.
 					// DestroyThuggedPeg only uses its position.
-					Destroy(tempObj.transform.FindChild("MovesLeftHaunted(Clone)").gameObject);
-					tempObj.objectType = ObjectType.None;
-					tempObj.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite = GameScenePrefabs.instance.playingObjectSprites[int.Parse(spriteName[0].ToString())-1];
+					Destroy(peg.transform.FindChild("MovesLeftHaunted(Clone)").gameObject);
+					peg.objectType = ObjectType.None;
+					peg.transform.GetChild(0).gameObject.GetComponent<SpriteRenderer>().sprite = GameScenePrefabs.instance.playingObjectSprites[int.Parse(spriteName[0].ToString())-1];
 					
-					StartCoroutine("DestroyThuggedPeg",tempObj.gameObject);
+					StartCoroutine("DestroyThuggedPeg",peg.gameObject);
 				}
 				thuggedPegs.RemoveAt(i);
 				i--;
