@@ -39,7 +39,7 @@ public class PegDestroyer : MonoBehaviour {
 	/// Holds this batch's damage between DisplayScore and AddToExisting, which reads it again for
 	/// combo labels.
 	/// </summary>
-	private float					temp;
+	private float					batchDamage;
 	/// <summary>
 	/// True while a batch is being cleared. HeroAttack polls it before attacking.
 	/// </summary>
@@ -597,8 +597,8 @@ public class PegDestroyer : MonoBehaviour {
 	
 	private IEnumerator HauntedEffectCoroutine( )
 	{
-		var cm = GameDirector.instance.GetManager().combatManager;
-		Vector3 effectPos = cm.Hero.transform.position;
+		var combatManager = GameDirector.instance.GetManager().combatManager;
+		Vector3 effectPos = combatManager.Hero.transform.position;
 		yield return new WaitForSeconds (0.5f );
 		
 		var explosion = (GameObject)Instantiate( GameScenePrefabs.instance.HauntedHeroHurtEffect, new Vector3(effectPos.x + 0.31f,
@@ -614,14 +614,14 @@ public class PegDestroyer : MonoBehaviour {
 				// Each Haunt entry adds HAUNT_PEG_DAMAGE × the hero's baseDamage. For example, two
 				// haunted pieces at factor 0.5 and baseDamage 20 deal 20.
 				totalDamage  += GameDirector.instance.gameConstants.HAUNT_PEG_DAMAGE
-					* cm.Hero.heroModel.baseDamage ;
+					* combatManager.Hero.heroModel.baseDamage ;
 			}
 		}
 		
-		cm.HeroHurtMagically( totalDamage  );
+		combatManager.HeroHurtMagically( totalDamage  );
 		
-		if (cm.Hero.currentHealth <= 0) {
-			cm.Hero.isDead = true;
+		if (combatManager.Hero.currentHealth <= 0) {
+			combatManager.Hero.isDead = true;
 		}
 
 		yield return new WaitForSeconds (0.8f ); 
@@ -780,7 +780,7 @@ public class PegDestroyer : MonoBehaviour {
 					// With no burst centre, the middle element of the batch anchors the score
 					// popup; for a batch of 5 that is index 2, and for 4 it is also index 2, since
 					// integer division rounds down.
-					centerOfBurst  = playingObjectsToDestroy[(int)(playingObjectsToDestroy.Count/2)];
+					centerOfBurst  = playingObjectsToDestroy[playingObjectsToDestroy.Count/2];
 				}
 				else
 				{
@@ -802,14 +802,14 @@ public class PegDestroyer : MonoBehaviour {
 			if( GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence.Count != 0 )
 			{
 				// Only the first popping step sets the base value, and each matching entry
-				// overwrites temp rather than adding to it, so the last entry of a handled type
+				// overwrites batchDamage rather than adding to it, so the last entry of a handled type
 				// wins. Normal pieces give count × baseDamage / 3; for example, 3 pieces at
 				// baseDamage 30 give 30.
 				for(int i=0; i<GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0].Count; i++)
 				{
 					if(GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].objectType == ObjectType.None )
 					{
-						temp = GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].count 
+						batchDamage = GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].count 
 								* (GameDirector.instance.GetManager().combatManager.Hero.heroModel.baseDamage / 3.0f);
 					}
 					else if( GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].objectType == ObjectType.Horizontal ) 
@@ -829,7 +829,7 @@ public class PegDestroyer : MonoBehaviour {
 						// Special pieces first remove half of damageGain × levels unlocked from
 						// baseDamage, then divide by 3. For example, baseDamage 40, damageGain 4
 						// and 5 levels give (40 - 10) / 3 = 10 per piece.
-						temp = GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].count 
+						batchDamage = GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].count 
 								*  (GameDirector.instance.GetManager().combatManager.Hero.heroModel.baseDamage
 									- GameDirector.instance.GetManager().combatManager.Hero.heroModel.damageGain
 									* GameDirector.instance.userModel.GetLevelsUnlocked() / 2.0f) /3.0f;
@@ -843,7 +843,7 @@ public class PegDestroyer : MonoBehaviour {
 									- GameDirector.instance.GetManager().combatManager.Hero.heroModel.damageGain
 									* GameDirector.instance.userModel.GetLevelsUnlocked() / 2.0f) /3.0f );
 						}
-						temp = GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].count 
+						batchDamage = GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].count 
 								*  (GameDirector.instance.GetManager().combatManager.Hero.heroModel.baseDamage
 									- GameDirector.instance.GetManager().combatManager.Hero.heroModel.damageGain
 									* GameDirector.instance.userModel.GetLevelsUnlocked() / 2.0f) /3.0f;
@@ -857,14 +857,14 @@ public class PegDestroyer : MonoBehaviour {
 									- GameDirector.instance.GetManager().combatManager.Hero.heroModel.damageGain
 									* GameDirector.instance.userModel.GetLevelsUnlocked() / 2.0f) /3.0f );
 						}
-						temp = GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].count 
+						batchDamage = GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence[0][i].count 
 								*  (GameDirector.instance.GetManager().combatManager.Hero.heroModel.baseDamage
 									- GameDirector.instance.GetManager().combatManager.Hero.heroModel.damageGain
 									* GameDirector.instance.userModel.GetLevelsUnlocked() / 2.0f) /3.0f;
 					}
 				}
 				
-				// Each later cascade step raises temp by a fraction looked up in damageCascade.
+				// Each later cascade step raises batchDamage by a fraction looked up in damageCascade.
 				// The lookup index is the step's count, clamped to the last slot, so a long
 				// cascade never reads past the table.
 				for(int i=1; i<GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence.Count; i++)
@@ -879,37 +879,37 @@ public class PegDestroyer : MonoBehaviour {
 						// The increase is truncated to an int before it is added, so 10 × 0.25
 						// adds 2, not 2.5. comboMultiplier keeps only the percentage of the last
 						// entry processed, for example 0.25 becomes 25.
-						temp += (int)(temp * GameDirector.instance.GetManager().combatManager.Hero.damageCascade[index]);
+						batchDamage += (int)(batchDamage * GameDirector.instance.GetManager().combatManager.Hero.damageCascade[index]);
 						comboMultiplier = Mathf.RoundToInt(GameDirector.instance.GetManager().combatManager.Hero.damageCascade[index] * 100 );
 					}
 				}
 
-				Debug.Log("totalDamage beforemultipleir = " + temp);
+				Debug.Log("totalDamage beforemultipleir = " + batchDamage);
 				Debug.Log("totalDamage multipleir = " + GameDirector.instance.gameConstants.DAMAGE_MULTIPLIERS
 							[ (int) GameDirector.instance.GetManager().combatManager.Hero.heroModel.heroType, (int)
 								GameDirector.instance.GetManager().combatManager.LevelWaves[
 									GameDirector.instance.GetManager().combatManager.CurrentWaveIndex].Enemies[
 								GameDirector.instance.GetManager().combatManager.SelectedEnemyIndex].enemyModel.enemyType  ] );
-				temp = (int)temp;
-				Debug.Log("totalDamage = " + temp);
+				batchDamage = (int)batchDamage;
+				Debug.Log("totalDamage = " + batchDamage);
 
-				// temp is reduced by the running total stored before this update, so the label
+				// batchDamage is reduced by the running total stored before this update, so the label
 				// shows this batch's share. The manager's totalDamage is overwritten with the new
 				// cumulative value.
-				var temptemp = GameDirector.instance.GetManager().totalDamage;
-				GameDirector.instance.GetManager().totalDamage = (int)temp;
-				temp -= (int)(temptemp);
+				var previousTotalDamage = GameDirector.instance.GetManager().totalDamage;
+				GameDirector.instance.GetManager().totalDamage = (int)batchDamage;
+				batchDamage -= (int)(previousTotalDamage);
 			}
 
-			temp = Mathf.RoundToInt(temp);
+			batchDamage = Mathf.RoundToInt(batchDamage);
 
 			// A single popping step shows the damage scaled by the hero-type × enemy-type
 			// multiplier. A cascade shows only "+N%" instead, and AddToExisting treats that
-			// leading '+' as a signal to add the scaled temp.
+			// leading '+' as a signal to add the scaled batchDamage.
 			if(	GameDirector.instance.GetManager().combatManager.Hero.itemPoppingSequence.Count == 1)
 			{
 				score.transform.GetChild(0).gameObject.GetComponent<UILabel>().text = 
-					 ((int)(temp * GameDirector.instance.gameConstants.DAMAGE_MULTIPLIERS[ (int) GameDirector.instance.GetManager().combatManager.Hero.heroModel.heroType, (int) GameDirector.instance.GetManager().combatManager.LevelWaves[ GameDirector.instance.GetManager().combatManager.CurrentWaveIndex].Enemies[ GameDirector.instance.GetManager().combatManager.SelectedEnemyIndex].enemyModel.enemyType  ] ) ).ToString();
+					 ((int)(batchDamage * GameDirector.instance.gameConstants.DAMAGE_MULTIPLIERS[ (int) GameDirector.instance.GetManager().combatManager.Hero.heroModel.heroType, (int) GameDirector.instance.GetManager().combatManager.LevelWaves[ GameDirector.instance.GetManager().combatManager.CurrentWaveIndex].Enemies[ GameDirector.instance.GetManager().combatManager.SelectedEnemyIndex].enemyModel.enemyType  ] ) ).ToString();
 			}
 			else
 			{
@@ -935,11 +935,11 @@ public class PegDestroyer : MonoBehaviour {
 		// throws.
 		var scoreTip = GameObject.Find("ScoreTip");
 
-		var fireBallHaunt = (GameObject)Instantiate( GameScenePrefabs.instance.fireBall, ((GameObject)score).transform.position , Quaternion.identity );
+		var fireBall = (GameObject)Instantiate( GameScenePrefabs.instance.fireBall, ((GameObject)score).transform.position , Quaternion.identity );
 
 		Vector3 fireballTargetPos = GameDirector.instance.GetManager().combatManager.Hero.transform.position;
 
-		iTween.MoveTo( fireBallHaunt, new Vector3(fireballTargetPos.x + 0.31f, fireballTargetPos.y - 0.6f, -20), 0.4f );
+		iTween.MoveTo( fireBall, new Vector3(fireballTargetPos.x + 0.31f, fireballTargetPos.y - 0.6f, -20), 0.4f );
 
 		iTween.MoveTo( ((GameObject)score), iTween.Hash("position", new Vector3(scoreTip.transform.position.x, scoreTip.transform.position.y, scoreTip.transform.position.z),  "time", 0.4f, "oncompletetarget", gameObject, "oncomplete", "AddToExisting", "oncompleteparams", score ) );
 	}
@@ -949,13 +949,13 @@ public class PegDestroyer : MonoBehaviour {
 		if( GameDirector.instance.GetManager().prevScore != null )
 		{
 			int totalScore = 0;
-			// When the popup shows "+N%", its text can't be parsed, so the value added is temp
+			// When the popup shows "+N%", its text can't be parsed, so the value added is batchDamage
 			// scaled by the same multiplier that DisplayScore uses. Any other popup holds a plain
 			// integer and is parsed directly.
 			if(((GameObject)score).transform.GetChild(0).gameObject.GetComponent<UILabel>().text[0] == '+')
 			{
 				totalScore = int.Parse(GameDirector.instance.GetManager().prevScore.transform.GetChild(0).gameObject.GetComponent<UILabel>().text) + 
-							(int)(temp * GameDirector.instance.gameConstants.DAMAGE_MULTIPLIERS[ (int) GameDirector.instance.GetManager().combatManager.Hero.heroModel.heroType, (int) GameDirector.instance.GetManager().combatManager.LevelWaves[ GameDirector.instance.GetManager().combatManager.CurrentWaveIndex].Enemies[ GameDirector.instance.GetManager().combatManager.SelectedEnemyIndex].enemyModel.enemyType  ]);
+							(int)(batchDamage * GameDirector.instance.gameConstants.DAMAGE_MULTIPLIERS[ (int) GameDirector.instance.GetManager().combatManager.Hero.heroModel.heroType, (int) GameDirector.instance.GetManager().combatManager.LevelWaves[ GameDirector.instance.GetManager().combatManager.CurrentWaveIndex].Enemies[ GameDirector.instance.GetManager().combatManager.SelectedEnemyIndex].enemyModel.enemyType  ]);
 			}
 			else
 			{
