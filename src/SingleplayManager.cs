@@ -17,7 +17,7 @@ public class SingleplayManager : GameManager {
 
         GameDirector.instance.loadInventory = false;
         GameObject backGround=null;
-        int currentBackgroundType=0;
+        int spriteNumberIndex=0;
         UnityEngine.Object[] sprites=null;
         int contentPosition = -1;
         // The last background model whose StartLevel..EndLevel range holds the current level wins.
@@ -45,7 +45,7 @@ public class SingleplayManager : GameManager {
                    
                     // Character offset in each tile's name where its two-digit ordering index
                     // starts. It is used by both parsing loops below.
-                    currentBackgroundType=(int)assetMeta.GetField("IndexOfSpriteNumber").n;
+                    spriteNumberIndex=(int)assetMeta.GetField("IndexOfSpriteNumber").n;
                 }
                
             }
@@ -103,7 +103,7 @@ public class SingleplayManager : GameManager {
         {
             Debug.Log(backGround.transform.GetChild(i).name);
             
-            int integerPart=int.Parse((backGround.transform.GetChild(i).name)[currentBackgroundType].ToString()+(backGround.transform.GetChild(i).name)[currentBackgroundType+1].ToString());
+            int integerPart=int.Parse((backGround.transform.GetChild(i).name)[spriteNumberIndex].ToString()+(backGround.transform.GetChild(i).name)[spriteNumberIndex+1].ToString());
             if(integerPart>maxIndex)
             {
             maxIndex=integerPart;
@@ -136,7 +136,7 @@ public class SingleplayManager : GameManager {
           string afterTwoImageObject=string.Empty;
         for(int i=0;i<backGround.transform.childCount;i++)
         {
-            int integerPart=int.Parse((backGround.transform.GetChild(i).name)[currentBackgroundType].ToString()+(backGround.transform.GetChild(i).name)[currentBackgroundType+1].ToString());
+            int integerPart=int.Parse((backGround.transform.GetChild(i).name)[spriteNumberIndex].ToString()+(backGround.transform.GetChild(i).name)[spriteNumberIndex+1].ToString());
             if(integerPart==rem)
             {
                 currentImageObject=backGround.transform.GetChild(i).name;
@@ -558,17 +558,17 @@ public class SingleplayManager : GameManager {
 		
 		// This is the hero's remaining health as a percentage. At 50% the overkill multiplier is 5
 		// + 10 = 15, which gives 15% of 80 = 12 coins.
-		float oneMillisecondHealthRemaining = GameDirector.instance.gameManager.combatManager.Hero.currentHealth / GameDirector.instance.gameManager.combatManager.Hero.heroModel.totalHealth*100;
-		float overkillMultiplier=5+((float)oneMillisecondHealthRemaining/5);
+		float healthRemainingPercent = GameDirector.instance.gameManager.combatManager.Hero.currentHealth / GameDirector.instance.gameManager.combatManager.Hero.heroModel.totalHealth*100;
+		float overkillMultiplier=5+(healthRemainingPercent/5);
 		
-        int overkillAmount = Mathf.RoundToInt(overkillMultiplier*(float)victoryAmount/(float)100);
+        int overkillAmount = Mathf.RoundToInt(overkillMultiplier*victoryAmount/(float)100);
         int[] pegCountArray = ColumnsManager.instance.GetSpecialPegsCountArray();
         // Only entries 1 to 4 of the special peg counts earn a bonus, at 5% of the victory amount
         // each. Two pegs give 10% of 80 = 8.
         int pegCount = pegCountArray[1] + pegCountArray[2] + pegCountArray[3] + pegCountArray[4];
 
-        float bonusMustiplier = pegCount * 5;
-           int pegAmount = Mathf.RoundToInt(bonusMustiplier*(float)victoryAmount/(float)100);
+        float bonusMultiplier = pegCount * 5;
+           int pegAmount = Mathf.RoundToInt(bonusMultiplier*victoryAmount/(float)100);
 		GameObject instantiatedWinPopup;
 		WinController winScript = null;
         
