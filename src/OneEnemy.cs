@@ -34,11 +34,11 @@ public class OneEnemy : MonoBehaviour {
 		
 		EnemyImage.GetComponent<UITexture>().mainTexture = GameDirector.instance.networkManager.metaManager.GetEnemyWithEnemyId(waveModel.EnemyModels[0].enemyId).assetBundle.Load("bigAvatar") as Texture2D;
 	
-		// Type 0 maps to icon s2, Mage to s1 and Strength to s0. Any other type leaves the icon
+		// Agility maps to icon s2, Mage to s1 and Strength to s0. Any other type leaves the icon
 		// unchanged.
 		switch((int)waveModel.EnemyModels[0].enemyType)
 		{
-		case 0:
+		case (int)EnemyType.Agility:
 			{
 				WeakAgainst.GetComponent<UISprite>().spriteName = WeakAgainst.GetComponent<UISprite>().atlas.GetSprite("s2").name;
 				break;

@@ -63,11 +63,11 @@ public class ThreeEnemies : MonoBehaviour
 		Enemy2Image.GetComponent<UITexture>().mainTexture = GameDirector.instance.networkManager.metaManager.GetEnemyWithEnemyId(waveModel.EnemyModels[1].enemyId).assetBundle.Load("smallAvatar") as Texture2D;
 		Enemy3Image.GetComponent<UITexture>().mainTexture = GameDirector.instance.networkManager.metaManager.GetEnemyWithEnemyId(waveModel.EnemyModels[2].enemyId).assetBundle.Load("smallAvatar") as Texture2D;
 		
-		// The same mapping holds for all three slots: type 0 to s2, Mage to s1, Strength to s0.
+		// The same mapping holds for all three slots: Agility to s2, Mage to s1, Strength to s0.
 		// Unmatched types keep whatever icon the sprite already shows.
 		switch((int)waveModel.EnemyModels[0].enemyType)
 		{
-		case 0:
+		case (int)EnemyType.Agility:
 			{
 				Weak1Against.GetComponent<UISprite>().spriteName = Weak1Against.GetComponent<UISprite>().atlas.GetSprite("s2").name;
 				break;
@@ -87,7 +87,7 @@ public class ThreeEnemies : MonoBehaviour
 		// Second enemy uses the same mapping into its own sprite.
 		switch((int)waveModel.EnemyModels[1].enemyType)
 		{
-		case 0:
+		case (int)EnemyType.Agility:
 			{
 				Weak2Against.GetComponent<UISprite>().spriteName = Weak2Against.GetComponent<UISprite>().atlas.GetSprite("s2").name;
 				break;
@@ -107,7 +107,7 @@ public class ThreeEnemies : MonoBehaviour
 		// Third enemy uses the same mapping into its own sprite.
 		switch((int)waveModel.EnemyModels[2].enemyType)
 		{
-			case 0:
+			case (int)EnemyType.Agility:
 			{
 				Weak3Against.GetComponent<UISprite>().spriteName = Weak3Against.GetComponent<UISprite>().atlas.GetSprite("s2").name;
 				break;

@@ -46,10 +46,10 @@ public class TwoEnemies : MonoBehaviour
 		Enemy1Image.GetComponent<UITexture>().mainTexture = GameDirector.instance.networkManager.metaManager.GetEnemyWithEnemyId(waveModel.EnemyModels[0].enemyId).assetBundle.Load("smallAvatar") as Texture2D;
 		Enemy2Image.GetComponent<UITexture>().mainTexture = GameDirector.instance.networkManager.metaManager.GetEnemyWithEnemyId(waveModel.EnemyModels[1].enemyId).assetBundle.Load("smallAvatar") as Texture2D;
 		
-		// Type 0 maps to s2, Mage to s1 and Strength to s0. Any other type keeps the current icon.
+		// Agility maps to s2, Mage to s1 and Strength to s0. Any other type keeps the current icon.
 		switch((int)waveModel.EnemyModels[0].enemyType)
 		{
-			case 0:
+			case (int)EnemyType.Agility:
 			{
 				WeakAgainst1.GetComponent<UISprite>().spriteName = WeakAgainst1.GetComponent<UISprite>().atlas.GetSprite("s2").name;
 				break;
@@ -68,7 +68,7 @@ public class TwoEnemies : MonoBehaviour
 		
 		switch((int)waveModel.EnemyModels[1].enemyType)
 		{
-			case 0:
+			case (int)EnemyType.Agility:
 			{
 				WeakAgainst2.GetComponent<UISprite>().spriteName = WeakAgainst2.GetComponent<UISprite>().atlas.GetSprite("s2").name;
 				break;
