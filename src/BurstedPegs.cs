@@ -8,9 +8,9 @@ public class BurstedPegs
     public int count;
     public ObjectType objectType;
 
-    public BurstedPegs(int c, ObjectType t)
+    public BurstedPegs(int count, ObjectType objectType)
     {
-        this.count = c;
-        this.objectType = t;
+        this.count = count;
+        this.objectType = objectType;
     }
 }

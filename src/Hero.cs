@@ -125,7 +125,7 @@ public class Hero : MonoBehaviour
 		} ,null);
 
 
-		lwf.AddEventHandler("lightStrikes", delegate(Movie MovieTexture, Button button) {
+		lwf.AddEventHandler("lightStrikes", delegate(Movie movie, Button button) {
 			MageLightStrikes();
 		} ,null);
 

@@ -9,8 +9,6 @@ public class MovesSortingClass : IComparer<TotalMovesInfo>
 	/// </summary>
 	public int Compare(TotalMovesInfo x, TotalMovesInfo y)
 	{
-		int val = x.moves.CompareTo(y.moves);
-
-		return val;
+		return x.moves.CompareTo(y.moves);
 	}
 }
