@@ -76,7 +76,7 @@ public class WaveUIAnimations : MonoBehaviour
 
     private void MovedHero(object callbackObject)
     {
-        CallBackObject o = (CallBackObject)callbackObject;
+        CallBackObject callback = (CallBackObject)callbackObject;
         animating = false;
         if (GameDirector.instance.GetManager().combatManager.LevelWaves.Count == 3)
         {
@@ -105,9 +105,9 @@ public class WaveUIAnimations : MonoBehaviour
                 wave2.SetActive(false);
             }
         }
-        if (o != null)
+        if (callback != null)
         {
-            o.recieverObject.SendMessage(o.methodName);
+            callback.recieverObject.SendMessage(callback.methodName);
         }
     }
     public void MoveHeroToWave(int waveToMove, int wavesCount, CallBackObject callBackObject)
@@ -189,12 +189,12 @@ public class WaveUIAnimations : MonoBehaviour
     }
     private void MovedTop(object callbackObject)
     {
-        CallBackObject o = (CallBackObject)callbackObject;
+        CallBackObject callback = (CallBackObject)callbackObject;
         animating = false;
         atTop = true;
-        if (o != null)
+        if (callback != null)
         {
-            o.recieverObject.SendMessage(o.methodName);
+            callback.recieverObject.SendMessage(callback.methodName);
         }
     }
     private void MovedTopNoArgs()
@@ -227,12 +227,12 @@ public class WaveUIAnimations : MonoBehaviour
     }
     private void MovedDown(object callbackObject)
     {
-        CallBackObject o = (CallBackObject)callbackObject;
+        CallBackObject callback = (CallBackObject)callbackObject;
         animating = false;
         atTop = false;
-        if (o != null)
+        if (callback != null)
         {
-            o.recieverObject.SendMessage(o.methodName);
+            callback.recieverObject.SendMessage(callback.methodName);
         }
     }
     private void MovedDownNoArgs()
