@@ -23,10 +23,10 @@ public class LWFSampleObject : LWFObject
 		
 		// The cast binds before the doubling, so a fractional size is truncated first: 5.6 gives
 		// 10, not 11.
-		int camOrthroSize = (int) tCam.orthographicSize*2;
+		int camOrthoSize = (int) tCam.orthographicSize*2;
 
 		
-		FitForHeight( camOrthroSize );
+		FitForHeight( camOrthoSize );
 		
 		float aspectRatio=lwf.width / ( tCam.aspect * lwf.height );
 

@@ -35,9 +35,9 @@ public class LevelStructure : MonoBehaviour
 	{
 		// Only listed levels load a file named "Level" plus the level number from Resources.
 		if (GameDirector.instance.hardCodedLevels.Contains( level )) {
-						string aScenePath = "Level" + level;
+						string levelFileName = "Level" + level;
 
-						TextAsset CSV = (TextAsset)Resources.Load (aScenePath, typeof(TextAsset));
+						TextAsset CSV = (TextAsset)Resources.Load (levelFileName, typeof(TextAsset));
 
 						string stats = CSV.text;
 
