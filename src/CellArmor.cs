@@ -54,9 +54,9 @@ public class CellArmor : MonoBehaviour
 			inventoryController = GameObject.Find ("InventoryController").GetComponent<InventoryController> ();
 		}
         upgradeModel = model;
-        string switcher = upgradeModel.upgradeId.ToString();
+        string spriteName = upgradeModel.upgradeId.ToString();
         UISprite sprite = Item.GetComponent<UISprite>();        
-        sprite.spriteName = switcher;
+        sprite.spriteName = spriteName;
 		ItemName.text = upgradeModel.upgradeName;
         // The scroll index goes to the highlighted upgrade first. Otherwise it goes to the
         // equipped armor, but only while the index is still 0, so a match at index 0 looks unset.
@@ -123,11 +123,11 @@ public class CellArmor : MonoBehaviour
 
                 // The bonus is relative to the armor currently equipped: equipped 200 and this 250
                 // give "+25%". The equipped value must be nonzero.
-                float temp = GameDirector.instance.networkManager.metaManager.GetUpgradeValueForUpgradeId(GameDirector.instance.userModel.GetEquippedArmorUpgradeID()[model.heroId]);
+                float equippedValue = GameDirector.instance.networkManager.metaManager.GetUpgradeValueForUpgradeId(GameDirector.instance.userModel.GetEquippedArmorUpgradeID()[model.heroId]);
                 GameObject bonusGameObject = BuyWithCoinsCrystals.transform.FindChild("Label-Bonus").gameObject;
                 bonusGameObject.SetActive(true);
                 UILabel bonusLabel = bonusGameObject.GetComponent<UILabel>();
-                bonusLabel.text = "+" + Mathf.RoundToInt((model.upgradeValue - temp) * 100 / temp) + "%  Health";
+                bonusLabel.text = "+" + Mathf.RoundToInt((model.upgradeValue - equippedValue) * 100 / equippedValue) + "%  Health";
                 // The blink loop runs until StopToggling clears ToggleObject.
                 StartCoroutine("KeepToggling");
             }
@@ -142,11 +142,11 @@ public class CellArmor : MonoBehaviour
                 ToggleObject = Unlocked.transform.FindChild("Sprite-ContainerUnlocked").gameObject;
                 Unlocked.transform.FindChild("Sprite-Bonus").gameObject.SetActive(true);
 
-                float temp = GameDirector.instance.networkManager.metaManager.GetUpgradeValueForUpgradeId(GameDirector.instance.userModel.GetEquippedArmorUpgradeID()[model.heroId]);
+                float equippedValue = GameDirector.instance.networkManager.metaManager.GetUpgradeValueForUpgradeId(GameDirector.instance.userModel.GetEquippedArmorUpgradeID()[model.heroId]);
                 GameObject bonusGameObject = Unlocked.transform.FindChild("Label-Bonus").gameObject;
                 bonusGameObject.SetActive(true);
                 UILabel bonusLabel = bonusGameObject.GetComponent<UILabel>();
-                bonusLabel.text = "+" + Mathf.RoundToInt((model.upgradeValue - temp) * 100 / temp) + "%  Health";
+                bonusLabel.text = "+" + Mathf.RoundToInt((model.upgradeValue - equippedValue) * 100 / equippedValue) + "%  Health";
                 StartCoroutine("KeepToggling");
             }
 

@@ -146,14 +146,14 @@ public class CellWeapon:MonoBehaviour
 			{
 				ToggleObject = BuyWithCoinsCrystals.transform.FindChild("Sprite-ContainerEmpty").gameObject;
 				BuyWithCoinsCrystals.transform.FindChild("Sprite-Bonus").gameObject.SetActive(true);
-				float upgradePercent = GameDirector.instance.networkManager.metaManager.GetUpgradeValueForUpgradeId((int)GameDirector.instance.userModel.GetEquippedSwordUpgradeID()[model.heroId]);
-				GameObject obj = BuyWithCoinsCrystals.transform.FindChild("Label-Bonus").gameObject;
-				obj.SetActive(true);
-				UILabel gambaLabel = obj.GetComponent<UILabel>();
+				float equippedValue = GameDirector.instance.networkManager.metaManager.GetUpgradeValueForUpgradeId(GameDirector.instance.userModel.GetEquippedSwordUpgradeID()[model.heroId]);
+				GameObject bonusGameObject = BuyWithCoinsCrystals.transform.FindChild("Label-Bonus").gameObject;
+				bonusGameObject.SetActive(true);
+				UILabel bonusLabel = bonusGameObject.GetComponent<UILabel>();
 				// Bonus is the percent gain over the hero's currently equipped upgrade value,
 				// rounded to the nearest integer. Example: equipped 20 and this 25 gives (25 - 20)
 				// * 100 / 20 = +25%. An equipped value of 0 divides by zero.
-				gambaLabel.text = "+" + Mathf.RoundToInt((model.upgradeValue - upgradePercent) * 100 / upgradePercent) + "%  Damage";
+				bonusLabel.text = "+" + Mathf.RoundToInt((model.upgradeValue - equippedValue) * 100 / equippedValue) + "%  Damage";
 				// Started by name so the coroutine runs until StopToggling clears ToggleObject.
 				// Populating the same cell again can start a second blinking loop.
 				StartCoroutine("KeepToggling");
@@ -171,11 +171,11 @@ public class CellWeapon:MonoBehaviour
 			{
 				ToggleObject = Unlocked.transform.FindChild("Sprite-ContainerUnlocked").gameObject;
 				Unlocked.transform.FindChild("Sprite-Bonus").gameObject.SetActive(true);
-				float upgradePercent = GameDirector.instance.networkManager.metaManager.GetUpgradeValueForUpgradeId((int)GameDirector.instance.userModel.GetEquippedSwordUpgradeID()[model.heroId]);
-				GameObject obj = Unlocked.transform.FindChild("Label-Bonus").gameObject;
-				obj.SetActive(true);
-				UILabel gambaLabel = obj.GetComponent<UILabel>();
-				gambaLabel.text = "+" + Mathf.RoundToInt((model.upgradeValue - upgradePercent) * 100 / upgradePercent) + "%  Damage";
+				float equippedValue = GameDirector.instance.networkManager.metaManager.GetUpgradeValueForUpgradeId(GameDirector.instance.userModel.GetEquippedSwordUpgradeID()[model.heroId]);
+				GameObject bonusGameObject = Unlocked.transform.FindChild("Label-Bonus").gameObject;
+				bonusGameObject.SetActive(true);
+				UILabel bonusLabel = bonusGameObject.GetComponent<UILabel>();
+				bonusLabel.text = "+" + Mathf.RoundToInt((model.upgradeValue - equippedValue) * 100 / equippedValue) + "%  Damage";
 				StartCoroutine("KeepToggling");
 			}
 			
