@@ -356,10 +356,10 @@ public class InventoryController : MonoBehaviour
 	/// </summary>
 	private bool IsSwordUpgradePurchased(UpgradeModel model)
 	{
-		int[,] tempSwordUpgrade = GameDirector.instance.userModel.GetPurchasedSwordUpgradeID();
-		for(int i =0; i < tempSwordUpgrade.GetLength(1); i++)
+		int[,] purchasedSwordUpgrades = GameDirector.instance.userModel.GetPurchasedSwordUpgradeID();
+		for(int i =0; i < purchasedSwordUpgrades.GetLength(1); i++)
 		{
-			if( tempSwordUpgrade[model.heroId,i] == model.upgradeId)
+			if( purchasedSwordUpgrades[model.heroId,i] == model.upgradeId)
 				return true;
 		}
 		return false;
@@ -367,11 +367,11 @@ public class InventoryController : MonoBehaviour
 
 	private bool IsArmorUpgradePurchased(UpgradeModel model)
 	{
-		int[,] tempArmorUpgrade = GameDirector.instance.userModel.GetPurchasedArmorUpgradeID();
-		for(int i =0; i < tempArmorUpgrade.GetLength(1); i++)
+		int[,] purchasedArmorUpgrades = GameDirector.instance.userModel.GetPurchasedArmorUpgradeID();
+		for(int i =0; i < purchasedArmorUpgrades.GetLength(1); i++)
 		{
-			Debug.Log("upgrades[model.heroId,i] = " + tempArmorUpgrade[model.heroId,i] + " model.upgradeId " + model.upgradeId);
-			if( tempArmorUpgrade[model.heroId,i] == model.upgradeId)
+			Debug.Log("upgrades[model.heroId,i] = " + purchasedArmorUpgrades[model.heroId,i] + " model.upgradeId " + model.upgradeId);
+			if( purchasedArmorUpgrades[model.heroId,i] == model.upgradeId)
 				return true;
 		}
 		return false;
@@ -616,7 +616,7 @@ public class InventoryController : MonoBehaviour
 	
 	public void OnAnimEndHeroLeft(object Item)
 	{
-		GameObject temp = ((GameObject)Item);
+		GameObject itemOffset = (GameObject)Item;
 		
 		if(Item == ArmorOffset)
 		{
@@ -632,8 +632,8 @@ public class InventoryController : MonoBehaviour
 		}
 		
 		// On left, the list snaps to finalPosition and then slides in from there.
-		temp.transform.localPosition = finalPosition;
-		iTween.MoveTo(temp , iTween.Hash( "position", initialPosition , "time" ,time ,
+		itemOffset.transform.localPosition = finalPosition;
+		iTween.MoveTo(itemOffset , iTween.Hash( "position", initialPosition , "time" ,time ,
 			"looptype" , iTween.LoopType.none,
 			"islocal" , true
 			));
@@ -641,7 +641,7 @@ public class InventoryController : MonoBehaviour
 	
 	public void OnAnimEndHeroRight(object Item)
 	{
-		GameObject temp = ((GameObject)Item);
+		GameObject itemOffset = (GameObject)Item;
 		if(Item == ArmorOffset)
 		{
 			ArmorCamera.transform.localPosition = OffsetCameraPosition;
@@ -655,12 +655,12 @@ public class InventoryController : MonoBehaviour
 			
 		}
 		
-		int childs = temp.gameObject.transform.childCount;
+		int childs = itemOffset.gameObject.transform.childCount;
 		float distanceToMove = (childs +1)/2 * cellSize;
 		// On right, the list starts half its width to the left of initialPosition and slides in
 		// from that side, mirroring the left case.
-		temp.transform.localPosition = initialPosition - new Vector3(distanceToMove,0,0);
-		iTween.MoveTo(temp , iTween.Hash( "position", initialPosition , "time" ,time ,
+		itemOffset.transform.localPosition = initialPosition - new Vector3(distanceToMove,0,0);
+		iTween.MoveTo(itemOffset , iTween.Hash( "position", initialPosition , "time" ,time ,
 			"looptype" , iTween.LoopType.none,
 			"islocal" , true
 			));
@@ -691,22 +691,22 @@ public class InventoryController : MonoBehaviour
 	{
 		// The path expects the parent to have an "Armor" child, three levels of first children,
 		// and a CellArmor on every cell.
-		GameObject ds = base.gameObject.transform.parent.FindChild("Armor").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
-		int childs = ds.transform.childCount;
+		GameObject scrollingView = gameObject.transform.parent.FindChild("Armor").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
+		int childs = scrollingView.transform.childCount;
 		for(int i=0;i<childs;i++)
 		{
-			CellArmor cw = ds.transform.GetChild(i).GetComponent<CellArmor>();
-			if(cw.previewingArmor)
+			CellArmor armorCell = scrollingView.transform.GetChild(i).GetComponent<CellArmor>();
+			if(armorCell.previewingArmor)
 			{		
-				string popupString = "Do you want to purchase equipped armor for " + cw.upgradeModel.upgradeCost + " ";
+				string popupString = "Do you want to purchase equipped armor for " + armorCell.upgradeModel.upgradeCost + " ";
 
-				if(cw.upgradeModel.IsPremium)
+				if(armorCell.upgradeModel.IsPremium)
 					popupString += "Crystals";
 				else 
 					popupString += "Coins";
 				// The decline and close callbacks both open the weapon tab, which finishes the
 				// click that was held back.
-				GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(cw.gameObject,"PurchaseItem" , "OpenWeaponTab" , "OpenWeaponTab"),popupString, "BUY EQUIPPED ARMOR", "Yes", "No", 2, true);
+				GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(armorCell.gameObject,"PurchaseItem" , "OpenWeaponTab" , "OpenWeaponTab"),popupString, "BUY EQUIPPED ARMOR", "Yes", "No", 2, true);
 				return true;
 			}
 		}
@@ -715,20 +715,20 @@ public class InventoryController : MonoBehaviour
 
 	public bool GetPreviewedWeapon()
 	{
-		GameObject ds = base.gameObject.transform.parent.FindChild("Weapon").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
-		int childs = ds.transform.childCount;
+		GameObject scrollingView = gameObject.transform.parent.FindChild("Weapon").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
+		int childs = scrollingView.transform.childCount;
 		for(int i=0;i<childs;i++)
 		{
-			CellWeapon cw = ds.transform.GetChild(i).GetComponent<CellWeapon>();
-			if(cw.previewingWeapon)
+			CellWeapon weaponCell = scrollingView.transform.GetChild(i).GetComponent<CellWeapon>();
+			if(weaponCell.previewingWeapon)
 			{		
-				string popupString = "Do you want to purchase equipped weapon for " + cw.upgradeModel.upgradeCost + " ";
+				string popupString = "Do you want to purchase equipped weapon for " + weaponCell.upgradeModel.upgradeCost + " ";
 				
-				if(cw.upgradeModel.IsPremium)
+				if(weaponCell.upgradeModel.IsPremium)
 					popupString += "Crystals";
 				else 
 					popupString += "Coins";
-				GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(cw.gameObject,"PurchaseItem" , "OpenArmorTab" , "OpenArmorTab"),popupString, "BUY EQUIPPED WEAPON", "Yes", "No", 2, true);
+				GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(weaponCell.gameObject,"PurchaseItem" , "OpenArmorTab" , "OpenArmorTab"),popupString, "BUY EQUIPPED WEAPON", "Yes", "No", 2, true);
 				return true;
 			}
 		}
@@ -739,20 +739,20 @@ public class InventoryController : MonoBehaviour
 	{
 		if(ActiveArmor)
 		{
-			GameObject ds = base.gameObject.transform.parent.FindChild("Armor").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
-			int childs = ds.transform.childCount;
+			GameObject scrollingView = gameObject.transform.parent.FindChild("Armor").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
+			int childs = scrollingView.transform.childCount;
 			for(int i=0;i<childs;i++)
 			{
-				CellArmor cw = ds.transform.GetChild(i).GetComponent<CellArmor>();
-				if(cw.previewingArmor)
+				CellArmor armorCell = scrollingView.transform.GetChild(i).GetComponent<CellArmor>();
+				if(armorCell.previewingArmor)
 				{		
-					string popupString = "Do you want to purchase equipped armor for " + cw.upgradeModel.upgradeCost + " ";
+					string popupString = "Do you want to purchase equipped armor for " + armorCell.upgradeModel.upgradeCost + " ";
 					
-					if(cw.upgradeModel.IsPremium)
+					if(armorCell.upgradeModel.IsPremium)
 						popupString += "Crystals";
 					else 
 						popupString += "Coins";
-					GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(cw.gameObject,"PurchaseItem" , "CloseInventory" , "CloseInventory"),popupString, "BUY EQUIPPED ARMOR", "Yes", "No", 2, true);
+					GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(armorCell.gameObject,"PurchaseItem" , "CloseInventory" , "CloseInventory"),popupString, "BUY EQUIPPED ARMOR", "Yes", "No", 2, true);
 					return true;
 				}
 			}
@@ -760,20 +760,20 @@ public class InventoryController : MonoBehaviour
 		}
 		else if(ActiveWeapon)
 		{
-			GameObject ds = base.gameObject.transform.parent.FindChild("Weapon").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
-			int childs = ds.transform.childCount;
+			GameObject scrollingView = gameObject.transform.parent.FindChild("Weapon").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
+			int childs = scrollingView.transform.childCount;
 			for(int i=0;i<childs;i++)
 			{
-				CellWeapon cw = ds.transform.GetChild(i).GetComponent<CellWeapon>();
-				if(cw.previewingWeapon)
+				CellWeapon weaponCell = scrollingView.transform.GetChild(i).GetComponent<CellWeapon>();
+				if(weaponCell.previewingWeapon)
 				{		
-					string popupString = "Do you want to purchase equipped weapon for " + cw.upgradeModel.upgradeCost + " ";
+					string popupString = "Do you want to purchase equipped weapon for " + weaponCell.upgradeModel.upgradeCost + " ";
 
-					if(cw.upgradeModel.IsPremium)
+					if(weaponCell.upgradeModel.IsPremium)
 						popupString += "Crystals";
 					else 
 						popupString += "Coins";
-					GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(cw.gameObject,"PurchaseItem" ,"CloseInventory" , "CloseInventory"),popupString, "BUY EQUIPPED WEAPON", "Yes", "No", 2, true);
+					GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(weaponCell.gameObject,"PurchaseItem" ,"CloseInventory" , "CloseInventory"),popupString, "BUY EQUIPPED WEAPON", "Yes", "No", 2, true);
 					return true;
 				}
 			}
@@ -790,27 +790,27 @@ public class InventoryController : MonoBehaviour
 	{
 		if(ActiveArmor)
 		{
-			GameObject ds = base.gameObject.transform.parent.FindChild("Armor").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
-			int childs = ds.transform.childCount;
+			GameObject scrollingView = gameObject.transform.parent.FindChild("Armor").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
+			int childs = scrollingView.transform.childCount;
 			for(int i=0;i<childs;i++)
 			{
-				CellArmor cw = ds.transform.GetChild(i).GetComponent<CellArmor>();
-				if(cw.previewingArmor)
+				CellArmor armorCell = scrollingView.transform.GetChild(i).GetComponent<CellArmor>();
+				if(armorCell.previewingArmor)
 				{		
-					string popupString = "Do you want to purchase equipped armor for " + cw.upgradeModel.upgradeCost + " ";
+					string popupString = "Do you want to purchase equipped armor for " + armorCell.upgradeModel.upgradeCost + " ";
 					
-					if(cw.upgradeModel.IsPremium)
+					if(armorCell.upgradeModel.IsPremium)
 						popupString += "Crystals";
 					else 
 						popupString += "Coins";
 					if(direction == "left")
 					{
-						GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(cw.gameObject,"PurchaseItem" , "leftClickInventory" , "leftClickInventory"),popupString, "BUY EQUIPPED ARMOR", "Yes", "No", 2, false);
+						GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(armorCell.gameObject,"PurchaseItem" , "leftClickInventory" , "leftClickInventory"),popupString, "BUY EQUIPPED ARMOR", "Yes", "No", 2, false);
 						return true;
 					}
 					else
 					{
-						GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(cw.gameObject,"PurchaseItem" , "rightClickInventory" , "rightClickInventory"),popupString, "BUY EQUIPPED ARMOR", "Yes", "No", 2, false);
+						GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(armorCell.gameObject,"PurchaseItem" , "rightClickInventory" , "rightClickInventory"),popupString, "BUY EQUIPPED ARMOR", "Yes", "No", 2, false);
 						return true;
 					}
 				}
@@ -819,28 +819,28 @@ public class InventoryController : MonoBehaviour
 		}
 		else if(ActiveWeapon)
 		{
-			GameObject ds = base.gameObject.transform.parent.FindChild("Weapon").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
-			int childs = ds.transform.childCount;
+			GameObject scrollingView = gameObject.transform.parent.FindChild("Weapon").transform.GetChild(0).GetChild(0).GetChild(0).gameObject;
+			int childs = scrollingView.transform.childCount;
 			for(int i=0;i<childs;i++)
 			{
-				CellWeapon cw = ds.transform.GetChild(i).GetComponent<CellWeapon>();
-				if(cw.previewingWeapon)
+				CellWeapon weaponCell = scrollingView.transform.GetChild(i).GetComponent<CellWeapon>();
+				if(weaponCell.previewingWeapon)
 				{		
-					string popupString = "Do you want to purchase equipped weapon for " + cw.upgradeModel.upgradeCost + " ";
+					string popupString = "Do you want to purchase equipped weapon for " + weaponCell.upgradeModel.upgradeCost + " ";
 					
-					if(cw.upgradeModel.IsPremium)
+					if(weaponCell.upgradeModel.IsPremium)
 						popupString += "Crystals";
 					else 
 						popupString += "Coins";
 
 					if(direction == "left")
 					{
-						GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(cw.gameObject,"PurchaseItem" ,"leftClickInventory" , "leftClickInventory"),popupString, "BUY EQUIPPED WEAPON", "Yes", "No", 2, false);
+						GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(weaponCell.gameObject,"PurchaseItem" ,"leftClickInventory" , "leftClickInventory"),popupString, "BUY EQUIPPED WEAPON", "Yes", "No", 2, false);
 						return true;
 					}
 					else
 					{
-						GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(cw.gameObject,"PurchaseItem" ,"rightClickInventory" , "rightClickInventory"),popupString, "BUY EQUIPPED WEAPON", "Yes", "No", 2, false);
+						GenericPopupController.instance.ShowTwoButtonPopup (new PopupCallback(weaponCell.gameObject,"PurchaseItem" ,"rightClickInventory" , "rightClickInventory"),popupString, "BUY EQUIPPED WEAPON", "Yes", "No", 2, false);
 						return true;
 					}
 				}
