@@ -81,9 +81,9 @@ public class InventoryController : MonoBehaviour
             selectedWarriorId = GameDirector.instance.UpgradeModelToShowInInventory.heroId;
         }
 
-        // offset is fixed here from the starting hero and never changed later. Lines 784 and 907
-        // add it to the current id to find the hero slot tag. For example, starting on hero 2
-        // gives offset -1, and later, on hero 0, (0 - 1 + 3) % 3 = 2.
+        // offset is fixed here from the starting hero and never changed later. LoadHeroForPreview
+        // and DestroyAndLoadHeroAgain add it to the current id to find the hero slot tag. For
+        // example, starting on hero 2 gives offset -1, and later, on hero 0, (0 - 1 + 3) % 3 = 2.
         offset = 1 - selectedWarriorId;
         HeroModel tempHeroModel = GameDirector.instance.networkManager.metaManager.GetNewHeroWithHeroId(selectedWarriorId);
         WarriorName.text = tempHeroModel.heroName;
