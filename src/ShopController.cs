@@ -300,9 +300,9 @@ public class ShopController : MonoBehaviour
 
         //set ease type on the buttons to give a animation feeling
         iTween.Defaults.easeType = iTween.EaseType.easeInSine;
-        float height = 0.182f;
+        float duration = 0.182f;
         // Shrinks y to 0 over 0.182 s, and DestroyScreen on this object then removes the popup.
-        iTween.ScaleTo(ParentObject, iTween.Hash("scale", new Vector3(ParentObject.transform.localScale.x, 0, ParentObject.transform.localScale.z), "time", height, "easeType", iTween.EaseType.easeInBack, "looptype", iTween.LoopType.none, "islocal", true, "oncompletetarget", this.gameObject, "oncomplete", "DestroyScreen"));
+        iTween.ScaleTo(ParentObject, iTween.Hash("scale", new Vector3(ParentObject.transform.localScale.x, 0, ParentObject.transform.localScale.z), "time", duration, "easeType", iTween.EaseType.easeInBack, "looptype", iTween.LoopType.none, "islocal", true, "oncompletetarget", this.gameObject, "oncomplete", "DestroyScreen"));
     }
 
     private void DestroyScreen ()
