@@ -104,27 +104,27 @@ public class ListViewControllerInventory : MonoBehaviour {
 	{
 		
 		UpgradeModel	upgradeModelFromData;
-		int[,] premiumupgrades;
+		int[,] purchasedUpgrades;
 		if(upgradeType == UpgradeType.ArmorUpgrade)
 		{
-			 premiumupgrades = GameDirector.instance.userModel.GetPurchasedArmorUpgradeID();
+			 purchasedUpgrades = GameDirector.instance.userModel.GetPurchasedArmorUpgradeID();
 		}
 		else
 		{
-			premiumupgrades = GameDirector.instance.userModel.GetPurchasedSwordUpgradeID();
+			purchasedUpgrades = GameDirector.instance.userModel.GetPurchasedSwordUpgradeID();
 		}
 		
 		// Each row of the purchased-ID grid belongs to one warrior, so selectedWarriorId must be a
 		// valid row index.
-		for(int i = 0 ; i < premiumupgrades.GetLength(1) ; i++)
+		for(int i = 0 ; i < purchasedUpgrades.GetLength(1) ; i++)
 		{
-			if(premiumupgrades[selectedWarriorId,i] == 105)
+			if(purchasedUpgrades[selectedWarriorId,i] == 105)
 			{
 				Debug.Log("Premium Purchased Sword Found");
 			}
 			
 			
-			upgradeModelFromData = GameDirector.instance.networkManager.metaManager.GetUpgradeModelForUpgradeId(premiumupgrades[selectedWarriorId,i]);
+			upgradeModelFromData = GameDirector.instance.networkManager.metaManager.GetUpgradeModelForUpgradeId(purchasedUpgrades[selectedWarriorId,i]);
 			
 			if(upgradeModelFromData!=null)
 			{
