@@ -122,7 +122,7 @@ public class MetaManager : MonoBehaviour
 		
 		if (String.IsNullOrEmpty(metaDataJsonString))
 		{
-			TextAsset txt = (TextAsset)Resources.Load<TextAsset>(GameDirector.instance.gameConstants.CONFIGURATION_FILENAME);
+			TextAsset txt = Resources.Load<TextAsset>(GameDirector.instance.gameConstants.CONFIGURATION_FILENAME);
 			if (GameDirector.instance.gameConstants.DEBUG)
 			{
 				Debug.Log ("Text" + txt);
@@ -151,7 +151,7 @@ public class MetaManager : MonoBehaviour
 			File.Open(configurationFilePath, FileMode.OpenOrCreate).Close();
 			string fileContents = Utility.ReadAllText(configurationFilePath);
 			if (String.IsNullOrEmpty (fileContents)) {
-				TextAsset txt = (TextAsset)Resources.Load<TextAsset> (GameDirector.instance.gameConstants.CONFIGURATION_FILENAME);
+				TextAsset txt = Resources.Load<TextAsset> (GameDirector.instance.gameConstants.CONFIGURATION_FILENAME);
 				if (GameDirector.instance.gameConstants.DEBUG) {
 					Debug.Log ("Text" + txt);
 				}
@@ -249,7 +249,6 @@ public class MetaManager : MonoBehaviour
 	}
 	public bool IsBossLevel(int levelNumber)
 	{
-		List<LevelWaveModel> levelWaves = new List<LevelWaveModel>();
 		foreach(LevelWaveModel level in LevelWaves)
 		{
 			if(level.LevelNumber == levelNumber && level.levelType == LevelType.Boss)
@@ -261,7 +260,6 @@ public class MetaManager : MonoBehaviour
 	}
 	public float GetThirdWrapperAttribute(ThirdWrapperAttributes attribute, int levelNumber)
 	{
-		List<LevelWaveModel> levelWaves = new List<LevelWaveModel>();
 		foreach(LevelWaveModel level in LevelWaves)
 		{
 			if(level.LevelNumber == levelNumber)
@@ -291,7 +289,6 @@ public class MetaManager : MonoBehaviour
 	/// </summary>
 	public float GetLevelDifficultyWithLevelNumber(int levelNumber)
 	{
-		List<LevelWaveModel> levelWaves = new List<LevelWaveModel>();
 		foreach(LevelWaveModel level in LevelWaves)
 		{
 			if(level.LevelNumber == levelNumber)
@@ -856,7 +853,7 @@ public class MetaManager : MonoBehaviour
 		string metaDataJsonString = Utility.ReadAllText(configurationFilePath);
 		if (String.IsNullOrEmpty(metaDataJsonString))
 		{
-			TextAsset txt = (TextAsset)Resources.Load<TextAsset>(GameDirector.instance.gameConstants.LOCAL_META_FILENAME);
+			TextAsset txt = Resources.Load<TextAsset>(GameDirector.instance.gameConstants.LOCAL_META_FILENAME);
 			
 			metaDataJsonString = txt.text;
 			Utility.WriteAllText(configurationFilePath, metaDataJsonString);
@@ -999,7 +996,7 @@ public class MetaManager : MonoBehaviour
 						{
 							Debug.Log ("Getting configuration frmo resources");
 						}
-						TextAsset txt = (TextAsset)Resources.Load<TextAsset>(GameDirector.instance.gameConstants.CONFIGURATION_FILENAME);
+						TextAsset txt = Resources.Load<TextAsset>(GameDirector.instance.gameConstants.CONFIGURATION_FILENAME);
 						if (GameDirector.instance.gameConstants.DEBUG)
 						{
 							Debug.Log ("Text" + txt);
@@ -1014,7 +1011,7 @@ public class MetaManager : MonoBehaviour
 						{
 							Debug.Log ("Getting configuration frmo resources");
 						}
-						TextAsset txt = (TextAsset)Resources.Load<TextAsset>(GameDirector.instance.gameConstants.LOCAL_META_FILENAME);
+						TextAsset txt = Resources.Load<TextAsset>(GameDirector.instance.gameConstants.LOCAL_META_FILENAME);
 						if (GameDirector.instance.gameConstants.DEBUG)
 						{
 							Debug.Log ("Text" + txt);
@@ -1236,7 +1233,7 @@ public class MetaManager : MonoBehaviour
 				Debug.Log ("t" + t);
 			}
 
-			float increment = (float)(maxVal - minVal) / 6f;
+			float increment = (maxVal - minVal) / 6f;
 
 			if (GameDirector.instance.gameConstants.DEBUG) 
 			{
@@ -1281,7 +1278,7 @@ public class MetaManager : MonoBehaviour
         // = 6 games.
         int numberOfGamesForCompleteRide = Mathf.CeilToInt((rideEndingDifficultyIndex-rideStartingDifficultyIndex)/GetThirdWrapperAttribute(ThirdWrapperAttributes.RideLinearIncrement, currentLevel));
 		int numberOfGameToBePlayedUnderRide = GameDirector.instance.userModel.GetCurrentLevelExperience().Count + 1 - (int)GetThirdWrapperAttribute(ThirdWrapperAttributes.AttemptsRequiredBeforeOYeahHours, currentLevel);
-		float currentHourProportion = (float)numberOfGameToBePlayedUnderRide / (float)numberOfGamesForCompleteRide;
+		float rideProportion = (float)numberOfGameToBePlayedUnderRide / (float)numberOfGamesForCompleteRide;
 		if (GameDirector.instance.gameConstants.DEBUG)
 		{
 			Debug.Log ("numberOfGamesForCompleteRide " + numberOfGamesForCompleteRide);
@@ -1290,10 +1287,10 @@ public class MetaManager : MonoBehaviour
 		{
 			Debug.Log ("numberOfGameToBePlayedUnderRide " + numberOfGameToBePlayedUnderRide);
 		}
-		if (currentHourProportion<0.5) 
+		if (rideProportion<0.5) 
 		{
 			// Example: proportion 0.25 gives divisor 3 + (6 - 3) = 6, so stdev = increment / 6.
-			float divisor = 3f+(6f-currentHourProportion*12f);
+			float divisor = 3f+(6f-rideProportion*12f);
 			if (GameDirector.instance.gameConstants.DEBUG)
 			{
 				Debug.Log ("divisor " + divisor);
@@ -1305,7 +1302,7 @@ public class MetaManager : MonoBehaviour
 			// Past the end of the ride (proportion above 1) the divisor drops below 3 and goes
 			// negative at proportion 1.5. The stdev sign flips, but since the noise is symmetric
 			// the spread is unchanged.
-			float divisor = 3f+(6f-(1f-currentHourProportion)*12f);
+			float divisor = 3f+(6f-(1f-rideProportion)*12f);
 			if (GameDirector.instance.gameConstants.DEBUG)
 			{
 				Debug.Log ("divisor " + divisor);
@@ -1604,11 +1601,11 @@ public class MetaManager : MonoBehaviour
 	private int CalculateMaxMoves(List<TotalMovesInfo> movesInfo)
 	{
 		int maxMoves = 0;
-		for (int level = 0; level < movesInfo.Count; level++) 
+		for (int i = 0; i < movesInfo.Count; i++) 
 		{
-			if(movesInfo[level].moves > maxMoves)
+			if(movesInfo[i].moves > maxMoves)
 			{
-				maxMoves = movesInfo[level].moves;
+				maxMoves = movesInfo[i].moves;
 			}	
 		}
 		return maxMoves;
@@ -1616,9 +1613,9 @@ public class MetaManager : MonoBehaviour
 
 	private bool IsOutboundPresent(List<TotalMovesInfo> movesInfo)
 	{
-		for (int level = 0; level < movesInfo.Count; level++) 
+		for (int i = 0; i < movesInfo.Count; i++) 
 		{
-			if(movesInfo[level].isOutbound)
+			if(movesInfo[i].isOutbound)
 			{
 				return true;
 			}	
@@ -1873,7 +1870,6 @@ public class MetaManager : MonoBehaviour
 	
 	public int GetCoinsForIdentifier(string productIdentifier)
 	{
-		List<InAppModel> inAppModels = new List<InAppModel>();
 		foreach(InAppModel in_App in InApps)
 		{
 			if(in_App.inAppIdentifier == productIdentifier)
@@ -1891,11 +1887,11 @@ public class MetaManager : MonoBehaviour
 	public string[] GetInappProductIdientifiers()
 	{
 		string[] productIdientifiers = new string[InApps.Count];
-		int heroIndex = 0;
+		int index = 0;
 		foreach(InAppModel in_App in InApps)
 		{
-			productIdientifiers[heroIndex] = in_App.GetIdentifier();
-			heroIndex++;
+			productIdientifiers[index] = in_App.GetIdentifier();
+			index++;
 		}
 		return productIdientifiers;
 	}
