@@ -8,7 +8,7 @@ public class IntermediateSceneScript : MonoBehaviour {
 		// 0.1 s later.
 		System.GC.Collect();
 		Resources.UnloadUnusedAssets();
-		Invoke("Rasagard", 0.1f);
+		Invoke("LoadLevelToLoad", 0.1f);
 	}
 	
 	// Update is called once per frame
@@ -16,7 +16,7 @@ public class IntermediateSceneScript : MonoBehaviour {
 	
 	}
 
-	void Rasagard(){
+	void LoadLevelToLoad(){
 		Application.LoadLevel(GameDirector.instance.levelToLoad);
 	}
 }
