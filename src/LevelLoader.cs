@@ -26,7 +26,7 @@ public class LevelLoader {
 	/// <param name="heroId">Hero identifier.</param>
 	public virtual Hero SelectAndLoadHero(int heroId)
 	{
-		GameObject instanceHero = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.Hero, heroPosition, Quaternion.Euler(0.0f, 0.0f, 0.0f)) as GameObject ;	
+		GameObject instanceHero = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.Hero, heroPosition, Quaternion.Euler(0.0f, 0.0f, 0.0f));	
 		// Ids outside 0 to 2 keep the prefab's default name.
 		if (heroId == 0) {
 			instanceHero.name = "AgilityHero"; 
@@ -76,7 +76,7 @@ public class LevelLoader {
 			//WAVE 1
 			List<Enemy> enemiesOfAWaveForTest = new List<Enemy>();
 			Vector3 enemyPosition = new Vector3(GameDirector.instance.gameConstants.ENEMY1_POSITION_1ENEMIES.x+ 7.5f, GameDirector.instance.gameConstants.ENEMY1_POSITION_1ENEMIES.y - 0.65f, GameDirector.instance.gameConstants.ENEMY1_POSITION_1ENEMIES.z); 
-			GameObject enemyGameObject1 = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.EnemyTraining,  enemyPosition, Quaternion.Euler(0.0f, 180.0f, 0.0f)) as GameObject ;	
+			GameObject enemyGameObject1 = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.EnemyTraining,  enemyPosition, Quaternion.Euler(0.0f, 180.0f, 0.0f));	
 			Enemy enemy1 = enemyGameObject1.GetComponent<EnemyTraining> ();	
 			EnemyModel enemyModel1 = new EnemyModel();
 			enemyModel1.attackType = AttackType.Melee;
@@ -97,7 +97,7 @@ public class LevelLoader {
 			List<Enemy> enemiesOfAWaveForTest2 = new List<Enemy>();
 			// The second training enemy sits 4.5 units further right than the first.
 			Vector3 enemyPosition2 = new Vector3(GameDirector.instance.gameConstants.ENEMY1_POSITION_1ENEMIES.x+ 7.5f+ 4.5f, GameDirector.instance.gameConstants.ENEMY1_POSITION_1ENEMIES.y - 0.65f, GameDirector.instance.gameConstants.ENEMY1_POSITION_1ENEMIES.z); 
-			GameObject enemyGameObject2 = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.EnemyTraining,  enemyPosition2, Quaternion.Euler(0.0f, 180.0f, 0.0f)) as GameObject ;	
+			GameObject enemyGameObject2 = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.EnemyTraining,  enemyPosition2, Quaternion.Euler(0.0f, 180.0f, 0.0f));	
 			Enemy enemy2 = enemyGameObject2.GetComponent<EnemyTraining> ();	
 			EnemyModel enemyModel2 = new EnemyModel();
 			enemyModel2.attackType = AttackType.Melee;
@@ -190,7 +190,7 @@ public class LevelLoader {
 				// Each later wave is offset by a fixed distance, so waves line up one after
 				// another.
 				enemyPosition.x = enemyPosition.x + wave * GameDirector.instance.gameConstants.DISTANCE_BETWEEN_WAVES;
-				GameObject waveEnemyGameObject = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.Enemy, enemyPosition, Quaternion.Euler(0.0f, 180.0f, 0.0f)) as GameObject ;	
+				GameObject waveEnemyGameObject = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.Enemy, enemyPosition, Quaternion.Euler(0.0f, 180.0f, 0.0f));	
 				waveEnemyGameObject.name = "Wave"+(wave + 1) + "Enemy" + (enemyCountCounter + 1);
 				waveEnemyGameObject.transform.parent = enemyGameObject.transform;
 				LWFSampleObject lwf = waveEnemyGameObject.transform.FindChild("knight1").gameObject.AddComponent<LWFSampleObject>();
