@@ -779,9 +779,9 @@ public class MetaSceneScript : MonoBehaviour
 			totalWaveTotal += waveHealth;
 		}
 		// Zero total effective health across waves gives NaN here.
-		float t = currentWaveTotal / totalWaveTotal;
+		float waveShare = currentWaveTotal / totalWaveTotal;
 		 
-		return (hero.totalHealth + hero.healthGain * currentLevel) * t;
+		return (hero.totalHealth + hero.healthGain * currentLevel) * waveShare;
 	}
 	
 	/// <summary>
@@ -806,12 +806,12 @@ public class MetaSceneScript : MonoBehaviour
 	
 	private float SumAllEnemiesEffectiveTotalHealth(int wave, int heroType)
 	{		
-		float tempheroHealth = 0;
+		float effectiveHealth = 0;
 		foreach (EnemyModel enemy in waves[wave])	// req one hero and one enemy suffices
 		{
-			tempheroHealth += enemy.totalHealth / GameDirector.instance.gameConstants.DAMAGE_MULTIPLIERS[heroType, (int)enemy.enemyType];
+			effectiveHealth += enemy.totalHealth / GameDirector.instance.gameConstants.DAMAGE_MULTIPLIERS[heroType, (int)enemy.enemyType];
 		}
-		return tempheroHealth;
+		return effectiveHealth;
 	}
 	
 	/// <summary>
@@ -829,12 +829,12 @@ public class MetaSceneScript : MonoBehaviour
 				// wave 1 is normal = 0.5f, and wave 2 is the modified difficulty
 				if (currentWaveIndex == 0)
 				{	
-					float tempHeroHealth1 = SumAllEnemiesEffectiveTotalHealth(0, (int)hero.heroType);
-					float tempHeroHealth2 = SumAllEnemiesEffectiveTotalHealth(1, (int)hero.heroType);
+					float wave1Health = SumAllEnemiesEffectiveTotalHealth(0, (int)hero.heroType);
+					float wave2Health = SumAllEnemiesEffectiveTotalHealth(1, (int)hero.heroType);
 				
 					// Example: index 0.9, wave health 100 and 300 gives (0.4)*0.25+0.5 = 0.6 for
 					// wave 0.
-					currentDifficultyIndex = (difficultyIndex - 0.5f) * (tempHeroHealth1 / (tempHeroHealth1 + tempHeroHealth2)) + 0.5f;	
+					currentDifficultyIndex = (difficultyIndex - 0.5f) * (wave1Health / (wave1Health + wave2Health)) + 0.5f;	
 					
 				}
 				else if (currentWaveIndex == 1)
@@ -853,10 +853,10 @@ public class MetaSceneScript : MonoBehaviour
 			}
 			else if (currentWaveIndex == 1)
 			{
-				float tempHeroHealth2 = SumAllEnemiesEffectiveTotalHealth(1, (int)hero.heroType);
-				float tempHeroHealth3 = SumAllEnemiesEffectiveTotalHealth(2, (int)hero.heroType);
+				float wave2Health = SumAllEnemiesEffectiveTotalHealth(1, (int)hero.heroType);
+				float wave3Health = SumAllEnemiesEffectiveTotalHealth(2, (int)hero.heroType);
 				
-				currentDifficultyIndex = (difficultyIndex - 0.5f) * (tempHeroHealth2 / (tempHeroHealth2 + tempHeroHealth3)) + 0.5f;			
+				currentDifficultyIndex = (difficultyIndex - 0.5f) * (wave2Health / (wave2Health + wave3Health)) + 0.5f;			
 			}
 			else if (currentWaveIndex == 2)
 			{
