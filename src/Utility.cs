@@ -25,8 +25,7 @@ public class Utility
             return 1;
         }
 
-        int output = number * Factorial(number - 1);		//Recursive formula for calculating fatorial
-        return output;
+        return number * Factorial(number - 1);		//Recursive formula for calculating fatorial
     }
 
     //Gives random true or false
@@ -72,28 +71,28 @@ public class Utility
         rotateHashTable.Add("easetype", easeType);
 
         Hashtable moveHashTable = new Hashtable();
-        Transform pantPoint1 = (new GameObject()).transform;
-        pantPoint1.gameObject.AddComponent<SM_DestroyThisTimedCS>();
-        pantPoint1.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
-        pantPoint1.position = new Vector3((3 * startPosition.x + finalPosition.x) / 4, (3 * startPosition.y + finalPosition.y) / 4 + Mathf.Abs((startPosition.x - finalPosition.x) / (10 * heightFactor)), startPosition.z);
+        Transform pathPoint1 = (new GameObject()).transform;
+        pathPoint1.gameObject.AddComponent<SM_DestroyThisTimedCS>();
+        pathPoint1.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
+        pathPoint1.position = new Vector3((3 * startPosition.x + finalPosition.x) / 4, (3 * startPosition.y + finalPosition.y) / 4 + Mathf.Abs((startPosition.x - finalPosition.x) / (10 * heightFactor)), startPosition.z);
 
-        Transform pantPoint2 = (new GameObject()).transform;
-        pantPoint2.gameObject.AddComponent<SM_DestroyThisTimedCS>();
-        pantPoint2.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
-        pantPoint2.position = new Vector3((startPosition.x + finalPosition.x) / 2, (startPosition.y + finalPosition.y) / 2 + Mathf.Abs((startPosition.x - finalPosition.x) / (6.66666667f * heightFactor)), startPosition.z);
+        Transform pathPoint2 = (new GameObject()).transform;
+        pathPoint2.gameObject.AddComponent<SM_DestroyThisTimedCS>();
+        pathPoint2.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
+        pathPoint2.position = new Vector3((startPosition.x + finalPosition.x) / 2, (startPosition.y + finalPosition.y) / 2 + Mathf.Abs((startPosition.x - finalPosition.x) / (6.66666667f * heightFactor)), startPosition.z);
 
-        Transform pantPoint3 = (new GameObject()).transform;
-        pantPoint3.gameObject.AddComponent<SM_DestroyThisTimedCS>();
-        pantPoint3.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
-        pantPoint3.position = new Vector3((startPosition.x + 3 * finalPosition.x) / 4, (startPosition.y + 3 * finalPosition.y) / 4 + Mathf.Abs((startPosition.x - finalPosition.x) / (10 * heightFactor)), startPosition.z);
+        Transform pathPoint3 = (new GameObject()).transform;
+        pathPoint3.gameObject.AddComponent<SM_DestroyThisTimedCS>();
+        pathPoint3.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
+        pathPoint3.position = new Vector3((startPosition.x + 3 * finalPosition.x) / 4, (startPosition.y + 3 * finalPosition.y) / 4 + Mathf.Abs((startPosition.x - finalPosition.x) / (10 * heightFactor)), startPosition.z);
 
-        Transform pantPoint4 = (new GameObject()).transform;
-        pantPoint4.gameObject.AddComponent<SM_DestroyThisTimedCS>();
-        pantPoint4.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
-        pantPoint4.position = finalPosition;
+        Transform pathPoint4 = (new GameObject()).transform;
+        pathPoint4.gameObject.AddComponent<SM_DestroyThisTimedCS>();
+        pathPoint4.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
+        pathPoint4.position = finalPosition;
 
         moveHashTable.Add("time", timePerUnitDistance * distance);
-        moveHashTable.Add("path", new Transform[] { pantPoint1, pantPoint2, pantPoint3, pantPoint4 });
+        moveHashTable.Add("path", new Transform[] { pathPoint1, pathPoint2, pathPoint3, pathPoint4 });
         moveHashTable.Add("easetype", easeType);
 
         if (onCompleteTarget != null)
@@ -121,28 +120,28 @@ public class Utility
         rotateHashTable.Add("easetype", easeType);
 
         Hashtable moveHashTable = new Hashtable();
-        Transform pantPoint1 = (new GameObject()).transform;
-        pantPoint1.gameObject.AddComponent<SM_DestroyThisTimedCS>();
-        pantPoint1.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
-        pantPoint1.position = new Vector3((3 * startPosition.x + finalPosition.x) / 4, (3 * startPosition.y + finalPosition.y) / 4 + Mathf.Abs((startPosition.x - finalPosition.x) / (10 * heightFactor)), startPosition.z);
+        Transform pathPoint1 = (new GameObject()).transform;
+        pathPoint1.gameObject.AddComponent<SM_DestroyThisTimedCS>();
+        pathPoint1.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
+        pathPoint1.position = new Vector3((3 * startPosition.x + finalPosition.x) / 4, (3 * startPosition.y + finalPosition.y) / 4 + Mathf.Abs((startPosition.x - finalPosition.x) / (10 * heightFactor)), startPosition.z);
 
-        Transform pantPoint2 = (new GameObject()).transform;
-        pantPoint2.gameObject.AddComponent<SM_DestroyThisTimedCS>();
-        pantPoint2.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
-        pantPoint2.position = new Vector3((startPosition.x + finalPosition.x) / 2, (startPosition.y + finalPosition.y) / 2 + Mathf.Abs((startPosition.x - finalPosition.x) / (6.66666667f * heightFactor)), startPosition.z);
+        Transform pathPoint2 = (new GameObject()).transform;
+        pathPoint2.gameObject.AddComponent<SM_DestroyThisTimedCS>();
+        pathPoint2.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
+        pathPoint2.position = new Vector3((startPosition.x + finalPosition.x) / 2, (startPosition.y + finalPosition.y) / 2 + Mathf.Abs((startPosition.x - finalPosition.x) / (6.66666667f * heightFactor)), startPosition.z);
 
-        Transform pantPoint3 = (new GameObject()).transform;
-        pantPoint3.gameObject.AddComponent<SM_DestroyThisTimedCS>();
-        pantPoint3.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
-        pantPoint3.position = new Vector3((startPosition.x + 3 * finalPosition.x) / 4, (startPosition.y + 3 * finalPosition.y) / 4 + Mathf.Abs((startPosition.x - finalPosition.x) / (10 * heightFactor)), startPosition.z);
+        Transform pathPoint3 = (new GameObject()).transform;
+        pathPoint3.gameObject.AddComponent<SM_DestroyThisTimedCS>();
+        pathPoint3.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
+        pathPoint3.position = new Vector3((startPosition.x + 3 * finalPosition.x) / 4, (startPosition.y + 3 * finalPosition.y) / 4 + Mathf.Abs((startPosition.x - finalPosition.x) / (10 * heightFactor)), startPosition.z);
 
-        Transform pantPoint4 = (new GameObject()).transform;
-        pantPoint4.gameObject.AddComponent<SM_DestroyThisTimedCS>();
-        pantPoint4.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
-        pantPoint4.position = finalPosition;
+        Transform pathPoint4 = (new GameObject()).transform;
+        pathPoint4.gameObject.AddComponent<SM_DestroyThisTimedCS>();
+        pathPoint4.gameObject.GetComponent<SM_DestroyThisTimedCS>().destroyTime = 5;
+        pathPoint4.position = finalPosition;
 
         moveHashTable.Add("time", timePerUnitDistance * distance);
-        moveHashTable.Add("path", new Transform[] { pantPoint1, pantPoint2, pantPoint3, pantPoint4 });
+        moveHashTable.Add("path", new Transform[] { pathPoint1, pathPoint2, pathPoint3, pathPoint4 });
         moveHashTable.Add("easetype", easeType);
 
         if (onCompleteTarget != null)
@@ -213,7 +212,7 @@ public class Utility
     {
         string cipherText = System.String.Empty;
 
-        for (int index = 0; index < (int)plainText.Length; index++)
+        for (int index = 0; index < plainText.Length; index++)
             cipherText += (char)((plainText[index] + index) % 256);
 
         return cipherText;
@@ -222,7 +221,7 @@ public class Utility
     {
         string plainText = System.String.Empty;
 
-        for (int index = 0; index < (int)cipherText.Length; index++)
+        for (int index = 0; index < cipherText.Length; index++)
             plainText += (char)((cipherText[index] + (index/256+1)*256 - index) % 256);
 
         return plainText;
