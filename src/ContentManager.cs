@@ -245,7 +245,7 @@ public class ContentManager : MonoBehaviour
 										cam.assetBundle = www.assetBundle;
 									}else
 									{
-										GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+										GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 										retry = true;
 									}
 								}
@@ -298,7 +298,7 @@ public class ContentManager : MonoBehaviour
 									cam.assetBundle = www.assetBundle;
 								}else
 								{
-									GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+									GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 									retry = true;
 								}
 							}
@@ -331,7 +331,7 @@ public class ContentManager : MonoBehaviour
 							cam.assetBundle = www.assetBundle;
 						}else
 						{
-							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 							retry = true;
 						}
 					}
@@ -413,7 +413,7 @@ public class ContentManager : MonoBehaviour
 							cam.assetBundle = www.assetBundle;
 						}else
 						{
-							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 							retry = true;
 						}
 					}
@@ -562,7 +562,7 @@ public class ContentManager : MonoBehaviour
 							cam.assetBundle = www.assetBundle;
 							if(!string.IsNullOrEmpty(www.error))
 							{
-								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 								retry = true;
 							}
 						}
@@ -580,7 +580,7 @@ public class ContentManager : MonoBehaviour
 							cam.assetBundle = www.assetBundle;
 							if(!string.IsNullOrEmpty(www.error))
 							{
-								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 								retry = true;
 							}
 						}
@@ -595,7 +595,7 @@ public class ContentManager : MonoBehaviour
 						cam.assetBundle = www.assetBundle;
 						if(!string.IsNullOrEmpty(www.error))
 						{
-							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 							retry = true;
 						}
 					}
@@ -613,7 +613,7 @@ public class ContentManager : MonoBehaviour
 							cam.assetBundle = www.assetBundle;
 							if(!string.IsNullOrEmpty(www.error))
 							{
-								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 								retry = true;
 							}
 						}
