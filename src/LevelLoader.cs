@@ -114,47 +114,47 @@ public class LevelLoader {
 			levelWaveInfoTest.Add(waveForTest2);
 			return levelWaveInfoTest;
 		}
-		List<LevelWaveModel> levels = GameDirector.instance.networkManager.metaManager.GetLevelWaveWithLevelNumber(number);
+		List<LevelWaveModel> waves = GameDirector.instance.networkManager.metaManager.GetLevelWaveWithLevelNumber(number);
 		float scaleIncrement = 0.8f;
 		
 		// Moves any wave that comes before a lower-numbered wave to the end, then rescans from the
 		// start. This repeats until wave numbers ascend.
-		for(int i =0; i< levels.Count -1; i++) {
-			if(levels[i].WaveNumber > levels[i + 1].WaveNumber) {
-				levels.Add(levels[i]);
-				levels.RemoveAt(i);
+		for(int i =0; i< waves.Count -1; i++) {
+			if(waves[i].WaveNumber > waves[i + 1].WaveNumber) {
+				waves.Add(waves[i]);
+				waves.RemoveAt(i);
 				i = -1;
 			}
 		}
 		
-		for( int wave = 0; wave < levels.Count; wave++) {
+		for( int wave = 0; wave < waves.Count; wave++) {
 			int enemyCount = 0;
 			// An id of 0 marks an empty slot. The rest are packed in order, so slots 1 and 3
 			// become positions 0 and 1.
-			if(levels[wave].Enemy1 != 0) {
+			if(waves[wave].Enemy1 != 0) {
 				enemyCount ++;
 			}
-			if(levels[wave].Enemy2 != 0) {
+			if(waves[wave].Enemy2 != 0) {
 				enemyCount ++;
 			}
-			if(levels[wave].Enemy3 != 0) {
+			if(waves[wave].Enemy3 != 0) {
 				enemyCount ++;
 			}
 			float[] enemiesList = new float[enemyCount];
 			int enemyIterator = 0;
-			if(levels[wave].Enemy1 != 0) {
-				enemiesList[enemyIterator ++] = levels[wave].Enemy1;
+			if(waves[wave].Enemy1 != 0) {
+				enemiesList[enemyIterator ++] = waves[wave].Enemy1;
 			}
-			if(levels[wave].Enemy2 != 0) {
-				enemiesList[enemyIterator ++] = levels[wave].Enemy2;
+			if(waves[wave].Enemy2 != 0) {
+				enemiesList[enemyIterator ++] = waves[wave].Enemy2;
 			}
-			if(levels[wave].Enemy3 != 0) {
-				enemiesList[enemyIterator ++] = levels[wave].Enemy3;
+			if(waves[wave].Enemy3 != 0) {
+				enemiesList[enemyIterator ++] = waves[wave].Enemy3;
 			}
 			
 			
 			
-			levels[wave].Enemies = new List<Enemy>();
+			waves[wave].Enemies = new List<Enemy>();
 			
 			for(int enemyCountCounter = 0;enemyCountCounter < enemyCount; enemyCountCounter++) {
 				Vector3 enemyPosition = Vector3.zero;
@@ -206,7 +206,7 @@ public class LevelLoader {
 				// Health is set only after the model is assigned, so it starts at the model's
 				// total.
 				enemy.currentHealth = enemy.enemyModel.totalHealth;
-				levels[wave].Enemies.Add(enemy);
+				waves[wave].Enemies.Add(enemy);
 
 				
 			}
@@ -217,7 +217,7 @@ public class LevelLoader {
 		// Applied once after spawning, so the whole group, including positions, shrinks to 80%.
 		enemyGameObject.transform.localScale = enemyGameObject.transform.localScale * scaleIncrement;
 		
-		return levels;
+		return waves;
 	}
 	
 	private void DisableEnemyHealthBar()
