@@ -185,8 +185,8 @@ public class ContentManager : MonoBehaviour
 		// Enemies are loaded only for the levels up to unlocked + NEXT_N_LEVELS_TO_LOAD, capped at
 		// TotalLevels. For example, 5 unlocked + 3 with 40 total gives levels up to 8.
 		List<float> enemyIds = GameDirector.instance.networkManager.metaManager.ListOfEnemyIdsInLevels(Mathf.Min(GameDirector.instance.userModel.GetLevelsUnlocked() + GameDirector.instance.gameConstants.NEXT_N_LEVELS_TO_LOAD, GameDirector.instance.configurations.TotalLevels));
-		foreach(float s in enemyIds){
-			Debug.Log("Enemy Ids: " + s);
+		foreach(float enemyId in enemyIds){
+			Debug.Log("Enemy Ids: " + enemyId);
 		}
 
 
