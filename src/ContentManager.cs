@@ -185,8 +185,8 @@ public class ContentManager : MonoBehaviour
 		// Enemies are loaded only for the levels up to unlocked + NEXT_N_LEVELS_TO_LOAD, capped at
 		// TotalLevels. For example, 5 unlocked + 3 with 40 total gives levels up to 8.
 		List<float> enemyIds = GameDirector.instance.networkManager.metaManager.ListOfEnemyIdsInLevels(Mathf.Min(GameDirector.instance.userModel.GetLevelsUnlocked() + GameDirector.instance.gameConstants.NEXT_N_LEVELS_TO_LOAD, GameDirector.instance.configurations.TotalLevels));
-		foreach(float s in enemyIds){
-			Debug.Log("Enemy Ids: " + s);
+		foreach(float enemyId in enemyIds){
+			Debug.Log("Enemy Ids: " + enemyId);
 		}
 
 
@@ -245,7 +245,7 @@ public class ContentManager : MonoBehaviour
 										cam.assetBundle = www.assetBundle;
 									}else
 									{
-										GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+										GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 										retry = true;
 									}
 								}
@@ -298,7 +298,7 @@ public class ContentManager : MonoBehaviour
 									cam.assetBundle = www.assetBundle;
 								}else
 								{
-									GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+									GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 									retry = true;
 								}
 							}
@@ -331,7 +331,7 @@ public class ContentManager : MonoBehaviour
 							cam.assetBundle = www.assetBundle;
 						}else
 						{
-							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 							retry = true;
 						}
 					}
@@ -413,7 +413,7 @@ public class ContentManager : MonoBehaviour
 							cam.assetBundle = www.assetBundle;
 						}else
 						{
-							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 							retry = true;
 						}
 					}
@@ -562,7 +562,7 @@ public class ContentManager : MonoBehaviour
 							cam.assetBundle = www.assetBundle;
 							if(!string.IsNullOrEmpty(www.error))
 							{
-								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 								retry = true;
 							}
 						}
@@ -580,7 +580,7 @@ public class ContentManager : MonoBehaviour
 							cam.assetBundle = www.assetBundle;
 							if(!string.IsNullOrEmpty(www.error))
 							{
-								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 								retry = true;
 							}
 						}
@@ -595,7 +595,7 @@ public class ContentManager : MonoBehaviour
 						cam.assetBundle = www.assetBundle;
 						if(!string.IsNullOrEmpty(www.error))
 						{
-							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 							retry = true;
 						}
 					}
@@ -613,7 +613,7 @@ public class ContentManager : MonoBehaviour
 							cam.assetBundle = www.assetBundle;
 							if(!string.IsNullOrEmpty(www.error))
 							{
-								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",2, true);
+								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
 								retry = true;
 							}
 						}

@@ -26,7 +26,7 @@ public class LevelLoader {
 	/// <param name="heroId">Hero identifier.</param>
 	public virtual Hero SelectAndLoadHero(int heroId)
 	{
-		GameObject instanceHero = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.Hero, heroPosition, Quaternion.Euler(0.0f, 0.0f, 0.0f)) as GameObject ;	
+		GameObject instanceHero = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.Hero, heroPosition, Quaternion.Euler(0.0f, 0.0f, 0.0f));	
 		// Ids outside 0 to 2 keep the prefab's default name.
 		if (heroId == 0) {
 			instanceHero.name = "AgilityHero"; 
@@ -76,7 +76,7 @@ public class LevelLoader {
 			//WAVE 1
 			List<Enemy> enemiesOfAWaveForTest = new List<Enemy>();
 			Vector3 enemyPosition = new Vector3(GameDirector.instance.gameConstants.ENEMY1_POSITION_1ENEMIES.x+ 7.5f, GameDirector.instance.gameConstants.ENEMY1_POSITION_1ENEMIES.y - 0.65f, GameDirector.instance.gameConstants.ENEMY1_POSITION_1ENEMIES.z); 
-			GameObject enemyGameObject1 = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.EnemyTraining,  enemyPosition, Quaternion.Euler(0.0f, 180.0f, 0.0f)) as GameObject ;	
+			GameObject enemyGameObject1 = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.EnemyTraining,  enemyPosition, Quaternion.Euler(0.0f, 180.0f, 0.0f));	
 			Enemy enemy1 = enemyGameObject1.GetComponent<EnemyTraining> ();	
 			EnemyModel enemyModel1 = new EnemyModel();
 			enemyModel1.attackType = AttackType.Melee;
@@ -97,7 +97,7 @@ public class LevelLoader {
 			List<Enemy> enemiesOfAWaveForTest2 = new List<Enemy>();
 			// The second training enemy sits 4.5 units further right than the first.
 			Vector3 enemyPosition2 = new Vector3(GameDirector.instance.gameConstants.ENEMY1_POSITION_1ENEMIES.x+ 7.5f+ 4.5f, GameDirector.instance.gameConstants.ENEMY1_POSITION_1ENEMIES.y - 0.65f, GameDirector.instance.gameConstants.ENEMY1_POSITION_1ENEMIES.z); 
-			GameObject enemyGameObject2 = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.EnemyTraining,  enemyPosition2, Quaternion.Euler(0.0f, 180.0f, 0.0f)) as GameObject ;	
+			GameObject enemyGameObject2 = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.EnemyTraining,  enemyPosition2, Quaternion.Euler(0.0f, 180.0f, 0.0f));	
 			Enemy enemy2 = enemyGameObject2.GetComponent<EnemyTraining> ();	
 			EnemyModel enemyModel2 = new EnemyModel();
 			enemyModel2.attackType = AttackType.Melee;
@@ -114,47 +114,47 @@ public class LevelLoader {
 			levelWaveInfoTest.Add(waveForTest2);
 			return levelWaveInfoTest;
 		}
-		List<LevelWaveModel> levels = GameDirector.instance.networkManager.metaManager.GetLevelWaveWithLevelNumber(number);
+		List<LevelWaveModel> waves = GameDirector.instance.networkManager.metaManager.GetLevelWaveWithLevelNumber(number);
 		float scaleIncrement = 0.8f;
 		
 		// Moves any wave that comes before a lower-numbered wave to the end, then rescans from the
 		// start. This repeats until wave numbers ascend.
-		for(int i =0; i< levels.Count -1; i++) {
-			if(levels[i].WaveNumber > levels[i + 1].WaveNumber) {
-				levels.Add(levels[i]);
-				levels.RemoveAt(i);
+		for(int i =0; i< waves.Count -1; i++) {
+			if(waves[i].WaveNumber > waves[i + 1].WaveNumber) {
+				waves.Add(waves[i]);
+				waves.RemoveAt(i);
 				i = -1;
 			}
 		}
 		
-		for( int wave = 0; wave < levels.Count; wave++) {
+		for( int wave = 0; wave < waves.Count; wave++) {
 			int enemyCount = 0;
 			// An id of 0 marks an empty slot. The rest are packed in order, so slots 1 and 3
 			// become positions 0 and 1.
-			if(levels[wave].Enemy1 != 0) {
+			if(waves[wave].Enemy1 != 0) {
 				enemyCount ++;
 			}
-			if(levels[wave].Enemy2 != 0) {
+			if(waves[wave].Enemy2 != 0) {
 				enemyCount ++;
 			}
-			if(levels[wave].Enemy3 != 0) {
+			if(waves[wave].Enemy3 != 0) {
 				enemyCount ++;
 			}
 			float[] enemiesList = new float[enemyCount];
 			int enemyIterator = 0;
-			if(levels[wave].Enemy1 != 0) {
-				enemiesList[enemyIterator ++] = levels[wave].Enemy1;
+			if(waves[wave].Enemy1 != 0) {
+				enemiesList[enemyIterator ++] = waves[wave].Enemy1;
 			}
-			if(levels[wave].Enemy2 != 0) {
-				enemiesList[enemyIterator ++] = levels[wave].Enemy2;
+			if(waves[wave].Enemy2 != 0) {
+				enemiesList[enemyIterator ++] = waves[wave].Enemy2;
 			}
-			if(levels[wave].Enemy3 != 0) {
-				enemiesList[enemyIterator ++] = levels[wave].Enemy3;
+			if(waves[wave].Enemy3 != 0) {
+				enemiesList[enemyIterator ++] = waves[wave].Enemy3;
 			}
 			
 			
 			
-			levels[wave].Enemies = new List<Enemy>();
+			waves[wave].Enemies = new List<Enemy>();
 			
 			for(int enemyCountCounter = 0;enemyCountCounter < enemyCount; enemyCountCounter++) {
 				Vector3 enemyPosition = Vector3.zero;
@@ -190,7 +190,7 @@ public class LevelLoader {
 				// Each later wave is offset by a fixed distance, so waves line up one after
 				// another.
 				enemyPosition.x = enemyPosition.x + wave * GameDirector.instance.gameConstants.DISTANCE_BETWEEN_WAVES;
-				GameObject waveEnemyGameObject = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.Enemy, enemyPosition, Quaternion.Euler(0.0f, 180.0f, 0.0f)) as GameObject ;	
+				GameObject waveEnemyGameObject = (GameObject)GameObject.Instantiate(GameScenePrefabs.instance.Enemy, enemyPosition, Quaternion.Euler(0.0f, 180.0f, 0.0f));	
 				waveEnemyGameObject.name = "Wave"+(wave + 1) + "Enemy" + (enemyCountCounter + 1);
 				waveEnemyGameObject.transform.parent = enemyGameObject.transform;
 				LWFSampleObject lwf = waveEnemyGameObject.transform.FindChild("knight1").gameObject.AddComponent<LWFSampleObject>();
@@ -206,7 +206,7 @@ public class LevelLoader {
 				// Health is set only after the model is assigned, so it starts at the model's
 				// total.
 				enemy.currentHealth = enemy.enemyModel.totalHealth;
-				levels[wave].Enemies.Add(enemy);
+				waves[wave].Enemies.Add(enemy);
 
 				
 			}
@@ -217,7 +217,7 @@ public class LevelLoader {
 		// Applied once after spawning, so the whole group, including positions, shrinks to 80%.
 		enemyGameObject.transform.localScale = enemyGameObject.transform.localScale * scaleIncrement;
 		
-		return levels;
+		return waves;
 	}
 	
 	private void DisableEnemyHealthBar()
