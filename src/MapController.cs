@@ -428,6 +428,7 @@ public class MapController : MonoBehaviour
 			wbScript.name = "TreasureBox" + treasureboxPosition.x + "" + treasureboxPosition.y + "" + treasureZIndex;
 		}else{
 			Debug.Log("TreausreBoxComponent Not found");
+			return;
 		}
 		GameDirector.instance.userModel.RemoveTreasureBox (treasureboxPosition);
 		GameDirector.instance.isTreasureAvailed = true;

@@ -222,6 +222,7 @@ public class MapTests
 			Assert.True(EngineHost.RunUntil(() => chest == null, 150));
 			Assert.Equal(1, GameDirector.instance.userModel.GetCurrentTreasureBoxCount());
 			Assert.Equal(new Vector2(-2f, -3.5f), GameDirector.instance.userModel.GetTreasureBoxPosition(0));
+			Assert.Equal(1, GameDirector.instance.userModel.GetTreasureBoxesAvailedPerDay());
 			GameDirector.instance.LoadLevel("Map");
 			Assert.True(EngineHost.RunUntil(() => EngineHost.LoadedLevelName == "Map" && !GameDirector.instance.LoadingScreenInFront, 300));
 			Assert.NotNull(GameObject.Find("TreasureBox-2-3.5-7"));
