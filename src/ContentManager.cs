@@ -108,6 +108,15 @@ public class ContentManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A failed download shows the CONNECTION REQUIRED popup and sets retry.
+	/// </summary>
+	void AskToRetryNewContent()
+	{
+		GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
+		retry = true;
+	}
+
 	public void RetryNewContentInternetConnected()
 	{
 		GenericPopupController.instance.PopupComplete();
@@ -245,8 +254,7 @@ public class ContentManager : MonoBehaviour
 										cam.assetBundle = www.assetBundle;
 									}else
 									{
-										GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
-										retry = true;
+										AskToRetryNewContent();
 									}
 								}
 							}
@@ -298,8 +306,7 @@ public class ContentManager : MonoBehaviour
 									cam.assetBundle = www.assetBundle;
 								}else
 								{
-									GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
-									retry = true;
+									AskToRetryNewContent();
 								}
 							}
 						}
@@ -331,8 +338,7 @@ public class ContentManager : MonoBehaviour
 							cam.assetBundle = www.assetBundle;
 						}else
 						{
-							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
-							retry = true;
+							AskToRetryNewContent();
 						}
 					}
 				}
@@ -413,8 +419,7 @@ public class ContentManager : MonoBehaviour
 							cam.assetBundle = www.assetBundle;
 						}else
 						{
-							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
-							retry = true;
+							AskToRetryNewContent();
 						}
 					}
 				}
@@ -560,11 +565,7 @@ public class ContentManager : MonoBehaviour
 							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("file" +cam.fileName);
 							yield return www;
 							cam.assetBundle = www.assetBundle;
-							if(!string.IsNullOrEmpty(www.error))
-							{
-								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
-								retry = true;
-							}
+							if(!string.IsNullOrEmpty(www.error)) AskToRetryNewContent();
 						}
 					}
 				}
@@ -578,11 +579,7 @@ public class ContentManager : MonoBehaviour
 							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("file" +cam.fileName);
 							yield return www;
 							cam.assetBundle = www.assetBundle;
-							if(!string.IsNullOrEmpty(www.error))
-							{
-								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
-								retry = true;
-							}
+							if(!string.IsNullOrEmpty(www.error)) AskToRetryNewContent();
 						}
 					}
 				}
@@ -593,11 +590,7 @@ public class ContentManager : MonoBehaviour
 						if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("file" +cam.fileName);
 						yield return www;
 						cam.assetBundle = www.assetBundle;
-						if(!string.IsNullOrEmpty(www.error))
-						{
-							GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
-							retry = true;
-						}
+						if(!string.IsNullOrEmpty(www.error)) AskToRetryNewContent();
 					}
 				}
 				if(cam.assetBundle == null)
@@ -611,11 +604,7 @@ public class ContentManager : MonoBehaviour
 							if(GameDirector.instance.gameConstants.DEBUG) Debug.Log("file" +cam.fileName);
 							yield return www;
 							cam.assetBundle = www.assetBundle;
-							if(!string.IsNullOrEmpty(www.error))
-							{
-								GenericPopupController.instance.ShowTwoButtonPopup(new PopupCallback(this.gameObject, "RetryNewContentInternetConnected","CancelNewContent","CloseNewContent"), "Connect to internet for new content and retry", "CONNECTION REQUIRED","Retry","Cancel",(int)UIPopupTypes.TWO_BUTTON_POPUP, true);
-								retry = true;
-							}
+							if(!string.IsNullOrEmpty(www.error)) AskToRetryNewContent();
 						}
 					}
 				}
