@@ -699,6 +699,28 @@ public class CombatManager : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Records which enemy died at the current move, for EnemyHurt, EnemyHurtMage and
+    /// HurtMagicallySingleEnemy.
+    /// </summary>
+    private void RecordEnemyDeath(int enemyIndex)
+    {
+        if (BoardOperations.instance.difficultyManager.metaMoves > 0 && BoardOperations.instance.difficultyManager.metaMoves <= enemyDyingHistory.Length)
+        {
+            for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
+            {
+                if (enemyDyingHistory[i] == -2)
+                {
+                    enemyDyingHistory[i] = -1;
+                }
+            }
+            // Moves up to the current move count that have no death recorded are marked -1.
+            // Then the slot for the current move records which enemy died. -2 means the move
+            // has not been filled in. Moves past the history's length are not recorded.
+            enemyDyingHistory[BoardOperations.instance.difficultyManager.metaMoves - 1] = enemyIndex;
+        }
+    }
+
     public void EnemyHurt()
     {
         float remainingDamage = 0;
@@ -718,21 +740,7 @@ public class CombatManager : MonoBehaviour
         {
             if (GameDirector.instance.gameConstants.DEBUG)
                 Debug.Log("Enmey dead");
-            if (BoardOperations.instance.difficultyManager.metaMoves > 0 && BoardOperations.instance.difficultyManager.metaMoves <= enemyDyingHistory.Length)
-            {
-                for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
-                {
-                    if (enemyDyingHistory[i] == -2)
-                    {
-                        enemyDyingHistory[i] = -1;
-                    }
-                }
-                // Moves up to the current move count that have no death recorded are marked -1.
-                // Then the slot for the current move records which enemy died. -2 means the move
-                // has not been filled in. Moves past the history's length are not recorded.
-                enemyDyingHistory[BoardOperations.instance.difficultyManager.metaMoves - 1] = SelectedEnemyIndex;
-
-            }
+            RecordEnemyDeath(SelectedEnemyIndex);
 
             Enemy lastEnemy = LevelWaves[CurrentWaveIndex].Enemies[SelectedEnemyIndex];
             if (!NextUndeadEnemyAvailable(CurrentWaveIndex))
@@ -837,17 +845,7 @@ public class CombatManager : MonoBehaviour
         {
             if (GameDirector.instance.gameConstants.DEBUG)
                 Debug.Log("Enmey dead");
-            if (BoardOperations.instance.difficultyManager.metaMoves > 0 && BoardOperations.instance.difficultyManager.metaMoves <= enemyDyingHistory.Length)
-            {
-                for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
-                {
-                    if (enemyDyingHistory[i] == -2)
-                    {
-                        enemyDyingHistory[i] = -1;
-                    }
-                }
-                enemyDyingHistory[BoardOperations.instance.difficultyManager.metaMoves - 1] = enemyIndex;
-            }
+            RecordEnemyDeath(enemyIndex);
 
             Enemy lastEnemy = LevelWaves[CurrentWaveIndex].Enemies[enemyIndex];
             if (!NextUndeadEnemyAvailable(CurrentWaveIndex))
@@ -1016,18 +1014,7 @@ public class CombatManager : MonoBehaviour
             Enemy lastEnemy = null;
             if (LevelWaves[CurrentWaveIndex].Enemies[magicalEnemyIndex].isDead)
             {
-                if (BoardOperations.instance.difficultyManager.metaMoves > 0 && BoardOperations.instance.difficultyManager.metaMoves <= enemyDyingHistory.Length)
-                {
-                    for (int i = 0; i < BoardOperations.instance.difficultyManager.metaMoves; ++i)
-                    {
-                        if (enemyDyingHistory[i] == -2)
-                        {
-                            enemyDyingHistory[i] = -1;
-                        }
-                    }
-                    enemyDyingHistory[BoardOperations.instance.difficultyManager.metaMoves - 1] = magicalEnemyIndex;
-
-                }
+                RecordEnemyDeath(magicalEnemyIndex);
 
                 // This uses the selected enemy, not the one killed by magic, as the animation
                 // anchor for the next-enemy callback.
@@ -1982,7 +1969,7 @@ public class CombatManager : MonoBehaviour
     }
     public void RunBossSpellFailAnimation()
     {
-        bool bossPlays = LevelWaves[CurrentWaveIndex].Enemies.Exists(enemy => enemy.enemyModel.codeName.EndsWith("Boss") && !enemy.isDead && !enemy.enemyModel.codeName.Contains("Goblin"));
+        bool bossPlays = false;
         for (int i = 0; i < LevelWaves[CurrentWaveIndex].Enemies.Count; i++)
         {
             if (LevelWaves[CurrentWaveIndex].Enemies[i].enemyModel.codeName.EndsWith("Boss"))
@@ -1993,18 +1980,15 @@ public class CombatManager : MonoBehaviour
                     SoundFxManager.instance.PlaySound(LevelWaves[CurrentWaveIndex].Enemies[i].enemyModel.assetBundle.Load("enemySigh") as AudioClip);
                     // The peg destroyer is released once the fail animation has played.
                     LevelWaves[CurrentWaveIndex].Enemies[i].SetAnimationCallback(new CallBackObject(BoardOperations.instance.pegDestroyer.gameObject, "ReleaseBusy"));
-                }
-                else if (!bossPlays)
-                {
-                    // When there is no boss to play a fail animation, the peg destroyer is
-                    // released.
-                    BoardOperations.instance.pegDestroyer.busy = false;
+                    bossPlays = true;
                 }
             }
-            else if (!bossPlays)
-            {
-                BoardOperations.instance.pegDestroyer.busy = false;
-            }
+        }
+        if (!bossPlays)
+        {
+            // When there is no boss to play a fail animation, the peg destroyer is
+            // released.
+            BoardOperations.instance.pegDestroyer.busy = false;
         }
     }
 
