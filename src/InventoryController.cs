@@ -270,11 +270,11 @@ public class InventoryController : MonoBehaviour
 				{
 					Debug.Log ("Armor AlreadyPurchased. FindingPremiumUnboughtSwordforHero #" + heroId);
 					tempUpgradeModel = GameDirector.instance.networkManager.metaManager.GetPremiumSwordUpgradeForHeroId(heroId);
-					if(tempUpgradeModel != null && IsSwordUpgradePurchased(tempUpgradeModel))
+					if(IsSwordUpgradePurchased(tempUpgradeModel))
 					{
 						Debug.Log ("PremiumSword AlreadyPurchased. FindingPremiumUnboughtArmorforHero #" + heroId);
 						tempUpgradeModel = GameDirector.instance.networkManager.metaManager.GetPremiumArmorUpgradeForHeroId(heroId);
-						if(tempUpgradeModel != null && IsArmorUpgradePurchased(tempUpgradeModel))
+						if(IsArmorUpgradePurchased(tempUpgradeModel))
 						{
 							Debug.Log ("PremiumArmor AlreadyPurchased. FullyUpgradedforHero #" + heroId);
 							return null;
@@ -314,11 +314,11 @@ public class InventoryController : MonoBehaviour
 				{
 					Debug.Log ("Sword AlreadyPurchased. FindingPremiumUnboughtArmorforHero #" + heroId);
 					tempUpgradeModel = GameDirector.instance.networkManager.metaManager.GetPremiumArmorUpgradeForHeroId(heroId);
-					if(tempUpgradeModel != null && IsArmorUpgradePurchased(tempUpgradeModel))
+					if(IsArmorUpgradePurchased(tempUpgradeModel))
 					{
 						Debug.Log ("PremiumArmor AlreadyPurchased. FindingPremiumUnboughtSwordforHero #" + heroId);
 						tempUpgradeModel = GameDirector.instance.networkManager.metaManager.GetPremiumSwordUpgradeForHeroId(heroId);
-						if(tempUpgradeModel != null && IsSwordUpgradePurchased(tempUpgradeModel))
+						if(IsSwordUpgradePurchased(tempUpgradeModel))
 						{
 							Debug.Log ("PremiumSword AlreadyPurchased. FullyUpgradedforHero #" + heroId);
 							return null;
@@ -356,6 +356,9 @@ public class InventoryController : MonoBehaviour
 	/// </summary>
 	private bool IsSwordUpgradePurchased(UpgradeModel model)
 	{
+		// A premium tier not unlocked yet (null) counts as not bought.
+		if(model == null)
+			return false;
 		int[,] purchasedSwordUpgrades = GameDirector.instance.userModel.GetPurchasedSwordUpgradeID();
 		for(int i =0; i < purchasedSwordUpgrades.GetLength(1); i++)
 		{
@@ -367,6 +370,8 @@ public class InventoryController : MonoBehaviour
 
 	private bool IsArmorUpgradePurchased(UpgradeModel model)
 	{
+		if(model == null)
+			return false;
 		int[,] purchasedArmorUpgrades = GameDirector.instance.userModel.GetPurchasedArmorUpgradeID();
 		for(int i =0; i < purchasedArmorUpgrades.GetLength(1); i++)
 		{
