@@ -77,7 +77,7 @@ public class BootTests
 	{
 		Host.Run(() => {
 			string config = Resources.Load<TextAsset>("config").text.Replace("\"GameVersion\",\"Value\":\"1.25\"", "\"GameVersion\",\"Value\":\"2.0\"");
-			File.WriteAllText(Path.Combine(Application.persistentDataPath, "config"), config);
+			File.WriteAllText(Saved("config"), config);
 			BootScene scene = BootScene.Build();
 			GameObject popup = null;
 			Assert.True(EngineHost.RunUntil(() => (popup = GameObject.Find("GenericPopUp(Clone)")) != null, 3000));
@@ -396,7 +396,7 @@ public class BootTests
 	{
 		OnACommaDecimalDevice(() => {
 			string config = Resources.Load<TextAsset>("config").text.Replace("\"RateusPopupTime\",\"Value\":\"15\"", "\"RateusPopupTime\",\"Value\":\"1.5\"");
-			File.WriteAllText(Path.Combine(Application.persistentDataPath, "config"), config);
+			File.WriteAllText(Saved("config"), config);
 			BootScene scene = Host.Launch();
 			Assert.Equal(new[] { 1.25f, 1.5f }, new[] { scene.director.configurations.GameVersion, scene.director.configurations.RateusPopupTime });
 			BalancingKnobs knobs = scene.network.metaManager.BalancingKnobs;
